@@ -1,0 +1,52 @@
+/// <summary>
+/// Singleton ID lookup table stored under "DayBonusIDs"; created and loaded on first access.
+/// </summary>
+public class DayBonusIdentifiers : IdentifiersBase
+{
+	private static DayBonusIdentifiers instance = null;
+
+	public static DayBonusIdentifiers S
+	{
+		get
+		{
+			if ( instance == null )
+			{
+				createInstance();
+			}
+			return instance;
+		}
+	}
+
+	public static bool IsInitialized
+	{
+		get
+		{
+			return instance != null;
+		}
+	}
+
+	public static void Reload()
+	{
+		if ( IsInitialized )
+		{
+			// An existing instance is refreshed in place, so references that callers hold stay
+			// valid.
+			instance.ReloadData();
+		}
+		else
+		{
+			createInstance();
+		}
+	}
+
+	private static void createInstance()
+	{
+		instance = new DayBonusIdentifiers();
+		instance.LoadData();
+	}
+
+	override protected string getStorageName()
+	{
+		return "DayBonusIDs";
+	}
+}

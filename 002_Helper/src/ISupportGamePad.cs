@@ -1,0 +1,4 @@
+public interface ISupportGamePad
+{
+  bool IsActive();
+}

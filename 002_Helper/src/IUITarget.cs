@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public interface IUITarget
+{
+  bool IsRealTime();
+
+  Vector3 GetPosition();
+
+  float GetHeightOffset();
+
+  HUD.ProgressData ProgressDataCallback();
+}
