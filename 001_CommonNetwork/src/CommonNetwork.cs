@@ -26,7 +26,27 @@ namespace CommonNetwork
         ADVENTURE,
         STORY2,
         SURVIVAL2,
-        TUTORIAL
+        TUTORIAL,
+        TUTORIAL_STORY,
+        TOWN_EVENT,
+        Classic,
+        HARDCORE,
+        Nightmare,
+        BATTLE,
+        ClusterBattle,
+        HORDE,
+        DEATHMATCH,
+        TRIAL,
+        TOWER_DEFENSE,
+        PRIMORDIAL,
+        QuestAssault,
+        GameAdvanced,
+        GameMultiplayer,
+        CasualGameMode,
+        Arena,
+        SINGLE_PLAYER,
+        SINGLE_PLAYER_CUSTOMGAME_SPAWN,
+        SINGLE_PLAYER_CUSTOMGAME_STORY
     }
 
     /// <summary>
@@ -73,6 +93,108 @@ namespace CommonNetwork
 		PersonalDataRequest = 36,
 		PersonalDataRemoval = 37
     } 
+
+    /// <summary>
+    /// Currencies as sent on the wire (one byte).
+    /// </summary>
+    public enum CurrencyType : byte
+    {
+        NONE,
+        CRYSTALS,
+        GOLD_TOKENS,
+        SKILL_POINTS,
+        AD,
+        REAL_MONEY,
+        DISPLAY
+    }
+
+    /// <summary>
+    /// Why a balance changed, as sent on the wire (one byte).
+    /// </summary>
+    public enum CurrencyChangeReason : byte
+    {
+        UNKNOWN,
+        Purchase,
+        IAPPurchase,
+        IAPRefund,
+        IAPCrossCurrencyPurchase,
+        Refund,
+        BalanceSync,
+        DAY_BONUS,
+        CONTINUE,
+        BOOK_SPEED_UP,
+        StoryGameFinish,
+        Sleept_Time_Recovery,
+        GAME_AD_OFFER_COMPLETE,
+        SYSTEM_COMPENSATION,
+        SkillTreeUnlock,
+        QuestComplete,
+        AwardForLevelup,
+        CheatsDebug
+    }
+
+    /// <summary>
+    /// The client's licence status, as sent on the wire (one byte). WAITING is the value of a new save.
+    /// </summary>
+    public enum ClientValidationStatus : byte
+    {
+        WAITING,
+        VALID,
+        COMPROMISED
+    }
+
+    /// <summary>
+    /// State of a socket session.
+    /// </summary>
+    public enum ConnectionState
+    {
+        None,
+        Connected,
+        Disconnecting,
+        Disconnected
+    }
+
+    /// <summary>
+    /// First byte of a game event config; selects the config class that follows.
+    /// </summary>
+    public enum GameEventType : byte
+    {
+        Shop,
+        Personal,
+        DailyMaraphone,
+        RateGame
+    }
+
+    /// <summary>
+    /// First byte of an entry of the events schedule: ServerState is followed by the id of an event to
+    /// remove, Start and ChangeState by an EventTiming.
+    /// </summary>
+    public enum EventSchedulingType : byte
+    {
+        ServerState,
+        Start,
+        ChangeState
+    }
+
+    /// <summary>
+    /// What the server says of a custom file: keep the cached copy, add the bytes that follow, or remove it.
+    /// </summary>
+    public enum FileAction : byte
+    {
+        Keep,
+        Add,
+        Remove
+    }
+
+    /// <summary>
+    /// Result of a connectivity check: no network, a network, or the game server reached.
+    /// </summary>
+    public enum ConnectivityTypes
+    {
+        NONE,
+        CONNECTED,
+        SERVER
+    }
 
 	/// <summary>
 	/// Stored as a single byte, so any new member must stay within 0 to 255.

@@ -78,6 +78,22 @@ namespace CommonNetwork
 		}
 
 		/// <summary>
+		/// The same as above for a collection whose item type is known from the collection.
+		/// </summary>
+		public static ICollection<T> DeserializeCollectionWith<T>( this ICollection<T> toDeserialize, BinaryReader reader ) where T : ISerializable, new()
+		{
+			return toDeserialize.DeserializeCollectionWith<ICollection<T>, T>( reader );
+		}
+
+		/// <summary>
+		/// Writes the layout DeserializeCollectionWith reads: Int32 count, then each item's own fields.
+		/// </summary>
+		public static void SerializeCollectionWith<T>( this ICollection<T> toSerialize, BinaryWriter writer ) where T : ISerializable
+		{
+			toSerialize.Serialize( writer, ( w, item ) => item.Serialize( w ) );
+		}
+
+		/// <summary>
 		/// Writes a UInt16 count, unlike the Int32 count used for collections, so a dictionary must
 		/// hold at most 65535 entries for the count to match the pairs that follow. Each key is
 		/// written directly before its value.

@@ -9,7 +9,7 @@ public abstract class AbstractDataRemovalManager
 
     private const string backupFolderName = "__BACKUP__";
 
-    private static readonly CommonNetwork.GameModes[] SupportedGameModes = new CommonNetwork.GameModes[] { CommonNetwork.GameModes.Classic, CommonNetwork.GameModes.Hardcore, CommonNetwork.GameModes.Nightmare };
+    private static readonly CommonNetwork.GameModes[] SupportedGameModes = new CommonNetwork.GameModes[] { CommonNetwork.GameModes.Classic, CommonNetwork.GameModes.HARDCORE, CommonNetwork.GameModes.Nightmare };
 
     protected AbstractDataRemovalManager()
     {

@@ -241,13 +241,13 @@ public class AnimatedShopItem: CachedMonoBehaviour
 		{
 			switch(currencyType)
 			{
-			case CommonNetwork.CurrencyType.Crystals:
+			case CommonNetwork.CurrencyType.CRYSTALS:
 				CurrencyIcon.Phase = СrystalsPhase;
 				break;
-			case CommonNetwork.CurrencyType.GoldTokens:
+			case CommonNetwork.CurrencyType.GOLD_TOKENS:
 				CurrencyIcon.Phase = GoldTokensPhase;
 				break;
-			case CommonNetwork.CurrencyType.SkillPoints:
+			case CommonNetwork.CurrencyType.SKILL_POINTS:
 				CurrencyIcon.Phase = SkillPointsPhase;
 				break;
 			}

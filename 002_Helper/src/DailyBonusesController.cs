@@ -46,7 +46,7 @@ public static class DailyBonusesController
 
 	public static bool IsBonusAvailable(Player player, GlobalPlayerData globalPlayerData, GameSettings settings)
 	{
-		if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.QuestsTutorial)
+		if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.TUTORIAL)
 		{
 			return false;
 		}

@@ -1487,7 +1487,7 @@ public class FPSPlayer : CachedMonoBehaviour
 		// STORY1 with SkipSTORYIntro set skips the window and goes to the branch below.
 		if(globalPlayerData.IsStoryMode() && !GameClient.player.PlayerData.HasPlayerSeenIntro)
 		{
-			if(globalPlayerData.CurrentGameMode != CommonNetwork.GameModes.STORY1 || !SkipSTORYIntro)
+			if(globalPlayerData.CurrentGameMode != CommonNetwork.GameModes.STORY || !SkipSTORYIntro)
 			{
 				if(Time.timeScale != 0f)
 				{
@@ -1511,7 +1511,7 @@ public class FPSPlayer : CachedMonoBehaviour
 			}
 		}
 
-		if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY1 && !GameClient.player.PlayerData.HasPlayerSeenIntro && SkipSTORYIntro)
+		if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY && !GameClient.player.PlayerData.HasPlayerSeenIntro && SkipSTORYIntro)
 		{
 			GameClient.player.PlayerData.HasPlayerSeenIntro = true;
 			GameClient.player.PlayerData.ObserverModeEndTime = Time.time + 10f;
@@ -1531,7 +1531,7 @@ public class FPSPlayer : CachedMonoBehaviour
 		UIWindow topWindow = UIWindowsManager.TopWindow;
 		GameSettings settings = GameSettings.S;
 		Player player = GameClient.player;
-		bool bCustomizedStoryMode = globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY1 || globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.TUTORIAL;
+		bool bCustomizedStoryMode = globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY || globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.TUTORIAL;
 
 		// Any open, queued or animating window, or the in-game menu, counts as busy. This drives
 		// both multitouch and the freeze below.
@@ -1863,7 +1863,7 @@ public class FPSPlayer : CachedMonoBehaviour
 
 					// The early days of STORY1 are lengthened by a percent. For example, 50% turns
 					// a 60 s period into 60 * 1.5 = 90 s.
-					if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY1 && player.PlayerData.Day <= settings.StoryModeMoraleReductionDecreseSpeedReductionMaxDay)
+					if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY && player.PlayerData.Day <= settings.StoryModeMoraleReductionDecreseSpeedReductionMaxDay)
 						newMoraleReductionPeriod *= (1f + settings.StoryModeMoraleReductionDecreseSpeedReductionPercent / 100f);
 
 					// A negative setting turns this satiation rule off. Otherwise low satiation
@@ -1968,7 +1968,7 @@ public class FPSPlayer : CachedMonoBehaviour
 					if(mapDescription != null && mapDescription.SatiationDecreaseSpeedFactor != 0f)
 						newSatiationReductionPeriod *= mapDescription.SatiationDecreaseSpeedFactor;
 				}
-				else if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY1 && player.PlayerData.Day <= settings.StoryModeSatiationReductionDecreseSpeedReductionMaxDay)
+				else if(globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY && player.PlayerData.Day <= settings.StoryModeSatiationReductionDecreseSpeedReductionMaxDay)
 					newSatiationReductionPeriod *= (1f + settings.StoryModeSatiationReductionDecreseSpeedReductionPercent / 100f);
 
 				// A negative setting turns off the low-morale speedup of satiation loss.
@@ -3703,11 +3703,11 @@ public class FPSPlayer : CachedMonoBehaviour
 			globalPlayerData.DeathsCount++;
 			switch(globalPlayerData.CurrentGameMode)
 			{
-				case CommonNetwork.GameModes.STORY1:
+				case CommonNetwork.GameModes.STORY:
 					globalPlayerData.Story1ModeCurrentDeathsCount++;
 					break;
 
-				case CommonNetwork.GameModes.UNDERWORLD:
+				case CommonNetwork.GameModes.STORY2:
 					globalPlayerData.Story2ModeCurrentDeathsCount++;
 					break;
 

@@ -261,7 +261,7 @@ public class FatigueController: CachedMonoBehaviour
     }
     else
     {
-      GlobalPlayerData.S.SpendCurrency(CurrencyType.GoldTokens,
+      GlobalPlayerData.S.SpendCurrency(CurrencyType.GOLD_TOKENS,
                                        cost,
                                        CurrencyChangeReason.Sleept_Time_Recovery);
 

@@ -185,7 +185,7 @@ public class GameClient : MonoBehaviour
 
         if (GlobalPlayerData.S.CurrentGameMode == GameModes.NONE)
         {
-            GlobalPlayerData.S.CurrentGameMode = GameModes.OFFLINE;
+            GlobalPlayerData.S.CurrentGameMode = GameModes.STORY;
         }
         GameModes mode = GlobalPlayerData.S.CurrentGameMode;
         int mapID = GlobalPlayerData.S.CurrentMapID;
@@ -264,7 +264,7 @@ public class GameClient : MonoBehaviour
             // check for first tutorial mode launch to
             // make it possible to explore inventory or
             // throw grenades
-            if (mode == GameModes.OFFLINE)
+            if (mode == GameModes.STORY)
             {
                 List<QuestTaskDescriptor> qtasks = QuestTasksSettings.S.GetDescriptors(mapID);
                 for (int i = 0; i < qtasks.Count; ++i)
@@ -376,13 +376,13 @@ public class GameClient : MonoBehaviour
         switch (gameMode)
         {
             // story mode 1 - clear data
-            case GameModes.OFFLINE:
+            case GameModes.STORY:
                 GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID = -1;
                 GlobalPlayerData.S.Story1ModeCurrentDeathsCount = 0;
                 GlobalPlayerData.S.SaveData();
                 break;
             // story mode 2 - clear data
-            case GameModes.LOCAL_NETWORK_GAME:
+            case GameModes.STORY2:
                 GlobalPlayerData.S.Story2ModeCheckpointActiveTaskID = -1;
                 GlobalPlayerData.S.Story2ModeCurrentDeathsCount = 0;
                 GlobalPlayerData.S.SaveData();
@@ -697,10 +697,10 @@ public class GameClient : MonoBehaviour
         }
         switch (GlobalPlayerData.S.CurrentGameMode)
         {
-            case GameModes.OFFLINE:
+            case GameModes.STORY:
                 GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID = taskID;
                 break;
-            case GameModes.LOCAL_NETWORK_GAME:
+            case GameModes.STORY2:
                 GlobalPlayerData.S.Story2ModeCheckpointActiveTaskID = taskID;
                 break;
             case GameModes.TUTORIAL:

@@ -117,7 +117,7 @@ public class GameDataRemovalManager : AbstractDataRemovalManager
 
     private static IEnumerator<bool> RequestDataRemoval(TimeSpan timeout)
     {
-        byte[] requestContent = new byte[] { (byte)ClientRequestCommands.REMOVE_USER_CABINET_DATA };
+        byte[] requestContent = new byte[] { (byte)OperationType.PersonalDataRemoval };
         IEnumerator<byte[]> request = ServerConnection.Request(requestContent, timeout);
         byte[] responseContent = null;
 

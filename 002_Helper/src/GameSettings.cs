@@ -160,13 +160,13 @@ public class GameSettings : ISerializable { public int UnityAdsRewardedZoneRewar
 		HashSet<int> unlockedRecipeIDsSet = null;
 		switch (GlobalPlayerData.S.CurrentGameMode)
 		{
-			case GameModes.AdventureMode:
+			case GameModes.ADVENTURE:
 				unlockedRecipeIDsSet = STORY2ModeUnlockedRecipeIDsList;
 				break;
-			case GameModes.SurvivalMode:
+			case GameModes.SURVIVAL:
 				unlockedRecipeIDsSet = SurvivalModeUnlockedRecipeIDsList;
 				break;
-			case GameModes.EndlessMode:
+			case GameModes.SURVIVAL2:
 				unlockedRecipeIDsSet = Survival2ModeUnlockedRecipeIDsList;
 				break;
 		}

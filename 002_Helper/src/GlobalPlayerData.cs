@@ -70,9 +70,9 @@ public class GlobalPlayerData : ISerializable
     public HashSet<CommonNetwork.GameModes> AvailableGameModes =
         new HashSet<CommonNetwork.GameModes>()
     {
-        CommonNetwork.GameModes.TutorialStory,
-        CommonNetwork.GameModes.StoryModeSingle,
-        CommonNetwork.GameModes.StoryModeDouble
+        CommonNetwork.GameModes.TUTORIAL,
+        CommonNetwork.GameModes.STORY,
+        CommonNetwork.GameModes.STORY2
     };
     public HashSet<int> CompletedAdventureIDs = new HashSet<int>();
     public HashSet<int> CompletedGlobalTaskIDs = new HashSet<int>();
@@ -154,14 +154,14 @@ public class GlobalPlayerData : ISerializable
     {        
         instance = new GlobalPlayerData();
         // Mode data.
-        instance.ModesData.Add(CommonNetwork.GameModes.VersusMode, new GlobalModeData());
+        instance.ModesData.Add(CommonNetwork.GameModes.ADVENTURE, new GlobalModeData());
         // Modes are added in a fixed order. The save file stores one mode block per entry in that
         // order, with no ids, so this order is part of the file format.
-        instance.ModesData.Add(CommonNetwork.GameModes.StoryModeSingle, new GlobalModeData());
-        instance.ModesData.Add(CommonNetwork.GameModes.StoryModeDouble, new GlobalModeData());
-        instance.ModesData.Add(CommonNetwork.GameModes.SingleSurvivalMode, new GlobalModeData());
-        instance.ModesData.Add(CommonNetwork.GameModes.DoubleSurvivalMode, new GlobalModeData());
-        instance.ModesData.Add(CommonNetwork.GameModes.TutorialStory, new GlobalModeData());
+        instance.ModesData.Add(CommonNetwork.GameModes.STORY, new GlobalModeData());
+        instance.ModesData.Add(CommonNetwork.GameModes.STORY2, new GlobalModeData());
+        instance.ModesData.Add(CommonNetwork.GameModes.SURVIVAL, new GlobalModeData());
+        instance.ModesData.Add(CommonNetwork.GameModes.SURVIVAL2, new GlobalModeData());
+        instance.ModesData.Add(CommonNetwork.GameModes.TUTORIAL, new GlobalModeData());
         // Default language.
         instance.GameLanguage = Locale.GetDeviceLanguage();
         // 12h format.
@@ -195,7 +195,7 @@ public class GlobalPlayerData : ISerializable
             // неоднозначный вопрос.
             instance.recoverPurhasedSkillPointsAndTokens();
             // Выдаём новым игрокам валюту для запуска.
-            instance.GainCurrency(CommonNetwork.CurrencyType.SkillPoints,
+            instance.GainCurrency(CommonNetwork.CurrencyType.SKILL_POINTS,
                 150, CommonNetwork.CurrencyChangeReason.Purchase);            
         }
 
@@ -216,17 +216,17 @@ public class GlobalPlayerData : ISerializable
     public bool IsStoryMode(CommonNetwork.GameModes gameMode)
     {
         // TutorialStory counts as a story mode here, and in IsTutorialStoryMode too.
-        return (gameMode == CommonNetwork.GameModes.StoryModeSingle) ||
-            (gameMode == CommonNetwork.GameModes.StoryModeDouble) ||
-            (gameMode == CommonNetwork.GameModes.TutorialStory);
+        return (gameMode == CommonNetwork.GameModes.STORY) ||
+            (gameMode == CommonNetwork.GameModes.STORY2) ||
+            (gameMode == CommonNetwork.GameModes.TUTORIAL);
     }
 
     // Is first story mode or tutorial story mode.
     public bool IsTutorialStoryMode()
     {
         // StoryModeSingle counts as a tutorial story mode too, as well as TutorialStory.
-        return CurrentGameMode == CommonNetwork.GameModes.StoryModeSingle ||
-            CurrentGameMode == CommonNetwork.GameModes.TutorialStory;
+        return CurrentGameMode == CommonNetwork.GameModes.STORY ||
+            CurrentGameMode == CommonNetwork.GameModes.TUTORIAL;
     }
 
     // Is one of survival modes.
@@ -237,15 +237,15 @@ public class GlobalPlayerData : ISerializable
 
     public bool IsSurvivalMode(CommonNetwork.GameModes gameMode)
     {
-        return (gameMode == CommonNetwork.GameModes.SingleSurvivalMode) ||
-            (gameMode == CommonNetwork.GameModes.DoubleSurvivalMode);
+        return (gameMode == CommonNetwork.GameModes.SURVIVAL) ||
+            (gameMode == CommonNetwork.GameModes.SURVIVAL2);
     }
 
     // Is one of second map modes.
     public bool IsSecondMapMode()
     {
-        return CurrentGameMode == CommonNetwork.GameModes.StoryModeDouble ||
-            CurrentGameMode == CommonNetwork.GameModes.DoubleSurvivalMode;
+        return CurrentGameMode == CommonNetwork.GameModes.STORY2 ||
+            CurrentGameMode == CommonNetwork.GameModes.SURVIVAL2;
     }
 
     // Get stats currency amount.
@@ -253,11 +253,11 @@ public class GlobalPlayerData : ISerializable
     {
         switch (type)
         {
-            case CommonNetwork.CurrencyType.Crystals:
+            case CommonNetwork.CurrencyType.CRYSTALS:
                 return Crystals;
-            case CommonNetwork.CurrencyType.GoldTokens:
+            case CommonNetwork.CurrencyType.GOLD_TOKENS:
                 return GoldTokens;
-            case CommonNetwork.CurrencyType.SkillPoints:
+            case CommonNetwork.CurrencyType.SKILL_POINTS:
                 return SkillPoints;            
         }
 
@@ -270,15 +270,15 @@ public class GlobalPlayerData : ISerializable
     {
         switch (currencyType)
         {
-            case CommonNetwork.CurrencyType.Crystals:
+            case CommonNetwork.CurrencyType.CRYSTALS:
                 Crystals -= cost;                
                 TotalCrystalsSpent += cost;
                 break;
-            case CommonNetwork.CurrencyType.GoldTokens:
+            case CommonNetwork.CurrencyType.GOLD_TOKENS:
                 GoldTokens -= cost;                
                 TotalGoldTokensSpent += cost;
                 break;
-            case CommonNetwork.CurrencyType.SkillPoints:
+            case CommonNetwork.CurrencyType.SKILL_POINTS:
                 SkillPoints -= cost;                
                 TotalSkillPointsSpent += cost;
                 break;            
@@ -297,13 +297,13 @@ public class GlobalPlayerData : ISerializable
     {
         switch (currencyType)
         {
-            case CommonNetwork.CurrencyType.Crystals:
+            case CommonNetwork.CurrencyType.CRYSTALS:
                 Crystals += cost;
                 break;
-            case CommonNetwork.CurrencyType.GoldTokens:
+            case CommonNetwork.CurrencyType.GOLD_TOKENS:
                 GoldTokens += cost;
                 break;
-            case CommonNetwork.CurrencyType.SkillPoints:
+            case CommonNetwork.CurrencyType.SKILL_POINTS:
                 SkillPoints += cost;
                 break;            
         }
@@ -313,7 +313,7 @@ public class GlobalPlayerData : ISerializable
         // большого количества задействованного для этого кода. Поэтому было
         // принято решение не отправлять на сервер данные об изменении валюты,
         // вочзнаграждённой в такие магазины.
-        if (reason != CommonNetwork.CurrencyChangeReason.ItemPurchase &&
+        if (reason != CommonNetwork.CurrencyChangeReason.Purchase &&
             ServerConnection.Instance.UseServer &&
             ServerCurrencyStatisticsManager.Instance != null)
         {
@@ -328,7 +328,7 @@ public class GlobalPlayerData : ISerializable
     {
         ttl = TimeSpan.Zero;
         // Only containers paid for with ads have a cooldown. All other kinds return false here.
-        if (container.CurrencyType != CommonNetwork.CurrencyType.Ads)
+        if (container.CurrencyType != CommonNetwork.CurrencyType.AD)
         {
             return false;
         }
@@ -822,7 +822,7 @@ public class GlobalPlayerData : ISerializable
             UnityEngine.Debug.Log("Reocevered " + crystals +
                 " purchased crystals!");
             dirty = true;
-            GainCurrency(CommonNetwork.CurrencyType.Crystals,
+            GainCurrency(CommonNetwork.CurrencyType.CRYSTALS,
                 crystals,
                 CommonNetwork.CurrencyChangeReason.Refund);
         }
@@ -832,7 +832,7 @@ public class GlobalPlayerData : ISerializable
                 " purchased gold tokens!");
 
             dirty = true;
-            GainCurrency(CommonNetwork.CurrencyType.GoldTokens,
+            GainCurrency(CommonNetwork.CurrencyType.GOLD_TOKENS,
                 goldTokens,
                 CommonNetwork.CurrencyChangeReason.Refund);
         }
@@ -842,7 +842,7 @@ public class GlobalPlayerData : ISerializable
                 " purchased skill points!");
 
             dirty = true;
-            GainCurrency(CommonNetwork.CurrencyType.SkillPoints,
+            GainCurrency(CommonNetwork.CurrencyType.SKILL_POINTS,
                 skillPoints,
                 CommonNetwork.CurrencyChangeReason.Refund);            
         }
@@ -859,7 +859,7 @@ public class GlobalPlayerData : ISerializable
     {
         // When the mode is Undefined, character 0 is returned. For any other mode missing from
         // ModesData, GetModeData returns null and the next line throws.
-        if (CurrentGameMode == CommonNetwork.GameModes.Undefined)
+        if (CurrentGameMode == CommonNetwork.GameModes.NONE)
         {
             return 0;
         }
@@ -1378,7 +1378,7 @@ public class GlobalPlayerData : ISerializable
             {
                 // Из сохранения была убрана во второй версии обучения, т.к.
                 // сохранили данные для последней сессии.
-                if (curVersion < 15 && pair.Key == CommonNetwork.GameModes.TutorialStory)
+                if (curVersion < 15 && pair.Key == CommonNetwork.GameModes.TUTORIAL)
                 {
                     continue;
                 }
@@ -1389,11 +1389,11 @@ public class GlobalPlayerData : ISerializable
         {
             // Files before version 6 hold only these three mode blocks, in this order. The other
             // modes keep the blank data from createInstance.
-            instance.ModesData[CommonNetwork.GameModes.VersusMode].Load(reader);
+            instance.ModesData[CommonNetwork.GameModes.ADVENTURE].Load(reader);
             // This runs on the instance being loaded, which is always the singleton while LoadData
             // runs through initialize.
-            instance.ModesData[CommonNetwork.GameModes.StoryModeSingle].Load(reader);
-            instance.ModesData[CommonNetwork.GameModes.SingleSurvivalMode].Load(reader);
+            instance.ModesData[CommonNetwork.GameModes.STORY].Load(reader);
+            instance.ModesData[CommonNetwork.GameModes.SURVIVAL].Load(reader);
         }        
     }   
 }

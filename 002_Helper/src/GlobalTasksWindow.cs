@@ -510,23 +510,23 @@ public class GlobalTasksWindow : UIWindow
         // 3000 / 60 = 50, and 50 - 24 - 2 = 24.
         addStatistic("UI/Statistics/Survial/Hours", Mathf.FloorToInt((DayController.S.CurrentFullTime / 60) - 24 - DayController.S.StartTime).ToString());
 
-        if (GlobalPlayerData.S.CurrentGameMode != CommonNetwork.GameModes.Tutorial)
+        if (GlobalPlayerData.S.CurrentGameMode != CommonNetwork.GameModes.TUTORIAL)
         {
             switch (GlobalPlayerData.S.CurrentGameMode)
             {
-                case CommonNetwork.GameModes.Campaign:
+                case CommonNetwork.GameModes.STORY:
                 {
                     addStatistic("UI/Statistics/TotalDeathsCount", GlobalPlayerData.S.Story1ModeCurrentDeathsCount.ToString());
                 }
                 break;
 
-                case CommonNetwork.GameModes.Campaign2:
+                case CommonNetwork.GameModes.STORY2:
                 {
                     addStatistic("UI/Statistics/TotalDeathsCount", GlobalPlayerData.S.Story2ModeCurrentDeathsCount.ToString());
                 }
                 break;
 
-                case CommonNetwork.GameModes.Campaign3:
+                case CommonNetwork.GameModes.TUTORIAL:
                 {
                     // Campaign3 reads the tutorial-mode death counter.
                     addStatistic("UI/Statistics/TotalDeathsCount", GlobalPlayerData.S.TutorialModeCurrentDeathsCount.ToString());
@@ -547,7 +547,7 @@ public class GlobalTasksWindow : UIWindow
         {
             addStatistic("UI/Statistics/CompletedPrimaryTasks", player.PlayerData.GetCompletedQuestTasksCount(true) + " / " + player.PlayerData.GetRegisteredQuestTasks(true));
 
-            if (GlobalPlayerData.S.CurrentGameMode != CommonNetwork.GameModes.Tutorial)
+            if (GlobalPlayerData.S.CurrentGameMode != CommonNetwork.GameModes.TUTORIAL)
             {
                 addStatistic("UI/Statistics/CompletedSecondaryTasks", player.PlayerData.GetCompletedQuestTasksCount(false) + " / " + player.PlayerData.GetRegisteredQuestTasks(false));
             }
@@ -555,7 +555,7 @@ public class GlobalTasksWindow : UIWindow
 
         addStatistic("UI/Statistics/CompletedGlobalTasks", GlobalPlayerData.S.GetCompletedGlobalTasksCount(GlobalPlayerData.S.CurrentGameMode) + " / " + GlobalPlayerData.S.GetRegisteredGlobalTasks(GlobalPlayerData.S.CurrentGameMode));
 
-        if (GlobalPlayerData.S.CurrentGameMode != CommonNetwork.GameModes.Campaign3)
+        if (GlobalPlayerData.S.CurrentGameMode != CommonNetwork.GameModes.TUTORIAL)
         {
             addStatistic("UI/Statistics/SecretRecipesFound", player.PlayerData.GetLearnedRecipesCount() + " / " + RecipesManager.S.GetHiddenRecipesCount());  
         }

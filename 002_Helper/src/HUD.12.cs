@@ -505,7 +505,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
         // emptied meanwhile is not charged.
         if (completeActivationOrRecharge(recipe))
         {
-            GlobalPlayerData.S.SpendCurrency(CommonNetwork.CurrencyType.GOLD_TOKEN, cost, CommonNetwork.CurrencyChangeReason.BOOK_SPEED_UP);
+            GlobalPlayerData.S.SpendCurrency(CommonNetwork.CurrencyType.GOLD_TOKENS, cost, CommonNetwork.CurrencyChangeReason.BOOK_SPEED_UP);
         }
 
         return true;

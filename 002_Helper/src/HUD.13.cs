@@ -298,7 +298,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 				showQuestMessage( hilightedTitlePrefix + questConclusionMessage.Replace( "\\n", "\n" ), false, true );
 			}
 		}
-		if ( globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY_SECOND_MAP ) {
+		if ( globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.STORY2 ) {
 			if ( questTask.ID == settings.STORY2OptionalQuestsHouseRequiredQuest ) {
 				player.PlayerData.STORY2HouseQuestsReportTime = Time.time + settings.STORY2OptionalQuestsHouseMessageTimeout;
 			}

@@ -444,7 +444,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 		
 		// In story mode, once the quest line is finished and no primary quest remains, the first
 		// eligible taken quest of any kind becomes active.
-		if (globalPlayerData.CurrentGameMode == GameModes.SINGLE_PLAYER_STORY && activeTask == null && !bShowUnlockedRecipes && player.PlayerData.IsQuestLineCompleted())
+		if (globalPlayerData.CurrentGameMode == GameModes.STORY && activeTask == null && !bShowUnlockedRecipes && player.PlayerData.IsQuestLineCompleted())
 		{
 			foreach (QuestTaskData questTask in l_QuestTasks)
 			{

@@ -509,7 +509,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 
 		// In DSV2 mode stamina is always treated as 100, so its warning never starts; elsewhere
 		// the energy factor from 0 to 1 becomes a percent, and 15 or below triggers the pulse.
-		var currentStamina = globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.DSV2
+		var currentStamina = globalPlayerData.CurrentGameMode == CommonNetwork.GameModes.TUTORIAL
 		                     ? 100
 		                     : Mathf.RoundToInt(dayController.GetEnergyFactor() * 100f);
 

@@ -164,7 +164,7 @@ public class IAPContainer : ISerializable
 		writer.Write( (byte)this.CurrencyType );
 		// The cost is written only when a currency is set, so Load must apply the same test to
 		// stay aligned.
-		if ( this.CurrencyType != CurrencyType.None )
+		if ( this.CurrencyType != CurrencyType.NONE )
 		{
 			writer.Write( this.CostInVirtualCurrency );
 		}
@@ -201,7 +201,7 @@ public class IAPContainer : ISerializable
 	{
 		this.ID = reader.ReadInt32();
 		this.CurrencyType = (CurrencyType)reader.ReadByte();
-		if ( this.CurrencyType != CurrencyType.None )
+		if ( this.CurrencyType != CurrencyType.NONE )
 		{
 			this.CostInVirtualCurrency = reader.ReadInt32();
 		}

@@ -38,11 +38,11 @@ public class LicenseChecker : MonoBehaviour
 		switch (result)
 		{
 			case NotificationsManager.LicenseCheckResults.LICENSED:
-				saveValidationStatus(CommonNetwork.ClientValidationStatus.VALIDATED);
+				saveValidationStatus(CommonNetwork.ClientValidationStatus.VALID);
 				Stop();
 				break;
 			case NotificationsManager.LicenseCheckResults.NOT_LICENSED:
-				saveValidationStatus(CommonNetwork.ClientValidationStatus.LICENSE_WRONG);
+				saveValidationStatus(CommonNetwork.ClientValidationStatus.COMPROMISED);
 				Stop();
 				break;
 			// Any other result schedules another check; a negative period turns retries off.
@@ -66,7 +66,7 @@ public class LicenseChecker : MonoBehaviour
 	{
 		Action<BinaryWriter> writeRequest = (writer) =>
 		{
-			writer.Write((byte)CommonNetwork.ClientServerProtocol.UPDATE_PLAYER_LAST_VALIDATION_STATUS);
+			writer.Write((byte)CommonNetwork.OperationType.ClientValidationStatusSet);
 			writer.Write((byte)status);
 		};
 		//

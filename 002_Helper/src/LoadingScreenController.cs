@@ -183,7 +183,7 @@ public class LoadingScreenController : CachedMonoBehaviour
         if (TipLabel.text.Length > 0)
         {
             if (StoryIntroWindow.Instance != null
-                || (!GameLauncher.InstanceGameObject && GameClient.HasPlayer && GlobalPlayerData.IsInitialized && (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.Battle
+                || (!GameLauncher.InstanceGameObject && GameClient.HasPlayer && GlobalPlayerData.IsInitialized && (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.BATTLE
                 || GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.ClusterBattle) && !GameClient.player.PlayerData.HasPlayerSeenIntro))
             {
                 TipHeaderLabel.text = string.Empty;
@@ -201,7 +201,7 @@ public class LoadingScreenController : CachedMonoBehaviour
         if (GameLauncher.InstanceGameObject)
             return true;
 
-        return StoryIntroWindow.Instance != null || !GameClient.HasPlayer || (GlobalPlayerData.IsInitialized && (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.Battle
+        return StoryIntroWindow.Instance != null || !GameClient.HasPlayer || (GlobalPlayerData.IsInitialized && (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.BATTLE
             || GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.ClusterBattle) && !GameClient.player.PlayerData.HasPlayerSeenIntro);
     }
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Helper = CommonNetwork.Helper;
+using Helper;
 
 /// <summary>
 /// Loads the named scene when an object on layer 11 enters this trigger.

@@ -1,6 +1,6 @@
 using System.IO;
 using UnityEngine;
-using Helper = CommonNetwork.Helper;
+using Helper;
 
 /// <summary>
 /// Shows a localized hint when the player enters the trigger, waiting until no UI or game state

@@ -81,7 +81,7 @@ public class MobInfoWindow : UIWindow
         string hitpoints = mobDescriptor.HitPoints.GetValue(GameClient.player.Account.Level, GameClient.S.SceneStartTime).ToString();
         // Falls back to the DEFAULT mode entry when the monster has no skill points for the
         // current mode. The indexer throws if DEFAULT is missing too.
-        GameModes mode = mobDescriptor.SkillPointsMap.ContainsKey(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentGameMode : GameModes.DEFAULT;
+        GameModes mode = mobDescriptor.SkillPointsMap.ContainsKey(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentGameMode : GameModes.CasualGameMode;
         string skillp = mobDescriptor.SkillPointsMap[mode].ToString();
 
         string sense = String.Empty;

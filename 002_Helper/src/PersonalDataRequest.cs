@@ -61,7 +61,7 @@ public class PersonalDataRequest : AbstractDataRemovalManager
 
     private static IEnumerator<UserPersonalData> RequestPersonalData(TimeSpan timeout)
     {
-        byte[] requestContent = new byte[] { (byte)ClientRequestCommands.REQUEST_USER_PERSONAL_DATA };
+        byte[] requestContent = new byte[] { (byte)OperationType.PersonalDataRequest };
         IEnumerator<byte[]> request = ServerConnection.Request(requestContent, timeout);
         byte[] responseContent = null;
 

@@ -79,7 +79,7 @@ public class Player {
         }
 
         skill.ApplySkill(this, true);
-        GlobalPlayerData.S.SpendCurrency(CommonNetwork.CurrencyType.Points, skill.SkillPointsCost, CommonNetwork.CurrencyChangeReason.SkillTreeUnlock);
+        GlobalPlayerData.S.SpendCurrency(CommonNetwork.CurrencyType.SKILL_POINTS, skill.SkillPointsCost, CommonNetwork.CurrencyChangeReason.SkillTreeUnlock);
         GlobalPlayerData.S.RegisterSkill(skill);
 
 		string skillName = skill.GetShortName();
@@ -388,7 +388,7 @@ public class Player {
 
     public bool CanPlayerAccessRecipe(RecipeData recipe) {
         CommonNetwork.GameModes curGameMode = GlobalPlayerData.S.CurrentGameMode;
-        bool bIsTutorialSurvival = curGameMode == CommonNetwork.GameModes.TutorialMode;
+        bool bIsTutorialSurvival = curGameMode == CommonNetwork.GameModes.TUTORIAL;
 
         if (GlobalPlayerData.S.IsTutorialStoryMode())
         {
@@ -398,7 +398,7 @@ public class Player {
             {
                 if (!PlayerData.IsRecipeUnlockedInTutorial(recipe.ID))
                 {
-                    if ((curGameMode == CommonNetwork.GameModes.Story1Mode && !PlayerData.IsQuestTaskCompleted(GameSettings.S.StoryModeQuestRequiredToUnlockRecipes)) || 
+                    if ((curGameMode == CommonNetwork.GameModes.STORY && !PlayerData.IsQuestTaskCompleted(GameSettings.S.StoryModeQuestRequiredToUnlockRecipes)) || 
                         bIsTutorialSurvival)
                     {
                         return false;
@@ -407,7 +407,7 @@ public class Player {
             }
         }
 
-        if (curGameMode == CommonNetwork.GameModes.Adventures)
+        if (curGameMode == CommonNetwork.GameModes.ADVENTURE)
         {
             MapDescription curMap = MapsDescriptions.S.GetMapByID(GlobalPlayerData.S.CurrentMapID);
             // An adventure map with a fixed recipe type set allows only recipes whose result has
@@ -590,11 +590,11 @@ public class Player {
 
         // Spending currency and analytics are skipped during synchronization, since the purchase
         // was already paid and recorded.
-        if (!bSynchronization && container.CurrencyType != CommonNetwork.CurrencyType.None)
+        if (!bSynchronization && container.CurrencyType != CommonNetwork.CurrencyType.NONE)
         {
             // Ad-rewarded containers cost no currency but are still recorded as bought for virtual
             // currency.
-            if (container.CurrencyType != CommonNetwork.CurrencyType.IngameAdvertisement)
+            if (container.CurrencyType != CommonNetwork.CurrencyType.AD)
             {
                 GlobalPlayerData.S.SpendCurrency(container.CurrencyType, container.CostInVirtualCurrency, CommonNetwork.CurrencyChangeReason.IAPCrossCurrencyPurchase);
             }
@@ -605,10 +605,10 @@ public class Player {
             string eventName = string.Empty;
             switch (container.CurrencyType)
             {
-                case CommonNetwork.CurrencyType.IngameAdvertisement: eventName = "IAP purchase for ad"; break;
-                case CommonNetwork.CurrencyType.HardCurrency: eventName = "IAP purchase for crystals"; break;
-                case CommonNetwork.CurrencyType.GoldenToken: eventName = "IAP purchase for tokens"; break;
-                case CommonNetwork.CurrencyType.Points: eventName = "IAP purchase for points"; break;
+                case CommonNetwork.CurrencyType.AD: eventName = "IAP purchase for ad"; break;
+                case CommonNetwork.CurrencyType.CRYSTALS: eventName = "IAP purchase for crystals"; break;
+                case CommonNetwork.CurrencyType.GOLD_TOKENS: eventName = "IAP purchase for tokens"; break;
+                case CommonNetwork.CurrencyType.SKILL_POINTS: eventName = "IAP purchase for points"; break;
             }
 
             AppsFlyer.TrackEvent(eventName, identifier);
@@ -835,7 +835,7 @@ public class Player {
 					// A refund is capped at the current balance, so the total never goes below
 					// zero: 50 bought with 30 left removes 30.
 					int refundValue = -Mathf.Min(GlobalPlayerData.S.Crystals, amount);
-					GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.HardCurrency, refundValue, CommonNetwork.CurrencyChangeReason.IAPRefund);
+					GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.CRYSTALS, refundValue, CommonNetwork.CurrencyChangeReason.IAPRefund);
 					if (HUD.Instance != null)
 					{
 						HUD.Instance.ShowPopupMessage(Locale.Instance.Get("Items/CRYSTALS") + " x " + refundValue, 1.0f, UIColors.Instance.ExpiredItemMessageColor, "Items", "crystal", string.Empty, string.Empty, UIPopupLabel.IconAlignTypes.LEFT);
@@ -846,7 +846,7 @@ public class Player {
 				case SpecialItem.Types.GOLD_TOKENS:
 				{
 					int refundValue = -Mathf.Min(GlobalPlayerData.S.GoldTokens, amount);
-					GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.GoldenToken, refundValue, CommonNetwork.CurrencyChangeReason.IAPRefund);
+					GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.GOLD_TOKENS, refundValue, CommonNetwork.CurrencyChangeReason.IAPRefund);
 					if (HUD.Instance != null)
 					{
 						HUD.Instance.ShowPopupMessage(Locale.Instance.Get("Items/GOLD_TOKENS") + " x " + refundValue, 1.0f, UIColors.Instance.ExpiredItemMessageColor, "Items", "golden_token", string.Empty, string.Empty, UIPopupLabel.IconAlignTypes.LEFT);
@@ -1342,9 +1342,9 @@ public class Player {
             string eventName = string.Empty;
             switch (GlobalPlayerData.S.CurrentGameMode)
             {
-                case CommonNetwork.GameModes.Story1Mode: eventName = "Story item craft"; break;
-                case CommonNetwork.GameModes.Story2Mode: eventName = "Story2 item craft"; break;
-                case CommonNetwork.GameModes.TutorialMode: eventName = "Tutorial item craft"; break;
+                case CommonNetwork.GameModes.STORY: eventName = "Story item craft"; break;
+                case CommonNetwork.GameModes.STORY2: eventName = "Story2 item craft"; break;
+                case CommonNetwork.GameModes.TUTORIAL: eventName = "Tutorial item craft"; break;
             }
             string recipeIdentifier = RecipeIdentifiers.S.GetValue(craftData.RecipeID);
             AppsFlyer.TrackEvent(eventName, recipeIdentifier);
@@ -2195,9 +2195,9 @@ public class Player {
             string eventName = string.Empty;
             switch (GlobalPlayerData.S.CurrentGameMode)
             {
-                case CommonNetwork.GameModes.Story1Mode: eventName = "Story Built construction"; break;
-                case CommonNetwork.GameModes.Story2Mode: eventName = "Story2 Built construction"; break;
-                case CommonNetwork.GameModes.TutorialMode: eventName = "Tutorial Built construction"; break;
+                case CommonNetwork.GameModes.STORY: eventName = "Story Built construction"; break;
+                case CommonNetwork.GameModes.STORY2: eventName = "Story2 Built construction"; break;
+                case CommonNetwork.GameModes.TUTORIAL: eventName = "Tutorial Built construction"; break;
             }
             string recipeIdentifier = RecipeIdentifiers.S.GetValue(recipeID);
             AppsFlyer.TrackEvent(eventName, recipeIdentifier);
@@ -2576,11 +2576,11 @@ public class Player {
 
         switch (GlobalPlayerData.S.CurrentGameMode)
         {
-            case CommonNetwork.GameModes.Story1Mode: if (GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode = PlayerData.Day; break;
-            case CommonNetwork.GameModes.Story2Mode: if (GlobalPlayerData.S.MaxSurvivedDaysInStory2Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInStory2Mode = PlayerData.Day; break;
-            case CommonNetwork.GameModes.Survival_1: if (GlobalPlayerData.S.MaxSurvivedDaysInSurvival1Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInSurvival1Mode = PlayerData.Day; break;
-            case CommonNetwork.GameModes.Survival_2: if (GlobalPlayerData.S.MaxSurvivedDaysInSurvival2Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInSurvival2Mode = PlayerData.Day; break;
-            case CommonNetwork.GameModes.TutorialMode: if (GlobalPlayerData.S.MaxSurvivedDaysInTutorialMode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInTutorialMode = PlayerData.Day; break;
+            case CommonNetwork.GameModes.STORY: if (GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode = PlayerData.Day; break;
+            case CommonNetwork.GameModes.STORY2: if (GlobalPlayerData.S.MaxSurvivedDaysInStory2Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInStory2Mode = PlayerData.Day; break;
+            case CommonNetwork.GameModes.SURVIVAL: if (GlobalPlayerData.S.MaxSurvivedDaysInSurvival1Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInSurvival1Mode = PlayerData.Day; break;
+            case CommonNetwork.GameModes.SURVIVAL2: if (GlobalPlayerData.S.MaxSurvivedDaysInSurvival2Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInSurvival2Mode = PlayerData.Day; break;
+            case CommonNetwork.GameModes.TUTORIAL: if (GlobalPlayerData.S.MaxSurvivedDaysInTutorialMode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInTutorialMode = PlayerData.Day; break;
         }
 
         PlayerData.Day++;
@@ -2599,7 +2599,7 @@ public class Player {
         }
       
         CommonNetwork.GameModes curMode = GlobalPlayerData.S.CurrentGameMode;
-        if (curMode != CommonNetwork.GameModes.Adventures)
+        if (curMode != CommonNetwork.GameModes.ADVENTURE)
         {
             // ANALYTICS OUR OWN
             string eventName = string.Empty;
@@ -2607,11 +2607,11 @@ public class Player {
             string dayIdentifier = (PlayerData.Day - 1).ToString();
             switch (curMode)
             {
-                case CommonNetwork.GameModes.Story1Mode: eventName = "Story survived day"; break;
-                case CommonNetwork.GameModes.Story2Mode: eventName = "Story2 survived day"; break;
-                case CommonNetwork.GameModes.Survival_1: eventName = "Survival survived day"; break;
-                case CommonNetwork.GameModes.Survival_2: eventName = "Survival2 survived day"; break;
-                case CommonNetwork.GameModes.TutorialMode: eventName = "Tutorial survived day"; break;
+                case CommonNetwork.GameModes.STORY: eventName = "Story survived day"; break;
+                case CommonNetwork.GameModes.STORY2: eventName = "Story2 survived day"; break;
+                case CommonNetwork.GameModes.SURVIVAL: eventName = "Survival survived day"; break;
+                case CommonNetwork.GameModes.SURVIVAL2: eventName = "Survival2 survived day"; break;
+                case CommonNetwork.GameModes.TUTORIAL: eventName = "Tutorial survived day"; break;
             }
             AppsFlyer.TrackEvent(eventName, dayIdentifier);
 
@@ -2620,7 +2620,7 @@ public class Player {
             AppMetrica.Instance.ReportEvent(eventName, AppMetrica.TempMap);
 
             // The rich level event is sent only once, at the end of the third day in Story1 mode.
-            if ((PlayerData.Day - 1) == 3 && curMode == CommonNetwork.GameModes.Story1Mode)
+            if ((PlayerData.Day - 1) == 3 && curMode == CommonNetwork.GameModes.STORY)
             {
                 Dictionary<string, string> eventValue = AppsFlyer.StartRichEventTracking();
                 eventValue.Add(AppsFlyer.AFInAppEvents.LEVEL, dayIdentifier);
@@ -3977,7 +3977,7 @@ public class Player {
             }
 
             // Adventures mode win task
-            if (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.Adventures)
+            if (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.ADVENTURE)
             {
                 List<QuestTaskDescriptor> descriptorsList = QuestTasksSettings.S.GetDescriptors(GlobalPlayerData.S.CurrentMapID);
                 bool bFinalQuest = true;
@@ -4025,7 +4025,7 @@ public class Player {
             {
                 // On story mode / tutorial mode task completion
                 bool bStoryMode = GlobalPlayerData.S.IsStoryMode();
-                if (bStoryMode || (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.Survival_2 && questTask.IsGeneratedQuest))
+                if (bStoryMode || (GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.SURVIVAL2 && questTask.IsGeneratedQuest))
                 {
                     if (questTask.IsPrimaryQuest)
                     {
@@ -4038,12 +4038,12 @@ public class Player {
 
                     if (bStoryMode && questTask.IsPrimaryQuest && questDescriptor.IsFinalPrimaryQuest)
                     {
-                        bool bTutorialEnding = GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.TutorialMode;
+                        bool bTutorialEnding = GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.TUTORIAL;
 
                         if (!bTutorialEnding)
                         {
                             // ANALYTICS REPORT
-                            string eventName = GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.Story2Mode ? "Story2 mode completed" : "Story mode completed";
+                            string eventName = GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.STORY2 ? "Story2 mode completed" : "Story mode completed";
                             AppsFlyer.TrackEvent(eventName, string.Empty);
 
                             AppMetrica.Instance.ReportEvent(eventName);
@@ -4067,7 +4067,7 @@ public class Player {
                             LoadingScreenController.Instance.PanelDepth = 205;
 
                             AutoGameModeStartData data = new AutoGameModeStartData();
-                            data.MapDescriptor = MapsDescriptions.S.GetFirstMapByMode(CommonNetwork.GameModes.Story1Mode);
+                            data.MapDescriptor = MapsDescriptions.S.GetFirstMapByMode(CommonNetwork.GameModes.STORY);
 
                             // CROSS-CURRENCY IAP TRANSFER HACK FOR THE GAME MODE CHANGE - STORE CURRENCY PURCHASED ITEM (CONSUMABLES)
                             PlayerData.CopySynchedIAPContainersMap(data.SynchedIAPContainersMap);
@@ -4103,13 +4103,13 @@ public class Player {
 
                             // Unlock the new game mode(s)
                             GlobalPlayerData.S.IsCurrentTutorialModeCompleted = true;
-                            GlobalPlayerData.S.UnlockGameMode(CommonNetwork.GameModes.Story1Mode);
+                            GlobalPlayerData.S.UnlockGameMode(CommonNetwork.GameModes.STORY);
 
                             if (!GlobalPlayerData.S.WasTutorialModeCompleted)
                             {
-                                GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.HardCurrency, GameSettings.S.TutorialModeFinishingCrystalsReward, CommonNetwork.CurrencyChangeReason.StoryGameFinish);
-                                GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.Points, GameSettings.S.TutorialModeFinishingSkillPointsReward, CommonNetwork.CurrencyChangeReason.StoryGameFinish);
-                                GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.GoldenToken, GameSettings.S.TutorialModeFinishingTokensReward, CommonNetwork.CurrencyChangeReason.StoryGameFinish);
+                                GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.CRYSTALS, GameSettings.S.TutorialModeFinishingCrystalsReward, CommonNetwork.CurrencyChangeReason.StoryGameFinish);
+                                GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.SKILL_POINTS, GameSettings.S.TutorialModeFinishingSkillPointsReward, CommonNetwork.CurrencyChangeReason.StoryGameFinish);
+                                GlobalPlayerData.S.GainCurrency(CommonNetwork.CurrencyType.GOLD_TOKENS, GameSettings.S.TutorialModeFinishingTokensReward, CommonNetwork.CurrencyChangeReason.StoryGameFinish);
 
                                 GlobalPlayerData.S.WasTutorialModeCompleted = true;
                             }

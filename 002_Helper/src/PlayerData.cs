@@ -1624,7 +1624,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 
 	public void AddGoldTokens( int tokens, CommonNetwork.CurrencyChangeReason reason, bool bShowPopupMessage = true )
 	{
-		GlobalPlayerData.S.GainCurrency( CommonNetwork.CurrencyType.GoldTokens, tokens, reason );
+		GlobalPlayerData.S.GainCurrency( CommonNetwork.CurrencyType.GOLD_TOKENS, tokens, reason );
 		if ( HUD.Instance != null && bShowPopupMessage )
 		{
 			HUD.Instance.ShowPopupMessage( Locale.Instance.Get( "Items/GOLD_TOKENS" ) + " x " + tokens.ToString(), 1f,
@@ -1635,7 +1635,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 
 	public void AddCrystals( int crystals, CommonNetwork.CurrencyChangeReason reason, bool bShowPopupMessage = true )
 	{
-		GlobalPlayerData.S.GainCurrency( CommonNetwork.CurrencyType.Crystals, crystals, reason );
+		GlobalPlayerData.S.GainCurrency( CommonNetwork.CurrencyType.CRYSTALS, crystals, reason );
 		if ( HUD.Instance != null && bShowPopupMessage )
 		{
 			HUD.Instance.ShowPopupMessage( Locale.Instance.Get( "Items/CRYSTALS" ) + " x " + crystals.ToString(), 1f,
@@ -1657,7 +1657,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 		}
 		else
 		{
-			GlobalPlayerData.S.GainCurrency( CommonNetwork.CurrencyType.SkillPoints, points, reason );
+			GlobalPlayerData.S.GainCurrency( CommonNetwork.CurrencyType.SKILL_POINTS, points, reason );
 
 			string eventName = points >= 0 ? "Gained skill points" : "Lost skill points";
 			string skillPoints = GlobalPlayerData.S.SkillPoints.ToString();
@@ -1687,7 +1687,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 		}
 		else if ( !bPool && GlobalPlayerData.S.SkillPoints < 0 )
 		{
-			GlobalPlayerData.S.SpendCurrency( CommonNetwork.CurrencyType.SkillPoints, GlobalPlayerData.S.SkillPoints, CommonNetwork.CurrencyChangeReason.CheatsDebug );
+			GlobalPlayerData.S.SpendCurrency( CommonNetwork.CurrencyType.SKILL_POINTS, GlobalPlayerData.S.SkillPoints, CommonNetwork.CurrencyChangeReason.CheatsDebug );
 		}
 	}
 

@@ -27,7 +27,7 @@ public static class PlayerFatigue
     {
         // Nothing happens while no game mode is set, and nothing happens if a fatigue controller
         // already exists, so a second call cannot stack a sleep or its penalties.
-        if ( GlobalPlayerData.S.CurrentGameMode == GameModes.EMPTY )
+        if ( GlobalPlayerData.S.CurrentGameMode == GameModes.NONE )
             return;
 
         if ( FatigueController.Instance != null )

@@ -390,7 +390,7 @@ public class ServerConnection : MonoBehaviour
       };
       Debug.Log(string.Format("CONNECTION: login, version: {0}, protocol: {1} udid: {2}, platform: {3}",
               loginData.version, loginData.protocolVersion, loginData.udid, loginData.platform));
-      writer.Write((byte)PacketType.LoginRequest);
+      writer.Write((byte)OperationType.Login);
       // The login packet is the LoginRequest type byte followed by the serialized login data.
       loginData.Serialize(writer);
       stream.Seek(0, SeekOrigin.Begin);
@@ -526,12 +526,12 @@ public class ServerConnection : MonoBehaviour
 
       switch (loginResult)
       {
-        case LoginResultType.Ok:
+        case LoginResultType.Success:
           UserId = reader.ReadUInt32();
           ValidationStatus = (ClientValidationStatus)reader.ReadByte();
           info = "userId: " + UserId;
           break;
-        case LoginResultType.VersionMismatch:
+        case LoginResultType.WrongClientVersion:
           var version = reader.ReadString();
           info = "actual version: " + version;
           break;
@@ -540,9 +540,9 @@ public class ServerConnection : MonoBehaviour
       if (_debug)
         Debug.Log(_logHeader + "login result: " + loginResult + " " + info);
 
-      IsLoggedIn = loginResult == LoginResultType.Ok;
+      IsLoggedIn = loginResult == LoginResultType.Success;
 
-      IsWrongVersion = loginResult == LoginResultType.VersionMismatch ;
+      IsWrongVersion = loginResult == LoginResultType.WrongClientVersion ;
 
       // Any result other than Ok also stops the session, which leads to a reconnect.
       if (!IsLoggedIn)

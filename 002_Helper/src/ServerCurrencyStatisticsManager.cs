@@ -20,7 +20,7 @@ public class ServerCurrencyStatisticsManager : SingletoneNetworkController
     private readonly List<PurchaseStatistics> _purchaseList = new List<PurchaseStatistics>();
     private readonly List<CurrencyStatistics> _currencyList = new List<CurrencyStatistics>();
 
-    private class Entry : ISerializable
+    private class Entry : CommonNetwork.ISerializable
     {
         public int change;
         public CurrencyChangeReason reason;
@@ -393,7 +393,7 @@ public class ServerCurrencyStatisticsManager : SingletoneNetworkController
     {
         Action<BinaryWriter> act = writer =>
             {
-                writer.Write((byte)OperationType.PurchaseStat);
+                writer.Write((byte)OperationType.PurchaseStatistics);
                 record.Serialize(writer);
             };
 
@@ -416,7 +416,7 @@ public class ServerCurrencyStatisticsManager : SingletoneNetworkController
     {
         Action<BinaryWriter> act = writer =>
         {
-            writer.Write((byte)OperationType.CurrencyStat);
+            writer.Write((byte)OperationType.CurrencyStatictics);
             record.Serialize(writer);
         };
 
@@ -439,7 +439,7 @@ public class ServerCurrencyStatisticsManager : SingletoneNetworkController
     {
         if (_debug) Debug.Log(_logHeader + "request currency balance");
 
-        IEnumerator<byte[]> response = ServerConnection.Request(new byte[] { (byte)OperationType.BalanceRequest }, TimeSpan.FromSeconds(10));
+        IEnumerator<byte[]> response = ServerConnection.Request(new byte[] { (byte)OperationType.CurrencyCorrection }, TimeSpan.FromSeconds(10));
         byte[] content = null;
         while (response.MoveNext())
         {

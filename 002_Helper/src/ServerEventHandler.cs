@@ -25,27 +25,27 @@ public class ServerEventHandler
         Debug.Log("ServerEventHandler: received event: " + opType);
         switch (opType)
         {
-            case OperationType.BalanceRequest:
+            case OperationType.CurrencyCorrection:
                 if (CurrencyCorrectionReceived != null) CurrencyCorrectionReceived(reader);
                 break;
 
-            case OperationType.GameEventsUpdated:
+            case OperationType.GameEventsSchedule:
                 if (GameEventsReceived != null) GameEventsReceived(reader);
                 break;
 
-            case OperationType.GameEventsConfig:
+            case OperationType.GameEventCfg:
                 if (GameEventCfgReceived != null) GameEventCfgReceived(reader);
                 break;
 
-            case OperationType.CustomFileUpload:
+            case OperationType.CustomFile:
                 if (CustomFileReceived != null) CustomFileReceived(reader);
                 break;
 
-            case OperationType.IAPUpdated:
+            case OperationType.Iap:
                 if (IapReceived != null) IapReceived(reader);
                 break;
 
-            case OperationType.AntiCheatReceived:
+            case OperationType.AntiCheat:
                 if (AntiCheatReceived != null) AntiCheatReceived(reader);
                 break;
         }

@@ -71,7 +71,7 @@ public class ServerTime : SingletoneNetworkController
             float sec = Mathf.Clamp(10, 0.1f, _syncIntervalSeconds - 0.1f);
             TimeSpan waitTimeout = TimeSpan.FromSeconds(sec);
 
-            byte[] request = new[] { (byte)OperationType.TimeRequest };
+            byte[] request = new[] { (byte)CommonNetwork.OperationType.ServerTime };
             ServerConnection.Request(request, waitTimeout, Response);
         }
     }

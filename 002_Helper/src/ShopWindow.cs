@@ -341,7 +341,7 @@ public class ShopWindow : UIWindow, IShopOwner
 			// statistics server when it is in use.
 			Action purchaseAction = delegate
 			{
-				if (ServerConnection.Instance.UseServer && ServerCurrencyStatisticsManager.Instance != null && container.CurrencyType != CommonNetwork.CurrencyType.REAL)
+				if (ServerConnection.Instance.UseServer && ServerCurrencyStatisticsManager.Instance != null && container.CurrencyType != CommonNetwork.CurrencyType.REAL_MONEY)
 				{
 					ServerCurrencyStatisticsManager.Instance.PurchaseEvent(container);
 				}
@@ -361,7 +361,7 @@ public class ShopWindow : UIWindow, IShopOwner
 					Useful.ShowAdvertisement(true, delegate
 					{
 						GlobalPlayerData.S.ProcessAdContainerPurchase(container);
-						if (ServerConnection.Instance.UseServer && ServerCurrencyStatisticsManager.Instance != null && container.CurrencyType != CommonNetwork.CurrencyType.REAL)
+						if (ServerConnection.Instance.UseServer && ServerCurrencyStatisticsManager.Instance != null && container.CurrencyType != CommonNetwork.CurrencyType.REAL_MONEY)
 						{
 							ServerCurrencyStatisticsManager.Instance.PurchaseEvent(container);
 						}
@@ -383,7 +383,7 @@ public class ShopWindow : UIWindow, IShopOwner
 					});
 				};
 				break;
-			case CommonNetwork.CurrencyType.REAL:
+			case CommonNetwork.CurrencyType.REAL_MONEY:
 				purchaseAction = delegate
 				{
 					// A real money purchase needs a live connection. Buy is given an empty
@@ -401,7 +401,7 @@ public class ShopWindow : UIWindow, IShopOwner
 					});
 				};
 				break;
-			case CommonNetwork.CurrencyType.CRYSTAL:
+			case CommonNetwork.CurrencyType.CRYSTALS:
 				// Virtual currency balance is checked before the confirmation tip, so a player who
 				// cannot pay never sees it.
 				if (globalPlayerData.Crystals < container.CostInVirtualCurrency)
@@ -410,14 +410,14 @@ public class ShopWindow : UIWindow, IShopOwner
 					return false;
 				}
 				break;
-			case CommonNetwork.CurrencyType.TOKEN:
+			case CommonNetwork.CurrencyType.GOLD_TOKENS:
 				if (globalPlayerData.GoldTokens < container.CostInVirtualCurrency)
 				{
 					UI.ShowNotEnoughCurrencyMessageBox(container.CurrencyType);
 					return false;
 				}
 				break;
-			case CommonNetwork.CurrencyType.SKILL:
+			case CommonNetwork.CurrencyType.SKILL_POINTS:
 				if (globalPlayerData.SkillPoints < container.CostInVirtualCurrency)
 				{
 					UI.ShowNotEnoughCurrencyMessageBox(container.CurrencyType);
@@ -1416,7 +1416,7 @@ public class ShopWindow : UIWindow, IShopOwner
 				// Real money containers need a registered virtual good to be bought, so one
 				// without it is skipped and flagged. Other currencies are listed with a null
 				// product.
-				if (containerPair.Value.CurrencyType == CommonNetwork.CurrencyType.REAL && !goodsMap.TryGetValue(containerPair.Value, out productData))
+				if (containerPair.Value.CurrencyType == CommonNetwork.CurrencyType.REAL_MONEY && !goodsMap.TryGetValue(containerPair.Value, out productData))
 				{
 					Debug.LogError("Can't show IAP container " + IAPIdentifiers.S.GetValue(containerPair.Key) + " - virtual good is not registered!");
 					bHasErrors = true;

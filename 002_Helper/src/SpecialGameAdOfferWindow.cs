@@ -84,8 +84,8 @@ public class SpecialGameAdOfferWindow : UIWindow {
 		UI.PurchaseButtonPhases newPhase = UI.PurchaseButtonPhases.REAL_MONEY_CAN_AFFORD;
 		
 		switch (OfferData.AdOfferData.RewardCurrency) {
-			case CurrencyType.IRON_BARS :  newPhase = UI.PurchaseButtonPhases.CRYSTALS_CAN_AFFORD; break;			
-			case CurrencyType.GOLD_BARS :  newPhase = UI.PurchaseButtonPhases.GOLD_TOKENS_CAN_AFFORD; break;
+			case CurrencyType.CRYSTALS :  newPhase = UI.PurchaseButtonPhases.CRYSTALS_CAN_AFFORD; break;			
+			case CurrencyType.GOLD_TOKENS :  newPhase = UI.PurchaseButtonPhases.GOLD_TOKENS_CAN_AFFORD; break;
 			case CurrencyType.SKILL_POINTS: newPhase = UI.PurchaseButtonPhases.SKILL_POINTS_CAN_AFFORD; break;			
 		}
 	
@@ -147,8 +147,8 @@ public class SpecialGameAdOfferWindow : UIWindow {
 		// A zero or negative amount pays nothing but still completes the offer.
 		if (rewardAmount > 0) {
 			switch (rewardType) {
-				case CurrencyType.IRON_BARS : GameClient.player.PlayerData.AddCrystals(rewardAmount, CurrencyChangeReason.GAME_AD_OFFER_COMPLETE); break;
-				case CurrencyType.GOLD_BARS : GameClient.player.PlayerData.AddGoldTokens(rewardAmount, CurrencyChangeReason.GAME_AD_OFFER_COMPLETE); break;
+				case CurrencyType.CRYSTALS : GameClient.player.PlayerData.AddCrystals(rewardAmount, CurrencyChangeReason.GAME_AD_OFFER_COMPLETE); break;
+				case CurrencyType.GOLD_TOKENS : GameClient.player.PlayerData.AddGoldTokens(rewardAmount, CurrencyChangeReason.GAME_AD_OFFER_COMPLETE); break;
 				case CurrencyType.SKILL_POINTS : GameClient.player.PlayerData.AddSkillPoints(rewardAmount, CurrencyChangeReason.GAME_AD_OFFER_COMPLETE); if (HUD.Instance != null) HUD.Instance.ShowPopupMessage(Locale.Instance.Get("Items/SKILL_POINTS") + " x " + rewardAmount, 1f, UIColors.Instance.ItemPickupMessageColor, "Items", "skill_points", string.Empty, string.Empty, UIPopupLabel.IconAlignTypes.LEFT); break;
 			}			
 		}

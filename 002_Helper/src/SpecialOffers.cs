@@ -10,7 +10,7 @@ public class SpecialGameAdOfferData : ISerializable
 {
 	public string AndroidOfferLink = string.Empty;
 	public string iOSOfferLink = string.Empty;
-	public CurrencyType RewardCurrency = CurrencyType.Virtual;
+	public CurrencyType RewardCurrency = CurrencyType.REAL_MONEY;
 	public int RewardAmount = 0;
 
 	// user for restriction for specific countries

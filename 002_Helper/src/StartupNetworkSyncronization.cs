@@ -382,7 +382,7 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
             yield break;
         }
         Action<BinaryWriter> act = writer => {
-            writer.Write((byte)NetRequestType.BundleDataRequest);
+            writer.Write((byte)OperationType.CfgFilesList);
             writer.Write(version);
         };
         // The request itself always gets 10 s, independent of how much of the deadline is left.
@@ -430,7 +430,7 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
             yield break;
         }
         Action<BinaryWriter> act = writer => {
-            writer.Write((byte)NetRequestType.CfgFilesRequest);
+            writer.Write((byte)OperationType.UpdateFiles);
             writer.Write(version);
             // The count is a ushort, so at most 65535 names fit in one request.
             writer.Write((ushort)cfgList.Count);
@@ -490,7 +490,7 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
 
     private byte[] GetDownloadSaveBytes() {
         var requestWriteAction = new byte[] {
-            (byte)NetRequestType.StatisticsRequest
+            (byte)OperationType.DownloadSave
         };
         return requestWriteAction;
     }
@@ -690,7 +690,7 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
         // Header: request type byte, compressed length + 4, uncompressed length, then the
         // compressed block; UpdateSave reads the same fields after the type byte.
         var result = new Action<BinaryWriter>(writer => {
-            writer.Write((byte)NetRequestType.StatisticsUpload);
+            writer.Write((byte)OperationType.SaveFile);
             writer.Write(compressed.Length + 4);
             writer.Write(decompresed.Length);
             writer.Write(compressed);

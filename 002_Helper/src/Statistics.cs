@@ -18,13 +18,13 @@ public class Statistics
 			string text = string.Empty;
 			switch (GlobalPlayerData.S.CurrentGameMode)
 			{
-			case GameModes.Story:
+			case GameModes.STORY:
 				text = "Story quest completion";
 				break;
-			case GameModes.Story2:
+			case GameModes.STORY2:
 				text = "Story2 quest completion";
 				break;
-			case GameModes.TutorialStage:
+			case GameModes.TUTORIAL:
 				text = "Tutorial quest completion";
 				break;
 			default:
@@ -44,7 +44,7 @@ public class Statistics
 	{
 		GameClient.player.PlayerStatistics.TotalCompletedOptionalTasks++;
 		// Optional tasks are reported to analytics only in Story2.
-		if (GlobalPlayerData.S.CurrentGameMode == GameModes.Story2)
+		if (GlobalPlayerData.S.CurrentGameMode == GameModes.STORY2)
 		{
 			string evname = "Story2 optional quest completion";
 			string value = QuestTaskIdentifiers.S.GetValue(quest.ID);

@@ -400,7 +400,7 @@ public class StoryModeSkillsWindow : UIWindow
 		Useful.RepositionXY(animatedShopItem.CachedTransform, pos.x, pos.y, true);
 		// The target height is half the screen height in logical pixels.
 		float netPosY = Screen.height * 0.5f / UIRoot.LogicalMultiplier;
-		animatedShopItem.SetVirtualCurrencyCost(CurrencyType.SKILL, skill.SkillPointsCost);
+		animatedShopItem.SetVirtualCurrencyCost(CurrencyType.SKILL_POINTS, skill.SkillPointsCost);
 		animatedShopItem.StartAnimation(pos.y, netPosY, 0f);
 	}
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CommonNetwork;
 
 /// <summary>
 /// Окно данных о неимоверном успешном выживании.

@@ -407,7 +407,7 @@ public class TasksManager : ISerializable
 
                     // In Adventure mode a failed quest ends the run: the dialog sends the player
                     // back to the game menu.
-                    if (CommonNetwork.GameModes.Adventure == GlobalPlayerData.S.CurrentGameMode)
+                    if (CommonNetwork.GameModes.ADVENTURE == GlobalPlayerData.S.CurrentGameMode)
                     {
                         UIMessageBoxSettings settings = new UIMessageBoxSettings();
                         settings.Mode = UIMessageBox.Modes.OK;
@@ -894,7 +894,7 @@ public class TasksManager : ISerializable
         
         CommonNetwork.GameModes gameMode = GlobalPlayerData.S.CurrentGameMode;
         // Adventure and Arena always allow quests. Other modes need AreQuestTasksAllowed.
-        if (CommonNetwork.GameModes.Adventure != gameMode && CommonNetwork.GameModes.Arena != gameMode && !player.PlayerData.AreQuestTasksAllowed) return;
+        if (CommonNetwork.GameModes.ADVENTURE != gameMode && CommonNetwork.GameModes.Arena != gameMode && !player.PlayerData.AreQuestTasksAllowed) return;
         // Returning here leaves RefreshQuestsRequest set, so the refresh is tried again on a later
         // Tick.
         if (!MasterSpawner.IsReady) return;
@@ -917,7 +917,7 @@ public class TasksManager : ISerializable
                     QuestTaskData questTask = GenerateQuestTask(descriptor);
                     bNewTasksTaken = true;
                     
-                    if (questTask.IsPrimaryQuest || GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.Tutorial)
+                    if (questTask.IsPrimaryQuest || GlobalPlayerData.S.CurrentGameMode == CommonNetwork.GameModes.TUTORIAL)
                     {
                         bCheckpointSaveRequired = true;
 						// If several primary quests are added in one pass, the last descriptor's

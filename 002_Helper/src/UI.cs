@@ -317,7 +317,7 @@ public static class UI
 		string locKey = string.Empty;
 		switch( currencyType )
 		{
-			case CurrencyType.CRYSTAL:
+			case CurrencyType.CRYSTALS:
 				locKey = "UI/Global/NotEnoughCrystals";
 				break;
 
@@ -421,7 +421,7 @@ public static class UI
 				break;
 
 			case GameModes.STORY:
-		   	case GameModes.STORY_2:
+		   	case GameModes.STORY2:
 		   	case GameModes.TUTORIAL_STORY:
 				locKey = "UI/Settings/StorySuicideConfirmation";
 				break;
@@ -588,7 +588,7 @@ public static class UI
 		var phase = PurchaseButtonPhases.REAL_MONEY_CAN_AFFORD; 
 		switch( container.CurrencyType )
 		{
-			case CurrencyType.CRYSTAL:
+			case CurrencyType.CRYSTALS:
 				bCanAfford = (GlobalPlayerData.S.Crystals >= container.CostInVirtualCurrency);
 				phase      = bCanAfford ? PurchaseButtonPhases.CRYSTALS_CAN_AFFORD : PurchaseButtonPhases.CRYSTALS_CAN_NOT_AFFORD;
 				break;
@@ -657,7 +657,7 @@ public static class UI
 
 		switch( container.CurrencyType )
 		{
-			case CurrencyType.CRYSTAL:
+			case CurrencyType.CRYSTALS:
 		   		// Balances are checked up front, so the not-enough box is shown without any
 		   		// confirmation tip.
 		   		if( GlobalPlayerData.S.Crystals < container.CostInVirtualCurrency )
@@ -1217,7 +1217,7 @@ public static class UI
 			case GameModes.STORY:
 				checkpointTaskID = GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID;
 				break;
-			case GameModes.STORY_2:
+			case GameModes.STORY2:
 				checkpointTaskID = GlobalPlayerData.S.Story2ModeCheckpointActiveTaskID;
 				break;
 			case GameModes.TUTORIAL_STORY:
@@ -1336,7 +1336,7 @@ public static class UI
 					GlobalPlayerData.S.Story1ModeCurrentDeathsCount     = 0;
 					break;
 
-				case GameModes.STORY_2:
+				case GameModes.STORY2:
 					GlobalPlayerData.S.Story2ModeCheckpointActiveTaskID = -1;
 					GlobalPlayerData.S.Story2ModeCurrentDeathsCount     = 0;
 					break;

@@ -436,10 +436,10 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
             }
             UI.LoadDynamicTexture(BackgroundTexture, "/PC/" + bgTexturePath);
 
-		    FirstCampaignCheckButton.DynamicIcon = "PC/" + GameModes.STORY_1;
-            SecondCampaignCheckButton.DynamicIcon = "PC/" + GameModes.STORY_2;
-			FirstCampaignCheckButton.UserData = GameModes.STORY_1;
-			SecondCampaignCheckButton.UserData = GameModes.STORY_2;
+		    FirstCampaignCheckButton.DynamicIcon = "PC/" + GameModes.STORY;
+            SecondCampaignCheckButton.DynamicIcon = "PC/" + GameModes.STORY2;
+			FirstCampaignCheckButton.UserData = GameModes.STORY;
+			SecondCampaignCheckButton.UserData = GameModes.STORY2;
 
             ShopButton.DynamicIcon = "CraftFilters/crystal_shop";
             SettingsButton.DynamicIcon = "HUD/menu_settings";
@@ -521,7 +521,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
         }
 		
 		// A saved mode that is no longer available falls back to the first map of STORY_1.
-		defaultGameMode = GlobalPlayerData.S.AvailableGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentGameMode : GameModes.STORY_1;
+		defaultGameMode = GlobalPlayerData.S.AvailableGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentGameMode : GameModes.STORY;
 		defaultMapID = GlobalPlayerData.S.AvailableGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentMapID : 0;
 
 		// A finished tutorial moves the saved mode to STORY_1 map 0. defaultGameMode itself stays
@@ -530,14 +530,14 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 		{
 			if (GlobalPlayerData.S.IsCurrentTutorialModeCompleted)
 			{
-				GlobalPlayerData.S.CurrentGameMode = GameModes.STORY_1;
+				GlobalPlayerData.S.CurrentGameMode = GameModes.STORY;
 				GlobalPlayerData.S.CurrentMapID = 0;
 				GlobalPlayerData.S.SaveData();
 			}
 		}
 		if (Useful.CanGameBeContinued(defaultGameMode, defaultMapID))
 		{
-			if (defaultGameMode == GameModes.STORY_2)
+			if (defaultGameMode == GameModes.STORY2)
 			{
 				SecondCampaignCheckButton.IsChecked = true;
 			}
@@ -850,15 +850,15 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
                     switch (specialItem.SpecialType)
                     {
                         case SpecialItem.Types.CRYSTALS:
-                            GlobalPlayerData.S.GainCurrency(CurrencyType.CRYSTALS, container.Amount, CurrencyChangeReason.IAP);
+                            GlobalPlayerData.S.GainCurrency(CurrencyType.CRYSTALS, container.Amount, CurrencyChangeReason.IAPPurchase);
                             break;
 
                         case SpecialItem.Types.GOLD_TOKENS:
-                            GlobalPlayerData.S.GainCurrency(CurrencyType.GOLD_TOKENS, container.Amount, CurrencyChangeReason.IAP);
+                            GlobalPlayerData.S.GainCurrency(CurrencyType.GOLD_TOKENS, container.Amount, CurrencyChangeReason.IAPPurchase);
                             break;
 
                         case SpecialItem.Types.SKILL_POINTS:
-                            GlobalPlayerData.S.GainCurrency(CurrencyType.SKILL_POINTS, container.Amount, CurrencyChangeReason.IAP);
+                            GlobalPlayerData.S.GainCurrency(CurrencyType.SKILL_POINTS, container.Amount, CurrencyChangeReason.IAPPurchase);
                             break;
                     }
                 }
@@ -876,17 +876,17 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
                     {
                         case SpecialItem.Types.CRYSTALS:
                             int expectedToSpendCrystals = Mathf.Min(GlobalPlayerData.S.Crystals, container.Amount);
-                            GlobalPlayerData.S.SpendCurrency(CurrencyType.CRYSTALS, expectedToSpendCrystals, CurrencyChangeReason.IAP);
+                            GlobalPlayerData.S.SpendCurrency(CurrencyType.CRYSTALS, expectedToSpendCrystals, CurrencyChangeReason.IAPPurchase);
                             break;
 
                         case SpecialItem.Types.GOLD_TOKENS:
                             int expectedToSpendGoldTokens = Mathf.Min(GlobalPlayerData.S.GoldTokens, container.Amount);
-                            GlobalPlayerData.S.SpendCurrency(CurrencyType.GOLD_TOKENS, expectedToSpendGoldTokens, CurrencyChangeReason.IAP);
+                            GlobalPlayerData.S.SpendCurrency(CurrencyType.GOLD_TOKENS, expectedToSpendGoldTokens, CurrencyChangeReason.IAPPurchase);
                             break;
 
                         case SpecialItem.Types.SKILL_POINTS:
                             int expectedToSpendSkillPoints = Mathf.Min(GlobalPlayerData.S.SkillPoints, container.Amount);
-                            GlobalPlayerData.S.SpendCurrency(CurrencyType.SKILL_POINTS, expectedToSpendSkillPoints, CurrencyChangeReason.IAP);
+                            GlobalPlayerData.S.SpendCurrency(CurrencyType.SKILL_POINTS, expectedToSpendSkillPoints, CurrencyChangeReason.IAPPurchase);
                             break;
                     }
                 }
@@ -1158,7 +1158,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
             {
                 // Adventure mode uses the STORY_1 text for "no entities".
                 NoTasksLabel.text = Locale.Instance.Get("UI/GameMenu/NoEntities/" + (GlobalPlayerData.S.CurrentGameMode == 
-					GameModes.ADVENTURE ? GameModes.STORY_1 : GlobalPlayerData.S.CurrentGameMode));
+					GameModes.ADVENTURE ? GameModes.STORY : GlobalPlayerData.S.CurrentGameMode));
                 UI.RepositionY(NoTasksLabel, yDefaultNoTasksLabelPosition);
             }
             tasksList.IsLocked = false;
@@ -1218,13 +1218,13 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
         {
             if (IsStandalone)
             {
-                if (currentMapDescriptor.Mode == GameModes.STORY_2)
+                if (currentMapDescriptor.Mode == GameModes.STORY2)
                 {
                     EntitiesHeaderLabel.text = string.Empty;
                 }
                 else
                 {
-                    EntitiesHeaderLabel.text = Locale.Instance.Get(currentMapDescriptor.Mode == GameModes.STORY_1 ? "UI/GameMenu/Story2UnlockRequirements" : "UI/GameMenu/AdventureUnlockRequirements");
+                    EntitiesHeaderLabel.text = Locale.Instance.Get(currentMapDescriptor.Mode == GameModes.STORY ? "UI/GameMenu/Story2UnlockRequirements" : "UI/GameMenu/AdventureUnlockRequirements");
                 }
             }
             else
@@ -1243,7 +1243,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
             else
             {
                 EntitiesHeaderLabel.text = Locale.Instance.Get(activeQuest != null ? "UI/Menu/CurrentQuest" : "UI/GameMenu/EntitiesHeader/" + GlobalPlayerData.S.CurrentGameMode);
-                AdditionalEntitiesHeaderLabel.text = activeQuest != null ? Locale.Instance.Get("UI/GameMenu/EntitiesHeader/" + GameModes.STORY_1) : string.Empty;
+                AdditionalEntitiesHeaderLabel.text = activeQuest != null ? Locale.Instance.Get("UI/GameMenu/EntitiesHeader/" + GameModes.STORY) : string.Empty;
             }
             
             AdventurePointsLabel.text = string.Format(Locale.Instance.Get("UI/GameMenu/CurrentDay"), GameClient.player.PlayerData.Day.ToString());
@@ -1347,7 +1347,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
         }
         if (!IsStandalone)
         {
-            AdditionalEntitiesHeaderLabel.text = activeQuest != null ? Locale.Instance.Get("UI/GameMenu/EntitiesHeader/" + GameModes.STORY_1) : string.Empty;
+            AdditionalEntitiesHeaderLabel.text = activeQuest != null ? Locale.Instance.Get("UI/GameMenu/EntitiesHeader/" + GameModes.STORY) : string.Empty;
         }
         repositionTasksList(activeQuest != null);
         CurrentQuestTaskItem.Visible = activeQuest != null;
@@ -2032,12 +2032,12 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 			sceneNameToLoad = Useful.GetSceneNameToLoad();
 			switch (GlobalPlayerData.S.CurrentGameMode)
 			{
-			    case GameModes.STORY_1:
+			    case GameModes.STORY:
 			        GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID = -1;
 			        GlobalPlayerData.S.Story1ModeCurrentDeathsCount = 0;
 			        break;
 			    
-			    case GameModes.STORY_2:
+			    case GameModes.STORY2:
 			        GlobalPlayerData.S.Story2ModeCheckpointActiveTaskID = -1;
 			        GlobalPlayerData.S.Story2ModeCurrentDeathsCount = 0;
 			        break;
@@ -2115,7 +2115,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
         }
         else
         {
-            GlobalPlayerData.S.SpendCurrency(currentMapDescriptor.CostCurrency, currentMapDescriptor.Cost, CurrencyChangeReason.PURCHASING);
+            GlobalPlayerData.S.SpendCurrency(currentMapDescriptor.CostCurrency, currentMapDescriptor.Cost, CurrencyChangeReason.Purchase);
             bool bMapAvailableAfterPurchase = true;
             // In PERSONA the price charged and the unlock still come from currentMapDescriptor,
             // and only the character registration differs.
@@ -2197,7 +2197,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 			showModeDescription();
 			configureCampaignButton(FirstCampaignCheckButton);
 			configureCampaignButton(SecondCampaignCheckButton);
-			MapDescription st2Descriptor = MapsDescriptions.S.GetFirstMapByMode(GameModes.STORY_2);
+			MapDescription st2Descriptor = MapsDescriptions.S.GetFirstMapByMode(GameModes.STORY2);
 			SecondCampaignLockIcon.Visible = st2Descriptor.Cost > 0 && st2Descriptor.IsLocked();
 		}
 	}

@@ -819,7 +819,7 @@ public class UIShopItem : UIControl
                     txtLabel.color = Color.white;
                     txtLabel.fontSize = 28;
 
-					bool bCanBePurchased = currentIAPContainer.CurrencyType == CommonNetwork.CurrencyType.VIRTUAL;
+					bool bCanBePurchased = currentIAPContainer.CurrencyType == CommonNetwork.CurrencyType.REAL_MONEY;
 
 					// A lifetime virtual good is treated as a subscription; a positive balance
 					// means it was already bought and the button becomes non-clickable.
@@ -836,14 +836,14 @@ public class UIShopItem : UIControl
 							bCanAfford = GlobalPlayerData.S.Crystals >= currentIAPContainer.CostInVirtualCurrency;
                             buyActionButtonPhase = bCanAfford ? IAPCrystalsCanAffordPhase : IAPCrystalsCanNotAffordPhase;
                             break;
-                        case CommonNetwork.CurrencyType.GOLD:
+                        case CommonNetwork.CurrencyType.GOLD_TOKENS:
 							bCanAfford = GlobalPlayerData.S.GoldTokens >= currentIAPContainer.CostInVirtualCurrency;
                             buyActionButtonPhase = bCanAfford ? IAPGoldTokensCanAffordPhase : IAPGoldTokensCanNotAffordPhase;
                             break;
-                        case CommonNetwork.CurrencyType.VIRTUAL:
+                        case CommonNetwork.CurrencyType.REAL_MONEY:
                             buyActionButtonPhase = bCanAfford ? IAPDefaultActionButtonPhase : ImpossibleCraftActionButtonPhase;
                             break;
-                        case CommonNetwork.CurrencyType.SKILLPOINTS:
+                        case CommonNetwork.CurrencyType.SKILL_POINTS:
 							bCanAfford = GlobalPlayerData.S.SkillPoints >= currentIAPContainer.CostInVirtualCurrency;
                             buyActionButtonPhase = bCanAfford ? IAPSkillPointsCanAffordPhase : IAPSkillPointsCanNotAffordPhase;
                             break;
@@ -851,7 +851,7 @@ public class UIShopItem : UIControl
 
                     string txtLabelTXT = string.Empty;
 
-					if (currentIAPContainer.CurrencyType == CommonNetwork.CurrencyType.VIRTUAL)
+					if (currentIAPContainer.CurrencyType == CommonNetwork.CurrencyType.REAL_MONEY)
                     {
                         UI.RepositionX(txtLabel, 0f, true);
 
@@ -904,7 +904,7 @@ public class UIShopItem : UIControl
                     ActionButton.Text = txtLabelTXT;
                     ActionButton.OverlayText = string.Empty;
 
-					if (currentIAPContainer.CurrencyType != CommonNetwork.CurrencyType.VIRTUAL && currentIAPContainer.CurrencyType != CommonNetwork.CurrencyType.AD)
+					if (currentIAPContainer.CurrencyType != CommonNetwork.CurrencyType.REAL_MONEY && currentIAPContainer.CurrencyType != CommonNetwork.CurrencyType.AD)
                     {
                         //Выстроим надпись и картинку-иконку так, чтобы они были по центру кнопки, вместе и не налазили друг на друга.
                         float txtAndIconSeparation = 6;

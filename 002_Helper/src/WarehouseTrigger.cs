@@ -487,7 +487,7 @@ public class WarehouseTrigger : Construction
 			UIWindowsManager.OpenWindow<ShopWindow>(UIWindow.AnimationTypes.TOP, null, false);
 			return false;
 		}
-		GlobalPlayerData.S.SpendCurrency(CurrencyType.PREMIUM, cost, CurrencyChangeReason.UNKNOWN);
+		GlobalPlayerData.S.SpendCurrency(CurrencyType.CRYSTALS, cost, CurrencyChangeReason.UNKNOWN);
 		openWithGoldTokens();
 		return true;
 	}

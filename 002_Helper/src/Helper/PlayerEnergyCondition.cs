@@ -18,7 +18,7 @@ namespace Helper {
             }
             // raids5 always reports full energy; otherwise the factor becomes a whole percent,
             // e.g. 0.634 gives 63.
-            float currentEnergyFactorRounded = globalPlayerData.CurrentGameMode == GameModes.raids5 ? 100 : Mathf.Round(dayController.GetEnergyFactor() * 100f);
+            float currentEnergyFactorRounded = globalPlayerData.CurrentGameMode == GameModes.TUTORIAL ? 100 : Mathf.Round(dayController.GetEnergyFactor() * 100f);
             return currentEnergyFactorRounded;
         }
     }

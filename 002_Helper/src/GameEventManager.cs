@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-public class GameEventManager1 : SingletoneNetworkController
+public class GameEventManager : SingletoneNetworkController
 {
 	private abstract class GameEvent : IGameEvent, IGameEventScheduling
 	{
@@ -302,7 +302,7 @@ public class GameEventManager1 : SingletoneNetworkController
 
 	public static event Action<IGameEvent> Removed;
 
-	static GameEventManager1()
+	static GameEventManager()
 	{
 		ServerEventHandler.GameEventsReceived += OnGameEventTimingsReceived;
 		ServerEventHandler.GameEventCfgReceived += OnGameEventCfgReceived;
@@ -314,9 +314,9 @@ public class GameEventManager1 : SingletoneNetworkController
 		if (_events.TryGetValue(toRemove, out GameEvent @event))
 		{
 			_events.Remove(toRemove);
-			if (GameEventManager1.Removed != null)
+			if (GameEventManager.Removed != null)
 			{
-				GameEventManager1.Removed(@event);
+				GameEventManager.Removed(@event);
 			}
 		}
 	}
@@ -338,9 +338,9 @@ public class GameEventManager1 : SingletoneNetworkController
 			if (result)
 			{
 				_events[evt.Id] = evt;
-				if (GameEventManager1.Added != null)
+				if (GameEventManager.Added != null)
 				{
-					GameEventManager1.Added(evt);
+					GameEventManager.Added(evt);
 				}
 			}
 		};
@@ -358,9 +358,9 @@ public class GameEventManager1 : SingletoneNetworkController
 
 					// Shop events have no banner, so they are stored and announced at once.
 					_events[timing.id] = newEvent;
-					if (GameEventManager1.Added != null)
+					if (GameEventManager.Added != null)
 					{
-						GameEventManager1.Added(newEvent);
+						GameEventManager.Added(newEvent);
 					}
 					break;
 				}
@@ -378,7 +378,7 @@ public class GameEventManager1 : SingletoneNetworkController
 					CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 					{
 						onBannerRequestFinished(res, personalEvent);
-					}), OfType<GameEventManager1>());
+					}), OfType<GameEventManager>());
 					break;
 				}
 			case GameEventType.DailyMaraphone:
@@ -395,7 +395,7 @@ public class GameEventManager1 : SingletoneNetworkController
 					CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 					{
 						onBannerRequestFinished(res, maraphone);
-					}), OfType<GameEventManager1>());
+					}), OfType<GameEventManager>());
 					break;
 				}
 			case GameEventType.RateGame:
@@ -412,7 +412,7 @@ public class GameEventManager1 : SingletoneNetworkController
 					CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 					{
 						onBannerRequestFinished(res, rateGame);
-					}), OfType<GameEventManager1>());
+					}), OfType<GameEventManager>());
 					break;
 				}
 		}
@@ -430,16 +430,16 @@ public class GameEventManager1 : SingletoneNetworkController
 		// already applied even if the download fails.
 		Action<bool, GameEvent> onBannerRequestfinished = delegate (bool result, GameEvent evt)
 		{
-			if (result == true && GameEventManager1.Changed != null)
+			if (result == true && GameEventManager.Changed != null)
 			{
-				GameEventManager1.Changed(evt);
+				GameEventManager.Changed(evt);
 			}
 		};
 		Action<GameEvent> postProcess = delegate (GameEvent evt)
 		{
-			if (GameEventManager1.Changed != null)
+			if (GameEventManager.Changed != null)
 			{
-				GameEventManager1.Changed(evt);
+				GameEventManager.Changed(evt);
 			}
 		};
 		GameEventType type = (GameEventType)reader.ReadByte();
@@ -470,7 +470,7 @@ public class GameEventManager1 : SingletoneNetworkController
 					CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 					{
 						onBannerRequestfinished(res, changingEvent);
-					}), OfType<GameEventManager1>());
+					}), OfType<GameEventManager>());
 					break;
 				}
 			case GameEventType.DailyMaraphone:
@@ -485,7 +485,7 @@ public class GameEventManager1 : SingletoneNetworkController
 					CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 					{
 						onBannerRequestfinished(res, changingEvent);
-					}), OfType<GameEventManager1>());
+					}), OfType<GameEventManager>());
 					break;
 				}
 			case GameEventType.RateGame:
@@ -498,7 +498,7 @@ public class GameEventManager1 : SingletoneNetworkController
 						CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 						{
 							onBannerRequestfinished(res, changingEvent);
-						}), OfType<GameEventManager1>());
+						}), OfType<GameEventManager>());
 					}
 					break;
 				}
@@ -514,9 +514,9 @@ public class GameEventManager1 : SingletoneNetworkController
 			changingEvent.repeate = timing.repeateInterval;
 			// May raise StateChanged before Changed is raised below.
 			changingEvent.Update();
-			if (GameEventManager1.Changed != null)
+			if (GameEventManager.Changed != null)
 			{
-				GameEventManager1.Changed(changingEvent);
+				GameEventManager.Changed(changingEvent);
 			}
 		}
 		else
@@ -528,7 +528,7 @@ public class GameEventManager1 : SingletoneNetworkController
 			{
 				using (BinaryWriter writer = new BinaryWriter(stream))
 				{
-					writer.Write((byte)ClientPacketType.GameEventCfgRequest);
+					writer.Write((byte)OperationType.GameEventCfg);
 					writer.Write(timing.id);
 					stream.Seek(0, SeekOrigin.Begin);
 					request = stream.ToArray();
@@ -627,7 +627,7 @@ public class GameEventManager1 : SingletoneNetworkController
 	{
 		IEnumerator<byte[]> request = ServerConnection.Request(new byte[1]
 		{
-			(byte)ClientPacketType.GameEventTimingsRequest
+			(byte)OperationType.GameEventsSchedule
 		}, TimeSpan.FromSeconds(10.0));
 		byte[] response = null;
 		// Keeps the last value yielded and waits one frame per step. A null final value means no
