@@ -1280,7 +1280,7 @@ public class FPSPlayer : CachedMonoBehaviour
 							PlayerBag playerBag = newBagObj.GetComponent<PlayerBag>();
 							playerBag.DroppedInventory = droppedInventory;
 
-							TimeSpan diff = recoverInventoryTask.ExpirationTime - Shared.ServerTime.S.DateTime;
+							TimeSpan diff = recoverInventoryTask.ExpirationTime - ServerTime.Now;
 							// The bag disappears when the task expires. The remaining server time
 							// is turned into a real-time deadline.
 							playerBag.LiquidationTime = Time.realtimeSinceStartup + (float)diff.TotalSeconds;
@@ -1299,7 +1299,7 @@ public class FPSPlayer : CachedMonoBehaviour
 						PlayerBag playerBag = newBagObj.GetComponent<PlayerBag>();
 						playerBag.DroppedInventory = new DroppedItemsStorage();
 
-						TimeSpan diff = recoverInventoryTask.ExpirationTime - Shared.ServerTime.S.DateTime;
+						TimeSpan diff = recoverInventoryTask.ExpirationTime - ServerTime.Now;
 						playerBag.LiquidationTime = Time.realtimeSinceStartup + (float)diff.TotalSeconds;
 					}
 					else

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System;
 
-using CommonMessages;
 using CommonNetwork;
 
 

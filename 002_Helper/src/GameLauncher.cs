@@ -36,7 +36,7 @@ public class GameLauncher : MonoBehaviour
 		// the normal startup flow.
 		if (AutoGameStartData != null) {
 			GameClient.S.CompleteReset(
-				actionAfterInitCompletion: () => {
+				OnDestroyCallback: () => {
 					GlobalPlayerData.S.CurrentGameMode = AutoGameStartData.MapDescriptor.Mode;
 					GlobalPlayerData.S.CurrentMapID = AutoGameStartData.MapDescriptor.ID;
 					GlobalPlayerData.S.SaveData();
@@ -55,7 +55,7 @@ public class GameLauncher : MonoBehaviour
 						}
 					};
 					FPSPlayer.SkipSTORYIntro = true;
-					UIGameMenu.StartNewGame(AutoGameStartData.MapDescriptor, 0, autoSpendSkillPoints: true, actionAfterGameStart: actionAfterGameStart);
+					UIGameMenu.StartNewGame(AutoGameStartData.MapDescriptor, 0, bAutomatic: true, onBeforeSceneLoading: actionAfterGameStart);
 				}
 			);
 		}

@@ -14,7 +14,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
                 case BaseTaskData.States.ACTIVE:
                     // Remaining time is measured against server time, not the device clock.
                     // Example: 150 seconds left gives 2 minutes and 30 seconds.
-                    TimeSpan timeUntilExpiration = task.ExpirationTime - Shared.ServerTime.S.DateTime;
+                    TimeSpan timeUntilExpiration = task.ExpirationTime - ServerTime.Now;
                     int minutes = (int)timeUntilExpiration.TotalMinutes;
                     int seconds = (int)timeUntilExpiration.TotalSeconds - minutes * 60;
                     string time = string.Empty;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LbsCommons;
 
 public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
   bool AreTaskDetailsVisible {

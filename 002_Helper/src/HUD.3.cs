@@ -1,5 +1,3 @@
-using RadioactivityInfo;
-using RedBjorn.ProtoTiles;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using NetworkCommon;
 using System.Linq;
 using Debuffs;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CommonNetwork;
-using Rotorz.Tile;
 
 public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 {
@@ -180,7 +179,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 			Debuffs.RadiationController.Contoroller.OnActivated += onRadiationControllerActivated;
 		}
 
-		List<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
+		HashSet<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
 
 		// Queues at most one completed quest for reporting, due to the break. A completion zone ID
 		// of -1 means no zone is required.
@@ -335,7 +334,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 		optionalQuest = null;
 		contract = null;
 		
-		List<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
+		HashSet<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
 
 		foreach (QuestTaskData questTask in l_QuestTasks)
 		{
@@ -426,7 +425,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 			activeTask.onProgressChanged -= updateTaskProgress;
 		}
 		
-		List<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
+		HashSet<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
 
 		foreach (QuestTaskData questTask in l_QuestTasks)
 		{
@@ -522,7 +521,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 		{
 			bool bShownQuestTaskDescriptionDuringThisCall = false;
 			
-			List<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
+			HashSet<QuestTaskData> l_QuestTasks = player.tasksManager.QuestTasks;
 
 			foreach (QuestTaskData questTask in l_QuestTasks)
 			{

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CommonCommunicationData;
-using CommonInventoryData;
 
 public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
-using Extensions;
 using Helper;
 
 // This class contains only history of helper states

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using RT.Common;
-using Common;
 
 /// <summary>
 /// Конфигуратор списка с элементами окна используемыми для выбора пути улучшения репутации.

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using RT.Common;
-using Common;
 
 /// <summary>
 /// Конфигуратор списка с элементами в окне журнала.

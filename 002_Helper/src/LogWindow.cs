@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-using RT.Common;
-using Common;
 
 /// <summary>
 /// Окно "Журнал".

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using RT.Common;
 
 /// <summary>
 /// Окно отчета о полученных из диплодока предметах.

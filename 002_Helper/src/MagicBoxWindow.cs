@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Soomla.Store;
 
-using RT.Common;
 
 /// <summary>
 /// Окно покупки Диплодока/Морфа.

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using RT.Common;
-using Common;
 
 /// <summary>
 /// Окно внутриигровых настроек для десктопа.

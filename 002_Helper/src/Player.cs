@@ -292,7 +292,7 @@ public class Player {
 
         artifact.State = ArtifactItem.States.BEING_ACTIVATED;
         // Activation ends the activation period after the current server time.
-        artifact.ActivationTime = Shared.ServerTime.S.DateTime + TimeSpan.FromSeconds(artifact.ActivationPeriod);
+        artifact.ActivationTime = ServerTime.Now + TimeSpan.FromSeconds(artifact.ActivationPeriod);
 
         Item addedArtifact = null;
         // The activating artifact is placed in the warehouse and ages at the warehouse's rate.
@@ -350,7 +350,7 @@ public class Player {
         secondArtifact.Amount--;
 
         resultArtifact.State = ArtifactItem.States.BEING_ACTIVATED;
-        resultArtifact.ActivationTime = Shared.ServerTime.S.DateTime + TimeSpan.FromSeconds(resultArtifact.ActivationPeriod);
+        resultArtifact.ActivationTime = ServerTime.Now + TimeSpan.FromSeconds(resultArtifact.ActivationPeriod);
 
         // The transmuted artifact is new, so it needs a fresh server ID.
         resultArtifact.ServerID = Account.GetNewItemServerID();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 /// <summary>
 /// Holds ambient-occlusion settings as inspector fields; the Range attributes only limit the

@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Collections;
 using System.Collections.Generic;
-using CommonCommunicationState;
 
 using CommonNetwork;
 
@@ -336,7 +335,7 @@ public class ServerConnection : MonoBehaviour
 
         var client = new TcpClient();
         client.Connect(ipaddr, port);
-        _socketSession = new SocketSession(client.Client, timeout: timeout, keepAlivePeriod: keepAlivePeriod);
+        _socketSession = new SocketSession(client.Client, readTimeout: timeout, keepAlivePeriod: keepAlivePeriod);
       }
       catch (Exception ex)
       {

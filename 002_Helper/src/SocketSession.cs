@@ -43,6 +43,7 @@ public class SocketSession
         socket.ReceiveTimeout = (int)readTimeout.TotalMilliseconds;
         _socket = socket;
         _keepAlivePeriod = keepAlivePeriod;
+        _state = ConnectionState.Connected;
 
         Thread thread = new Thread(Processing);
         thread.IsBackground = true;

@@ -2,10 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Player_Log;
-using FPSAchievements;
 using CommonNetwork;
-using Shared;
 
 /// <summary>
 /// Holds every kind of player task: plain tasks in tasksList, challenge, global and quest tasks.
@@ -482,7 +479,7 @@ public class TasksManager : ISerializable
                 // next try waits for the full period.
                 if (expiredDailyQuest == null && dailyQuestTtl == TimeSpan.Zero)
                 {
-                    QuestTaskDescriptor dailyQuestDescriptor = QuestGiver.GetAvailableQuestDescriptor(6, bConsiderQuestGiverSchedule: true, bConsiderHoliday: false);
+                    QuestTaskDescriptor dailyQuestDescriptor = QuestGiver.GetAvailableQuestDescriptor(6, bSelectRandom: true, bRegisterData: false);
             
                     if (dailyQuestDescriptor != null)
                     {
@@ -868,7 +865,7 @@ public class TasksManager : ISerializable
 					// Expiry uses server time, not Time.time, so the limit keeps running across
 					// sessions. TimeLimit is in minutes: a TimeLimit of 90 expires 1.5 hours after
 					// generation.
-					globalTask.ExpirationTime = ServerTime.S.DateTime.AddMinutes(globalTask.TimeLimit);
+					globalTask.ExpirationTime = ServerTime.Now.AddMinutes(globalTask.TimeLimit);
                     globalTasksList.Add(globalTask);
                     globalTaskIDs.Add(globalTask.ID);
 
@@ -1176,7 +1173,7 @@ public class TasksManager : ISerializable
     /// </summary>
     public void AddTask(TaskData task)
     {
-		task.ExpirationTime = ServerTime.S.DateTime.AddMinutes(task.TimeLimit);
+		task.ExpirationTime = ServerTime.Now.AddMinutes(task.TimeLimit);
         task.player = player;
         tasksList.Add(task);
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CommonCommunicationInterfaces;
 using CommonNetwork;
-using IAPPremShopSync;
 using Soomla.Store;
 using UnityEngine;
 

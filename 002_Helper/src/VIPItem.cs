@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Shared;
 
 [Serializable]
 public class VIPItem : Item
@@ -30,7 +29,7 @@ public class VIPItem : Item
 		get {
 			// DateTime.MinValue means not yet activated, so the full TTL is shown. Days are folded
 			// into hours: 1 day 3 h 5 min gives 27 and 5.
-			TimeSpan spanToEnd = this.ExpirationRealTime == DateTime.MinValue ? TimeSpan.FromSeconds(this.TTL) : this.ExpirationRealTime - ServerTime.S.DateTime;
+			TimeSpan spanToEnd = this.ExpirationRealTime == DateTime.MinValue ? TimeSpan.FromSeconds(this.TTL) : this.ExpirationRealTime - ServerTime.Now;
 			return UI.ConvertTime(spanToEnd.Hours + 24 * spanToEnd.Days) + ":" + UI.ConvertTime(spanToEnd.Minutes);
 		}
 	}
@@ -41,7 +40,7 @@ public class VIPItem : Item
 	public override void CheckIfExpired()
 	{
 		// Expiry is sticky: once set, it stays set even if the server time moves back.
-		this.HasExpired = this.HasExpired || ServerTime.S.DateTime >= this.ExpirationRealTime;
+		this.HasExpired = this.HasExpired || ServerTime.Now >= this.ExpirationRealTime;
 	}
 	
 	protected override Item cloneItem()
@@ -79,7 +78,7 @@ public class VIPItem : Item
 
 	public override void Activate()
 	{
-		this.ExpirationRealTime = ServerTime.S.DateTime.AddSeconds(this.TTL);
+		this.ExpirationRealTime = ServerTime.Now.AddSeconds(this.TTL);
 	}
 
 	public override void Use(Action<bool> callback)

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Extensions;
 using UnityEngine;
 
-namespace Assets.Scripts.UI._2D
-{
     public partial class HUD : CachedMonoBehaviour, ISupportGamePad
     {
         private void onGlobalUIEvent(UICamera.UIEventType eventType, GameObject go, object data)
@@ -635,4 +632,3 @@ namespace Assets.Scripts.UI._2D
 
         #endregion
     }
-}

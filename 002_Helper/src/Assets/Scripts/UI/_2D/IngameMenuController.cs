@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace Assets.Scripts.UI._2D
-{
     public class IngameMenuController : CachedMonoBehaviour
     {
         public static IngameMenuController Instance
@@ -339,4 +337,3 @@ namespace Assets.Scripts.UI._2D
             WINDOW_TYPES_COUNT
         }
     }
-}

@@ -1,0 +1,9 @@
+// Replacement for Google Play services' result status (Com.Google.Android.Gms.Common.Api.Status), which the client's
+// GmsCommonApi.cs names: the status code of a finished call.
+namespace Com.Google.Android.Gms.Common.Api
+{
+	public class Status
+	{
+		public int StatusCode;
+	}
+}

@@ -1,0 +1,85 @@
+// The engine stand-in (UnityEngine): colliders. They keep their shape and give world bounds from the transform;
+// no physics world is built, so a ray against one hits nothing.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+
+        // The world-space box around the collider (a point at the transform for a shapeless collider).
+        public Bounds bounds { get { return WorldBounds(); } }
+
+        internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
+
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+
+        internal override Bounds WorldBounds() { return Bounds.FromLocalBox(transform, center, size); }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+
+        internal override Bounds WorldBounds()
+        {
+            Vector3 s = transform.lossyScale;
+            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+            return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        // The axis the capsule runs along: 0 = x, 1 = y, 2 = z.
+        public int direction { get; set; } = 1;
+
+        internal override Bounds WorldBounds()
+        {
+            Vector3 size = new Vector3(radius * 2f, radius * 2f, radius * 2f);
+            size[direction] = Mathf.Max(height, radius * 2f);
+            return Bounds.FromLocalBox(transform, center, size);
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        public bool convex { get; set; }
+
+        internal override Bounds WorldBounds()
+        {
+            if (sharedMesh == null) return base.WorldBounds();
+            Bounds mb = sharedMesh.bounds;
+            return Bounds.FromLocalBox(transform, mb.center, mb.size);
+        }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        // The engine's older name of offset.
+        public Vector2 center { get { return offset; } set { offset = value; } }
+    }
+
+    public class PolygonCollider2D : Collider2D
+    {
+        public Vector2[] points { get; set; } = new Vector2[0];
+    }
+}
