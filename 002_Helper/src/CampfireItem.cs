@@ -79,7 +79,7 @@ public class CampfireItem : Item
 		characteristicsList.Add(characteristic);
 
 		// Morale is listed on adventure maps, or anywhere the story setting does not hide it.
-		if ((Useful.GetCurrentMapType() == MapType.AdventureMap) || !GameSettings.S.STORY2IsMoraleHidden)
+		if ((Useful.GetCurrentMapType() == MapTypes.PRIMARY) || !GameSettings.S.STORY2IsMoraleHidden)
 		{
 			characteristic = new ItemCharacteristic();
 			characteristic.Title = Locale.Instance.Get("UI/Characteristics/Morale");

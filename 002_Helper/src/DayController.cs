@@ -333,7 +333,7 @@ public class DayController : MonoBehaviour
     public void Update()
     {
         if(mistEventData == null)
-            mistEventData = Resources.Load<MistEvent>(Useful.GetCurrentMapType() == NetworkMapType.Mansion ? "MistEvent" : "MistEvent2");
+            mistEventData = Resources.Load<MistEvent>(Useful.GetCurrentMapType() == MapTypes.PRIMARY ? "MistEvent" : "MistEvent2");
 
         if (mistEventData != null)
         {

@@ -3760,7 +3760,7 @@ public class FPSPlayer : CachedMonoBehaviour
 			WarehouseTrigger warehouseConstruction = WarehouseTrigger.AllWarehouses[i];
 			ItemsStorage inventory = warehouseConstruction.Warehouse;
 
-			if(inventory == null || warehouseConstruction.Type != WarehouseTrigger.Types.PLAYER_STORAGE)
+			if(inventory == null || warehouseConstruction.Type != WarehouseTrigger.Types.DEFAULT)
 				continue;
 
 			LowerItemsDurability(inventory, expirationTime, durabilityCost);
@@ -4055,7 +4055,7 @@ public class FPSPlayer : CachedMonoBehaviour
 		ProcessOverweightDebuff();
 	}
 
-	public void OnItemPickup(Item item, int amount, bool bShowPickupMessage)
+	public void OnItemPickup(Item item, int amount, bool bShowPickupMessage = true)
 	{
 		Player player = GameClient.player;
 		player.tasksManager.OnItemPickup(item, amount, false);

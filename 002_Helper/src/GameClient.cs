@@ -216,7 +216,7 @@ public class GameClient : MonoBehaviour
                 NewStringSaver.EndOperations();
                 ObsoleteStringSaver.EndOperations();
 
-                if (accResult == DeserializationResults.SUCCESS)
+                if (accResult == DeserializationResults.LOADED_DATA)
                 {
                     FPSPlayer.ReportCorruptedSaveCheckpointRecovery = true;
                 }
@@ -245,7 +245,7 @@ public class GameClient : MonoBehaviour
 
         // Without a successfully loaded save, learned skills are reapplied to the fresh player;
         // spawn data is loaded only after a good account load.
-        if (accResult != DeserializationResults.SUCCESS)
+        if (accResult != DeserializationResults.LOADED_DATA)
         {
             // Read skills
             foreach (var skillID in GlobalPlayerData.S.LearnedSkillIDs)
@@ -281,7 +281,7 @@ public class GameClient : MonoBehaviour
         else if (MasterSpawner.S != null)
         {
             DeserializationResults spawnResult = Useful.LoadFile(dirName + "/spawn.bin", LoadMasterSpawnerData);
-            if (spawnResult != DeserializationResults.SUCCESS)
+            if (spawnResult != DeserializationResults.LOADED_DATA)
             {
                 FPSPlayer.ReportCorruptedSpawnerSave = true;
                 // A spawn file that fails to load triggers a reroll, so the world is still
@@ -689,7 +689,7 @@ public class GameClient : MonoBehaviour
         foreach (QuestTaskData questTask in player.tasksManager.QuestTasks)
         {
             if (questTask.IsPrimaryQuest &&
-                questTask.State == QuestTaskState.ACTIVE)
+                questTask.State == BaseTaskData.States.ACTIVE)
             {
                 taskID = questTask.ID;
                 break;

@@ -85,7 +85,7 @@ public class GameEventManager : SingletoneNetworkController
 			if (now < start)
 			{
 				_nextStateIn = start;
-				setState(GameEventScheduleState.WaitingToStart);
+				setState(GameEventScheduleState.Wait);
 			}
 			else if (now < start + duration)
 			{
@@ -118,7 +118,7 @@ public class GameEventManager : SingletoneNetworkController
 					// Time left until the next cycle begins, which is unit length minus the
 					// remainder (3h - 1.5h = 1.5h in the example above).
 					_nextStateIn = now + (duration + repeate.Value - timeSpan);
-					setState(GameEventScheduleState.WaitingToStart);
+					setState(GameEventScheduleState.Wait);
 				}
 
 			}

@@ -149,7 +149,7 @@ public class GameSettings : ISerializable { public int UnityAdsRewardedZoneRewar
 	/// Picks the primary value only on the primary map. Every other map type gets the secondary
 	/// delay.
 	/// </summary>
-	public int SleepingBagMinSleepDelay { get { return Useful.GetCurrentMapType() == MapTypes.PrimaryMap ? PrimaryMapSleepingBagMinSleepDelay : SecondaryMapSleepingBagMinSleepDelay; } }
+	public int SleepingBagMinSleepDelay { get { return Useful.GetCurrentMapType() == MapTypes.PRIMARY ? PrimaryMapSleepingBagMinSleepDelay : SecondaryMapSleepingBagMinSleepDelay; } }
 
 	/// <summary>
 	/// Returns the shared set itself, not a copy, so changes made by a caller persist until the

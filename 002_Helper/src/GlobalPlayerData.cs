@@ -201,7 +201,7 @@ public class GlobalPlayerData : ISerializable
 
         // Every path except a clean load, including a missing file, resets graphics quality to its
         // defaults.
-        if (res != DeserializationResults.SUCCESS)
+        if (res != DeserializationResults.LOADED_DATA)
         {
             instance.Settings.SetDefaultQuality();
         }
@@ -770,7 +770,7 @@ public class GlobalPlayerData : ISerializable
             // неоднозначности ситуаций.
             if (container == null ||
                 container.Type !=
-                    IAPContainer.ItemType.PlayerItem)
+                    IAPContainer.EntityTypes.ITEM)
             {
                 continue;
             }

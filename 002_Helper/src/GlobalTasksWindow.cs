@@ -661,18 +661,18 @@ public class GlobalTasksWindow : UIWindow
     }
 
     /// <summary>
-    /// Builds a fixed 20-entry table. Any TaskTypes value of 20 or more would be out of range in
+    /// Builds a table up to PICK_MUSHROOMS, the highest task type; UNKNOWN would be out of range in
     /// GlobalTasksComparator.
     /// </summary>
     private static int[] createTaskTypePriorities()
     {
-        var priorities = new int[20];
+        var priorities = new int[(int)TaskTypes.PICK_MUSHROOMS + 1];
 
         priorities[(int)TaskTypes.WOOD] = 0;
         priorities[(int)TaskTypes.EXPLORE_DUNGEON] = 1;
         priorities[(int)TaskTypes.EQUIP_CLOTHING] = 2;
         priorities[(int)TaskTypes.EQUIP_ARMOR] = 3;
-        priorities[(int)TaskTypes.KILL] = 4;
+        priorities[(int)TaskTypes.KILL_MOB] = 4;
         priorities[(int)TaskTypes.FEED] = 5;
         priorities[(int)TaskTypes.CRAFT_RECIPE] = 6;
         priorities[(int)TaskTypes.CRAFTS_COUNT] = 7;

@@ -22,7 +22,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
         bool shouldShowQuestIndicatorAtCompletionZone = this.activeTask != null && this.activeTask.CompletionZoneID >= 0 && this.activeTask.State == BaseTaskData.States.COMPLETED && !this.activeTask.IsDelivered;
         // The quest arrow is suppressed while the outburst countdown is on screen or the task
         // forbids indication.
-        bool shouldShowQuestIndicator = this.activeTask != null && !this.OutburstCountdownLabel.Visible && !this.activeTask.IsIndicationForbidden && (this.activeTask.State == BaseTaskData.States.STARTED || shouldShowQuestIndicatorAtCompletionZone);
+        bool shouldShowQuestIndicator = this.activeTask != null && !this.OutburstCountdownLabel.Visible && !this.activeTask.IsIndicationForbidden && (this.activeTask.State == BaseTaskData.States.ACTIVE || shouldShowQuestIndicatorAtCompletionZone);
         bool shouldShowPlaceholderIndicator = false;
 
         ConstructionPlaceholderTrigger placeholder = ConstructionPlaceholderTrigger.LastPlacedPlaceholder;
@@ -273,7 +273,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
                     }
                 }
             }
-            else if (activeTask.Type == TaskTypes.COLLECT_ITEM && !activeTask.IsIndicationForbidden)
+            else if (activeTask.Type == TaskTypes.FIND_ITEM && !activeTask.IsIndicationForbidden)
             {
                 var allMarked = SpawnRandomizerServer.MarkeredItems;
                 if (allMarked.size > 0)
@@ -585,7 +585,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 
         if (!bRangedIndicator)
         {
-            if (mobState == MobState.Patrolling || mobState == MobState.Undefined)
+            if (mobState == MobState.Idle || mobState == MobState.Undefined)
             {
                 return;
             }

@@ -506,7 +506,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		return ShowCraftShortcutButton(recipe, shopItem, visibilityTime, bPreventVanishing);
 	}
 
-	public bool ShowCraftShortcutButton(RecipeData recipe, Item item, float visibilityTime, bool bPreventVanishing = false)
+	public bool ShowCraftShortcutButton(RecipeData recipe, Item item, float visibilityTime = 0f, bool bPreventVanishing = false)
 	{
 		// No shortcuts appear while the construction header is shown.
 		if (ConstructionHeaderLabel.Visible)
@@ -920,7 +920,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		else if (messageData.MessageSource is GlobalTaskData)
 		{
 			GlobalTaskData globalTaskData = (GlobalTaskData)messageData.MessageSource;
-			if (globalTaskData.State == GlobalTaskData.StateTypes.NOT_ACTIVE)
+			if (globalTaskData.State == BaseTaskData.States.PENDING)
 			{
 				// Setting the hide time to now hides the message at once. Inactive global tasks
 				// and quest tasks show nothing here.

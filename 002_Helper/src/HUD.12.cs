@@ -216,7 +216,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 
     public void OpenTasksWindow()
     {
-        GlobalTasksWindow.RequestedFilter = globalPlayerData.IsSurvivalMode() ? GlobalTasksWindow.Filters.SURVIVAL : GlobalTasksWindow.Filters.ALL;
+        GlobalTasksWindow.RequestedFilter = globalPlayerData.IsSurvivalMode() ? GlobalTasksWindow.Filters.GLOBAL_TASKS : GlobalTasksWindow.Filters.NONE;
         UIWindowsManager.OpenWindow<GlobalTasksWindow>(UIWindow.AnimationTypes.TOP);
     }
 

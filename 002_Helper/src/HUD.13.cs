@@ -243,7 +243,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 			if ( ShopWindow.Instance != null ) {
 				ShopWindow.Instance.ForceClosure();
 			}
-			ShopWindow.RequestedFilter = player.PlayerData.FavouriteRecipeIDs.Count > 0 ? ShopWindow.Filters.FAVOURITES : ShopWindow.Filters.ALL;
+			ShopWindow.RequestedFilter = player.PlayerData.FavouriteRecipeIDs.Count > 0 ? ShopWindow.Filters.FAVOURITES : ShopWindow.Filters.NONE;
 			UIWindowsManager.OpenWindow<ShopWindow>( UIWindow.AnimationTypes.TOP, null, false );
 		}
 	}

@@ -614,7 +614,7 @@ public partial class HUD {
         if (OutburstController.isInstantiated() && OutburstController.S.IsStarted && !OutburstController.S.IsInOutburst && OutburstController.S.SecondsTillOutburst <= timeTillOutburstInSecondsLimit) {
           nightMessageMode = NightMessageModes.OUTBURST;
         }
-        else if (Useful.GetCurrentMapType() == MapTypes.EXTERNAL) {
+        else if (Useful.GetCurrentMapType() == MapTypes.PRIMARY) {
           // OR lets the window wrap past midnight. For example, a minimum of 20 and a maximum of 6
           // cover 20:00 through 5:59.
           if (DayController.S.CurrentHour >= settings.NightMessageMinHour || DayController.S.CurrentHour < settings.NightMessageMaxHour) {

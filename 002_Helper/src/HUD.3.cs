@@ -677,7 +677,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
     /// <summary>
     /// Метод, срабатывающий при начале создания вещи игроком. (см. CraftController)
     /// </summary>
-    public void StartCrafting(RecipeData recipe, ConstructionPlaceholder placeholder)
+    public void StartCrafting(RecipeData recipe, ConstructionPlaceholder placeholder = null)
     {
         AudioClip craftAudioClip = FPSPlayer.Instance.GetRandomCraftSound();
         if (craftAudioClip != null)

@@ -557,7 +557,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 		int tasksCount = getQuestsCount();
 		// With two or more tracked quests, the button switches to the selector phase so the player
 		// can cycle between them.
-		QuestSelectorPhases phase = tasksCount > 1 ? QuestSelectorPhases.TASK_TRACK_SELECTOR : QuestSelectorPhases.NORMAL;
+		QuestSelectorPhases phase = tasksCount > 1 ? QuestSelectorPhases.WITH_ARROW : QuestSelectorPhases.DEFAULT;
 		
 		ActiveTaskCheckButton.Phase = (int)phase;
 		
@@ -677,7 +677,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 
 		if (questTask.ShowUnlockedRecipes || questTask.Type == TaskTypes.CHOICE)
 		{
-			embedQuestDialogs(settings, descriptor, questTask);
+			embedQuestDialogs(settings, descriptor, questTask, true);
 			
 			UIWindowsManager.OnAnimationsEnd += () =>
 			{

@@ -591,7 +591,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 							}
 
 							infoBoxSettings.MessageType     = Helper.MessageTypes.QUEST;
-							infoBoxSettings.BackgroundType  = bIsCompletionReport ? UIInfoBox.BackgroundTypes.QUEST_COMPLETION : UIInfoBox.BackgroundTypes.QUEST_ACCEPTANCE;
+							infoBoxSettings.BackgroundType  = bIsCompletionReport ? UIInfoBox.BackgroundTypes.QUEST_COMPLETION : UIInfoBox.BackgroundTypes.DEFAULT;
 							infoBoxSettings.Message         = titleMessage + reportMessage.Replace( "\\n", "\n" );
 							infoBoxSettings.ButtonText      = locale.Get( "UI/Global/Ok" );
 							if ( questDescriptor != null && questDescriptor.MessageIconPath.Length > 0 )
@@ -603,7 +603,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 								// The completion window opens only after the player dismisses the
 								// box. questTask is captured by the lambda.
 								infoBoxSettings.OnButtonClick = () => showQuestTaskCompletionWindow( questTask );
-								embedQuestDialogs( infoBoxSettings, questDescriptor, questTask );
+								embedQuestDialogs( infoBoxSettings, questDescriptor, questTask, false );
 							}
 							UIInfoBox.Show( infoBoxSettings );
 						}

@@ -125,7 +125,7 @@ public class LoadingScreenController : CachedMonoBehaviour
         {
             // With GameLauncher present the map type is DISABLED rather than read from the current
             // map.
-            savedTipMapType = GameLauncher.InstanceGameObject ? MapTypes.DISABLED : Useful.GetCurrentMapType();
+            savedTipMapType = GameLauncher.InstanceGameObject ? MapTypes.ANY : Useful.GetCurrentMapType();
             TipLabel.text = shouldTipBeHidden == true ? string.Empty : UI.GetRandomTipOfTheDay(savedTipMapType, out savedTipIndex);
         }
         else

@@ -6,4 +6,5 @@ public enum MapTypes
   /// ANY has value 2, and PRIMARY is the zero default.
   /// </summary>
   ANY,
+  STALKER_ATMOSPHERE,
 }

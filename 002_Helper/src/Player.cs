@@ -93,7 +93,7 @@ public class Player {
         return true;
     }
 
-    public void UseItem(Item item, Action<bool> onUsed, int amount = 1, bool bShowPopupMessage = true)
+    public void UseItem(Item item, Action<bool> onUsed = null, int amount = 1, bool bShowPopupMessage = true)
     {
         SleepingBagItem sleepingBag = null;
 
@@ -2593,7 +2593,7 @@ public class Player {
         Statistics.OnDaySurvived();
         PlayerData.CompleteSomething(CompletionType.DaySurvived);
         PlayerStatistics.ResetDayStatistics();
-        if (Useful.GetCurrentMapType() == CollectedMetaInfo.MapTypes.OriginalLocation)
+        if (Useful.GetCurrentMapType() == MapTypes.PRIMARY)
         {
             tasksManager.RefreshQuestsRequest = true;
         }
@@ -2879,12 +2879,12 @@ public class Player {
         return false;
     }
 
-    public bool HasPlayerBuiltRequiredConstruction(RecipeData recipe, bool bConsiderInactiveConstructions)
+    public bool HasPlayerBuiltRequiredConstruction(RecipeData recipe, bool bConsiderInactiveConstructions = false)
     {
         return HasPlayerBuiltRequiredConstruction(recipe.Type, bConsiderInactiveConstructions);
     }
 
-    public bool HasPlayerBuiltRequiredConstruction(RecipeData.Types recipeType, bool bConsiderInactiveConstructions)
+    public bool HasPlayerBuiltRequiredConstruction(RecipeData.Types recipeType, bool bConsiderInactiveConstructions = false)
     {
         if (ShopWindow.ShowAllRecipes)
         {
@@ -3510,7 +3510,7 @@ public class Player {
         }
     }
 
-    public ItemsStorage GenerateChest(int dropListID, Action<ItemsStorage> callBack)
+    public ItemsStorage GenerateChest(int dropListID, Action<ItemsStorage> callBack = null)
     {
         return GenerateChest(dropListID, -1, callBack);
     }
@@ -3961,7 +3961,7 @@ public class Player {
             }
 
             // HACK: REMOVE QUEST ITEMS
-            if (questTask.IsGeneratedQuest && questTask.Type == TaskTypes.COLLECT_ITEMS)
+            if (questTask.IsGeneratedQuest && questTask.Type == TaskTypes.FIND_ITEM)
             {
                 int requiredAmount = questTask.TargetObjectsCount;
                 // Collected items of a generated quest are taken from the inventory on completion.

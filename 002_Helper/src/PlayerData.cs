@@ -1750,7 +1750,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 				continue;
 			}
 
-			if ( container.Type == IAPContainer.InAppTypes.ITEM )
+			if ( container.Type == IAPContainer.EntityTypes.ITEM )
 			{
 				Item item = ShopsManager.S.GetAnyShopItem( container.EntityID );
 				if ( item == null )
@@ -1914,7 +1914,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 			}
 
 			// Items are always global.
-			if ( container.Type == IAPContainer.InAppTypes.ITEM )
+			if ( container.Type == IAPContainer.EntityTypes.ITEM )
 			{
 				Item item = this.shopsManager.GetAnyShopItem( container.EntityID );
 				if ( item == null )

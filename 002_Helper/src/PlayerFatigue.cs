@@ -23,7 +23,7 @@ public static class PlayerFatigue
     }
 
 
-    public static void Activate(Player player, bool bAuto)
+    public static void Activate(Player player, bool bAuto = false)
     {
         // Nothing happens while no game mode is set, and nothing happens if a fatigue controller
         // already exists, so a second call cannot stack a sleep or its penalties.
@@ -57,7 +57,7 @@ public static class PlayerFatigue
                 if ( warehouse == null )
                     continue;
                 // Only common warehouses are penalised. Entries whose storage is null are skipped.
-                if ( item.Type != WarehouseTypes.COMMON )
+                if ( item.Type != WarehouseTrigger.Types.DEFAULT )
                     continue;
 
                 fpsPlayer.LowerItemsDurability(warehouse, time, costPercent);

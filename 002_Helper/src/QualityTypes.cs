@@ -34,4 +34,6 @@ public enum RenderTextureQualities
   DEFAULT,
   FORCE_1366_x_768,
   FORCE_1920_x_1080,
+  LOW,
+  VERY_LOW,
 }

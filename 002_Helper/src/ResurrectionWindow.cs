@@ -104,7 +104,7 @@ public class ResurrectionWindow : UIWindow
 		}
 		else
 		{
-			StatusLabel.text = Locale.Instance.Get(Useful.GetCurrentMapType() == MapTypes.Story1 ? "UI/Resurrection/NoRevivalItems_STORY1" : "UI/Resurrection/NoRevivalItems");
+			StatusLabel.text = Locale.Instance.Get(Useful.GetCurrentMapType() == MapTypes.PRIMARY ? "UI/Resurrection/NoRevivalItems_STORY1" : "UI/Resurrection/NoRevivalItems");
 		}
 
 		string buttonIcon = string.Empty;

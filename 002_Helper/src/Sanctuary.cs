@@ -194,7 +194,7 @@ public class Sanctuary : Construction
             {
                 // Healing is done as negative damage. Min of the positive gap and a negative
                 // amount always picks the negative amount, so the gap does not cap it.
-                data.ApplyDamage(null, Mathf.Min(data.MaxHP - data.HP, -HPPerSecond * Time.deltaTime));
+                data.ApplyDamage(null, Mathf.Min(data.MaxHP - data.HP, -HPPerSecond * Time.deltaTime), default(Debuffs.DamageType), false, default(DeathReason), false, false, 0f);
             }
 		}
         // The button text is refreshed every frame so the remaining-time countdown stays current

@@ -845,7 +845,7 @@ public class ShopWindow : UIWindow, IShopOwner
 					}
 					registerFilter(Filters.FIREPLACE, ((GameClient.player.PlayerData.IsNearFireplace || GameClient.player.PlayerData.IsNearStove) && bActiveFireplaceNearby) || ShowAllRecipes);
 				}
-				if (Useful.GetCurrentMapType() == MapTypes.MAIN_MAP && GameClient.player.IsConstructionRecipeLearned(Item.Types.FUMATORY))
+				if (Useful.GetCurrentMapType() == MapTypes.PRIMARY && GameClient.player.IsConstructionRecipeLearned(Item.Types.FUMATORY))
 				{
 					registerFilter(Filters.FUMATORY, GameClient.player.PlayerData.IsNearFumatory || ShowAllRecipes);
 				}

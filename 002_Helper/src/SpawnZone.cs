@@ -146,9 +146,9 @@ public class SpawnZone : ISerializable
                     return true;
             }
 
-            if (type == ObjectType.MOB)
+            if (type == ObjectType.MONSTER)
             {
-                if (pos.type == ObjectType.MOB && targetID == pos.id)
+                if (pos.type == ObjectType.MONSTER && targetID == pos.id)
                     return true;
 
                 if (pos.type == ObjectType.MOBGROUP && MobGroupsDescriptions.S.CheckIfContains(pos.id, targetID))

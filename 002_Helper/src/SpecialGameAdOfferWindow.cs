@@ -163,7 +163,7 @@ public class SpecialGameAdOfferWindow : UIWindow {
         AppMetrica.TempMap.Add("OfferID", openedOfferID);
         AppMetrica.Instance.ReportEvent(eventName, AppMetrica.TempMap);
 
-		ActionButton.Phase =  (int)UI.PurchaseButtonPhases.DEFAULT;
+		ActionButton.Phase =  (int)UI.PurchaseButtonPhases.REAL_MONEY_CAN_AFFORD;
 		ActionButton.Text = Locale.Instance.Get("UI/GlobalTasks/TakeReward");
 		TTLLabel.Visible = false;
 		

@@ -19,8 +19,23 @@ public enum TaskTypes
   PRIMARY_QUEST_COMPLETION = 16,
   SECONDARY_QUEST_COMPLETION = 17,
   CONTRACT_COMPLETION = 18,
+  WOOD = 19,
+  EXPLORE_DUNGEON = 20,
+  EQUIP_CLOTHING = 21,
+  EQUIP_ARMOR = 22,
+  FEED = 23,
+  CRAFT_RECIPE = 24,
+  CRAFTS_COUNT = 25,
+  EAT = 26,
+  CONSTRUCT = 27,
+  QUENCH = 28,
+  POINTS_COLLECTED = 29,
+  POINTS_SPENT = 30,
+  DESTROY_MUSHROOMS = 31,
+  DESTROY_BUSHES = 32,
+  PICK_MUSHROOMS = 33,
   /// <summary>
-  /// UNKNOWN is 999, apart from 0 to 18. An unset field reads as FIND_ITEM, not UNKNOWN.
+  /// UNKNOWN is 999, apart from 0 to 33. An unset field reads as FIND_ITEM, not UNKNOWN.
   /// </summary>
   UNKNOWN = 999,
 }

@@ -2472,7 +2472,7 @@ public class TasksManager : ISerializable
         // offered again.
         if (!questTask.IsGeneratedQuest)
         {
-            player.PlayerData.RegisterCompletedQuestTask(questTask.ID, bIsTutorialQuest: questTask.IsTutorialQuest);
+            player.PlayerData.RegisterCompletedQuestTask(questTask.ID, bTutorialQuest: questTask.IsTutorialQuest);
             GlobalPlayerData.S.RegisterCompletedStoryQuest(questTask.ID);
         }
         

@@ -97,7 +97,7 @@ public class ThrowableItem : Item
 		{
             throwable.TargetPosition = hit.point;
 
-			if(PlayerWeapons.ThrowableAutoAim && hit.collider.gameObject.layer == (int)Layers.NPC)
+			if(PlayerWeapons.ThrowableAutoAim && hit.collider.gameObject.layer == (int)Layers.NPCsLayerIndex)
 			{
 				throwable.TargetTransform = hit.collider.transform;
 			}

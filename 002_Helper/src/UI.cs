@@ -650,7 +650,7 @@ public static class UI
 									ServerCurrencyStatisticsManager.Instance.PurchaseEvent( container );
 								}
 
-								GameClient.player.ProcessIAPItemPurchase( container );
+								GameClient.player.ProcessIAPItemPurchase( container, true, false );
 
 								GameClient.player.PlayerData.RegisterIAPContainerPurchasedForVirtualCurrency( container );
 							 };
@@ -1797,7 +1797,7 @@ public static class UI
 	/// <param name="point">Point.</param>
 	/// <param name="rect">Rectangle.</param>
 	/// <param name="offset">>Offset.</param>
-	public static bool IsPointInRect( Vector2 point, Rect rect, Vector2 offset )
+	public static bool IsPointInRect( Vector2 point, Rect rect, Vector2 offset = default(Vector2) )
 	{
 		// The offset widens the rectangle on every side, and points on the edge count as inside.
 		return !(point.x < rect.x - offset.x || point.x > rect.x + rect.width  + offset.x
@@ -2646,7 +2646,7 @@ public static class UI
 		}
 	}
 
-	public static void FinishItemsAggregationAndShowPopupMessages( AggregationMessages messageType )
+	public static void FinishItemsAggregationAndShowPopupMessages( AggregationMessages messageType = AggregationMessages.PICKUP )
 	{
 		foreach( var item in tempItemsMap )
 		{

@@ -768,7 +768,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
                     // onGoodBalanceChanged will sync again later, and the stored counter makes
                     // that second sync add nothing.
                     IAPProductData.Buy(string.Empty);
-                    if (container.Type == IAPContainer.Types.ITEM)
+                    if (container.Type == IAPContainer.EntityTypes.ITEM)
                     {
                         Item containerItem = ShopsManager.S.GetAnyShopItem(container.EntityID);
                         if (containerItem.Type == Item.Types.SPECIAL)
@@ -1587,7 +1587,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
         QuestTaskData activeQuest = null;
         foreach (QuestTaskData task in GameClient.player.tasksManager.QuestTasks)
         {
-            if (task.IsPrimaryQuest && (task.State == BaseTaskData.States.IN_PROGRESS || (task.State == BaseTaskData.States.COMPLETED && task.CompletionZoneID >= 0 && !task.IsDelivered)))
+            if (task.IsPrimaryQuest && (task.State == BaseTaskData.States.ACTIVE || (task.State == BaseTaskData.States.COMPLETED && task.CompletionZoneID >= 0 && !task.IsDelivered)))
             {
                 activeQuest = task;
                 break;
@@ -2230,7 +2230,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
         IAPContainer container = IAPData.S[IAPContainerID];
         if (container != null)
         {
-            if (container.Type == IAPContainer.Types.ITEM)
+            if (container.Type == IAPContainer.EntityTypes.ITEM)
             {
                 Item containerItem = ShopsManager.S.GetAnyShopItem(container.EntityID);
                 if (containerItem.Type == Item.Types.SPECIAL)

@@ -875,7 +875,7 @@ public class UIShopItem : UIControl
                         {
                             // Ads need ads allowed, a server time sync, an initialised ad service
                             // and a client permission; any failure disables the container.
-                            bCanShowAdvert = Useful.WasServerTimeEverSyncked() && GameLauncher.IsUnityAdsInitialized && GameClient.S.CanShowAdvertisement();
+                            bCanShowAdvert = Useful.WasServerTimeEverSyncked() && GameLauncher.IsUnityAdsInitialized && GameClient.S.CanShowAdvertisement(true);
                         }
                         
                         if (!bCanShowAdvert)

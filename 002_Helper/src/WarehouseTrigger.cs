@@ -387,7 +387,7 @@ public class WarehouseTrigger : Construction
 			uIMessageBoxSettings2.Mode = OfferPurchase ? UIMessageBox.Modes.YES_NO : UIMessageBox.Modes.OK;
 			if (OfferPurchase)
 			{
-				uIMessageBoxSettings2.Message = Locale.Instance.Get((Useful.GetCurrentMapType() == GameSettings.MapTypes.MAP_MAIN) ? "UI/LockedContainer/PurchaseOffer_STORY1" : "UI/LockedContainer/PurchaseOffer", null).Replace("{x}", text2).Replace("\\n", "\n");
+				uIMessageBoxSettings2.Message = Locale.Instance.Get((Useful.GetCurrentMapType() == MapTypes.PRIMARY) ? "UI/LockedContainer/PurchaseOffer_STORY1" : "UI/LockedContainer/PurchaseOffer", null).Replace("{x}", text2).Replace("\\n", "\n");
 			}
 			else
 			{
@@ -449,7 +449,7 @@ public class WarehouseTrigger : Construction
 						// Shows shop containers that sell the required item or are explicitly
 						// linked, limited to the current game mode. If none match, the shop falls
 						// back to the special IAP filter.
-						if (container.Value.SupportedGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) && container.Value.Type == IAPContainer.Types.ITEM && (container.Value.EntityID == RequiredItemID || (LinkedIAPItemIDsList != null && LinkedIAPItemIDsList.Contains(container.Key))))
+						if (container.Value.SupportedGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) && container.Value.Type == IAPContainer.EntityTypes.ITEM && (container.Value.EntityID == RequiredItemID || (LinkedIAPItemIDsList != null && LinkedIAPItemIDsList.Contains(container.Key))))
 						{
 							list.Add(container.Value);
 						}

@@ -34,6 +34,10 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
 
+        // As the engine's tracked reference: true for a state of a real clip; a state the stand-in made up for a
+        // name the object has no clip of tests false (where the engine would have given null).
+        public static implicit operator bool(AnimationState exists) { return exists != null && exists.clip != null; }
+
         public bool enabled
         {
             get { Advance(); return m_Enabled; }

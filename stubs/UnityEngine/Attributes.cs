@@ -30,7 +30,7 @@ namespace UnityEngine
         public AddComponentMenu(string menuName) { componentMenu = menuName; }
     }
 
-    // The engine adds the named components when the carrying component is added (GameObject.AddComponent reads this).
+    // The components the carrying component needs (the engine adds them along with it).
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {

@@ -1,0 +1,7 @@
+/// <summary>
+/// A component whose child transforms mark places (drawn as gizmos in the editor); the places are
+/// its children.
+/// </summary>
+public class ChildrenGizmos : CachedMonoBehaviour
+{
+}

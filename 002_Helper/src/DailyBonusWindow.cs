@@ -1,0 +1,6 @@
+/// <summary>
+/// The window of the daily bonus.
+/// </summary>
+public class DailyBonusWindow : UIWindow
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Fixed inventory slot numbers named outside InventorySlots; SPECIAL holds the flashlight.
+/// </summary>
+public enum InventoryItemSlot
+{
+	SPECIAL = 8,
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// A marked spot whose visibility the tutorial helper watches; triggers are grouped by
+/// identifier, and IsVisibleByPlayer tells whether the spot is on screen. Saved with the map's
+/// spawn data.
+/// </summary>
+public class ObjectVisibilityTrigger : CachedMonoBehaviour
+{
+	private static Dictionary<int, HashSet<ObjectVisibilityTrigger>> triggersMap = new Dictionary<int, HashSet<ObjectVisibilityTrigger>>();
+
+	public int ObjectVisibilityTriggerID = -1;
+
+	/// <summary>The live set of triggers with this identifier (created empty if none yet).</summary>
+	public static HashSet<ObjectVisibilityTrigger> GetTriggersByID(int id)
+	{
+		HashSet<ObjectVisibilityTrigger> set;
+		if (!triggersMap.TryGetValue(id, out set))
+		{
+			set = new HashSet<ObjectVisibilityTrigger>();
+			triggersMap.Add(id, set);
+		}
+		return set;
+	}
+
+	public bool IsVisibleByPlayer
+	{
+		get
+		{
+			Camera camera = Camera.main;
+			if (camera == null || !CachedGameObject.activeInHierarchy)
+				return false;
+			Vector3 posOnScreen = camera.WorldToViewportPoint(CachedTransform.position);
+			return posOnScreen.z > 0 && posOnScreen.x > 0 && posOnScreen.x < 1 && posOnScreen.y > 0 && posOnScreen.y < 1;
+		}
+	}
+
+	protected virtual void Start()
+	{
+		GetTriggersByID(ObjectVisibilityTriggerID).Add(this);
+	}
+
+	protected virtual void OnDestroy()
+	{
+		GetTriggersByID(ObjectVisibilityTriggerID).Remove(this);
+	}
+
+	private static byte version = 1;
+
+	public void Save(BinaryWriter writer)
+	{
+		writer.Write(version);
+		NewStringSaver.Save(name, writer);
+		UsefulServer.SerializeVector3(writer, CachedTransform.position);
+		UsefulServer.SerializeVector3(writer, CachedTransform.eulerAngles);
+		BoxCollider box = CachedGameObject.GetComponent<BoxCollider>();
+		UsefulServer.SerializeVector3(writer, box != null ? box.center : Vector3.zero);
+		UsefulServer.SerializeVector3(writer, box != null ? box.size : Vector3.one);
+		writer.Write(ObjectVisibilityTriggerID);
+	}
+
+	public static ObjectVisibilityTrigger Load(BinaryReader reader)
+	{
+		reader.ReadByte();
+		GameObject go = new GameObject(NewStringSaver.Load(reader));
+		Transform transform = go.transform;
+		transform.position = UsefulServer.DeSerializeVector3(reader);
+		transform.eulerAngles = UsefulServer.DeSerializeVector3(reader);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.center = UsefulServer.DeSerializeVector3(reader);
+		box.size = UsefulServer.DeSerializeVector3(reader);
+		box.isTrigger = true;
+		ObjectVisibilityTrigger trigger = go.AddComponent<ObjectVisibilityTrigger>();
+		trigger.ObjectVisibilityTriggerID = reader.ReadInt32();
+		SpawnRandomizerServer.LockedTransforms.Add(transform);
+		return trigger;
+	}
+}

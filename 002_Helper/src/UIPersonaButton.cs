@@ -1,0 +1,7 @@
+/// <summary>
+/// A check button of the persona selection, bound to one persona.
+/// </summary>
+public class UIPersonaButton : UICheckButton
+{
+	public CharacterDescription Persona;
+}

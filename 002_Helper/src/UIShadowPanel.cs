@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The shadow laid over the screen under the top window (UIWindowsManager.ShadowPanel).
+/// </summary>
+public class UIShadowPanel : MonoBehaviour
+{
+}

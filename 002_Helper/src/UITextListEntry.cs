@@ -1,0 +1,7 @@
+/// <summary>
+/// One line of a text list.
+/// </summary>
+public class UITextListEntry : UIControl
+{
+	public UILabel TextLabel;
+}
