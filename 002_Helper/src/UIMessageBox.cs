@@ -59,6 +59,7 @@ public class UIMessageBox : UIWindow
 		// Stored before the window opens: Awake and Start read them.
 		UIMessageBox.settings = settings ?? new UIMessageBoxSettings();
 		WasCheckBoxChecked = false;
+		Debug.Log("UIMessageBox: " + UIMessageBox.settings.Message);
 		UIWindowsManager.OpenWindow<UIMessageBox>(AnimationTypes.FADE_AND_SCALE, customOpeningSound, true);
 	}
 

@@ -7,7 +7,7 @@ namespace Tests.CommonNetwork
     /// <summary>The library's records, each written and read back as the client and server exchange them.</summary>
     public class SerializationTests
     {
-        static T RoundTrip<T>(T value) where T : ISerializable, new()
+        static T RoundTrip<T>(T value) where T : global::CommonNetwork.ISerializable, new()
         {
             return new T().DeserializeFrom(value.SerializeToBytes());
         }

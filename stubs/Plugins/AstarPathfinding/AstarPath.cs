@@ -1,5 +1,6 @@
-// Replacement for the A* Pathfinding Project's AstarPath component (the rest of the library's fragments are in the
-// client's AstarPath.cs and Path.cs). No navigation graphs are built here, so the nearest point is the point itself.
+// Replacement for the A* Pathfinding Project's AstarPath component.
+// The library's other fragments are in the client's AstarPath.cs and Path.cs. No navigation graphs are built here,
+// so the nearest point is the point itself.
 using Pathfinding;
 using UnityEngine;
 

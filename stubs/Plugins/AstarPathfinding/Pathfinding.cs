@@ -1,5 +1,5 @@
-// Replacement for the parts of the A* Pathfinding Project (namespace Pathfinding) that the client's fragments and callers
-// name but do not declare: nodes, graphs, paths, nearest-node queries and scan progress.
+// Replacement for the A* Pathfinding Project types (namespace Pathfinding) the client names but does not declare.
+// Nodes, graphs, paths, nearest-node queries and scan progress.
 using UnityEngine;
 
 namespace Pathfinding

@@ -1,5 +1,6 @@
-// Replacement for NGUI's NGUIText: text layout settings, wrapping and colour encoding. Glyphs are measured plainly:
-// every character is half the font size wide and a line is the font size (plus spacingY) high; [..] markup takes no room.
+// Replacement for NGUI's NGUIText: text layout settings, wrapping and colour encoding.
+// Glyphs are measured plainly: every character is half the font size wide and a line is the font size (plus spacingY)
+// high; [..] markup takes no room.
 using System.Text;
 using UnityEngine;
 

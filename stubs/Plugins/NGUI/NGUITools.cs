@@ -1,5 +1,5 @@
-// Replacement for NGUI's NGUITools: adding UI children, finding components above an object, and UI sounds (played
-// through the engine stand-in's AudioSource, so they are silent).
+// Replacement for NGUI's NGUITools: adding UI children, finding components above an object, UI sounds.
+// Sounds go through the engine stand-in's AudioSource, so they are silent.
 using UnityEngine;
 
 public static class NGUITools

@@ -1,6 +1,6 @@
-// Replacement for NGUI's UICamera: the UI's event camera. It keeps the list of UI cameras, tells of screen resizes and
-// turns the mouse buttons into press/drag/click events. Nothing is ray-cast here, so events name the object a
-// script put in hoveredObject (null otherwise).
+// Replacement for NGUI's UICamera: the UI's event camera.
+// It keeps the list of UI cameras, tells of screen resizes and turns the mouse buttons into press/drag/click events.
+// Nothing is ray-cast here, so events name the object a script put in hoveredObject (null otherwise).
 using UnityEngine;
 
 public class UICamera : MonoBehaviour

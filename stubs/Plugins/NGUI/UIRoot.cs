@@ -1,5 +1,6 @@
-// Replacement for NGUI's UIRoot: the top of the UI. It works out the UI's size in units from the screen and its
-// design height (1024x768 by default) and how many screen pixels make one unit (LogicalMultiplier).
+// Replacement for NGUI's UIRoot: the top of the UI.
+// It works out the UI's size in units from the screen and its design height (1024x768 by default) and how many screen
+// pixels make one unit (LogicalMultiplier).
 using System.Collections.Generic;
 using UnityEngine;
 

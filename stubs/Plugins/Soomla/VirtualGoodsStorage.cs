@@ -1,5 +1,6 @@
-// Replacement for the Soomla store's balance storage: balances by item id, kept in memory and in
-// <persistentDataPath>/soomla_balances.txt (one "itemId=balance" a line).
+// Replacement for the Soomla store's balance storage (VirtualGoodsStorage).
+// Balances by item id (goods and currencies), kept in memory and in <persistentDataPath>/soomla_balances.txt
+// (one "itemId=balance" a line).
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;

@@ -115,10 +115,10 @@ namespace Soomla.Store
 			CurrencyItemId = currencyItemId;
 		}
 
-		// Currency balances are not kept by this store stand-in (no catalogue here has currencies).
+		// Adds the pack's currency to the currency's balance (balances of every item are kept in one storage here).
 		public override int Give(int amount)
 		{
-			return 0;
+			return VirtualGoodsStorage.Add(StoreInfo.GetItemByItemId(CurrencyItemId), CurrencyAmount * amount);
 		}
 	}
 

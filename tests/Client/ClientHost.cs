@@ -1,0 +1,56 @@
+using Run;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests.Client
+{
+    /// <summary>The client started the way run/ starts it, in a folder of its own; quit and cleared afterwards.</summary>
+    public abstract class ClientHost : IDisposable
+    {
+        protected readonly GameHost Host;
+        private readonly string _root;
+
+        protected ClientHost()
+        {
+            EngineHost.Reset();
+            EngineHost.LogToConsole = false;
+            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime));
+            StartupNetworkSyncronization.Reset();
+            _root = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N"));
+            Host = new GameHost(_root, line => Debug.Log("server: " + line));
+        }
+
+        /// <summary>
+        /// A new process starts these network classes with empty statics; within one test process the last
+        /// test's queue, replies and login are cleared instead (event subscriptions stay, as they are made once).
+        /// </summary>
+        private static void ForgetLastRun(params Type[] types)
+        {
+            foreach (var type in types)
+                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                {
+                    if (field.IsLiteral || typeof(Delegate).IsAssignableFrom(field.FieldType))
+                        continue;
+                    if (field.IsInitOnly)
+                        (field.GetValue(null) as System.Collections.IDictionary)?.Clear();
+                    if (field.IsInitOnly)
+                        (field.GetValue(null) as System.Collections.IList)?.Clear();
+                    else
+                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                }
+        }
+
+        protected static bool RunUntil(Func<bool> condition, float seconds = 20f) => EngineHost.RunUntil(condition, seconds);
+
+        protected static bool Logged(string text) => EngineHost.LogLines.ToArray().Any(l => l.Contains(text));
+
+        public void Dispose()
+        {
+            Host.Dispose();
+            EngineHost.Reset();
+            try { Directory.Delete(_root, true); } catch (IOException) { }
+        }
+    }
+}
