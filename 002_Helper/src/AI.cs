@@ -1,16 +1,11 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// The older mob brain. It keeps an aggression value that noises and hits raise and time lowers;
-/// the value decides the mob's state, and every active mob is counted per state in
-/// MobStatesCounter. Movement and attacks are the engine's part and are not simulated here.
+/// The older mob brain (see MobBrain). It keeps an aggression value that noises and hits raise and
+/// time lowers; from half the limit the mob looks for the player, from the limit it attacks.
 /// </summary>
-public class AI : CachedMonoBehaviour
+public class AI : MobBrain<AI>
 {
-	public static int[] MobStatesCounter = new int[8];
-	private static BetterList<AI> activeMobs = new BetterList<AI>();
-
 	public int MyMobType;
 	public int EnemyType;
 	public float toMeleeRange = 20f;
@@ -30,32 +25,25 @@ public class AI : CachedMonoBehaviour
 	public float AgressionDecay = 2f;
 	public float agression;
 
-	private MobState state = MobState.Undefined;
-
-	public static void ForeachActiveMob(Action<AI> action)
+	protected override float CurrentAgression
 	{
-		for (int i = 0; i < activeMobs.size; i++)
-			action(activeMobs.buffer[i]);
+		get { return agression; }
+		set { agression = value; }
 	}
 
-	/// <summary>
-	/// Adds every active mob within the squared distance of the player; with bSkipIdle, calm mobs
-	/// are left out.
-	/// </summary>
-	public static void GetNPCSNearPlayer(float sqrMaxDistance, bool bSkipIdle, ref BetterList<NearbyMobData> nearbyMobs)
+	protected override float AgressionDecayPerSecond
 	{
-		if (FPSPlayer.Instance == null)
-			return;
-		Vector3 playerPosition = FPSPlayer.Instance.CachedTransform.position;
-		for (int i = 0; i < activeMobs.size; i++)
-		{
-			AI mob = activeMobs.buffer[i];
-			if (bSkipIdle && mob.state == MobState.Idle)
-				continue;
-			float sqrDistance = (mob.CachedTransform.position - playerPosition).sqrMagnitude;
-			if (sqrDistance <= sqrMaxDistance)
-				nearbyMobs.Add(new NearbyMobData(mob.CachedTransform, mob.state, sqrDistance));
-		}
+		get { return AgressionDecay; }
+	}
+
+	protected override float LookingAgression
+	{
+		get { return AggressionLimit * 0.5f; }
+	}
+
+	protected override float AttackingAgression
+	{
+		get { return AggressionLimit; }
 	}
 
 	/// <summary>
@@ -74,46 +62,5 @@ public class AI : CachedMonoBehaviour
 		BetterAI.ForeachActiveMob(delegate(BetterAI mob) { mob.AgressionProperties.HearSound(data); });
 		Anomalies.RandomAnomaly.ProcessSounds(data);
 		FPSPlayer.OnHeardSound(data);
-	}
-
-	protected virtual void OnEnable()
-	{
-		activeMobs.Add(this);
-		setState(computeState());
-	}
-
-	protected virtual void OnDisable()
-	{
-		activeMobs.Remove(this);
-		setState(MobState.Undefined);
-	}
-
-	protected virtual void Update()
-	{
-		if (agression > 0f)
-			agression = Mathf.Max(0f, agression - AgressionDecay * Time.deltaTime);
-		setState(computeState());
-	}
-
-	private MobState computeState()
-	{
-		if (agression >= AggressionLimit)
-			return MobState.Attacking;
-		if (agression >= AggressionLimit * 0.5f)
-			return MobState.LookingForPlayer;
-		if (agression > 0.0001f)
-			return MobState.Angry;
-		return MobState.Idle;
-	}
-
-	private void setState(MobState newState)
-	{
-		if (state == newState)
-			return;
-		if (state >= 0)
-			MobStatesCounter[(int)state]--;
-		state = newState;
-		if (state >= 0)
-			MobStatesCounter[(int)state]++;
 	}
 }

@@ -9,7 +9,7 @@ public abstract class AbstractDataRemovalManager
 
     private const string backupFolderName = "__BACKUP__";
 
-    private static readonly CommonNetwork.GameModes[] SupportedGameModes = new CommonNetwork.GameModes[] { CommonNetwork.GameModes.Classic, CommonNetwork.GameModes.HARDCORE, CommonNetwork.GameModes.Nightmare };
+    private static readonly CommonNetwork.GameModes[] SupportedGameModes = new CommonNetwork.GameModes[] { CommonNetwork.GameModes.STORY, CommonNetwork.GameModes.SURVIVAL, CommonNetwork.GameModes.ADVENTURE, CommonNetwork.GameModes.STORY2, CommonNetwork.GameModes.SURVIVAL2, CommonNetwork.GameModes.TUTORIAL };
 
     protected AbstractDataRemovalManager()
     {

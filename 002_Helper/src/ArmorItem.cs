@@ -8,14 +8,10 @@ using UnityEngine;
 /// extra artifact slots.
 /// </summary>
 [Serializable]
-public class ArmorItem : Item
+public class ArmorItem : DurableItem
 {
 	private byte innerVersion = 0;
 
-	/// <summary>
-	/// 0..1; at 0 the piece leaves its slot and one is taken from the stack.
-	/// </summary>
-	public float Durability = 1f;
 	public float DurabilityPerTakenDamage = 0f;
 	public int AdditionalArtifactSlots = 0;
 	/// <summary>
@@ -41,21 +37,14 @@ public class ArmorItem : Item
 		get { return Durability <= GameSettings.S.ArmorDurabilityThreshold / 100f; }
 	}
 
-	public override bool CanLowerDurability()
-	{
-		return true;
-	}
-
-	public override void LowerDurability(float cost)
-	{
-		Durability = Mathf.Max(0f, Durability - cost);
-	}
-
+	/// <summary>
+	/// At Durability 0 the piece leaves its slot and one is taken from the stack; a repair also
+	/// restores its resistances.
+	/// </summary>
 	public override bool Repair()
 	{
-		Durability = 1f;
 		ResistancesDecreaseFactor = 0f;
-		return true;
+		return base.Repair();
 	}
 
 	protected override Item cloneItem()

@@ -6,7 +6,7 @@ using UnityEngine;
 /// aggression rises with heard noises and hits, falls with time, and sets the mob's state, which
 /// is counted per state in MobStatesCounter. Movement and attacks are the engine's part.
 /// </summary>
-public class BetterAI : CachedMonoBehaviour
+public class BetterAI : MobBrain<BetterAI>
 {
 	[Serializable]
 	public class VisionSettings
@@ -68,9 +68,7 @@ public class BetterAI : CachedMonoBehaviour
 		public float ExplosionDamage;
 	}
 
-	public static int[] MobStatesCounter = new int[8];
 	public static Transform QTEMob;
-	private static BetterList<BetterAI> activeMobs = new BetterList<BetterAI>();
 
 	public int MyMobType;
 	public int EnemyType;
@@ -79,33 +77,9 @@ public class BetterAI : CachedMonoBehaviour
 	public SearchingSettings SearchingProperties = new SearchingSettings();
 	public KamikazeSettings Kamikaze = new KamikazeSettings();
 
-	private MobState state = MobState.Undefined;
-
 	public float Agression
 	{
 		get { return AgressionProperties.Agression; }
-	}
-
-	public static void ForeachActiveMob(Action<BetterAI> action)
-	{
-		for (int i = 0; i < activeMobs.size; i++)
-			action(activeMobs.buffer[i]);
-	}
-
-	public static void GetNPCSNearPlayer(float sqrMaxDistance, bool bSkipIdle, ref BetterList<NearbyMobData> nearbyMobs)
-	{
-		if (FPSPlayer.Instance == null)
-			return;
-		Vector3 playerPosition = FPSPlayer.Instance.CachedTransform.position;
-		for (int i = 0; i < activeMobs.size; i++)
-		{
-			BetterAI mob = activeMobs.buffer[i];
-			if (bSkipIdle && mob.state == MobState.Idle)
-				continue;
-			float sqrDistance = (mob.CachedTransform.position - playerPosition).sqrMagnitude;
-			if (sqrDistance <= sqrMaxDistance)
-				nearbyMobs.Add(new NearbyMobData(mob.CachedTransform, mob.state, sqrDistance));
-		}
 	}
 
 	/// <summary>
@@ -148,46 +122,30 @@ public class BetterAI : CachedMonoBehaviour
 		AgressionProperties.Owner = CachedTransform;
 	}
 
-	protected virtual void OnEnable()
+	protected override float CurrentAgression
+	{
+		get { return AgressionProperties.Agression; }
+		set { AgressionProperties.Agression = value; }
+	}
+
+	protected override float AgressionDecayPerSecond
+	{
+		get { return AgressionProperties.Decay; }
+	}
+
+	protected override float LookingAgression
+	{
+		get { return SearchingProperties.MinAgression; }
+	}
+
+	protected override float AttackingAgression
+	{
+		get { return SearchingProperties.AttackAgression; }
+	}
+
+	protected override void OnEnable()
 	{
 		AgressionProperties.Owner = CachedTransform;
-		activeMobs.Add(this);
-		setState(computeState());
-	}
-
-	protected virtual void OnDisable()
-	{
-		activeMobs.Remove(this);
-		setState(MobState.Undefined);
-	}
-
-	protected virtual void Update()
-	{
-		if (AgressionProperties.Agression > 0f)
-			AgressionProperties.Agression = Mathf.Max(0f, AgressionProperties.Agression - AgressionProperties.Decay * Time.deltaTime);
-		setState(computeState());
-	}
-
-	private MobState computeState()
-	{
-		float agression = AgressionProperties.Agression;
-		if (agression >= SearchingProperties.AttackAgression)
-			return MobState.Attacking;
-		if (agression >= SearchingProperties.MinAgression)
-			return MobState.LookingForPlayer;
-		if (agression > 0.0001f)
-			return MobState.Angry;
-		return MobState.Idle;
-	}
-
-	private void setState(MobState newState)
-	{
-		if (state == newState)
-			return;
-		if (state >= 0)
-			MobStatesCounter[(int)state]--;
-		state = newState;
-		if (state >= 0)
-			MobStatesCounter[(int)state]++;
+		base.OnEnable();
 	}
 }

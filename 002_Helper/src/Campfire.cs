@@ -53,15 +53,7 @@ public class Campfire : Construction, ICampfireConstruction
 
 	public static bool IsActiveCampfirePresent
 	{
-		get
-		{
-			for (int i = 0; i < AllCampfires.Count; i++)
-			{
-				if (AllCampfires[i].IsActive)
-					return true;
-			}
-			return false;
-		}
+		get { return anyActive(AllCampfires); }
 	}
 
 	public static void ProcessRaining(bool bRaining)
@@ -122,6 +114,16 @@ public class Campfire : Construction, ICampfireConstruction
 			if (sqrDistance >= minSquareDistance && sqrDistance <= maxSquareDistance)
 				objectsList.Add(new ConstructionData(fire.CachedTransform, sqrDistance, type, fire.IsActive));
 		}
+	}
+
+	protected static bool anyActive<T>(List<T> fires) where T : Campfire
+	{
+		for (int i = 0; i < fires.Count; i++)
+		{
+			if (fires[i].IsActive)
+				return true;
+		}
+		return false;
 	}
 
 	protected static int count<T>(List<T> fires, int itemID, bool bActiveOnly) where T : Campfire

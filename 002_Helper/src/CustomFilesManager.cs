@@ -19,8 +19,10 @@ public class CustomFilesManager : SingletoneNetworkController {
 			get { return fileInfo.Exists ? File.ReadAllBytes(fileInfo.FullName) : null; }
 			set {
 				// Delete first, because CreateNew below throws if the file still exists; Refresh
-				// makes Exists report the deletion.
-				fileInfo.Delete();
+				// makes Exists report the deletion. Deleting in a missing folder throws, and there
+				// is nothing to delete there.
+				if (fileInfo.Directory.Exists)
+					fileInfo.Delete();
 				fileInfo.Refresh();
 
 				if (value == null) {
@@ -35,6 +37,9 @@ public class CustomFilesManager : SingletoneNetworkController {
 					using (var writting = new FileStream(fileInfo.FullName, FileMode.CreateNew)) {
 						writting.Write(value, 0, value.Length);
 					}
+					// Exists was cached as false by the Refresh above; without this the entry of a
+					// file just written reads as missing.
+					fileInfo.Refresh();
 
 					var hasher = MD5.Create();
 					hash = hasher.ComputeHash(value);

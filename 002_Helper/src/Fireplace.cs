@@ -1,14 +1,15 @@
 using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
 
 /// <summary>
 /// A fireplace: a bigger fire that also cooks fireplace recipes. It burns and is fed like a
 /// campfire, and keeps its own list.
 /// </summary>
-public class Fireplace : Campfire
+public class Fireplace : FireKind<Fireplace>
 {
-	public static List<Fireplace> AllFireplaces = new List<Fireplace>();
+	public static List<Fireplace> AllFireplaces
+	{
+		get { return fires; }
+	}
 
 	private static bool bFireplacesInRain = false;
 
@@ -24,45 +25,22 @@ public class Fireplace : Campfire
 
 	public static bool IsActiveFireplacePresent
 	{
-		get
-		{
-			for (int i = 0; i < AllFireplaces.Count; i++)
-			{
-				if (AllFireplaces[i].IsActive)
-					return true;
-			}
-			return false;
-		}
-	}
-
-	public static new Fireplace GetNearest(Vector3 position, bool bCheckPlayerVisibility, out float nearestSqrDistance)
-	{
-		return findNearest(AllFireplaces, position, bCheckPlayerVisibility, out nearestSqrDistance);
+		get { return anyActive(fires); }
 	}
 
 	public static void GetFireplaces(float minSquareDistance, float maxSquareDistance, ref BetterList<ConstructionData> objectsList)
 	{
-		collect(AllFireplaces, minSquareDistance, maxSquareDistance, ConstructionData.ConstructionTypes.FIREPLACE, ref objectsList);
+		collect(fires, minSquareDistance, maxSquareDistance, ConstructionData.ConstructionTypes.FIREPLACE, ref objectsList);
 	}
 
 	public static int GetFireplacesCount(int itemID, bool bActiveOnly)
 	{
-		return count(AllFireplaces, itemID, bActiveOnly);
+		return count(fires, itemID, bActiveOnly);
 	}
 
 	protected override SpecialObjectType SpecialType
 	{
 		get { return SpecialObjectType.Fireplace; }
-	}
-
-	protected override void register()
-	{
-		AllFireplaces.Add(this);
-	}
-
-	protected override void unregister()
-	{
-		AllFireplaces.Remove(this);
 	}
 
 	protected override void setPlayerNear(PlayerData playerData, bool value)
@@ -73,15 +51,5 @@ public class Fireplace : Campfire
 	public override RecipeData.Types GetConstructionType()
 	{
 		return RecipeData.Types.FIREPLACE;
-	}
-
-	public static new void Save(BinaryWriter writer, GameObject go)
-	{
-		saveFire(writer, go.GetComponent<Fireplace>());
-	}
-
-	public static new GameObject Load(BinaryReader reader)
-	{
-		return loadFire<Fireplace>(reader);
 	}
 }

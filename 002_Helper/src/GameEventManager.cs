@@ -240,6 +240,7 @@ public class GameEventManager : SingletoneNetworkController
 		{
 			Banner = data.banner;
 			Reward = new System.Collections.ObjectModel.ReadOnlyCollection<KeyValuePair<string, uint>>(data.rewards.ToList());
+			DaysCount = (ushort)data.days.Count;
 			_days.Clear();
 			foreach (KeyValuePair<ushort, IDictionary<string, uint>> keyValuePair in data.days)
 			{

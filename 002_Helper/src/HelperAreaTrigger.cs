@@ -53,30 +53,14 @@ public class HelperAreaTrigger : CachedMonoBehaviour
 
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write(version);
-		NewStringSaver.Save(name, writer);
-		UsefulServer.SerializeVector3(writer, CachedTransform.position);
-		UsefulServer.SerializeVector3(writer, CachedTransform.eulerAngles);
-		BoxCollider box = CachedGameObject.GetComponent<BoxCollider>();
-		UsefulServer.SerializeVector3(writer, box != null ? box.center : Vector3.zero);
-		UsefulServer.SerializeVector3(writer, box != null ? box.size : Vector3.one);
+		SavedTriggerBox.Save(writer, version, this);
 		writer.Write(HelperAreaID);
 	}
 
 	public static HelperAreaTrigger Load(BinaryReader reader)
 	{
-		reader.ReadByte();
-		GameObject go = new GameObject(NewStringSaver.Load(reader));
-		Transform transform = go.transform;
-		transform.position = UsefulServer.DeSerializeVector3(reader);
-		transform.eulerAngles = UsefulServer.DeSerializeVector3(reader);
-		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.center = UsefulServer.DeSerializeVector3(reader);
-		box.size = UsefulServer.DeSerializeVector3(reader);
-		box.isTrigger = true;
-		HelperAreaTrigger trigger = go.AddComponent<HelperAreaTrigger>();
+		HelperAreaTrigger trigger = SavedTriggerBox.Load<HelperAreaTrigger>(reader);
 		trigger.HelperAreaID = reader.ReadInt32();
-		SpawnRandomizerServer.LockedTransforms.Add(transform);
 		return trigger;
 	}
 }

@@ -80,3 +80,51 @@ public abstract class IdentifiersBase : ISerializable
 		}
 	}
 }
+
+/// <summary>
+/// An identifiers table kept as one instance per kind T, created and loaded on first access to S.
+/// </summary>
+public abstract class IdentifiersBase<T> : IdentifiersBase where T : IdentifiersBase<T>, new()
+{
+	private static T instance = null;
+
+	public static T S
+	{
+		get
+		{
+			if ( instance == null )
+			{
+				createInstance();
+			}
+			return instance;
+		}
+	}
+
+	public static bool IsInitialized
+	{
+		get
+		{
+			return instance != null;
+		}
+	}
+
+	public static void Reload()
+	{
+		if ( IsInitialized )
+		{
+			// An existing instance is refreshed in place, so references that callers hold stay
+			// valid.
+			instance.ReloadData();
+		}
+		else
+		{
+			createInstance();
+		}
+	}
+
+	private static void createInstance()
+	{
+		instance = new T();
+		instance.LoadData();
+	}
+}

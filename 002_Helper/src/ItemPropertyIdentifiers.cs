@@ -1,53 +1,10 @@
 /// <summary>
 /// Singleton ID lookup table stored under "ItemPropertyIDs"; created and loaded on first access.
 /// </summary>
-public class ItemPropertyIdentifiers : IdentifiersBase
+public class ItemPropertyIdentifiers : IdentifiersBase<ItemPropertyIdentifiers>
 {
-	private static ItemPropertyIdentifiers instance = null;
-
-	public static ItemPropertyIdentifiers S
-	{
-		get
-		{
-			if ( instance == null )
-			{
-				createInstance();
-			}
-			return instance;
-		}
-	}
-
-	public static bool IsInitialized
-	{
-		get
-		{
-			return instance != null;
-		}
-	}
-
-	public static void Reload()
-	{
-		if ( IsInitialized )
-		{
-			// An existing instance is refreshed in place, so references that callers hold stay
-			// valid.
-			instance.ReloadData();
-		}
-		else
-		{
-			createInstance();
-		}
-	}
-
-	private static void createInstance()
-	{
-		instance = new ItemPropertyIdentifiers();
-		instance.LoadData();
-	}
-
 	override protected string getStorageName()
 	{
 		return StorageNames.ItemPropertyIDs;
 	}
-
 }

@@ -1,83 +1,21 @@
-using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// A monster float that changes with the player's level and the time of day: each step applies from
-/// its minimum level on, at one hour or at any hour (AnyTime); below every step the default holds.
+/// A monster float that changes with the player's level and the time of day (see LevelDependentValue).
 /// </summary>
-public class LevelDependentFloat
+public class LevelDependentFloat : LevelDependentValue<float>
 {
-	public const byte AnyTime = 255;
-
-	private struct Step
+	public LevelDependentFloat(float defaultValue) : base(defaultValue)
 	{
-		public int MinLevel;
-		public byte Time;
-		public float Value;
 	}
 
-	private byte version = 0;
-	private float defaultValue;
-	private List<Step> steps = new List<Step>();
-
-	public LevelDependentFloat(float defaultValue)
+	protected override void WriteValue(BinaryWriter writer, float value)
 	{
-		this.defaultValue = defaultValue;
-	}
-
-	/// <summary>
-	/// The value of the highest step reached at this level that fits the time; a step for this very
-	/// time wins over an any-time step of the same level.
-	/// </summary>
-	public float GetValue(int level, byte time)
-	{
-		float result = defaultValue;
-		int bestLevel = int.MinValue;
-		bool bBestIsTimed = false;
-		for (int i = 0; i < steps.Count; i++)
-		{
-			Step step = steps[i];
-			if (step.MinLevel > level || (step.Time != AnyTime && step.Time != time))
-				continue;
-			bool bTimed = step.Time != AnyTime;
-			if (step.MinLevel > bestLevel || (step.MinLevel == bestLevel && bTimed && !bBestIsTimed))
-			{
-				result = step.Value;
-				bestLevel = step.MinLevel;
-				bBestIsTimed = bTimed;
-			}
-		}
-		return result;
-	}
-
-	public void Save(BinaryWriter writer)
-	{
-		writer.Write(version);
-		float value = defaultValue;
 		writer.Write(value);
-		writer.Write(steps.Count);
-		for (int i = 0; i < steps.Count; i++)
-		{
-			writer.Write(steps[i].MinLevel);
-			writer.Write(steps[i].Time);
-			value = steps[i].Value;
-			writer.Write(value);
-		}
 	}
 
-	public void Load(BinaryReader reader)
+	protected override float ReadValue(BinaryReader reader)
 	{
-		byte loadedVersion = reader.ReadByte();
-		defaultValue = reader.ReadSingle();
-		steps.Clear();
-		int count = reader.ReadInt32();
-		for (int i = 0; i < count; i++)
-		{
-			Step step = new Step();
-			step.MinLevel = reader.ReadInt32();
-			step.Time = reader.ReadByte();
-			step.Value = reader.ReadSingle();
-			steps.Add(step);
-		}
+		return reader.ReadSingle();
 	}
 }

@@ -1,83 +1,21 @@
-using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// A monster int that changes with the player's level and the time of day: each step applies from
-/// its minimum level on, at one hour or at any hour (AnyTime); below every step the default holds.
+/// A monster int that changes with the player's level and the time of day (see LevelDependentValue).
 /// </summary>
-public class LevelDependentInt
+public class LevelDependentInt : LevelDependentValue<int>
 {
-	public const byte AnyTime = 255;
-
-	private struct Step
+	public LevelDependentInt(int defaultValue) : base(defaultValue)
 	{
-		public int MinLevel;
-		public byte Time;
-		public int Value;
 	}
 
-	private byte version = 0;
-	private int defaultValue;
-	private List<Step> steps = new List<Step>();
-
-	public LevelDependentInt(int defaultValue)
+	protected override void WriteValue(BinaryWriter writer, int value)
 	{
-		this.defaultValue = defaultValue;
-	}
-
-	/// <summary>
-	/// The value of the highest step reached at this level that fits the time; a step for this very
-	/// time wins over an any-time step of the same level.
-	/// </summary>
-	public int GetValue(int level, byte time)
-	{
-		int result = defaultValue;
-		int bestLevel = int.MinValue;
-		bool bBestIsTimed = false;
-		for (int i = 0; i < steps.Count; i++)
-		{
-			Step step = steps[i];
-			if (step.MinLevel > level || (step.Time != AnyTime && step.Time != time))
-				continue;
-			bool bTimed = step.Time != AnyTime;
-			if (step.MinLevel > bestLevel || (step.MinLevel == bestLevel && bTimed && !bBestIsTimed))
-			{
-				result = step.Value;
-				bestLevel = step.MinLevel;
-				bBestIsTimed = bTimed;
-			}
-		}
-		return result;
-	}
-
-	public void Save(BinaryWriter writer)
-	{
-		writer.Write(version);
-		int value = defaultValue;
 		writer.Write(value);
-		writer.Write(steps.Count);
-		for (int i = 0; i < steps.Count; i++)
-		{
-			writer.Write(steps[i].MinLevel);
-			writer.Write(steps[i].Time);
-			value = steps[i].Value;
-			writer.Write(value);
-		}
 	}
 
-	public void Load(BinaryReader reader)
+	protected override int ReadValue(BinaryReader reader)
 	{
-		byte loadedVersion = reader.ReadByte();
-		defaultValue = reader.ReadInt32();
-		steps.Clear();
-		int count = reader.ReadInt32();
-		for (int i = 0; i < count; i++)
-		{
-			Step step = new Step();
-			step.MinLevel = reader.ReadInt32();
-			step.Time = reader.ReadByte();
-			step.Value = reader.ReadInt32();
-			steps.Add(step);
-		}
+		return reader.ReadInt32();
 	}
 }

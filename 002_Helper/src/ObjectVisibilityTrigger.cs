@@ -51,30 +51,14 @@ public class ObjectVisibilityTrigger : CachedMonoBehaviour
 
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write(version);
-		NewStringSaver.Save(name, writer);
-		UsefulServer.SerializeVector3(writer, CachedTransform.position);
-		UsefulServer.SerializeVector3(writer, CachedTransform.eulerAngles);
-		BoxCollider box = CachedGameObject.GetComponent<BoxCollider>();
-		UsefulServer.SerializeVector3(writer, box != null ? box.center : Vector3.zero);
-		UsefulServer.SerializeVector3(writer, box != null ? box.size : Vector3.one);
+		SavedTriggerBox.Save(writer, version, this);
 		writer.Write(ObjectVisibilityTriggerID);
 	}
 
 	public static ObjectVisibilityTrigger Load(BinaryReader reader)
 	{
-		reader.ReadByte();
-		GameObject go = new GameObject(NewStringSaver.Load(reader));
-		Transform transform = go.transform;
-		transform.position = UsefulServer.DeSerializeVector3(reader);
-		transform.eulerAngles = UsefulServer.DeSerializeVector3(reader);
-		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.center = UsefulServer.DeSerializeVector3(reader);
-		box.size = UsefulServer.DeSerializeVector3(reader);
-		box.isTrigger = true;
-		ObjectVisibilityTrigger trigger = go.AddComponent<ObjectVisibilityTrigger>();
+		ObjectVisibilityTrigger trigger = SavedTriggerBox.Load<ObjectVisibilityTrigger>(reader);
 		trigger.ObjectVisibilityTriggerID = reader.ReadInt32();
-		SpawnRandomizerServer.LockedTransforms.Add(transform);
 		return trigger;
 	}
 }

@@ -145,19 +145,17 @@ border-collapse: collapse;
 
                 if (data.LoginData.Count > 0)
                 {
-                    // The header row ends with an opening <tr>, and each data row closes with
-                    // </tr>. Row markup depends on this pairing.
                     report += "<table>\r\n<thead>\r\n<tr><td>ID</td>\r\n" +
                         "<td>Login</td>\r\n" +
                         "<td>loginName</td>\r\n" +
                         "<td>LastLoginDate</td>\r\n" +
                         "<td>isCheater</td>\r\n" +
                         "<td>clientValidationStatus</td>\r\n" +
-                        "</tr>\r\n</thead>\r\n<tbody>\r\n<tr>\r\n";
+                        "</tr>\r\n</thead>\r\n<tbody>\r\n";
                     for (int i = 0; i < data.LoginData.Count; ++i)
                     {
                         UserLoginData loginData = data.LoginData[i];
-                        report += "<td>" + loginData.ID + "</td>\r\n" +
+                        report += "<tr><td>" + loginData.ID + "</td>\r\n" +
                             "<td>" + visualizeString(loginData.Login) + "</td>\r\n" +
                             "<td>" + visualizeString(loginData.SocialLoginName) + "</td>\r\n" +
                             "<td>" + visualizeDateTime(loginData.LastLoginDate) + "</td>\r\n" +
@@ -178,11 +176,11 @@ border-collapse: collapse;
                         "<td>currency</td>\r\n" +
                         "<td>balance</td>\r\n" +
                         "<td>recordTime</td>\r\n" +
-                        "</tr>\r\n</thead>\r\n<tbody>\r\n<tr>\r\n";
+                        "</tr>\r\n</thead>\r\n<tbody>\r\n";
                     for (int i = 0; i < data.Purchases.Count; ++i)
                     {
                         UserPurchaseData purchasesData = data.Purchases[i];
-                        report += "<td>" + visualizeString(purchasesData.ID) + "</td>\r\n" +
+                        report += "<tr><td>" + visualizeString(purchasesData.ID) + "</td>\r\n" +
                             "<td>" + purchasesData.UserID + "</td>\r\n" +
                             "<td>" + visualizeString(purchasesData.ProductID) + "</td>\r\n" +
                             "<td>" + visualizeDateTime(purchasesData.PurchaseTime) + "</td>\r\n" +
@@ -206,11 +204,11 @@ border-collapse: collapse;
                         "<td>reason</td>\r\n" +
                         "<td>recordTime</td>\r\n" +
                         "<td>recordNum</td>\r\n" +
-                        "</tr>\r\n</thead>\r\n<tbody>\r\n<tr>\r\n";
+                        "</tr>\r\n</thead>\r\n<tbody>\r\n";
                     for (int i = 0; i < data.CurrencyHistory.Count; ++i)
                     {
                         UserCurrencyData currencyData = data.CurrencyHistory[i];
-                        report += "<td>" + visualizeString(currencyData.ID) + "</td>\r\n" +
+                        report += "<tr><td>" + visualizeString(currencyData.ID) + "</td>\r\n" +
                             "<td>" + currencyData.UserID + "</td>\r\n" +
                             "<td>" + visualizeDateTime(currencyData.ChangeTime) + "</td>\r\n" +
                             "<td>" + currencyData.Currency + "</td>\r\n" +

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,61 +7,24 @@ using UnityEngine;
 /// </summary>
 public class PickupObject : CachedMonoBehaviour
 {
-	private static List<PickupObject> allPickups = new List<PickupObject>();
-	private static int lastAggregationFrame = -1;
-	private static PickupObject nearestVisible;
-	private static PickupObject nearestNonVisible;
+	private static NearestPickups<PickupObject> pickups = new NearestPickups<PickupObject>(pickup => pickup.GetItemData() != null);
 
 	[SerializeField]
 	protected Item itemData;
 
 	public static PickupObject NearestPickupObject
 	{
-		get { aggregate(); return nearestVisible; }
+		get { return pickups.NearestVisible; }
 	}
 
 	public static PickupObject NearestNonVisbilePickupObject
 	{
-		get { aggregate(); return nearestNonVisible; }
+		get { return pickups.NearestNonVisible; }
 	}
 
 	public static void ResetAggregationData()
 	{
-		lastAggregationFrame = -1;
-		nearestVisible = null;
-		nearestNonVisible = null;
-	}
-
-	private static void aggregate()
-	{
-		if (lastAggregationFrame == Time.frameCount)
-			return;
-		lastAggregationFrame = Time.frameCount;
-		nearestVisible = null;
-		nearestNonVisible = null;
-		if (FPSPlayer.Instance == null)
-			return;
-
-		Transform player = FPSPlayer.Instance.CachedTransform;
-		float maxSqr = GameSettings.S.SqrManualPickupMaxDistance;
-		float bestVisible = maxSqr, bestNonVisible = maxSqr;
-		for (int i = 0; i < allPickups.Count; i++)
-		{
-			PickupObject pickup = allPickups[i];
-			if (pickup.GetItemData() == null)
-				continue;
-			Vector3 toPickup = pickup.CachedTransform.position - player.position;
-			float sqr = toPickup.sqrMagnitude;
-			if (Vector3.Dot(player.forward, toPickup) >= 0f)
-			{
-				if (sqr <= bestVisible) { bestVisible = sqr; nearestVisible = pickup; }
-			}
-			else if (sqr <= bestNonVisible)
-			{
-				bestNonVisible = sqr;
-				nearestNonVisible = pickup;
-			}
-		}
+		pickups.Reset();
 	}
 
 	protected virtual void Awake()
@@ -71,12 +33,12 @@ public class PickupObject : CachedMonoBehaviour
 
 	protected virtual void OnEnable()
 	{
-		allPickups.Add(this);
+		pickups.Add(this);
 	}
 
 	protected virtual void OnDisable()
 	{
-		allPickups.Remove(this);
+		pickups.Remove(this);
 	}
 
 	public virtual Item GetItemData()
@@ -122,9 +84,7 @@ public class PickupObject : CachedMonoBehaviour
 
 	protected void Dispose()
 	{
-		allPickups.Remove(this);
-		if (nearestVisible == this || nearestNonVisible == this)
-			ResetAggregationData();
+		pickups.Forget(this);
 		Destroy(CachedGameObject);
 	}
 }

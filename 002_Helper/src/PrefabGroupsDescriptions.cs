@@ -1,96 +1,10 @@
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-
 /// <summary>
-/// Groups of prefabs a spawn zone entry can name, from the "PrefabGroups" data table: each group lists
-/// its variants with a weight (the entry's probability); one variant is drawn per spawn.
+/// Groups of prefabs a spawn zone entry can name, from the "PrefabGroups" data table (see SpawnGroupsDescriptions).
 /// </summary>
-public class PrefabGroupsDescriptions : ISerializable
+public class PrefabGroupsDescriptions : SpawnGroupsDescriptions<PrefabGroupsDescriptions>
 {
-	private byte version = 0;
-	private Dictionary<int, List<SpawnZonePosition>> groups = new Dictionary<int, List<SpawnZonePosition>>();
-
-	private static PrefabGroupsDescriptions instance;
-
-	public static PrefabGroupsDescriptions S
+	protected override string getStorageName()
 	{
-		get
-		{
-			if (instance == null)
-			{
-				instance = new PrefabGroupsDescriptions();
-				instance.LoadData();
-			}
-			return instance;
-		}
-	}
-
-	public static void Reload()
-	{
-		if (instance == null)
-			instance = new PrefabGroupsDescriptions();
-		instance.LoadData();
-	}
-
-	private bool LoadData()
-	{
-		return Useful.LoadUpdatableData(StorageNames.PrefabGroups, "Data", this, 0d);
-	}
-
-	/// <summary>
-	/// A copy of one variant of the group, drawn by weight; null for an unknown or empty group.
-	/// </summary>
-	public SpawnZonePosition GenerateAsSpawnZonePosition(int groupID)
-	{
-		List<SpawnZonePosition> group;
-		if (!groups.TryGetValue(groupID, out group) || group.Count == 0)
-			return null;
-		float total = 0f;
-		for (int i = 0; i < group.Count; i++)
-			total += Mathf.Max(0f, group[i].probability);
-		if (total <= 0f)
-			return group[Random.Range(0, group.Count)].Clone();
-		float roll = Random.Range(0f, total);
-		for (int i = 0; i < group.Count; i++)
-		{
-			roll -= Mathf.Max(0f, group[i].probability);
-			if (roll <= 0f)
-				return group[i].Clone();
-		}
-		return group[group.Count - 1].Clone();
-	}
-
-	public void Save(BinaryWriter writer)
-	{
-		writer.Write(version);
-		writer.Write(groups.Count);
-		foreach (KeyValuePair<int, List<SpawnZonePosition>> pair in groups)
-		{
-			writer.Write(pair.Key);
-			writer.Write(pair.Value.Count);
-			for (int i = 0; i < pair.Value.Count; i++)
-				pair.Value[i].Save(writer);
-		}
-	}
-
-	public void Load(BinaryReader reader)
-	{
-		groups.Clear();
-		version = reader.ReadByte();
-		int count = reader.ReadInt32();
-		for (int i = 0; i < count; i++)
-		{
-			int id = reader.ReadInt32();
-			int variants = reader.ReadInt32();
-			List<SpawnZonePosition> group = new List<SpawnZonePosition>(variants);
-			for (int j = 0; j < variants; j++)
-			{
-				SpawnZonePosition position = new SpawnZonePosition();
-				position.Load(reader);
-				group.Add(position);
-			}
-			groups[id] = group;
-		}
+		return StorageNames.PrefabGroups;
 	}
 }

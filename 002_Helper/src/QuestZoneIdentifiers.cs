@@ -1,53 +1,10 @@
 /// <summary>
 /// Singleton ID lookup table stored under "QuestZoneIDs"; created and loaded on first access.
 /// </summary>
-public class QuestZoneIdentifiers : IdentifiersBase
+public class QuestZoneIdentifiers : IdentifiersBase<QuestZoneIdentifiers>
 {
-	private static QuestZoneIdentifiers instance = null;
-
-	public static QuestZoneIdentifiers S
-	{
-		get
-		{
-			if ( instance == null )
-			{
-				createInstance();
-			}
-			return instance;
-		}
-	}
-
-	public static bool IsInitialized
-	{
-		get
-		{
-			return instance != null;
-		}
-	}
-
-	public static void Reload()
-	{
-		if ( IsInitialized )
-		{
-			// An existing instance is refreshed in place, so references that callers hold stay
-			// valid.
-			instance.ReloadData();
-		}
-		else
-		{
-			createInstance();
-		}
-	}
-
-	private static void createInstance()
-	{
-		instance = new QuestZoneIdentifiers();
-		instance.LoadData();
-	}
-
 	override protected string getStorageName()
 	{
 		return StorageNames.QuestZoneIDs;
 	}
-
 }

@@ -1,53 +1,10 @@
 /// <summary>
 /// Singleton ID lookup table stored under "ShopIDs"; created and loaded on first access.
 /// </summary>
-public class ShopIdentifiers : IdentifiersBase
+public class ShopIdentifiers : IdentifiersBase<ShopIdentifiers>
 {
-	private static ShopIdentifiers instance = null;
-
-	public static ShopIdentifiers S
-	{
-		get
-		{
-			if ( instance == null )
-			{
-				createInstance();
-			}
-			return instance;
-		}
-	}
-
-	public static bool IsInitialized
-	{
-		get
-		{
-			return instance != null;
-		}
-	}
-
-	public static void Reload()
-	{
-		if ( IsInitialized )
-		{
-			// An existing instance is refreshed in place, so references that callers hold stay
-			// valid.
-			instance.ReloadData();
-		}
-		else
-		{
-			createInstance();
-		}
-	}
-
-	private static void createInstance()
-	{
-		instance = new ShopIdentifiers();
-		instance.LoadData();
-	}
-
 	override protected string getStorageName()
 	{
 		return StorageNames.ShopIDs;
 	}
-
 }

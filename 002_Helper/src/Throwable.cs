@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,10 +8,7 @@ using UnityEngine;
 /// </summary>
 public class Throwable : CachedMonoBehaviour
 {
-	private static List<Throwable> landedThrowables = new List<Throwable>();
-	private static int lastAggregationFrame = -1;
-	private static Throwable nearestVisible;
-	private static Throwable nearestNonVisible;
+	private static NearestPickups<Throwable> landedThrowables = new NearestPickups<Throwable>(throwable => throwable.ItemID >= 0);
 
 	public int ItemID = -1;
 	public Vector3 ThrowOffset = new Vector3(0f, 1.5f, 0.5f);
@@ -35,42 +31,12 @@ public class Throwable : CachedMonoBehaviour
 
 	public static Throwable NearestThrowableObject
 	{
-		get { aggregate(); return nearestVisible; }
+		get { return landedThrowables.NearestVisible; }
 	}
 
 	public static Throwable NearestNonVisbileThrowableObject
 	{
-		get { aggregate(); return nearestNonVisible; }
-	}
-
-	private static void aggregate()
-	{
-		if (lastAggregationFrame == Time.frameCount)
-			return;
-		lastAggregationFrame = Time.frameCount;
-		nearestVisible = null;
-		nearestNonVisible = null;
-		if (FPSPlayer.Instance == null)
-			return;
-		Transform player = FPSPlayer.Instance.CachedTransform;
-		float bestVisible = GameSettings.S.SqrManualPickupMaxDistance, bestNonVisible = bestVisible;
-		for (int i = 0; i < landedThrowables.Count; i++)
-		{
-			Throwable throwable = landedThrowables[i];
-			if (throwable.ItemID < 0)
-				continue;
-			Vector3 to = throwable.CachedTransform.position - player.position;
-			float sqr = to.sqrMagnitude;
-			if (Vector3.Dot(player.forward, to) >= 0f)
-			{
-				if (sqr <= bestVisible) { bestVisible = sqr; nearestVisible = throwable; }
-			}
-			else if (sqr <= bestNonVisible)
-			{
-				bestNonVisible = sqr;
-				nearestNonVisible = throwable;
-			}
-		}
+		get { return landedThrowables.NearestNonVisible; }
 	}
 
 	protected virtual void Update()
@@ -133,7 +99,7 @@ public class Throwable : CachedMonoBehaviour
 		if (FPSPlayer.Instance != null)
 			FPSPlayer.Instance.OnItemPickup(item, 1, true);
 		landedThrowables.Remove(this);
-		lastAggregationFrame = -1;
+		landedThrowables.Reset();
 		Destroy(CachedGameObject);
 	}
 

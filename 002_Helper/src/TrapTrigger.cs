@@ -8,7 +8,7 @@ using UnityEngine;
 /// wears out by HPReductionAmount every HPReductionPeriod (faster when full); worn out, it is
 /// destroyed. The player collects the catch by walking into it.
 /// </summary>
-public class TrapTrigger : Construction
+public class TrapTrigger : PlacedDevice<TrapTrigger>
 {
 	/// <summary>The trap's running state, ticked once per second.</summary>
 	public class Trap
@@ -57,36 +57,33 @@ public class TrapTrigger : Construction
 
 	private static byte version = 1;
 
-	public static BetterList<TrapTrigger> AllTraps = new BetterList<TrapTrigger>();
+	public static BetterList<TrapTrigger> AllTraps
+	{
+		get { return built; }
+	}
 
 	[System.NonSerialized]
 	public Trap TrapInstance;
 	private TrapItem trapItem;
-	private bool isLoaded;
 
 	public static void GetTraps(float minSquareDistance, float maxSquareDistance, ref BetterList<ConstructionData> objectsList)
 	{
-		if (FPSPlayer.Instance == null)
-			return;
-		Vector3 playerpos = FPSPlayer.Instance.CachedTransform.position;
-		for (int i = 0; i < AllTraps.size; i++)
-		{
-			TrapTrigger trap = AllTraps[i];
-			playerpos.y = trap.CachedTransform.position.y;
-			float sqrDistance = (playerpos - trap.CachedTransform.position).sqrMagnitude;
-			if (sqrDistance >= minSquareDistance && sqrDistance <= maxSquareDistance)
-				objectsList.Add(new ConstructionData(trap.CachedTransform, sqrDistance, ConstructionData.ConstructionTypes.TRAP,
-					trap.TrapInstance != null && trap.TrapInstance.HP > 0f));
-		}
+		CollectDevices(minSquareDistance, maxSquareDistance, ConstructionData.ConstructionTypes.TRAP, ref objectsList);
 	}
 
 	public static int GetTrapsCount(int itemID)
 	{
-		int count = 0;
-		for (int i = 0; i < AllTraps.size; i++)
-			if (AllTraps[i].ItemID == itemID)
-				count++;
-		return count;
+		return CountDevices(itemID);
+	}
+
+	protected override SpecialObjectType SpecialType
+	{
+		get { return SpecialObjectType.Trap; }
+	}
+
+	protected override bool IsWorking
+	{
+		get { return TrapInstance != null && TrapInstance.HP > 0f; }
 	}
 
 	public override void Initialize(Item item)
@@ -121,21 +118,6 @@ public class TrapTrigger : Construction
 			TrapInstance.Advance(seconds);
 	}
 
-	protected override void Start()
-	{
-		base.Start();
-		if (!AllTraps.Contains(this))
-			AllTraps.Add(this);
-		if (GameClient.HasPlayer && !isLoaded)
-			GameClient.player.RegisterSpecialObject(CachedGameObject, SpecialObjectType.Trap);
-	}
-
-	protected override void OnDestroy()
-	{
-		base.OnDestroy();
-		AllTraps.Remove(this);
-	}
-
 	protected virtual void OnTriggerEnter(Collider col)
 	{
 		if (col.gameObject.layer != (int)CollisionLayer.Player || TrapInstance == null || !GameClient.HasPlayer)
@@ -154,13 +136,7 @@ public class TrapTrigger : Construction
 	public static void Save(BinaryWriter writer, GameObject go)
 	{
 		TrapTrigger trap = go.GetComponent<TrapTrigger>();
-		writer.Write(version);
-		writer.Write(trap.PrefabName);
-		writer.Write(trap.ItemID);
-		writer.Write(trap.CachedTransform.position.x);
-		writer.Write(trap.CachedTransform.position.y);
-		writer.Write(trap.CachedTransform.position.z);
-		writer.Write(trap.CachedTransform.eulerAngles.y);
+		SavePlacement(writer, version, trap);
 		Trap state = trap.TrapInstance;
 		writer.Write(state != null ? state.HP : 0f);
 		writer.Write(state != null ? state.NextDropTime : 0f);
@@ -176,11 +152,11 @@ public class TrapTrigger : Construction
 
 	public static GameObject Load(BinaryReader reader)
 	{
-		reader.ReadByte();
-		string prefabName = reader.ReadString();
-		int itemID = reader.ReadInt32();
-		Vector3 position = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-		float yaw = reader.ReadSingle();
+		string prefabName;
+		int itemID;
+		Vector3 position;
+		float yaw;
+		LoadPlacement(reader, out prefabName, out itemID, out position, out yaw);
 		float hp = reader.ReadSingle();
 		float nextDrop = reader.ReadSingle();
 		float nextReduction = reader.ReadSingle();

@@ -1,54 +1,6 @@
-using UnityEngine;
-
 /// <summary>
 /// A treasure detector held in the special slot: it wears the detector item down every tenth of a second (its special effect cost), also over skipped time.
 /// </summary>
-public class TreasureDetector : MonoBehaviour
+public class TreasureDetector : SpecialSlotWear<TreasureDetector>
 {
-	public static TreasureDetector Instance = null;
-
-	private WeaponItem currentWeapon;
-	private FPSPlayer fpsPlayer;
-	private float nextDurabilityReductionTime;
-	private float durabilityCost;
-
-	void Start()
-	{
-		fpsPlayer = FPSPlayer.Instance;
-		Item item = GameClient.player.InventorySlots.GetItemForSlot((int)InventoryItemSlot.SPECIAL);
-		currentWeapon = item as WeaponItem;
-		if (currentWeapon != null)
-			durabilityCost = currentWeapon.SpecialEffectDurabilityCost / 100f;
-		nextDurabilityReductionTime = Time.time + 0.1f;
-	}
-
-	void OnEnable()
-	{
-		Instance = this;
-	}
-
-	void OnDisable()
-	{
-		if (Instance == this)
-			Instance = null;
-	}
-
-	public void OnTimeSkipped(float seconds)
-	{
-		if (fpsPlayer == null)
-			return;
-		WeaponBehavior behavior = fpsPlayer.FindWeapon(currentWeapon);
-		if (behavior != null)
-			behavior.LowerDurability(durabilityCost * (seconds / 0.1f), true);
-	}
-
-	void Update()
-	{
-		if (Time.time < nextDurabilityReductionTime || fpsPlayer == null)
-			return;
-		WeaponBehavior behavior = fpsPlayer.FindWeapon(currentWeapon);
-		if (behavior != null)
-			behavior.LowerDurability(durabilityCost, true);
-		nextDurabilityReductionTime = Time.time + 0.1f;
-	}
 }

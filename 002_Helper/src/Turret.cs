@@ -5,10 +5,9 @@ using UnityEngine;
 /// A built turret: every FirePeriod seconds it shoots the nearest mob within Range for Damage,
 /// making a noise mobs hear.
 /// </summary>
-public class Turret : Construction
+public class Turret : PlacedDevice<Turret>
 {
 	private static byte version = 1;
-	private static BetterList<Turret> allTurrets = new BetterList<Turret>();
 
 	public float Range = 20f;
 	public float Damage = 15f;
@@ -18,45 +17,20 @@ public class Turret : Construction
 	public float ShotSoundAgressionPoints = 10f;
 
 	private float nextShotTime;
-	private bool isLoaded;
 
 	public static void GetTurrets(float minSquareDistance, float maxSquareDistance, ref BetterList<ConstructionData> objectsList)
 	{
-		if (FPSPlayer.Instance == null)
-			return;
-		Vector3 playerpos = FPSPlayer.Instance.CachedTransform.position;
-		for (int i = 0; i < allTurrets.size; i++)
-		{
-			Turret turret = allTurrets[i];
-			playerpos.y = turret.CachedTransform.position.y;
-			float sqrDistance = (playerpos - turret.CachedTransform.position).sqrMagnitude;
-			if (sqrDistance >= minSquareDistance && sqrDistance <= maxSquareDistance)
-				objectsList.Add(new ConstructionData(turret.CachedTransform, sqrDistance, ConstructionData.ConstructionTypes.TURRET, true));
-		}
+		CollectDevices(minSquareDistance, maxSquareDistance, ConstructionData.ConstructionTypes.TURRET, ref objectsList);
 	}
 
 	public static int GetTurretsCount(int itemID)
 	{
-		int count = 0;
-		for (int i = 0; i < allTurrets.size; i++)
-			if (allTurrets[i].ItemID == itemID)
-				count++;
-		return count;
+		return CountDevices(itemID);
 	}
 
-	protected override void Start()
+	protected override SpecialObjectType SpecialType
 	{
-		base.Start();
-		if (!allTurrets.Contains(this))
-			allTurrets.Add(this);
-		if (GameClient.HasPlayer && !isLoaded)
-			GameClient.player.RegisterSpecialObject(CachedGameObject, SpecialObjectType.Turret);
-	}
-
-	protected override void OnDestroy()
-	{
-		base.OnDestroy();
-		allTurrets.Remove(this);
+		get { return SpecialObjectType.Turret; }
 	}
 
 	protected override void OnUpdate(float sqrDistanceToPlayer)
@@ -84,23 +58,16 @@ public class Turret : Construction
 
 	public static void Save(BinaryWriter writer, GameObject go)
 	{
-		Turret turret = go.GetComponent<Turret>();
-		writer.Write(version);
-		writer.Write(turret.PrefabName);
-		writer.Write(turret.ItemID);
-		writer.Write(turret.CachedTransform.position.x);
-		writer.Write(turret.CachedTransform.position.y);
-		writer.Write(turret.CachedTransform.position.z);
-		writer.Write(turret.CachedTransform.eulerAngles.y);
+		SavePlacement(writer, version, go.GetComponent<Turret>());
 	}
 
 	public static GameObject Load(BinaryReader reader)
 	{
-		reader.ReadByte();
-		string prefabName = reader.ReadString();
-		int itemID = reader.ReadInt32();
-		Vector3 position = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-		float yaw = reader.ReadSingle();
+		string prefabName;
+		int itemID;
+		Vector3 position;
+		float yaw;
+		LoadPlacement(reader, out prefabName, out itemID, out position, out yaw);
 		Turret prefab = Resources.Load<Turret>(prefabName);
 		if (prefab == null)
 			return null;

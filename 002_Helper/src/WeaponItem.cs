@@ -8,7 +8,7 @@ using UnityEngine;
 /// the actual stats worked out from both by RecalculateCharacteristics.
 /// </summary>
 [Serializable]
-public class WeaponItem : Item
+public class WeaponItem : DurableItem
 {
 	public enum Types
 	{
@@ -57,9 +57,8 @@ public class WeaponItem : Item
 	public float MeleeSwingExtra = -1f;
 
 	/// <summary>
-	/// 0..1; a rechargeable weapon takes a battery when it reaches 0.
+	/// A rechargeable weapon takes a battery when Durability reaches 0.
 	/// </summary>
-	public float Durability = 1f;
 	public float DurabilityPerAttack = 0f;
 	public float SpecialEffectDurabilityCost = 0f;
 	public bool IsRechargeable = false;
@@ -201,22 +200,6 @@ public class WeaponItem : Item
 		ActualShotSoundRange = BaseShotSoundRange * soundFactor;
 		ActualShotSoundAgressionPoints = BaseShotSoundAgressionPoints * soundFactor;
 		ActualShotSoundMemoryTime = BaseShotSoundMemoryTime * soundFactor;
-	}
-
-	public override bool CanLowerDurability()
-	{
-		return true;
-	}
-
-	public override void LowerDurability(float cost)
-	{
-		Durability = Mathf.Max(0f, Durability - cost);
-	}
-
-	public override bool Repair()
-	{
-		Durability = 1f;
-		return true;
 	}
 
 	protected override Item cloneItem()

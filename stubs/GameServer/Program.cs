@@ -6,7 +6,7 @@ namespace GameServer
 {
     internal static class Program
     {
-        private const string Usage = "usage: GameServer [--port N] [--config DIR] [--custom DIR] [--data DIR] [--client-version V]";
+        private const string Usage = "usage: GameServer [--port N] [--config DIR] [--custom DIR] [--data DIR] [--client-version V] [--iap-shop FILE]";
 
         private static int Main(string[] args)
         {
@@ -21,6 +21,7 @@ namespace GameServer
                     case "--custom": options.CustomFilesFolder = value; break;
                     case "--data": options.DataFolder = value; break;
                     case "--client-version": options.ExpectedClientVersion = value; break;
+                    case "--iap-shop": options.IapShop = value == null ? null : System.IO.File.ReadAllBytes(value); break;
                     default:
                         Console.Error.WriteLine(Usage);
                         return 2;

@@ -15,6 +15,9 @@ namespace GameServer
         public string ConfigFolder;
         /// <summary>Folder of custom files served by op 25; null serves none.</summary>
         public string CustomFilesFolder;
+        /// <summary>The premium shop served by op 31, laid out as the client keeps it ([i64 version][u16 count][IAP
+        /// containers]); null serves none (every check is answered as current).</summary>
+        public byte[] IapShop;
         /// <summary>Client version a login must carry; null accepts any.</summary>
         public string ExpectedClientVersion;
         /// <summary>Receives one line per request; null logs nothing.</summary>
@@ -46,6 +49,14 @@ namespace GameServer
         public ClientValidationStatus Status;
     }
 
+    /// <summary>A restore of purchases the server answered: from then on the balances are the restored crystals and
+    /// nothing else, as the client resets them.</summary>
+    public sealed class RestoreRecord
+    {
+        public DateTime Time;
+        public int Crystals;
+    }
+
     public sealed class UserRecords
     {
         public uint UserId;
@@ -54,6 +65,7 @@ namespace GameServer
         public List<Received<CurrencyStatistics>> Currency = new List<Received<CurrencyStatistics>>();
         public List<Received<PurchaseStatistics>> Purchases = new List<Received<PurchaseStatistics>>();
         public List<ValidationReport> ValidationReports = new List<ValidationReport>();
+        public List<RestoreRecord> Restores = new List<RestoreRecord>();
         /// <summary>The last save the client uploaded (op 10 body, the layout op 20 returns); null if none.</summary>
         public byte[] Save;
 
@@ -65,7 +77,8 @@ namespace GameServer
                 Logins = new List<LoginRecord>(Logins),
                 Currency = new List<Received<CurrencyStatistics>>(Currency),
                 Purchases = new List<Received<PurchaseStatistics>>(Purchases),
-                ValidationReports = new List<ValidationReport>(ValidationReports)
+                ValidationReports = new List<ValidationReport>(ValidationReports),
+                Restores = new List<RestoreRecord>(Restores)
             };
         }
     }

@@ -365,6 +365,8 @@ namespace GameServer
             }
             if (op == OperationType.CustomFile)
                 return CustomFile(reader, out detail);
+            if (op == OperationType.Iap)
+                return IapShop(reader, out detail);
 
             var user = session.UserId == null ? null : _store.Find(session.UserId.Value);
             if (user == null)
@@ -414,6 +416,8 @@ namespace GameServer
                 case OperationType.RestorePurchases:
                 {
                     int crystals = UserStore.PurchasedCrystals(user);
+                    user.Restores.Add(new RestoreRecord { Time = Now, Crystals = crystals });
+                    _store.Save();
                     detail = crystals + " crystals";
                     return BitConverter.GetBytes(crystals);
                 }
@@ -579,6 +583,21 @@ namespace GameServer
                     w.Write(bytes);
                 }
             });
+        }
+
+        /// <summary>The shop it was given when its version differs from the client's, else the client's version and no
+        /// containers (the client's list is current).</summary>
+        private byte[] IapShop(BinaryReader reader, out string detail)
+        {
+            long version = reader.ReadInt64();
+            var shop = _options.IapShop;
+            if (shop != null && BitConverter.ToInt64(shop, 0) != version)
+            {
+                detail = $"client version {version}: sent version {BitConverter.ToInt64(shop, 0)}";
+                return shop;
+            }
+            detail = $"client version {version}: current";
+            return Bytes(w => { w.Write(version); w.Write((ushort)0); });
         }
 
         /// <summary>Files under the folder, as relative names with '/', in ordinal order.</summary>

@@ -12,7 +12,7 @@ namespace GameServer
     /// </summary>
     internal sealed class UserStore
     {
-        private const int FormatVersion = 1;
+        private const int FormatVersion = 2;
 
         private readonly string _file;
         private readonly Dictionary<uint, UserRecords> _users = new Dictionary<uint, UserRecords>();
@@ -84,6 +84,12 @@ namespace GameServer
                     writer.Write(u.Save == null ? -1 : u.Save.Length);
                     if (u.Save != null)
                         writer.Write(u.Save);
+                    writer.Write(u.Restores.Count);
+                    foreach (var r in u.Restores)
+                    {
+                        writer.Write(r.Time.ToBinary());
+                        writer.Write(r.Crystals);
+                    }
                 }
             }
             File.Move(tmp, _file, true);
@@ -93,7 +99,9 @@ namespace GameServer
         {
             using (var reader = new BinaryReader(File.OpenRead(_file)))
             {
-                if (reader.ReadInt32() != FormatVersion)
+                // Version 1 had no restores.
+                int format = reader.ReadInt32();
+                if (format != 1 && format != FormatVersion)
                     throw new InvalidDataException("unknown user store format: " + _file);
                 _nextId = reader.ReadUInt32();
                 for (int n = reader.ReadInt32(); n > 0; n--)
@@ -116,6 +124,8 @@ namespace GameServer
                         u.ValidationReports.Add(new ValidationReport { Time = DateTime.FromBinary(reader.ReadInt64()), Status = (ClientValidationStatus)reader.ReadByte() });
                     int saveLength = reader.ReadInt32();
                     u.Save = saveLength < 0 ? null : reader.ReadBytes(saveLength);
+                    for (int i = format < 2 ? 0 : reader.ReadInt32(); i > 0; i--)
+                        u.Restores.Add(new RestoreRecord { Time = DateTime.FromBinary(reader.ReadInt64()), Crystals = reader.ReadInt32() });
                     _users[u.UserId] = u;
                 }
             }
@@ -151,13 +161,16 @@ namespace GameServer
         /// its delta. A purchase record carries the balance of its currency when the purchase was made, before
         /// the client spent on it (the client records the purchase first and reports the spending as its own
         /// currency record), so it sets the running balance to that value; this corrects for changes the client
-        /// does not report. At equal times the purchase comes first. afterRecord, if given, receives the
-        /// balance after each currency record.
+        /// does not report. A restore of purchases (at the server's time) sets crystals to the restored count and the
+        /// other balances to 0. At equal times the purchase comes first and the restore last. afterRecord, if given,
+        /// receives the balance after each currency record.
         /// </summary>
         public static Dictionary<CurrencyType, int> Balances(UserRecords user, Dictionary<CurrencyStatistics, int> afterRecord = null)
         {
             var steps = user.Purchases.Select(p => (time: p.Record.time, order: 0, currency: p.Record.currency, value: (int)p.Record.balance, record: (CurrencyStatistics)null))
                 .Concat(user.Currency.Select(c => (time: c.Record.time, order: 1, currency: c.Record.currency, value: c.Record.delta, record: c.Record)))
+                .Concat(user.Restores.SelectMany(r => new[] { CurrencyType.CRYSTALS, CurrencyType.GOLD_TOKENS, CurrencyType.SKILL_POINTS }
+                    .Select(currency => (time: r.Time, order: 2, currency, value: currency == CurrencyType.CRYSTALS ? r.Crystals : 0, record: (CurrencyStatistics)null))))
                 .OrderBy(s => s.time).ThenBy(s => s.order);
             var result = new Dictionary<CurrencyType, int>();
             foreach (var s in steps)

@@ -59,8 +59,17 @@ namespace UnityEngine
             }
         }
 
-        // Legacy name of activeSelf's setter, still present in the engine of the time.
-        public bool active { get { return activeSelf; } set { SetActive(value); } }
+        // Active along the chain of parents; unlike activeInHierarchy also true inside a prefab template.
+        internal bool ActiveInTree
+        {
+            get
+            {
+                for (Transform t = _transform; t != null; t = t._parent)
+                    if (!t._gameObject._activeSelf || t._gameObject._destroyed)
+                        return false;
+                return true;
+            }
+        }
 
         public void SetActive(bool value)
         {
@@ -145,7 +154,7 @@ namespace UnityEngine
         {
             for (Transform t = _transform; t != null; t = t._parent)
             {
-                if (!t._gameObject.activeInHierarchy)
+                if (!t._gameObject.ActiveInTree)
                     continue;
                 Component c = t._gameObject.GetComponent(type);
                 if (c != null)
@@ -160,7 +169,7 @@ namespace UnityEngine
         {
             List<Component> found = new List<Component>();
             for (Transform t = _transform; t != null; t = t._parent)
-                if (includeInactive || t._gameObject.activeInHierarchy)
+                if (includeInactive || t._gameObject.ActiveInTree)
                     t._gameObject.Collect(typeof(T), found);
             return Cast<T>(found.ToArray());
         }
@@ -174,7 +183,7 @@ namespace UnityEngine
 
         private void CollectInChildren(Type type, bool includeInactive, List<Component> found)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!includeInactive && !ActiveInTree)
                 return;
             Collect(type, found);
             foreach (Transform child in _transform._children.ToArray())

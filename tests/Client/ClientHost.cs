@@ -16,17 +16,17 @@ namespace Tests.Client
         {
             EngineHost.Reset();
             EngineHost.LogToConsole = false;
-            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime));
+            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
             StartupNetworkSyncronization.Reset();
             _root = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N"));
             Host = new GameHost(_root, line => Debug.Log("server: " + line));
         }
 
         /// <summary>
-        /// A new process starts these network classes with empty statics; within one test process the last
+        /// A new process starts these classes with empty statics; within one test process the last
         /// test's queue, replies and login are cleared instead (event subscriptions stay, as they are made once).
         /// </summary>
-        private static void ForgetLastRun(params Type[] types)
+        protected static void ForgetLastRun(params Type[] types)
         {
             foreach (var type in types)
                 foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))

@@ -31,32 +31,16 @@ namespace Dungeons
 
 		public void Save(BinaryWriter writer)
 		{
-			writer.Write(version);
-			NewStringSaver.Save(name, writer);
-			UsefulServer.SerializeVector3(writer, CachedTransform.position);
-			UsefulServer.SerializeVector3(writer, CachedTransform.eulerAngles);
-			BoxCollider box = CachedGameObject.GetComponent<BoxCollider>();
-			UsefulServer.SerializeVector3(writer, box != null ? box.center : Vector3.zero);
-			UsefulServer.SerializeVector3(writer, box != null ? box.size : Vector3.one);
+			SavedTriggerBox.Save(writer, version, this);
 			UsefulServer.SerializeVector3(writer, TargetPosition);
 			writer.Write(TargetYaw);
 		}
 
 		public static TeleportEnter Load(BinaryReader reader)
 		{
-			reader.ReadByte();
-			GameObject go = new GameObject(NewStringSaver.Load(reader));
-			Transform transform = go.transform;
-			transform.position = UsefulServer.DeSerializeVector3(reader);
-			transform.eulerAngles = UsefulServer.DeSerializeVector3(reader);
-			BoxCollider box = go.AddComponent<BoxCollider>();
-			box.center = UsefulServer.DeSerializeVector3(reader);
-			box.size = UsefulServer.DeSerializeVector3(reader);
-			box.isTrigger = true;
-			TeleportEnter teleport = go.AddComponent<TeleportEnter>();
+			TeleportEnter teleport = SavedTriggerBox.Load<TeleportEnter>(reader);
 			teleport.TargetPosition = UsefulServer.DeSerializeVector3(reader);
 			teleport.TargetYaw = reader.ReadSingle();
-			SpawnRandomizerServer.LockedTransforms.Add(transform);
 			return teleport;
 		}
 	}
