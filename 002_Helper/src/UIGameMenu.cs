@@ -533,6 +533,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 				GlobalPlayerData.S.SaveData();
 			}
 		}
+		CurrentState = States.DEFAULT;
 		if (Useful.CanGameBeContinued(defaultGameMode, defaultMapID))
 		{
 			if (defaultGameMode == GameModes.STORY2)

@@ -1,0 +1,36 @@
+using CommonNetwork;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client
+{
+    public class SaveLoadTests : ClientHost
+    {
+        [Fact]
+        public void PausingSavesTheModesAccountAndANewClientLoadsItBack()
+        {
+            Host.Start();
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+
+            // As the menu picks a story map and then loads its level, which ends the launcher's scene.
+            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(GameModes.STORY);
+            GlobalPlayerData.S.CurrentGameMode = map.Mode;
+            GlobalPlayerData.S.CurrentMapID = map.ID;
+            GlobalPlayerData.S.SaveData();
+            Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
+            Assert.True(RunUntil(() => GameLauncher.InstanceGameObject == null));
+
+            int logged = EngineHost.LogLines.Count;
+            Assert.NotNull(GameClient.S); // the level's game client, made on first use
+            GameClient.player.Account.Gold = 1234;
+            EngineHost.SetPaused(true);
+            Assert.True(File.Exists(Path.Combine(Host.DocumentsFolder, "STORY", "account.bin")));
+
+            bool reset = false;
+            GameClient.S.CompleteReset(() => reset = true);
+            Assert.True(RunUntil(() => reset));
+            Assert.Equal(1234L, GameClient.player.Account.Gold);
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
+        }
+    }
+}
