@@ -16,8 +16,8 @@ public class RecipeData
 	public enum Types
 	{
 		UNDEFINED = -1,
-		NONE = 0,
-		DEFAULT,
+		DEFAULT = 0,
+		NONE = 1,
 		CAMPFIRE,
 		FIREPLACE,
 		STOVE,

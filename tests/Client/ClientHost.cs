@@ -42,6 +42,20 @@ namespace Tests.Client
                 }
         }
 
+        /// <summary>Starts the client and, past the startup sync, enters the first story map's level as the menu does
+        /// (the level load ends the launcher's scene, after which the game saves).</summary>
+        protected void StartInStoryLevel()
+        {
+            Host.Start();
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY);
+            GlobalPlayerData.S.CurrentGameMode = map.Mode;
+            GlobalPlayerData.S.CurrentMapID = map.ID;
+            GlobalPlayerData.S.SaveData();
+            Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
+            Assert.True(RunUntil(() => GameLauncher.InstanceGameObject == null));
+        }
+
         protected static bool RunUntil(Func<bool> condition, float seconds = 20f) => EngineHost.RunUntil(condition, seconds);
 
         protected static bool Logged(string text) => EngineHost.LogLines.ToArray().Any(l => l.Contains(text));

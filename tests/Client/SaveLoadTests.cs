@@ -9,16 +9,7 @@ namespace Tests.Client
         [Fact]
         public void PausingSavesTheModesAccountAndANewClientLoadsItBack()
         {
-            Host.Start();
-            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
-
-            // As the menu picks a story map and then loads its level, which ends the launcher's scene.
-            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(GameModes.STORY);
-            GlobalPlayerData.S.CurrentGameMode = map.Mode;
-            GlobalPlayerData.S.CurrentMapID = map.ID;
-            GlobalPlayerData.S.SaveData();
-            Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
-            Assert.True(RunUntil(() => GameLauncher.InstanceGameObject == null));
+            StartInStoryLevel();
 
             int logged = EngineHost.LogLines.Count;
             Assert.NotNull(GameClient.S); // the level's game client, made on first use
