@@ -7,7 +7,7 @@ namespace Run
 {
 	/// <summary>
 	/// Plays the engine's part that has no code here: the game-server stand-in on loopback, the objects the
-	/// "loader" and "start" scenes hold, the folders the device would give, and the frames.
+	/// "loader" and "start" scenes and the levels hold, the folders the device would give, and the frames.
 	/// </summary>
 	public sealed class GameHost : IDisposable
 	{
@@ -45,6 +45,14 @@ namespace Run
 
 			EngineHost.RegisterScene("loader", BuildLoaderScene);
 			EngineHost.RegisterScene("start", BuildStartScene);
+			// The levels: each mode's map's scene (one map a mode in Maps) and the base map.
+			foreach (global::CommonNetwork.GameModes mode in Enum.GetValues(typeof(global::CommonNetwork.GameModes)))
+			{
+				MapDescription map = MapsDescriptions.S.GetFirstMapByMode(mode);
+				if (map != null && !string.IsNullOrEmpty(map.SceneName))
+					EngineHost.RegisterScene(map.SceneName, BuildLevelScene);
+			}
+			EngineHost.RegisterScene(GameClient.BaseMapName, BuildLevelScene);
 		}
 
 		/// <summary>The first scene the engine loads.</summary>
@@ -63,13 +71,7 @@ namespace Run
 		private void BuildStartScene()
 		{
 			Debug.Log("host: scene 'start' loaded");
-			// The UI root and its camera, which the screens are added under (UICamera.list).
-			var uiRoot = new GameObject("UI Root");
-			uiRoot.AddComponent<UIRoot>();
-			var uiCamera = new GameObject("Camera");
-			uiCamera.transform.parent = uiRoot.transform;
-			uiCamera.AddComponent<Camera>();
-			uiCamera.AddComponent<UICamera>();
+			AddUIRoot();
 
 			// The server connection and the network controllers on its object; its address is set before it wakes.
 			var network = new GameObject("ServerConnection");
@@ -85,6 +87,90 @@ namespace Run
 			network.SetActive(true);
 
 			new GameObject("GameLauncher").AddComponent<GameLauncher>();
+		}
+
+		// The UI root and its camera, which the screens are added under (UICamera.list).
+		private static void AddUIRoot()
+		{
+			var uiRoot = new GameObject("UI Root");
+			uiRoot.AddComponent<UIRoot>();
+			var uiCamera = new GameObject("Camera");
+			uiCamera.transform.parent = uiRoot.transform;
+			uiCamera.AddComponent<Camera>();
+			uiCamera.AddComponent<UICamera>();
+		}
+
+		private static void BuildLevelScene()
+		{
+			Debug.Log("host: level '" + Application.loadedLevelName + "' loaded");
+			AddUIRoot();
+
+			// The level's objects under one root, woken together once all are placed (as a scene's objects are):
+			// the player first, so the day controller finds it awake.
+			var level = new GameObject("Level");
+			level.SetActive(false);
+
+			// The player: its walker, collider and sound, its camera (mouse look, G and G's view-port and displace
+			// cameras, the view-port model first under its camera), weapon camera and weapons (the fists in hand).
+			var player = Child(level, "Player");
+			player.AddComponent<FPSRigidBodyWalker>();
+			player.AddComponent<CapsuleCollider>();
+			player.AddComponent<AudioSource>();
+			player.AddComponent<Ironsights>();
+			var mainCamera = Child(player, "Main Camera");
+			mainCamera.tag = "MainCamera";
+			mainCamera.AddComponent<Camera>();
+			mainCamera.AddComponent<SmoothMouseLook>();
+			var viewPort = Child(mainCamera, "ViewPort Camera");
+			viewPort.AddComponent<Camera>();
+			Child(viewPort, "ViewPort Model").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/ViewPortWithColorCorrection"));
+			Child(mainCamera, "Displace Camera").AddComponent<Camera>();
+			mainCamera.AddComponent<G>();
+			var weaponCamera = Child(player, "Weapon Camera");
+			weaponCamera.AddComponent<Camera>();
+			var weapons = Child(player, "Weapons");
+			weapons.AddComponent<AudioSource>();
+			weapons.AddComponent<AudioSource>();
+			weapons.AddComponent<WeaponEffects>();
+			var fists = Child(weapons, "Fists");
+			fists.AddComponent<Animation>();
+			var fistsModel = Child(fists, "Model");
+			fistsModel.AddComponent<WeaponData>().WeaponMesh = fistsModel;
+			var fistsBehavior = fists.AddComponent<WeaponBehavior>();
+			fistsBehavior.playerObj = player;
+			fistsBehavior.weaponObj = weapons;
+			fistsBehavior.cameraObj = mainCamera;
+			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior };
+			var fpsPlayer = player.AddComponent<FPSPlayer>();
+			fpsPlayer.weaponCameraObj = weaponCamera;
+			fpsPlayer.weaponObj = weapons;
+			fpsPlayer.levelLoadFadeObj = Resources.Load<GameObject>("LevelLoadFadeObj");
+
+			Child(level, "DayController").AddComponent<DayController>();
+			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			var water = Child(level, "Water");
+			water.AddComponent<MeshRenderer>();
+			water.AddComponent<TasharenWater>();
+
+			// The HUD asset's button arrays, which the prefab text gives as children.
+			HUD hud = Resources.Load<HUD>("UI/Global/HUD");
+			hud.ThrowableButtons = Elements<UIThrowableButton>(hud, "ThrowableButtons");
+			hud.WeaponButtons = Elements<UIWeaponButton>(hud, "WeaponButtons");
+			hud.QuestButtons = Elements<UIQuestButton>(hud, "QuestButtons");
+
+			level.SetActive(true);
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child;
+		}
+
+		private static T[] Elements<T>(Component owner, string array) where T : Component
+		{
+			return owner.transform.Find(array).GetComponentsInChildren<T>(true);
 		}
 
 		private static void SetField(object target, string name, object value)
