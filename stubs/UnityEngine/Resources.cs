@@ -9,7 +9,7 @@
 //    Loading gives a template object (not in the scene, gets no messages); Instantiate builds a live copy. Every
 //    serialized field (public or [SerializeField]) of the template's components that refers to a component or a
 //    game object and is still unset gets a component of that type on the same object if there is one, else a fresh
-//    child named after the field holding it (to a depth of 3); unset strings, arrays and lists get empty values.
+//    child named after the field holding it (to a depth of 4); unset strings, arrays and lists get empty values.
 //  - <path>.bytes, .txt, .xml, .json, .csv or the bare file: a TextAsset.
 //  - art (a type deriving from Texture, Sprite, AudioClip, Material, Font, Shader, Mesh or AnimationClip requested, or
 //    an image/sound/material/font/shader file at the path): a blank placeholder object of that type.
@@ -217,7 +217,7 @@ namespace UnityEngine
             foreach (Component c in go.ComponentList.ToArray())
                 if (!(c is Transform) && c.GetType().Assembly != typeof(Object).Assembly)
                     FillFields(c, go, depth);
-            if (depth < 3)
+            if (depth < 4)
                 foreach (Transform child in go.transform._children.ToArray())
                     FillTree(child.gameObject, depth + 1);
         }
@@ -237,7 +237,7 @@ namespace UnityEngine
                     value = Array.CreateInstance(ft.GetElementType(), 0);
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     value = Activator.CreateInstance(ft);
-                else if (depth < 3 && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
+                else if (depth < 4 && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
                 {
                     Component existing = ft == typeof(GameObject) || ft == typeof(Transform) ? null : owner.GetComponent(ft);
                     if (existing != null && existing != c)

@@ -44,7 +44,8 @@ namespace Tests.Client
             {
                 Assert.Equal(30, GlobalPlayerData.S.GetCurrency(CurrencyType.CRYSTALS));
                 restarted.Start();
-                Assert.True(RunUntil(() => ServerCurrencyStatisticsManager.Instance != null));
+                Assert.True(RunUntil(() => ServerCurrencyStatisticsManager.Instance != null && restarted.Server.GetUser(userId).Currency.Count == 3
+                    && GlobalPlayerData.S.GetCurrency(CurrencyType.CRYSTALS) == 37));
                 Assert.Equal(7, restarted.Server.GetUser(userId).Currency.Last().Record.delta);
                 Assert.Equal(37, restarted.Server.GetBalance(userId).currency[CurrencyType.CRYSTALS]);
                 Assert.Equal(37, GlobalPlayerData.S.GetCurrency(CurrencyType.CRYSTALS));

@@ -1,0 +1,81 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client
+{
+    public class NeedsTests : ClientHost
+    {
+        [Fact]
+        public void WhenEnergyRunsOutThePlayerSleepsWithTheGameFrozenAndWakesRested()
+        {
+            StartInStoryLevel();
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && Time.timeScale == 1f));
+            Player player = GameClient.player;
+            try
+            {
+                StartClock();
+                SleepAndWake(player);
+            }
+            finally
+            {
+                GameLauncher.UTCTimeOnGameStart = DateTime.MinValue;
+            }
+        }
+
+        // The launcher captures the UTC clock's baseline once the build-integrity check has passed (GameLauncher.cs:241).
+        private static void StartClock()
+        {
+            GameLauncher.UTCTimeOnGameStart = DateTime.UtcNow;
+            GameLauncher.RealTimeDeltaOnGameStart = NativePlugin.GetSystemUptime();
+        }
+
+        private static void SleepAndWake(Player player)
+        {
+            // Energy runs out: the HUD sends the player (who has no sleeping bag) to sleep.
+            DayController.S.SetEnergyFactor(0f);
+            Assert.True(RunUntil(() => FatigueController.Instance != null && Time.timeScale == 0f));
+            Assert.True(player.PlayerData.IsFatigueState);
+            TimeSpan sleep = PlayerFatigue.GetTTL(player);
+            Assert.InRange(sleep.TotalMinutes, GameSettings.S.FatigueSleepDefaultDuration - 0.1, GameSettings.S.FatigueSleepDefaultDuration);
+            float timeLeft = DayController.S.timeLeft;
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(timeLeft, DayController.S.timeLeft);
+
+            // The sleep time passes on the clock: the player wakes with full energy and the game runs again.
+            GameLauncher.UTCTimeOnGameStart += sleep;
+            Assert.True(RunUntil(() => FatigueController.Instance == null && Time.timeScale == 1f));
+            Assert.False(player.PlayerData.IsFatigueState);
+            Assert.Equal(player.PlayerData.Boosts.StaminaFactor, DayController.S.GetEnergyFactor(), 2);
+            Assert.True(RunUntil(() => DayController.S.timeLeft < timeLeft - 0.2f, 5f));
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
+        }
+
+        [Fact]
+        public void SatiationFallsWithTimeAndEatingRaisesIt()
+        {
+            StartInStoryLevel();
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && Time.timeScale == 1f));
+            Player player = GameClient.player;
+
+            // Game time runs fast (as a craft speed-up would) until a satiation period has passed.
+            float satiation = player.PlayerData.Satiation;
+            Time.timeScale = 30f;
+            Assert.True(RunUntil(() => player.PlayerData.Satiation < satiation, 10f));
+            Time.timeScale = 1f;
+            Assert.Equal(satiation - GameSettings.S.SatiationReductionPercent.CurValue, player.PlayerData.Satiation, 3);
+
+            // The player picks up something to eat and uses it.
+            Item meal = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is RemedyItem r && r.MyEffects.DebuffsList.Any(d => d.type == Debuffs.DebuffType.SATIATION));
+            player.Inventory.AddClonedItem(meal, 1);
+            Item carried = player.Inventory.GetItemsByID(meal.ID)[0];
+            satiation = player.PlayerData.Satiation;
+            bool? used = null;
+            player.UseItem(carried, b => used = b);
+            Assert.True(used);
+            Assert.Equal(0, carried.Amount);
+            Assert.True(RunUntil(() => player.PlayerData.Satiation > satiation, 5f));
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
+        }
+    }
+}
