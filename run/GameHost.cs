@@ -113,6 +113,7 @@ namespace Run
 			// The player: its walker, collider and sound, its camera (mouse look, G and G's view-port and displace
 			// cameras, the view-port model first under its camera), weapon camera and weapons (the fists in hand).
 			var player = Child(level, "Player");
+			player.layer = Layers.PlayerLayerIndex;
 			player.AddComponent<FPSRigidBodyWalker>();
 			player.AddComponent<CapsuleCollider>();
 			player.AddComponent<AudioSource>();

@@ -11,6 +11,7 @@ namespace Tests.Client
     {
         protected readonly GameHost Host;
         private readonly string _root;
+        private bool _levelEntered;
 
         protected ClientHost()
         {
@@ -18,6 +19,7 @@ namespace Tests.Client
             EngineHost.LogToConsole = false;
             ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
             StartupNetworkSyncronization.Reset();
+            UI.IsInputBlocked = false; // a new process starts with input free, whatever the last test left blocked
             _root = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N"));
             Host = new GameHost(_root, line => Debug.Log("server: " + line));
         }
@@ -26,6 +28,9 @@ namespace Tests.Client
         /// A new process starts these classes with empty statics; within one test process the last
         /// test's queue, replies and login are cleared instead (event subscriptions stay, as they are made once).
         /// </summary>
+        private static void SetStatic(Type type, string name, object value) =>
+            type.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, value);
+
         protected static void ForgetLastRun(params Type[] types)
         {
             foreach (var type in types)
@@ -43,9 +48,11 @@ namespace Tests.Client
         }
 
         /// <summary>Starts the client and, past the startup sync, enters the first story map's level as the menu does
-        /// (the level load ends the launcher's scene, after which the game saves).</summary>
-        protected void StartInStoryLevel()
+        /// (the level load ends the launcher's scene, after which the game saves); optionally until the player is ready
+        /// and no window is up.</summary>
+        protected void StartInStoryLevel(bool untilPlayerIsReady = false)
         {
+            _levelEntered = true;
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
             MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY);
@@ -54,6 +61,8 @@ namespace Tests.Client
             GlobalPlayerData.S.SaveData();
             Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
             Assert.True(RunUntil(() => GameLauncher.InstanceGameObject == null));
+            if (untilPlayerIsReady)
+                Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
         }
 
         protected static bool RunUntil(Func<bool> condition, float seconds = 20f) => EngineHost.RunUntil(condition, seconds);
@@ -64,6 +73,15 @@ namespace Tests.Client
         {
             Host.Dispose();
             EngineHost.Reset();
+            if (_levelEntered)
+            {
+                // The next test's process would start with no game client: a fresh player, not this level's (whose
+                // handlers point at the level's destroyed objects).
+                SetStatic(typeof(GameClient), "_S", null);
+                SetStatic(typeof(GameClient), "WasInstantiated", false);
+                SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
+                SetStatic(typeof(GameClient), "_player", new Player());
+            }
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
     }

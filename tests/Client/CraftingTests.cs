@@ -8,8 +8,7 @@ namespace Tests.Client
         [Fact]
         public void PickedUpClothIsCraftedIntoABandageOverTheCraftTimeAndWithoutClothTheCraftIsRefused()
         {
-            StartInStoryLevel();
-            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
             // The bandage: the recipe crafted at no station, from cloth.
             RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.DEFAULT);

@@ -8,8 +8,7 @@ namespace Tests.Client
         [Fact]
         public void ASkillIsBoughtWithSkillPointsAndSavedAndRefusedWithoutThem()
         {
-            StartInStoryLevel();
-            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            StartInStoryLevel(untilPlayerIsReady: true);
             int logged = EngineHost.LogLines.Count;
             int points = GlobalPlayerData.S.SkillPoints; // a new player's starting points
             float vitality = GameClient.player.PlayerData.Boosts.VitalityFactor;
@@ -53,8 +52,7 @@ namespace Tests.Client
         [Fact]
         public void EnoughExperienceRaisesTheLevelGivesItsRewardsAndTheLevelUpWindowShowsThemUntilConfirmed()
         {
-            StartInStoryLevel();
-            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            StartInStoryLevel(untilPlayerIsReady: true);
             int logged = EngineHost.LogLines.Count;
             PlayerData data = GameClient.player.PlayerData;
             Assert.Equal(1, data.Level);
