@@ -16,6 +16,7 @@ namespace Run
 		public readonly string ServerConfigFolder;
 		public readonly string ServerCustomFilesFolder;
 		public readonly GameServer.Server Server;
+		public readonly UploadServer.Backend Uploads;
 
 		/// <summary>Folders under <paramref name="root"/>; the server serves its config and custom files from there.</summary>
 		public GameHost(string root, Action<string> serverLog = null)
@@ -42,6 +43,8 @@ namespace Run
 				Log = serverLog
 			});
 			Server.Start();
+			Uploads = new UploadServer.Backend(Path.Combine(Root, "Server", "Uploads"), serverLog);
+			Uploads.Start();
 
 			EngineHost.RegisterScene("loader", BuildLoaderScene);
 			EngineHost.RegisterScene("start", BuildStartScene);
@@ -59,6 +62,7 @@ namespace Run
 		public void Start()
 		{
 			Debug.Log("host: game server stand-in on 127.0.0.1:" + Server.Port);
+			Debug.Log("host: upload backend stand-in on " + Uploads.Url);
 			EngineHost.LoadLevel("loader");
 		}
 
@@ -87,6 +91,12 @@ namespace Run
 			network.SetActive(true);
 
 			new GameObject("GameLauncher").AddComponent<GameLauncher>();
+
+			// The crash and save upload client, pointed at the backend stand-in before it wakes.
+			var uploads = new GameObject("Server");
+			uploads.SetActive(false);
+			SetField(uploads.AddComponent<global::Server>(), "_server", Uploads.Url);
+			uploads.SetActive(true);
 		}
 
 		// The UI root and its camera, which the screens are added under (UICamera.list).
@@ -185,6 +195,7 @@ namespace Run
 			if (!EngineHost.HasQuit)
 				EngineHost.Quit();
 			Server.Stop();
+			Uploads.Stop();
 		}
 	}
 }

@@ -10,6 +10,8 @@ using UnityEngine;
 /// </summary>
 public class Server : MonoBehaviour
 {
+	[SerializeField] private string _server = "https://mobile-dev.backend.example";
+
 	private string User = string.Empty;
 
 	private string Secret = string.Empty;
@@ -32,9 +34,9 @@ public class Server : MonoBehaviour
 		return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
 	}
 
-	private static string GetServer()
+	private string GetServer()
 	{
-		return "https://mobile-dev.backend.example";
+		return _server;
 	}
 
 	private System.Collections.IEnumerator ReportCrash(long time, string text)

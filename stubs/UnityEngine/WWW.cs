@@ -1,8 +1,9 @@
-// The engine stand-in (UnityEngine): WWW and WWWForm: file:// addresses are read from disk; there is no network here, so
-// any other address finishes at once with an error.
+// The engine stand-in (UnityEngine): WWW and WWWForm: file:// addresses are read from disk; http:// requests are performed
+// (a GET, or a POST with its data, form and headers); any other address finishes at once with an error.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Text;
 
 namespace UnityEngine
@@ -10,21 +11,26 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         public const string NoNetworkError = "Cannot connect to destination host";
+        private static readonly HttpClient Http = new HttpClient(new HttpClientHandler { UseProxy = false });
         private byte[] _bytes = new byte[0];
+        private volatile bool _isDone;
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form != null ? form.data : null, null) { }
+        public WWW(string url, WWWForm form) : this(url, form != null ? form.data : null, form != null ? form.headers : null) { }
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            Fetch();
+            if (url != null && url.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
+                Send(postData, headers);
+            else
+                Fetch();
         }
 
         public string url { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
+        public bool isDone { get { return _isDone; } private set { _isDone = value; } }
         public float progress { get { return isDone ? 1f : 0f; } }
         public byte[] bytes { get { return _bytes; } }
         public string text { get { return Encoding.UTF8.GetString(_bytes); } }
@@ -48,6 +54,32 @@ namespace UnityEngine
             isDone = true;
         }
 
+        // Runs in the background; isDone turns true once the answer (or the failure) is in.
+        private async void Send(byte[] postData, Dictionary<string, string> headers)
+        {
+            try
+            {
+                var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+                if (postData != null)
+                    request.Content = new ByteArrayContent(postData);
+                if (headers != null)
+                    foreach (KeyValuePair<string, string> header in headers)
+                        if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value) && request.Content != null)
+                            request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                using (HttpResponseMessage response = await Http.SendAsync(request).ConfigureAwait(false))
+                {
+                    _bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    if (!response.IsSuccessStatusCode)
+                        error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                }
+            }
+            catch (Exception)
+            {
+                error = NoNetworkError;
+            }
+            isDone = true;
+        }
+
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
         public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }
@@ -62,6 +94,11 @@ namespace UnityEngine
         private readonly List<string> _fileNames = new List<string>();
         private readonly List<string> _mimeTypes = new List<string>();
         private readonly string _boundary = "----" + Guid.NewGuid().ToString("N");
+
+        public Dictionary<string, string> headers
+        {
+            get { return new Dictionary<string, string> { { "Content-Type", "multipart/form-data; boundary=" + _boundary } }; }
+        }
 
         public void AddField(string fieldName, string value) { Add(fieldName, Encoding.UTF8.GetBytes(value ?? string.Empty), null, null); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
