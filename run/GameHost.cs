@@ -152,6 +152,15 @@ namespace Run
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();
+			// The ground (world-collision layer) under the player and a pond (water layer) on it ahead, 1.5 deep.
+			var ground = Child(level, "Ground");
+			ground.layer = Layers.WorldCollisionLayerIndex;
+			ground.transform.position = new Vector3(0f, -0.5f, 0f);
+			ground.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
+			var pond = Child(water, "Pond");
+			pond.layer = Layers.WaterLayerIndex;
+			pond.transform.position = new Vector3(0f, 0.75f, 30f);
+			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
 
 			// The HUD asset's button arrays, which the prefab text gives as children.
 			HUD hud = Resources.Load<HUD>("UI/Global/HUD");

@@ -1,5 +1,5 @@
 // The engine stand-in (UnityEngine): colliders. They keep their shape and give world bounds from the transform;
-// no physics world is built, so a ray against one hits nothing.
+// a ray hits a collider's bounds (see Physics).
 namespace UnityEngine
 {
     public class Collider : Component
@@ -12,7 +12,42 @@ namespace UnityEngine
 
         internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, 0f, out hitInfo, maxDistance); }
+
+        // The ray against the bounds grown by the radius (slab test): the entry point, the face's normal, the distance.
+        internal bool Raycast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            Bounds b = bounds;
+            b.extents += new Vector3(radius, radius, radius);
+            if (b.Contains(ray.origin))
+                return false;
+            float near = 0f, far = maxDistance;
+            int axis = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i], d = ray.direction[i];
+                if (Mathf.Abs(d) < 1e-8f)
+                {
+                    if (o < b.min[i] || o > b.max[i]) return false;
+                    continue;
+                }
+                float t1 = (b.min[i] - o) / d, t2 = (b.max[i] - o) / d;
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                if (t1 > near) { near = t1; axis = i; }
+                if (t2 < far) far = t2;
+                if (near > far) return false;
+            }
+            if (axis < 0)
+                return false;
+            Vector3 normal = Vector3.zero;
+            normal[axis] = ray.direction[axis] > 0f ? -1f : 1f;
+            hitInfo.distance = near;
+            hitInfo.point = ray.GetPoint(near) - normal * radius;
+            hitInfo.normal = normal;
+            hitInfo.collider = this;
+            return true;
+        }
     }
 
     public class BoxCollider : Collider

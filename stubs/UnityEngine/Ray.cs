@@ -1,4 +1,4 @@
-// The engine stand-in (UnityEngine): a ray and a raycast result (nothing is ever hit here, see Physics).
+// The engine stand-in (UnityEngine): a ray and a raycast result (see Physics).
 namespace UnityEngine
 {
     public struct Ray

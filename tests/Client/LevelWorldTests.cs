@@ -1,0 +1,38 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client
+{
+    public class LevelWorldTests : ClientHost
+    {
+        private static bool NoExceptionInLevel() =>
+            !EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")).Any(l => l.StartsWith("[Exception]"));
+
+        private static GameObject Box(string name, int layer, Vector3 position, Vector3 size)
+        {
+            var go = new GameObject(name) { layer = layer };
+            go.transform.position = position;
+            go.AddComponent<BoxCollider>().size = size;
+            return go;
+        }
+
+        [Fact]
+        public void ThePlayersRaysFindTheGroundTheWaterAndARoofOnItsLayer()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            Vector3 at = fps.CachedTransform.position;
+            // The level's ground is under the player, its pond ahead; a roof on another layer is not a house.
+            bool inWater, inPuddle; float depth; var zone = WaterFreeZoneTrigger.ZoneTypes.WATER;
+            fps.GetWaterSpeedModifier(new Vector3(0f, 0f, 25f), out inWater, out inPuddle, out depth, ref zone);
+            Assert.True(inWater);
+            Assert.Equal(1.5f, depth, 3);
+            GameObject roof = Box("roof building", Layers.ObjectsLayerIndex, at + Vector3.up * 4f, new Vector3(6f, 0.2f, 6f));
+            EngineHost.RunFrames(10);
+            Assert.False(fps.IsInsideTheHouse);
+            roof.layer = Layers.WorldCollisionLayerIndex;
+            Assert.True(RunUntil(() => fps.IsInsideTheHouse));
+            Assert.True(NoExceptionInLevel());
+        }
+    }
+}
