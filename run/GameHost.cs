@@ -122,6 +122,7 @@ namespace Run
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
 			mainCamera.AddComponent<SmoothMouseLook>();
+			mainCamera.AddComponent<Animation>();
 			var viewPort = Child(mainCamera, "ViewPort Camera");
 			viewPort.AddComponent<Camera>();
 			Child(viewPort, "ViewPort Model").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/ViewPortWithColorCorrection"));
@@ -137,10 +138,14 @@ namespace Run
 			fists.AddComponent<Animation>();
 			var fistsModel = Child(fists, "Model");
 			fistsModel.AddComponent<WeaponData>().WeaponMesh = fistsModel;
+			fistsModel.AddComponent<Animation>();
 			var fistsBehavior = fists.AddComponent<WeaponBehavior>();
 			fistsBehavior.playerObj = player;
 			fistsBehavior.weaponObj = weapons;
 			fistsBehavior.cameraObj = mainCamera;
+			// A melee swing hits 0.2 s in; it strikes mobs and the world.
+			fistsBehavior.meleeSwingDelay = 0.2f;
+			fistsBehavior.bulletMask = (1 << Layers.NPCsLayerIndex) | (1 << Layers.WorldCollisionLayerIndex);
 			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior };
 			var fpsPlayer = player.AddComponent<FPSPlayer>();
 			fpsPlayer.weaponCameraObj = weaponCamera;

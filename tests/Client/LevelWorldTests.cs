@@ -34,5 +34,28 @@ namespace Tests.Client
             Assert.True(RunUntil(() => fps.IsInsideTheHouse));
             Assert.True(NoExceptionInLevel());
         }
+    
+
+        // A mob (health on the NPC layer) standing the distance ahead of the player's view.
+        private static CharacterDamage MobAhead(float distance)
+        {
+            Transform view = FPSPlayer.Instance.mainCamTransform;
+            var mob = new GameObject("mob") { layer = Layers.NPCsLayerIndex };
+            mob.transform.position = view.position + view.forward * distance - Vector3.up;
+            mob.AddComponent<CapsuleCollider>();
+            return mob.AddComponent<CharacterDamage>();
+        }
+
+        [Fact]
+        public void TheFistsSwingAndHitAMobAhead()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f)); // the story's first view of the level
+            CharacterDamage near = MobAhead(1.2f), far = MobAhead(8f);
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => near.hitPoints < 100f, 5f));
+            Assert.Equal(100f, far.hitPoints);
+            Assert.True(NoExceptionInLevel());
+        }
     }
 }
