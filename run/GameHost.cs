@@ -122,12 +122,12 @@ namespace Run
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
 			mainCamera.AddComponent<SmoothMouseLook>();
-			mainCamera.AddComponent<Animation>();
 			var viewPort = Child(mainCamera, "ViewPort Camera");
 			viewPort.AddComponent<Camera>();
 			Child(viewPort, "ViewPort Model").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/ViewPortWithColorCorrection"));
 			Child(mainCamera, "Displace Camera").AddComponent<Camera>();
 			mainCamera.AddComponent<G>();
+			mainCamera.AddComponent<Animation>(); // the melee swings' camera moves
 			var weaponCamera = Child(player, "Weapon Camera");
 			weaponCamera.AddComponent<Camera>();
 			var weapons = Child(player, "Weapons");

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The newer mob brain. Its settings come in groups (vision, aggression, searching, kamikaze);
 /// aggression rises with heard noises and hits, falls with time, and sets the mob's state, which
-/// is counted per state in MobStatesCounter. Movement and attacks are the engine's part.
+/// is counted per state in MobStatesCounter; it chases and strikes as MobBrain does.
 /// </summary>
 public class BetterAI : MobBrain<BetterAI>
 {

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// What both mob brains (AI and BetterAI) share: an aggression value that time lowers sets the mob's
 /// state, and every active mob of a kind T is counted per state in that kind's MobStatesCounter.
-/// Movement and attacks are the engine's part and are not simulated here.
+/// A mob looking for the player runs toward it; an attacking mob in reach strikes it with its
+/// NPCAttack's damage once every AttackCooldown seconds.
 /// </summary>
 public abstract class MobBrain<T> : CachedMonoBehaviour where T : MobBrain<T>
 {
@@ -12,6 +13,15 @@ public abstract class MobBrain<T> : CachedMonoBehaviour where T : MobBrain<T>
 	protected static BetterList<T> activeMobs = new BetterList<T>();
 
 	protected MobState state = MobState.Undefined;
+
+	/// <summary>Metres a second the mob runs toward its target.</summary>
+	public float RunSpeed = 3f;
+	/// <summary>How near the target must be for a melee strike.</summary>
+	public float MeleeReach = 1.5f;
+	/// <summary>Seconds between two strikes.</summary>
+	public float AttackCooldown = 1f;
+
+	private float nextAttackTime;
 
 	/// <summary>The mob's current aggression.</summary>
 	protected abstract float CurrentAgression { get; set; }
@@ -68,6 +78,33 @@ public abstract class MobBrain<T> : CachedMonoBehaviour where T : MobBrain<T>
 		if (CurrentAgression > 0f)
 			CurrentAgression = Mathf.Max(0f, CurrentAgression - AgressionDecayPerSecond * Time.deltaTime);
 		setState(computeState());
+		if (state >= MobState.LookingForPlayer)
+			chaseAndAttack();
+	}
+
+	/// <summary>
+	/// Turns to the player and runs up to its reach; in reach and attacking, it strikes with the
+	/// attack's damage plus a random spread of -minDamageDelta..+maxDamageDelta.
+	/// </summary>
+	private void chaseAndAttack()
+	{
+		FPSPlayer player = FPSPlayer.Instance;
+		if (player == null || player.IsDead)
+			return;
+		Vector3 to = player.CachedTransform.position - CachedTransform.position;
+		to.y = 0f;
+		float distance = to.magnitude;
+		if (distance > 0.001f)
+			CachedTransform.rotation = Quaternion.LookRotation(to);
+		if (distance > MeleeReach)
+			CachedTransform.position += to / distance * Mathf.Min(RunSpeed * Time.deltaTime, distance - MeleeReach);
+		else if (state == MobState.Attacking && Time.time >= nextAttackTime)
+		{
+			nextAttackTime = Time.time + AttackCooldown;
+			NPCAttack attack = CachedGameObject.GetComponent<NPCAttack>();
+			if (attack != null)
+				player.ApplyDamage(CachedTransform, attack.damage + UnityEngine.Random.Range(-attack.minDamageDelta, attack.maxDamageDelta), attack.damageType, DeathReason.MONSTER, false);
+		}
 	}
 
 	private MobState computeState()

@@ -43,6 +43,9 @@ namespace Tests.Client
             var mob = new GameObject("mob") { layer = Layers.NPCsLayerIndex };
             mob.transform.position = view.position + view.forward * distance - Vector3.up;
             mob.AddComponent<CapsuleCollider>();
+            NPCAttack attack = mob.AddComponent<NPCAttack>();
+            attack.damage = 2f;
+            attack.minDamageDelta = attack.maxDamageDelta = 0.5f;
             return mob.AddComponent<CharacterDamage>();
         }
 
@@ -55,6 +58,26 @@ namespace Tests.Client
             HUD.Instance.FireButton.SendMessage("OnPress", true);
             Assert.True(RunUntil(() => near.hitPoints < 100f, 5f));
             Assert.Equal(100f, far.hitPoints);
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void AMobThatHearsAShotRunsToThePlayerAndStrikesIt()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            FPSPlayer fps = FPSPlayer.Instance;
+            CharacterDamage near = MobAhead(10f), far = MobAhead(40f);
+            near.gameObject.AddComponent<BetterAI>();
+            far.gameObject.AddComponent<BetterAI>();
+            Vector3 farAt = far.transform.position;
+            float hp = fps.hitPoints;
+            // A shot at the player's place, heard 30 m around.
+            AI.OnHeardSound(new HeardSoundData(30f, fps.CachedTransform.position, 10f, 150f, false));
+            Assert.True(RunUntil(() => fps.hitPoints < hp, 10f));
+            Assert.True(Vector3.Distance(near.transform.position, fps.CachedTransform.position) <= 1.5f + 1.1f);
+            Assert.Equal(farAt, far.transform.position);
             Assert.True(NoExceptionInLevel());
         }
     }
