@@ -128,6 +128,7 @@ namespace Run
 			Child(mainCamera, "Displace Camera").AddComponent<Camera>();
 			mainCamera.AddComponent<G>();
 			mainCamera.AddComponent<Animation>(); // the melee swings' camera moves
+			mainCamera.AddComponent<CameraKick>(); // snapped to the head on a teleport
 			var weaponCamera = Child(player, "Weapon Camera");
 			weaponCamera.AddComponent<Camera>();
 			var weapons = Child(player, "Weapons");
@@ -154,6 +155,12 @@ namespace Run
 
 			Child(level, "DayController").AddComponent<DayController>();
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			// The streaming grid: 3 x 3 chunks of 100 m around the origin (Location/<level>/Prefabs/chunk_XX_ZZ).
+			var grid = Child(level, "GridStreaming").AddComponent<GridStreaming>();
+			grid.sceneName = Application.loadedLevelName;
+			grid.width = grid.height = 3;
+			grid.bounds = new Bounds(Vector3.zero, new Vector3(300f, 100f, 300f));
+			SetField(grid, "scaleFactor", new Vector2(0.01f, 0.01f));
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();

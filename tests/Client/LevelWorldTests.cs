@@ -80,5 +80,24 @@ namespace Tests.Client
             Assert.Equal(farAt, far.transform.position);
             Assert.True(NoExceptionInLevel());
         }
+    
+
+        [Fact]
+        public void TheStreamingGridLoadsTheChunksAroundTheSavedPosition()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // The player moves off, and the level is entered again (the position is saved as it is left).
+            FPSPlayer first = FPSPlayer.Instance;
+            first.TeleportToPosition(new Vector3(20f, 0f, -40f));
+            GameClient.S.LoadScene("story", true);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
+            Assert.Equal(new Vector3(20f, 0f, -40f), FPSPlayer.Instance.CachedTransform.position);
+            GridStreaming grid = GridStreaming.S;
+            Assert.NotNull(grid);
+            // All nine chunks lie within the view distance of the player near the middle: each is placed and adds 1 %.
+            Assert.True(RunUntil(() => grid.transform.childCount == 9));
+            Assert.Equal(35 + 9, LoadingScreenController.Instance.Percent);
+            Assert.True(NoExceptionInLevel());
+        }
     }
 }
