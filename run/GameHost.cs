@@ -137,6 +137,8 @@ namespace Run
 			Child(viewPort, "ViewPort Model").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/ViewPortWithColorCorrection"));
 			Child(mainCamera, "Displace Camera").AddComponent<Camera>();
 			mainCamera.AddComponent<G>();
+			mainCamera.AddComponent<Animation>(); // the melee swings' camera moves
+			mainCamera.AddComponent<CameraKick>(); // snapped to the head on a teleport
 			var weaponCamera = Child(player, "Weapon Camera");
 			weaponCamera.AddComponent<Camera>();
 			var weapons = Child(player, "Weapons");
@@ -147,10 +149,14 @@ namespace Run
 			fists.AddComponent<Animation>();
 			var fistsModel = Child(fists, "Model");
 			fistsModel.AddComponent<WeaponData>().WeaponMesh = fistsModel;
+			fistsModel.AddComponent<Animation>();
 			var fistsBehavior = fists.AddComponent<WeaponBehavior>();
 			fistsBehavior.playerObj = player;
 			fistsBehavior.weaponObj = weapons;
 			fistsBehavior.cameraObj = mainCamera;
+			// A melee swing hits 0.2 s in; it strikes mobs and the world.
+			fistsBehavior.meleeSwingDelay = 0.2f;
+			fistsBehavior.bulletMask = (1 << Layers.NPCsLayerIndex) | (1 << Layers.WorldCollisionLayerIndex);
 			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior };
 			var fpsPlayer = player.AddComponent<FPSPlayer>();
 			fpsPlayer.weaponCameraObj = weaponCamera;
@@ -159,9 +165,24 @@ namespace Run
 
 			Child(level, "DayController").AddComponent<DayController>();
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			// The streaming grid: 3 x 3 chunks of 100 m around the origin (Location/<level>/Prefabs/chunk_XX_ZZ).
+			var grid = Child(level, "GridStreaming").AddComponent<GridStreaming>();
+			grid.sceneName = Application.loadedLevelName;
+			grid.width = grid.height = 3;
+			grid.bounds = new Bounds(Vector3.zero, new Vector3(300f, 100f, 300f));
+			SetField(grid, "scaleFactor", new Vector2(0.01f, 0.01f));
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();
+			// The ground (world-collision layer) under the player and a pond (water layer) on it ahead, 1.5 deep.
+			var ground = Child(level, "Ground");
+			ground.layer = Layers.WorldCollisionLayerIndex;
+			ground.transform.position = new Vector3(0f, -0.5f, 0f);
+			ground.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
+			var pond = Child(water, "Pond");
+			pond.layer = Layers.WaterLayerIndex;
+			pond.transform.position = new Vector3(0f, 0.75f, 30f);
+			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
 
 			// The HUD asset's button arrays, which the prefab text gives as children.
 			HUD hud = Resources.Load<HUD>("UI/Global/HUD");
