@@ -117,11 +117,14 @@ namespace Run
 			player.AddComponent<FPSRigidBodyWalker>();
 			player.AddComponent<CapsuleCollider>();
 			player.AddComponent<AudioSource>();
-			player.AddComponent<Ironsights>();
+			player.AddComponent<Rigidbody>();
+			var ironsights = player.AddComponent<Ironsights>();
 			var mainCamera = Child(player, "Main Camera");
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
 			mainCamera.AddComponent<SmoothMouseLook>();
+			ironsights.HorizontalBob = mainCamera.AddComponent<Behaviour>(); // the camera's head-bob scripts
+			ironsights.VerticalBob = mainCamera.AddComponent<Behaviour>();
 			var viewPort = Child(mainCamera, "ViewPort Camera");
 			viewPort.AddComponent<Camera>();
 			Child(viewPort, "ViewPort Model").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/ViewPortWithColorCorrection"));

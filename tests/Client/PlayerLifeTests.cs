@@ -23,5 +23,39 @@ namespace Tests.Client
             Assert.Equal(hp - 6f, fps.hitPoints);
             Assert.True(NoException());
         }
+
+        [Fact]
+        public void DeathOffersResurrectionPayingRevivesDecliningProcessesTheDeath()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            GlobalPlayerData.S.GainCurrency(global::CommonNetwork.CurrencyType.GOLD_TOKENS, GameSettings.S.PlayerResurrectionCostInGoldTokens, global::CommonNetwork.CurrencyChangeReason.UNKNOWN);
+
+            // Paying the tokens revives the player with the settings' share of HP.
+            ResurrectionWindow offer = Die(fps);
+            offer.LeftTextureButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => fps.hitPoints > 0f && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            Assert.Equal(Mathf.Round(GameClient.player.PlayerData.MaxHP * GameSettings.S.PlayerHitPointsAfterResurrection / 100f), fps.hitPoints);
+            Assert.Equal(0, GlobalPlayerData.S.GoldTokens);
+
+            // Declining (and confirming) lets the death run: it is counted, and the story revives the player.
+            int deaths = GlobalPlayerData.S.DeathsCount;
+            fps.IsInvulnerable = false;
+            offer = Die(fps);
+            offer.RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => GlobalPlayerData.S.DeathsCount == deaths + 1 && fps.hitPoints > 0f));
+            Assert.True(NoException());
+        }
+
+        private static ResurrectionWindow Die(FPSPlayer fps)
+        {
+            fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
+            ResurrectionWindow offer = null;
+            Assert.True(RunUntil(() => (offer = UIWindowsManager.GetOpenedWindow<ResurrectionWindow>()) != null && !UIWindowsManager.IsAnimating));
+            EngineHost.RunFor(1.1f); // its buttons take input after a second
+            return offer;
+        }
     }
 }
