@@ -49,6 +49,21 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void TheDayEndsWithItsSurvivalReportAndClosingItStartsTheNextDay()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            int day = GameClient.player.PlayerData.Day, crystals = GlobalPlayerData.S.Crystals;
+            DayController.S.SkipHours(24);
+            SurvivalWindow report = null;
+            Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<SurvivalWindow>()) != null && !UIWindowsManager.IsAnimating));
+            Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
+            Assert.Equal(crystals + DayBonusesData.S[day].GetCrystals(), GlobalPlayerData.S.Crystals);
+            report.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => GameClient.player.PlayerData.Day == day + 1 && UIWindowsManager.TopWindow == null));
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
