@@ -161,6 +161,14 @@ namespace Run
 			hud.ThrowableButtons = Elements<UIThrowableButton>(hud, "ThrowableButtons");
 			hud.WeaponButtons = Elements<UIWeaponButton>(hud, "WeaponButtons");
 			hud.QuestButtons = Elements<UIQuestButton>(hud, "QuestButtons");
+			// The story intro window asset's pages and their slides, likewise.
+			StoryIntroWindow intro = Resources.Load<StoryIntroWindow>("UI/Windows/StoryIntroWindow");
+			foreach (UIStoryIntroData story in new[] { intro.PrimaryStoryData, intro.SecondaryStoryData })
+			{
+				story.Pages = Elements<UIStoryIntroPage>(story, "Pages");
+				foreach (UIStoryIntroPage page in story.Pages)
+					page.Slides = Elements<UITexture>(page, "Slides");
+			}
 
 			level.SetActive(true);
 		}

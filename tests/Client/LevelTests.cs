@@ -13,7 +13,7 @@ namespace Tests.Client
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
             Assert.NotNull(HUD.Instance);
             Assert.Equal("story", FPSPlayer.Instance.LoadedLevelName);
-            // The story's intro window (no pages here) closes and the frozen time runs again.
+            // The story's intro window plays its slides and closes, and the frozen time runs again.
             float timeLeft = DayController.S.timeLeft;
             Assert.True(RunUntil(() => DayController.S.timeLeft < timeLeft - 0.5f, 10f));
             string[] lines = EngineHost.LogLines.ToArray();

@@ -64,6 +64,21 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void TheStoryIntroShowsItsSlidesATapSkipsOneAndItClosesAfterTheLast()
+        {
+            StartInStoryLevel();
+            Assert.True(RunUntil(() => StoryIntroWindow.Instance != null && !UIWindowsManager.IsAnimating));
+            UITexture[] slides = StoryIntroWindow.Instance.PrimaryStoryData.Pages[0].Slides;
+            Assert.True(slides[0].Visible && !slides[1].Visible);
+            Assert.Equal(0f, Time.timeScale);
+            StoryIntroWindow.Instance.CollisionControl.SendMessage("OnClick");
+            Assert.True(!slides[0].Visible && slides[1].Visible);
+            Assert.False(GameClient.player.PlayerData.HasPlayerSeenIntro);
+            Assert.True(RunUntil(() => StoryIntroWindow.Instance == null && GameClient.player.PlayerData.HasPlayerSeenIntro && Time.timeScale == 1f, 8f));
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
