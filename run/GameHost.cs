@@ -127,11 +127,14 @@ namespace Run
 			player.AddComponent<FPSRigidBodyWalker>();
 			player.AddComponent<CapsuleCollider>();
 			player.AddComponent<AudioSource>();
-			player.AddComponent<Ironsights>();
+			player.AddComponent<Rigidbody>();
+			var ironsights = player.AddComponent<Ironsights>();
 			var mainCamera = Child(player, "Main Camera");
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
 			mainCamera.AddComponent<SmoothMouseLook>();
+			ironsights.HorizontalBob = mainCamera.AddComponent<Behaviour>(); // the camera's head-bob scripts
+			ironsights.VerticalBob = mainCamera.AddComponent<Behaviour>();
 			var viewPort = Child(mainCamera, "ViewPort Camera");
 			viewPort.AddComponent<Camera>();
 			Child(viewPort, "ViewPort Model").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/ViewPortWithColorCorrection"));
@@ -189,6 +192,14 @@ namespace Run
 			hud.ThrowableButtons = Elements<UIThrowableButton>(hud, "ThrowableButtons");
 			hud.WeaponButtons = Elements<UIWeaponButton>(hud, "WeaponButtons");
 			hud.QuestButtons = Elements<UIQuestButton>(hud, "QuestButtons");
+			// The story intro window asset's pages and their slides, likewise.
+			StoryIntroWindow intro = Resources.Load<StoryIntroWindow>("UI/Windows/StoryIntroWindow");
+			foreach (UIStoryIntroData story in new[] { intro.PrimaryStoryData, intro.SecondaryStoryData })
+			{
+				story.Pages = Elements<UIStoryIntroPage>(story, "Pages");
+				foreach (UIStoryIntroPage page in story.Pages)
+					page.Slides = Elements<UITexture>(page, "Slides");
+			}
 
 			level.SetActive(true);
 		}

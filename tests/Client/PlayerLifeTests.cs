@@ -1,0 +1,91 @@
+using Debuffs;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client
+{
+    public class PlayerLifeTests : ClientHost
+    {
+        private static bool NoException() => !EngineHost.LogLines.ToArray().Any(l => l.StartsWith("[Exception]"));
+
+        [Fact]
+        public void HitsShowPainAndAPoisonTicksOncePerPeriod()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            float hp = fps.hitPoints;
+            fps.ApplyDamage(null, 2f, DamageType.NOTYPE, DeathReason.MONSTER, false);
+            Assert.Equal(hp - 2f, fps.hitPoints);
+
+            // A 2-a-second poison for 1.5 s ticks twice (at its start and one second on).
+            GameClient.player.PlayerData.myDebuffsController.ApplyDebuff(new BaseDebuff(DebuffType.POISON, 2f, 1.5f, 0f, 1f, null, false));
+            EngineHost.RunFor(2f);
+            Assert.Equal(hp - 6f, fps.hitPoints);
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void DeathOffersResurrectionPayingRevivesDecliningProcessesTheDeath()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            GlobalPlayerData.S.GainCurrency(global::CommonNetwork.CurrencyType.GOLD_TOKENS, GameSettings.S.PlayerResurrectionCostInGoldTokens, global::CommonNetwork.CurrencyChangeReason.UNKNOWN);
+
+            // Paying the tokens revives the player with the settings' share of HP.
+            ResurrectionWindow offer = Die(fps);
+            offer.LeftTextureButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => fps.hitPoints > 0f && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            Assert.Equal(Mathf.Round(GameClient.player.PlayerData.MaxHP * GameSettings.S.PlayerHitPointsAfterResurrection / 100f), fps.hitPoints);
+            Assert.Equal(0, GlobalPlayerData.S.GoldTokens);
+
+            // Declining (and confirming) lets the death run: it is counted, and the story revives the player.
+            int deaths = GlobalPlayerData.S.DeathsCount;
+            fps.IsInvulnerable = false;
+            offer = Die(fps);
+            offer.RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => GlobalPlayerData.S.DeathsCount == deaths + 1 && fps.hitPoints > 0f));
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void TheDayEndsWithItsSurvivalReportAndClosingItStartsTheNextDay()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            int day = GameClient.player.PlayerData.Day, crystals = GlobalPlayerData.S.Crystals;
+            DayController.S.SkipHours(24);
+            SurvivalWindow report = null;
+            Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<SurvivalWindow>()) != null && !UIWindowsManager.IsAnimating));
+            Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
+            Assert.Equal(crystals + DayBonusesData.S[day].GetCrystals(), GlobalPlayerData.S.Crystals);
+            report.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => GameClient.player.PlayerData.Day == day + 1 && UIWindowsManager.TopWindow == null));
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void TheStoryIntroShowsItsSlidesATapSkipsOneAndItClosesAfterTheLast()
+        {
+            StartInStoryLevel();
+            Assert.True(RunUntil(() => StoryIntroWindow.Instance != null && !UIWindowsManager.IsAnimating));
+            UITexture[] slides = StoryIntroWindow.Instance.PrimaryStoryData.Pages[0].Slides;
+            Assert.True(slides[0].Visible && !slides[1].Visible);
+            Assert.Equal(0f, Time.timeScale);
+            StoryIntroWindow.Instance.CollisionControl.SendMessage("OnClick");
+            Assert.True(!slides[0].Visible && slides[1].Visible);
+            Assert.False(GameClient.player.PlayerData.HasPlayerSeenIntro);
+            Assert.True(RunUntil(() => StoryIntroWindow.Instance == null && GameClient.player.PlayerData.HasPlayerSeenIntro && Time.timeScale == 1f, 8f));
+            Assert.True(NoException());
+        }
+
+        private static ResurrectionWindow Die(FPSPlayer fps)
+        {
+            fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
+            ResurrectionWindow offer = null;
+            Assert.True(RunUntil(() => (offer = UIWindowsManager.GetOpenedWindow<ResurrectionWindow>()) != null && !UIWindowsManager.IsAnimating));
+            EngineHost.RunFor(1.1f); // its buttons take input after a second
+            return offer;
+        }
+    }
+}
