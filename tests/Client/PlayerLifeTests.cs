@@ -79,6 +79,36 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void CompletingAnAdventuresLastQuestReportsItAndReturnsToTheMenu()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            QuestTaskDescriptor descriptor = QuestTasksSettings.S.GetDescriptors(GlobalPlayerData.S.CurrentMapID).Single(d => d.IsPrimaryQuest);
+            GameObject trigger = new GameObject("QuestSystemActivation");
+            trigger.AddComponent<BoxCollider>().isTrigger = true;
+            trigger.AddComponent<QuestSystemActivationTrigger>().IsLoaded = true;
+            trigger.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+
+            // The level is played as an adventure whose last quest this is: finding its items completes the adventure
+            // (the player kept from the level's out-of-bounds fall, as the map's ground would).
+            FPSPlayer.GodMode = true;
+            GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.ADVENTURE;
+            PickupObject pickup = new GameObject("quest item").AddComponent<PickupObject>();
+            Item item = ShopsManager.S.GetAnyShopItem(descriptor.TargetID).Clone();
+            item.Amount = descriptor.TargetObjectsCount;
+            pickup.SetItemData(item);
+            pickup.TryToPickItem();
+            AdventureCompletionWindow report = null;
+            Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<AdventureCompletionWindow>()) != null && !UIWindowsManager.IsAnimating));
+            Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
+            Assert.True(GlobalPlayerData.S.IsAdventureCompleted(GlobalPlayerData.S.CurrentMapID));
+            report.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => FPSPlayer.Instance == null));
+            FPSPlayer.GodMode = false;
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
