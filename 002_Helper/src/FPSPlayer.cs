@@ -1138,6 +1138,7 @@ public class FPSPlayer : CachedMonoBehaviour
 			GameClient.player.PlayerData.ChangeSatiation(newSatiation - GameClient.player.PlayerData.Satiation, DeathReason.SLEEP);
 
 		GameClient.player.PlayerStatistics.TotalSleepHours += data.SleepingHours;
+		DayController.S.SleepHours(data.SleepingHours);
 
 		// Sleeping in a sanctuary starts fatigue instead of restoring energy, and skips the save
 		// and the fade.

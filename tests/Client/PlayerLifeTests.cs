@@ -109,6 +109,23 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void SleepingInTheBagPassesItsHours()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            SleepingBagItem bag = (SleepingBagItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SleepingBagItem);
+            player.Inventory.AddClonedItem(bag, 1);
+            byte hour = DayController.S.CurrentHour;
+            bool? slept = null;
+            player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => slept == true));
+            Assert.Equal((hour + bag.SleepData.SleepingHours) % 24, DayController.S.CurrentHour);
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
