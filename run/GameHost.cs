@@ -151,6 +151,7 @@ namespace Run
 			fpsPlayer.levelLoadFadeObj = Resources.Load<GameObject>("LevelLoadFadeObj");
 
 			Child(level, "DayController").AddComponent<DayController>();
+			Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
@@ -161,6 +162,7 @@ namespace Run
 			hud.ThrowableButtons = Elements<UIThrowableButton>(hud, "ThrowableButtons");
 			hud.WeaponButtons = Elements<UIWeaponButton>(hud, "WeaponButtons");
 			hud.QuestButtons = Elements<UIQuestButton>(hud, "QuestButtons");
+			Resources.Load<Lightning>("Rain/Lightning").ThunderSounds = new[] { Resources.Load<AudioClip>("Rain/Thunder") };
 			// The story intro window asset's pages and their slides, likewise.
 			StoryIntroWindow intro = Resources.Load<StoryIntroWindow>("UI/Windows/StoryIntroWindow");
 			foreach (UIStoryIntroData story in new[] { intro.PrimaryStoryData, intro.SecondaryStoryData })

@@ -126,6 +126,21 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void RainThunderAndADarkNightRunAndEnd()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            fps.StartRain(1f, 0.2f, 0.2f);
+            fps.StartThunderAndLightning(1f);
+            fps.StartDarkNight();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RainController>());
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<Lightning>());
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<RainController>() == null && UnityEngine.Object.FindObjectOfType<Lightning>() == null, 5f));
+            Assert.True(GameClient.player.PlayerData.IsDarkNight);
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
