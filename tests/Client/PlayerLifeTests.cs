@@ -141,6 +141,19 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void ACampfireAtThePlayersFeetStaysOnAndOneBeyondSightIsSwitchedOff()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Vector3 feet = FPSPlayer.Instance.CachedTransform.position;
+            GameObject near = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Constructions/Campfire"), feet, Quaternion.identity);
+            GameObject far = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Constructions/Campfire"), feet + Vector3.forward * (GlobalPlayerData.S.Settings.VisibilityDistance + 10f), Quaternion.identity);
+            Assert.True(RunUntil(() => !far.activeSelf));
+            EngineHost.RunFor(0.5f);
+            Assert.True(near.activeSelf);
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
