@@ -79,6 +79,81 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void CompletingAnAdventuresLastQuestReportsItAndReturnsToTheMenu()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            QuestTaskDescriptor descriptor = QuestTasksSettings.S.GetDescriptors(GlobalPlayerData.S.CurrentMapID).Single(d => d.IsPrimaryQuest);
+            GameObject trigger = new GameObject("QuestSystemActivation");
+            trigger.AddComponent<BoxCollider>().isTrigger = true;
+            trigger.AddComponent<QuestSystemActivationTrigger>().IsLoaded = true;
+            trigger.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+
+            // The level is played as an adventure whose last quest this is: finding its items completes the adventure
+            // (the player kept from the level's out-of-bounds fall, as the map's ground would).
+            FPSPlayer.GodMode = true;
+            GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.ADVENTURE;
+            PickupObject pickup = new GameObject("quest item").AddComponent<PickupObject>();
+            Item item = ShopsManager.S.GetAnyShopItem(descriptor.TargetID).Clone();
+            item.Amount = descriptor.TargetObjectsCount;
+            pickup.SetItemData(item);
+            pickup.TryToPickItem();
+            AdventureCompletionWindow report = null;
+            Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<AdventureCompletionWindow>()) != null && !UIWindowsManager.IsAnimating));
+            Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
+            Assert.True(GlobalPlayerData.S.IsAdventureCompleted(GlobalPlayerData.S.CurrentMapID));
+            report.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => FPSPlayer.Instance == null));
+            FPSPlayer.GodMode = false;
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void SleepingInTheBagPassesItsHours()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            SleepingBagItem bag = (SleepingBagItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SleepingBagItem);
+            player.Inventory.AddClonedItem(bag, 1);
+            byte hour = DayController.S.CurrentHour;
+            bool? slept = null;
+            player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => slept == true));
+            Assert.Equal((hour + bag.SleepData.SleepingHours) % 24, DayController.S.CurrentHour);
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void RainThunderAndADarkNightRunAndEnd()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            fps.StartRain(1f, 0.2f, 0.2f);
+            fps.StartThunderAndLightning(1f);
+            fps.StartDarkNight();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RainController>());
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<Lightning>());
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<RainController>() == null && UnityEngine.Object.FindObjectOfType<Lightning>() == null, 5f));
+            Assert.True(GameClient.player.PlayerData.IsDarkNight);
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void ACampfireAtThePlayersFeetStaysOnAndOneBeyondSightIsSwitchedOff()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Vector3 feet = FPSPlayer.Instance.CachedTransform.position;
+            GameObject near = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Constructions/Campfire"), feet, Quaternion.identity);
+            GameObject far = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Constructions/Campfire"), feet + Vector3.forward * (GlobalPlayerData.S.Settings.VisibilityDistance + 10f), Quaternion.identity);
+            Assert.True(RunUntil(() => !far.activeSelf));
+            EngineHost.RunFor(0.5f);
+            Assert.True(near.activeSelf);
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
