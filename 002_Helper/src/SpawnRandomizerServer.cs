@@ -217,10 +217,14 @@ public class SpawnRandomizerServer
 		}
 	}
 
+	// The streaming grid's chunk the point lies in (the chunks LoadChunk and UnloadChunk are given).
 	private static long chunkKey(Vector3 point)
 	{
-		Vector3 min = GridStreaming.S != null ? GridStreaming.S.bounds.min : Vector3.zero;
-		return chunkKey(Mathf.FloorToInt((point.x - min.x) / ChunkSize), Mathf.FloorToInt((point.z - min.z) / ChunkSize));
+		if (GridStreaming.S == null)
+			return chunkKey(Mathf.FloorToInt(point.x / ChunkSize), Mathf.FloorToInt(point.z / ChunkSize));
+		int x, z;
+		GridStreaming.S.GetPosition(point, out x, out z);
+		return chunkKey(x, z);
 	}
 
 	private static long chunkKey(int x, int z)

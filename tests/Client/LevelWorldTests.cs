@@ -99,5 +99,17 @@ namespace Tests.Client
             Assert.Equal(35 + 9, LoadingScreenController.Instance.Percent);
             Assert.True(NoExceptionInLevel());
         }
+    
+
+        [Fact]
+        public void TheStoryMapsSpawnerPlacesItsMobsAndPickups()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // Spawn zone 1700 of the map's spawner file: a wolf, a bear and two bundles of firewood, once.
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 2 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
+            Assert.Equal(new[] { 1, 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID).OrderBy(id => id));
+            Assert.All(UnityEngine.Object.FindObjectsOfType<PickupObject>(), p => Assert.Equal(1, p.GetItemData().ID));
+            Assert.True(NoExceptionInLevel());
+        }
     }
 }
