@@ -138,7 +138,9 @@ namespace CommonNetwork
     {
         WAITING,
         VALID,
-        COMPROMISED
+        COMPROMISED,
+        VALIDATED,
+        LICENSE_WRONG
     }
 
     /// <summary>

@@ -38,11 +38,11 @@ public class LicenseChecker : MonoBehaviour
 		switch (result)
 		{
 			case NotificationsManager.LicenseCheckResults.LICENSED:
-				saveValidationStatus(CommonNetwork.ClientValidationStatus.VALID);
+				saveValidationStatus(CommonNetwork.ClientValidationStatus.VALIDATED);
 				Stop();
 				break;
 			case NotificationsManager.LicenseCheckResults.NOT_LICENSED:
-				saveValidationStatus(CommonNetwork.ClientValidationStatus.COMPROMISED);
+				saveValidationStatus(CommonNetwork.ClientValidationStatus.LICENSE_WRONG);
 				Stop();
 				break;
 			// Any other result schedules another check; a negative period turns retries off.

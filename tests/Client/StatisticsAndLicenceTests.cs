@@ -63,9 +63,9 @@ namespace Tests.Client
 
             // Read back from global.bin, as the next start loads it.
             ForgetLastRun(typeof(GlobalPlayerData));
-            Assert.Equal(ClientValidationStatus.COMPROMISED, GlobalPlayerData.S.ValidationStatus);
+            Assert.Equal(ClientValidationStatus.LICENSE_WRONG, GlobalPlayerData.S.ValidationStatus);
             Assert.True(RunUntil(() => Host.Server.GetUser(ServerConnection.UserId).ValidationReports.Count == 1));
-            Assert.Equal(ClientValidationStatus.COMPROMISED, Host.Server.GetUser(ServerConnection.UserId).ValidationReports[0].Status);
+            Assert.Equal(ClientValidationStatus.LICENSE_WRONG, Host.Server.GetUser(ServerConnection.UserId).ValidationReports[0].Status);
         }
 
         private static bool AntiCheatFlag(string name) =>
