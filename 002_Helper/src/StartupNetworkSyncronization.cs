@@ -36,11 +36,11 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
 
     public static bool? SyncResult {
         get { return _syncResult; }
-        // Only the first non-null result is stored and announced; later assignments are ignored
-        // until Reset clears it.
+        // A changed result is stored and announced (a pass that succeeds after failed ones too).
         private set {
-            if (_syncResult != null || value == null) return;
+            if (_syncResult == value || value == null) return;
 
+            bool bFirstResult = _syncResult == null;
             _syncResult = value;
 
             Debug.Log("StartupNetworkSyncronization.SyncResult: " + value);
@@ -48,8 +48,8 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
             if (StartSyncFinished != null)
                 StartSyncFinished(value.Value);
 
-            // Game-client requests for another sync are listened for only once a first result
-            // exists.
+            // Game-client requests for another sync are listened for once a first result exists.
+            if (!bFirstResult) return;
             GameLauncher.InvokeStartupSync += OnGameClientInvokeStartupSync;
             Player.InvokeStartupSync += OnGameClientInvokeStartupSync;
         }
@@ -60,11 +60,11 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
     }
 
     /// <summary>
-    /// A request only queues a pass with default parameters when none is already pending.
+    /// A request only queues a pass that updates the config files when none is already pending.
     /// </summary>
     private static void OnGameClientInvokeStartupSync() {
         if (_instructions != null) return;
-        _instructions = new DataSyncParameters();
+        _instructions = new DataSyncParameters() { updateClientConfigs = true };
     }
 
     /// <summary>
@@ -101,7 +101,7 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
             updateClientConfigs = bNetworkAvailable && _syncClientConfigs
         };
         // The inner while acts as a breakable block: any failed step breaks to the failure path
-        // below, and a full pass clears _instructions, reports true and ends the coroutine.
+        // below, and a full pass clears _instructions, reports true and waits for the next request.
         while (enabled) {
             if (_debug) Debug.Log(_logHeader + "start sync pass");
             while (_instructions != null) {
@@ -157,7 +157,9 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
                 _instructions = null;
                 SyncResult = true;
                 if (_debug) Debug.Log(_logHeader + "end sync pass overall result: true");
-                yield break;
+                // Later passes (InvokeStartupSync) give each step its own deadline.
+                _expireTime = null;
+                while (_instructions == null) yield return null;
             }
             SyncResult = false;
             if (_debug) Debug.Log(_logHeader + "end sync pass overall result: false");
