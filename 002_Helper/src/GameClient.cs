@@ -186,6 +186,7 @@ public class GameClient : MonoBehaviour
         if (GlobalPlayerData.S.CurrentGameMode == GameModes.NONE)
         {
             GlobalPlayerData.S.CurrentGameMode = GameModes.STORY;
+            GlobalPlayerData.S.CurrentMapID = MapsDescriptions.S.GetFirstMapByMode(GameModes.STORY).ID;
         }
         GameModes mode = GlobalPlayerData.S.CurrentGameMode;
         int mapID = GlobalPlayerData.S.CurrentMapID;

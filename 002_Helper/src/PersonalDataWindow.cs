@@ -291,7 +291,7 @@ border-collapse: collapse;
                 settings.BackgroundType = UIMessageBox.BackgroundTypes.DEFAULT;
                 settings.Message = Locale.Instance.Get("UI/PersonalDataWindow/DataSuccessfullyRemoved");
                 settings.LeftButtonText = Locale.Instance.Get("UI/Global/Ok");
-                settings.OnLeftButtonClick = null;
+                settings.OnLeftButtonClick = restartGame;
                 settings.CloseWindowOnLeftButtonClick = false;
                 UIMessageBox.Show(settings);
             }

@@ -379,12 +379,12 @@ public static class UI
                                                                    	if( bTutorialSkipping )
                                                                    	{
                                                                    		// The tutorial save is removed under the old map ID
-                                                                   		// before CurrentMapID is reset to 0. Doing these in
+                                                                   		// before CurrentMapID is reset to the story's. Doing these in
                                                                    		// the other order would remove the wrong save.
                                                                    		Useful.RemoveGameSave( GameModes.STORY, GlobalPlayerData.S.CurrentMapID );
 	
                                                                    		GlobalPlayerData.S.CurrentGameMode        = GameModes.STORY;
-                                                                   		GlobalPlayerData.S.CurrentMapID           = 0;
+                                                                   		GlobalPlayerData.S.CurrentMapID           = MapsDescriptions.S.GetFirstMapByMode( GameModes.STORY ).ID;
                                                                    		GlobalPlayerData.S.PlayerSkippedTutorial  = true;
                                                                    		GlobalPlayerData.S.WasTutorialModeCompleted = true;
                                                                    		GlobalPlayerData.S.IsCurrentTutorialModeCompleted = true;

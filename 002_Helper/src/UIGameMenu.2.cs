@@ -7,9 +7,9 @@ public partial class UIGameMenu
     /// Rebuilds the states list for the current top-level state. DEFAULT lists the saved game to
     /// continue (when there is one) and then the modes and pages: on phones and tablets the story
     /// maps (tutorial first, then the first and, if allowed, the second campaign), survival,
-    /// adventures, store, settings and help; on the PC layout, where the campaigns, the shop and
-    /// the settings window have buttons of their own, survival, adventures, the two settings pages,
-    /// help and exit. SURVIVAL, ADVENTURE and PERSONA list their maps or characters with BACK last,
+    /// adventures, characters, store, settings and help; on the PC layout, where the campaigns, the
+    /// shop and the settings window have buttons of their own, survival, adventures, characters, the
+    /// two settings pages, help and exit. SURVIVAL, ADVENTURE and PERSONA list their maps or characters with BACK last,
     /// since the setter checks the first entry right after the rebuild.
     /// </summary>
     private void fillStatesList()
@@ -30,6 +30,7 @@ public partial class UIGameMenu
                 {
                     addStateListItem(States.SURVIVAL);
                     addStateListItem(States.ADVENTURE);
+                    addStateListItem(States.PERSONA);
                     addStateListItem(States.SETTINGS, true, (int)SettingsModes.GENERAL);
                     addStateListItem(States.SETTINGS, true, (int)SettingsModes.HOT_KEYS);
                     addStateListItem(States.HELP);
@@ -45,6 +46,7 @@ public partial class UIGameMenu
                     }
                     addStateListItem(States.SURVIVAL);
                     addStateListItem(States.ADVENTURE);
+                    addStateListItem(States.PERSONA);
                     addStateListItem(States.STORE);
                     addStateListItem(States.SETTINGS);
                     addStateListItem(States.HELP);

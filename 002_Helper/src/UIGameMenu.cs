@@ -520,16 +520,16 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 		
 		// A saved mode that is no longer available falls back to the first map of STORY_1.
 		defaultGameMode = GlobalPlayerData.S.AvailableGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentGameMode : GameModes.STORY;
-		defaultMapID = GlobalPlayerData.S.AvailableGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentMapID : 0;
+		defaultMapID = GlobalPlayerData.S.AvailableGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) ? GlobalPlayerData.S.CurrentMapID : MapsDescriptions.S.GetFirstMapByMode(GameModes.STORY).ID;
 
-		// A finished tutorial moves the saved mode to STORY_1 map 0. defaultGameMode itself stays
+		// A finished tutorial moves the saved mode to STORY_1's first map. defaultGameMode itself stays
 		// TUTORIAL for the check below.
 		if (defaultGameMode == GameModes.TUTORIAL)
 		{
 			if (GlobalPlayerData.S.IsCurrentTutorialModeCompleted)
 			{
 				GlobalPlayerData.S.CurrentGameMode = GameModes.STORY;
-				GlobalPlayerData.S.CurrentMapID = 0;
+				GlobalPlayerData.S.CurrentMapID = MapsDescriptions.S.GetFirstMapByMode(GameModes.STORY).ID;
 				GlobalPlayerData.S.SaveData();
 			}
 		}
@@ -746,6 +746,8 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
             if (item.State == prevState)
             {
                 bForceStateChange = true;
+                // Brought into view first: only the entries in view have a control.
+                statesList.ScrollToItem(item);
                 item.CachedControl.IsChecked = true;
                 break;
             }
@@ -2079,7 +2081,10 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
     {
         int currency = 0;
         string messageID = string.Empty;
-        switch (currentMapDescriptor.CostCurrency)
+        // In PERSONA the character is priced (in skill points), otherwise the map.
+        CurrencyType costCurrency = currentState == States.PERSONA ? CurrencyType.SKILL_POINTS : currentMapDescriptor.CostCurrency;
+        int cost = currentState == States.PERSONA ? currentCharacterDescriptor.CostInSkillPoints : currentMapDescriptor.Cost;
+        switch (costCurrency)
         {
             case CurrencyType.CRYSTALS:
                 currency = GlobalPlayerData.S.Crystals;
@@ -2099,11 +2104,11 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 
         // When the player is short, the message shows the amount missing. Example: cost 500, held
         // 320 shows 180.
-        if (currency < currentMapDescriptor.Cost)
+        if (currency < cost)
         {
             UIMessageBoxSettings settings = new UIMessageBoxSettings();
             settings.Mode = UIMessageBox.Modes.YES_NO;
-            settings.Message = Locale.Instance.Get(messageID) + ": " + (currentMapDescriptor.Cost - currency);
+            settings.Message = Locale.Instance.Get(messageID) + ": " + (cost - currency);
             settings.LeftButtonText = Locale.Instance.Get("UI/Global/Ok");
             settings.RightButtonText = Locale.Instance.Get("UI/Services/Buy");
             settings.OnRightButtonClick = () =>
@@ -2114,10 +2119,8 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
         }
         else
         {
-            GlobalPlayerData.S.SpendCurrency(currentMapDescriptor.CostCurrency, currentMapDescriptor.Cost, CurrencyChangeReason.Purchase);
+            GlobalPlayerData.S.SpendCurrency(costCurrency, cost, CurrencyChangeReason.Purchase);
             bool bMapAvailableAfterPurchase = true;
-            // In PERSONA the price charged and the unlock still come from currentMapDescriptor,
-            // and only the character registration differs.
             if (currentState == States.PERSONA)
             {
                 GlobalPlayerData.S.RegisterPurchasedCharacter(currentCharacterDescriptor.ID);

@@ -161,13 +161,13 @@ public static class UIWindowsManager
 			}
 			return null;
 		}
-		// The top window is hidden first and this open is queued. It runs from processTasks after
-		// the hide animation reports completion, so the caller gets null here even though the
-		// window will appear.
+		// This open is queued and the top window hidden. It runs from processTasks once the hide
+		// animation reports completion (at once for NONE), so the caller gets null here even though
+		// the window will appear.
 		if (UIWindowsManager.SingleVisibleWindowMode && TopWindow != null && !UIWindowsManager.TopMostWindowTypes.Contains(windowType))
 		{
-			UIWindowsManager.HideWindow(TopWindow);
 			UIWindowsManager.queueTask(UIWindow.AnimationActions.WINDOW_OPENING, animationType, null, windowType, customSound);
+			UIWindowsManager.HideWindow(TopWindow);
 			return null;
 		}
 		// Prefab path is the type name under Resources. SurvivalWindow has a separate phone-layout
