@@ -126,6 +126,8 @@ public class LoadingScreenController : CachedMonoBehaviour
             // With GameLauncher present the map type is DISABLED rather than read from the current
             // map.
             savedTipMapType = GameLauncher.InstanceGameObject ? MapTypes.ANY : Useful.GetCurrentMapType();
+            // A hidden tip leaves none to carry on from: the next screen draws one for its own map.
+            savedTipIndex = -1;
             TipLabel.text = shouldTipBeHidden == true ? string.Empty : UI.GetRandomTipOfTheDay(savedTipMapType, out savedTipIndex);
         }
         else

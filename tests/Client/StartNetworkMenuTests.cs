@@ -121,6 +121,7 @@ namespace Tests.Client
             Assert.NotNull(TopBox("UI/IAP/SuccessfullyRestoredTransactions"));
             Assert.Equal(UIGameMenu.States.SETTINGS, menu.CurrentState);
             Assert.False(Directory.Exists(Path.Combine(Host.DocumentsFolder, "__BACKUP__")));
+            Assert.False(UI.IsInputBlocked);
             Assert.True(NoException());
         }
 
