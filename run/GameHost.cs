@@ -149,6 +149,8 @@ namespace Run
 
 			Child(level, "DayController").AddComponent<DayController>();
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			if (Application.loadedLevelName == GameClient.BaseMapName)
+				Child(level, "BaseModeController").AddComponent<BaseModeController>(); // the base's gold shop
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();

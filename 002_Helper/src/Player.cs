@@ -590,7 +590,7 @@ public class Player {
 
         // Spending currency and analytics are skipped during synchronization, since the purchase
         // was already paid and recorded.
-        if (!bSynchronization && container.CurrencyType != CommonNetwork.CurrencyType.NONE)
+        if (!bSynchronization && container.CurrencyType != CommonNetwork.CurrencyType.REAL_MONEY)
         {
             // Ad-rewarded containers cost no currency but are still recorded as bought for virtual
             // currency.

@@ -390,7 +390,7 @@ public class ShopWindow : UIWindow, IShopOwner
 					// payload, and the result arrives through the store events, not here.
 					Useful.CheckServerConnection(this, true, false, delegate(ConnectivityTypes ConnectionType)
 					{
-						if (ConnectionType == ConnectivityTypes.CONNECTED)
+						if (ConnectionType == ConnectivityTypes.SERVER)
 						{
 							IAPProductData.Buy(string.Empty);
 						}
@@ -495,8 +495,8 @@ public class ShopWindow : UIWindow, IShopOwner
 		{
 			// Ingredient and workstation checks cover shop items and non-construction recipes. For
 			// construction, only the placeholder is built.
-			bool bConstructionBuilt = GameClient.player.HasPlayerBuiltRequiredConstruction(recipe);
-			bool bNearConstruction = bConstructionBuilt && GameClient.player.IsPlayerNearRequiredConstruction(recipe);
+			bool bConstructionBuilt = recipe == null || GameClient.player.HasPlayerBuiltRequiredConstruction(recipe);
+			bool bNearConstruction = bConstructionBuilt && (recipe == null || GameClient.player.IsPlayerNearRequiredConstruction(recipe));
 			bool bHasCollectibles = GameClient.player.DoesPlayerHaveEnoughCollectiblesForPurchase(item, recipe, out bEnoughIngredients);
 			if (!bConstructionBuilt || !bNearConstruction || !bHasCollectibles)
 			{
@@ -505,7 +505,7 @@ public class ShopWindow : UIWindow, IShopOwner
 				return false;
 			}
 		}
-		if (!GameClient.player.CanRecipeBeCrafted(recipe))
+		if (recipe != null && !GameClient.player.CanRecipeBeCrafted(recipe))
 		{
 			Debug.LogError("Internal error - craft is not possible!");
 			return false;
@@ -1195,7 +1195,7 @@ public class ShopWindow : UIWindow, IShopOwner
 					Handheld.StopActivityIndicator();
 					currentIAPPremShopSyncManagerActionResetCallback = null;
 					serverConnectionCheckCoroutine = null;
-					if (result && connectivityType == ConnectivityTypes.CONNECTED)
+					if (result && connectivityType == ConnectivityTypes.SERVER)
 					{
 						fillItemsList(false, false);
 						serverConnectionRecheckTime = 0f;
@@ -1213,7 +1213,7 @@ public class ShopWindow : UIWindow, IShopOwner
 			};
 			Action<ConnectivityTypes> connectivityCheckCallback = delegate(ConnectivityTypes connectivityType)
 			{
-				if (connectivityType == ConnectivityTypes.CONNECTED)
+				if (connectivityType == ConnectivityTypes.SERVER)
 				{
 					// The returned reset action is kept so a filter change or OnDestroy can cancel
 					// a sync that is still pending. The 10 second span is handed to the sync

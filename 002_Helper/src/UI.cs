@@ -691,7 +691,7 @@ public static class UI
 					Useful.CheckServerConnection( connectionProcessor, true, false,
                			delegate( ConnectivityTypes connectivityType )
                			{
-							if( connectivityType == ConnectivityTypes.CONNECTED )
+							if( connectivityType == ConnectivityTypes.SERVER )
 							{
                					// Granting the item for real money is not done here. It depends on
                					// the store's own purchase flow.

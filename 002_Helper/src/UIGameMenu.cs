@@ -754,14 +754,14 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
     }
 
     /// <summary>
-    /// Only IAP containers with CurrencyType NONE are supported. Any other input logs an error and
+    /// Only IAP containers bought with real money are supported. Any other input logs an error and
     /// returns false.
     /// </summary>
     public bool PurchaseItem(ShopData shop, Item item, RecipeData recipe, BlueprintData blueprint = null, IAPContainer container = null, VirtualGood IAPProductData = null)
     {
         if (container != null)
         {
-            if (container.CurrencyType == CurrencyType.NONE)
+            if (container.CurrencyType == CurrencyType.REAL_MONEY)
             {
                 Action ok = () =>
                 {
@@ -778,8 +778,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
                         }
                     }
                 };
-                // The tip is skipped for REAL_MONEY, but that branch is only reached with
-                // CurrencyType NONE, so it takes effect whenever the tip is enabled.
+                // The tip is skipped for REAL_MONEY.
                 bool bConfirmPurchase = container.CurrencyType != CurrencyType.REAL_MONEY && GlobalPlayerData.S.ShouldTipBeShown(GlobalPlayerData.Tips.PREMIUM_ITEM_PURCHASE_CONFIRMATION);
                 if (bConfirmPurchase)
                 {
@@ -1061,9 +1060,8 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 
         foreach (KeyValuePair<int, IAPContainer> firstStepIAPContainer in IAPData.S.ContainersMap)
         {
-            // Only containers bought with real money, meaning CurrencyType NONE, that are not
-            // special offers are listed.
-            if (firstStepIAPContainer.Value.CurrencyType != CurrencyType.NONE || firstStepIAPContainer.Value.IsSpecialOffer)
+            // Only containers bought with real money that are not special offers are listed.
+            if (firstStepIAPContainer.Value.CurrencyType != CurrencyType.REAL_MONEY || firstStepIAPContainer.Value.IsSpecialOffer)
             {
                 continue;
             }

@@ -51,12 +51,11 @@ namespace Tests.Client
             StoreEvents.OnMarketPurchaseCancelled += pvi => cancelled.Add(pvi.ItemId);
 
             // The player picks the menu's store (below the list's visible rows, so set as its button sets it); it lists the
-            // market's goods; the player buys the pack and confirms.
+            // market's goods; the player buys the pack (a real-money good goes to the store with no confirmation).
             menu.CurrentState = UIGameMenu.States.STORE;
             UIShopItem item = null;
             Assert.True(RunUntil(() => (item = menu.ShopItemsListView.GetComponentsInChildren<UIShopItem>().FirstOrDefault(i => i.CurrentIAPContainer == pack)) != null));
             item.ActionButton.onClick();
-            Confirm();
             Assert.True(RunUntil(() => cancelled.Count == 1));
             EngineHost.RunFor(0.5f);
             Assert.Equal(0, GlobalPlayerData.S.Crystals);

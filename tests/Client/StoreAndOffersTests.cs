@@ -1,0 +1,162 @@
+using Soomla.Store;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+namespace Tests.Client
+{
+    /// <summary>The in-level store, the IAP catalogue, the gold shop, offers, the magic box, the daily bonus and VIP.</summary>
+    public class StoreAndOffersTests : ClientHost
+    {
+        [Fact]
+        public void TheInLevelCrystalStoreListsThePackWhichOnlyTheStoreSells()
+        {
+            StartInLevelWithStore();
+            var cancelled = new List<string>();
+            StoreEvents.OnMarketPurchaseCancelled += pvi => cancelled.Add(pvi.ItemId);
+            IAPContainer pack = Container(SoomlaAssets.PREMIUM_SMALL_CRYSTALS_SET_ITEM_ID);
+            int crystals = GlobalPlayerData.S.Crystals;
+
+            // The HUD's crystal store: it lists the packs once the server is reached; the player buys one and confirms.
+            UIShopItem item = OpenStore(ShopWindow.Filters.SPECIAL_IAP_CRYSTALS, i => i.CurrentIAPContainer == pack);
+            item.ActionButton.onClick();
+            Confirm();
+            Assert.True(RunUntil(() => cancelled.Count == 1));
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(crystals, GlobalPlayerData.S.Crystals);
+
+            SoomlaStore.CompletePurchaseForTest(SoomlaAssets.PREMIUM_SMALL_CRYSTALS_SET_ITEM_ID);
+            Assert.True(RunUntil(() => GlobalPlayerData.S.Crystals == crystals + pack.Amount));
+            NoException();
+        }
+
+        [Fact]
+        public void EveryStoreGoodHasAContainerAndACompletedGoodCreditsIt()
+        {
+            StartInLevelWithStore();
+            Assert.All(GameLauncher.SoomlaGoods, g => Assert.NotNull(Container(g.ItemId)));
+            int crystals = GlobalPlayerData.S.Crystals;
+            int bandages = Count(3);
+
+            SoomlaStore.CompletePurchaseForTest(SoomlaAssets.PREMIUM_BIG_CRYSTALS_SET_ITEM_ID);
+            SoomlaStore.CompletePurchaseForTest(SoomlaAssets.PREMIUM_PROTECTIVE_SET_ITEM_ID);
+            Assert.True(RunUntil(() => GlobalPlayerData.S.Crystals == crystals + 250 && Count(3) == bandages + 10));
+            NoException();
+        }
+
+        [Fact]
+        public void TwoItemsAreBoughtWithCrystalsTooFewCrystalsAreRefusedAndAnAdItemNeedsAWatchedAd()
+        {
+            StartInLevelWithStore();
+            GlobalPlayerData.S.GainCurrency(global::CommonNetwork.CurrencyType.CRYSTALS, 50 - GlobalPlayerData.S.Crystals, global::CommonNetwork.CurrencyChangeReason.IAPPurchase);
+            int bandages = Count(3), food = Count(4), firewood = Count(1);
+
+            Buy(Container("BANDAGES_FOR_CRYSTALS"), confirm: true);
+            Assert.True(RunUntil(() => GlobalPlayerData.S.Crystals == 30 && Count(3) == bandages + 3));
+            Buy(Container("CANNED_FOOD_FOR_CRYSTALS"), confirm: true);
+            Assert.True(RunUntil(() => GlobalPlayerData.S.Crystals == 0 && Count(4) == food + 2));
+            Buy(Container("BANDAGES_FOR_CRYSTALS"), confirm: false);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            Assert.Equal(bandages + 3, Count(3));
+            ((UIMessageBox)UIWindowsManager.TopWindow).LeftButton.onClick();
+
+            // The ad item, once ads are set up as the launcher sets them up: a watched ad grants it.
+            Advertisement.Initialize(GameSettings.S.UnityAdsAndroidGameID);
+            GameLauncher.IsUnityAdsInitialized = true;
+            Advertisement.SetReadyForTest(true);
+            Advertisement.SetShowResultForTest(ShowResult.Finished);
+            try
+            {
+                Buy(Container("FIREWOOD_FOR_AD"), confirm: false);
+                Assert.True(RunUntil(() => Count(1) == firewood + 5));
+            }
+            finally
+            {
+                GameLauncher.IsUnityAdsInitialized = false;
+                Advertisement.SetReadyForTest(false);
+                Advertisement.SetShowResultForTest(ShowResult.Skipped);
+            }
+            NoException();
+        }
+
+        [Fact]
+        public void TheBaseGoldShopSellsItsItemsAndRefusesTooLittleGold()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer.Instance.ReturnToBase();
+            Assert.True(RunUntil(() => BaseModeController.Instance != null && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating, 40f));
+            PlayerData data = GameClient.player.PlayerData;
+            data.SoftCurrency = 10;
+
+            UIShopItem rope = OpenStore(ShopWindow.Filters.RESOURCES, i => i.CurrentItem != null && i.CurrentItem.ID == 1600, special: false);
+            UIShopItem nails = ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().First(i => i.CurrentItem != null && i.CurrentItem.ID == 1601);
+            rope.ActionButton.onClick();
+            nails.ActionButton.onClick();
+            Assert.True(RunUntil(() => Count(1600) == 1 && Count(1601) == 1 && data.SoftCurrency == 0));
+            rope.ActionButton.onClick();
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && UIMessageBox.settings.Message == Locale.Instance.Get("UI/Shop/NotEnoughMoney")));
+            Assert.Equal(1, Count(1600));
+            NoException();
+        }
+
+        private void StartInLevelWithStore()
+        {
+            ForgetStoreHandlers();
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // What the launcher does once the build check has passed; the story's store opens once the tutorial is over.
+            SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
+            GameClient.player.PlayerData.IsTutorialOver = true;
+        }
+
+        private static IAPContainer Container(string name) => IAPData.S[IAPIdentifiers.S.FindIDByValue(name)];
+
+        private static int Count(int itemID) => GameClient.player.Inventory.GetItemsByID(itemID)?.Sum(i => i.Amount) ?? 0;
+
+        private static UIShopItem OpenStore(ShopWindow.Filters filter, Func<UIShopItem, bool> which, bool special = true)
+        {
+            if (ShopWindow.Instance == null)
+            {
+                ShopWindow.RequestedFilter = filter;
+                ShopWindow.SpecialShopMode = special;
+                UIWindowsManager.OpenWindow<ShopWindow>(UIWindow.AnimationTypes.TOP);
+            }
+            else
+                ShopWindow.Instance.SwitchToMode(filter);
+            UIShopItem item = null;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && (item = ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().FirstOrDefault(which)) != null && !UIWindowsManager.IsAnimating));
+            return item;
+        }
+
+        /// <summary>Opens the items store scrolled to the container, as the warehouse asks for one, and presses its buy button.</summary>
+        private static void Buy(IAPContainer container, bool confirm)
+        {
+            Assert.True(RunUntil(() => !(UIWindowsManager.TopWindow is UIMessageBox) && !UIWindowsManager.IsAnimating));
+            ShopWindow.Instance?.Close();
+            Assert.True(RunUntil(() => ShopWindow.Instance == null && !UIWindowsManager.IsAnimating));
+            ShopWindow.RequestedIAPContainersList = new List<IAPContainer> { container };
+            OpenStore(ShopWindow.Filters.SPECIAL_IAP_ITEMS, i => i.CurrentIAPContainer == container).ActionButton.onClick();
+            if (confirm)
+                Confirm();
+        }
+
+        /// <summary>Presses "Yes" on the premium purchase confirmation once it is shown.</summary>
+        private static void Confirm()
+        {
+            string prefix = Locale.Instance.Get("UI/Store/PremiumItemPurchaseConfirmation").Split('{')[0];
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating && UIMessageBox.settings.Message.StartsWith(prefix)));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.onClick();
+        }
+
+        private static void NoException() =>
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
+
+        /// <summary>A new process starts with no store handlers; the launcher adds its own in each earlier test.</summary>
+        private static void ForgetStoreHandlers()
+        {
+            StoreEvents.OnMarketPurchaseStarted = delegate { };
+            StoreEvents.OnMarketPurchaseCancelled = delegate { };
+            StoreEvents.OnMarketPurchase = delegate { };
+            StoreEvents.OnGoodBalanceChanged = delegate { };
+        }
+    }
+}
