@@ -99,6 +99,68 @@ namespace Tests.Client
             NoException();
         }
 
+        [Fact]
+        public void FromDayTwoTheHudShowsThePackOfferBoughtThroughTheStoreAndThePartnerOfferPaysItsReward()
+        {
+            StartInLevelWithStore();
+            var cancelled = new List<string>();
+            StoreEvents.OnMarketPurchaseCancelled += pvi => cancelled.Add(pvi.ItemId);
+            int crystals = GlobalPlayerData.S.Crystals, bandages = Count(3);
+            GameClient.player.PlayerData.Day = 2;
+
+            // The HUD's tick activates the day's offers and shows the first: the starter pack, bought through the store.
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is SpecialOfferWindow && !UIWindowsManager.IsAnimating));
+            ((SpecialOfferWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
+            Confirm();
+            Assert.True(RunUntil(() => cancelled.Count == 1));
+            SoomlaStore.CompletePurchaseForTest(SoomlaAssets.STARTER_PACK_OFFER_ITEM_ID);
+            Assert.True(RunUntil(() => Count(3) == bandages + 5 && GlobalPlayerData.S.Crystals == crystals + 100));
+            Assert.DoesNotContain(GameClient.player.PlayerOffers.GetActiveOffers().Keys, o => o.ID == 1600);
+
+            // Then the partner-game offer: its button opens the partner's store page and pays the reward once.
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is SpecialGameAdOfferWindow && !UIWindowsManager.IsAnimating));
+            ((SpecialGameAdOfferWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
+            Assert.Equal(crystals + 150, GlobalPlayerData.S.Crystals);
+            Assert.True(Logged("Application.OpenURL: market://"));
+            ((SpecialGameAdOfferWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            Assert.True(GlobalPlayerData.S.WasSpecialGameAdOfferCompleted(1602));
+            NoException();
+        }
+
+        [Fact]
+        public void AMagicBoxShowsItsContentsIsBoughtWithCrystalsRollsItsItemsAndReportsThem()
+        {
+            StartInLevelWithStore();
+            GlobalPlayerData.S.GainCurrency(global::CommonNetwork.CurrencyType.CRYSTALS, 60 - GlobalPlayerData.S.Crystals, global::CommonNetwork.CurrencyChangeReason.IAPPurchase);
+            IAPContainer box = Container("MAGIC_BOX_FOR_CRYSTALS");
+            int supplies = Count(3) + Count(4), materials = Count(1600) + Count(1601);
+
+            // The player taps the box in the items store: its window lists what it may hold; the player buys it.
+            Buy(box, confirm: false, press: i => i.SendMessage("OnClick"));
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is MagicBoxWindow && !UIWindowsManager.IsAnimating));
+            var window = (MagicBoxWindow)UIWindowsManager.TopWindow;
+            Assert.Equal(4, window.FirstContentsGroup.GetComponentsInChildren<UICustomButton>().Length);
+            window.ActionButton.onClick();
+            Confirm();
+
+            // The box opens at once: one roll of each loot group, then the report of what it gave.
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is MagicBoxReportWindow && !UIWindowsManager.IsAnimating));
+            Assert.Equal(10, GlobalPlayerData.S.Crystals);
+            Assert.InRange(Count(3) + Count(4) - supplies, 1, 2);
+            Assert.InRange(Count(1600) + Count(1601) - materials, 2, 5);
+            Assert.Equal(2, ((MagicBoxReportWindow)UIWindowsManager.TopWindow).FirstContentsGroup.GetComponentsInChildren<UICustomButton>().Length);
+            ((MagicBoxReportWindow)UIWindowsManager.TopWindow).CloseButton.onClick();
+
+            // A second box with 10 crystals left is refused.
+            Buy(box, confirm: false, press: i => i.SendMessage("OnClick"));
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is MagicBoxWindow && !UIWindowsManager.IsAnimating));
+            ((MagicBoxWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && UIMessageBox.settings.Message == Locale.Instance.Get("UI/Global/NotEnoughCrystals")));
+            Assert.Equal(10, GlobalPlayerData.S.Crystals);
+            NoException();
+        }
+
         private void StartInLevelWithStore()
         {
             ForgetStoreHandlers();
@@ -128,13 +190,14 @@ namespace Tests.Client
         }
 
         /// <summary>Opens the items store scrolled to the container, as the warehouse asks for one, and presses its buy button.</summary>
-        private static void Buy(IAPContainer container, bool confirm)
+        private static void Buy(IAPContainer container, bool confirm, Action<UIShopItem> press = null)
         {
             Assert.True(RunUntil(() => !(UIWindowsManager.TopWindow is UIMessageBox) && !UIWindowsManager.IsAnimating));
             ShopWindow.Instance?.Close();
             Assert.True(RunUntil(() => ShopWindow.Instance == null && !UIWindowsManager.IsAnimating));
             ShopWindow.RequestedIAPContainersList = new List<IAPContainer> { container };
-            OpenStore(ShopWindow.Filters.SPECIAL_IAP_ITEMS, i => i.CurrentIAPContainer == container).ActionButton.onClick();
+            UIShopItem item = OpenStore(ShopWindow.Filters.SPECIAL_IAP_ITEMS, i => i.CurrentIAPContainer == container);
+            (press ?? (i => i.ActionButton.onClick()))(item);
             if (confirm)
                 Confirm();
         }
