@@ -82,9 +82,7 @@ namespace Tests.Client
         [Fact]
         public void TheBaseGoldShopSellsItsItemsAndRefusesTooLittleGold()
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
-            FPSPlayer.Instance.ReturnToBase();
-            Assert.True(RunUntil(() => BaseModeController.Instance != null && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating, 40f));
+            StartInBase();
             PlayerData data = GameClient.player.PlayerData;
             data.SoftCurrency = 10;
 
@@ -117,8 +115,14 @@ namespace Tests.Client
             Assert.True(RunUntil(() => Count(3) == bandages + 5 && GlobalPlayerData.S.Crystals == crystals + 100));
             Assert.DoesNotContain(GameClient.player.PlayerOffers.GetActiveOffers().Keys, o => o.ID == 1600);
 
-            // Then the partner-game offer: its button opens the partner's store page and pays the reward once.
-            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is SpecialGameAdOfferWindow && !UIWindowsManager.IsAnimating));
+            // Then the partner-game offer (the advanced pack, offered to paying customers, may come first: the player
+            // closes it): its button opens the partner's store page and pays the reward once.
+            Assert.True(RunUntil(() =>
+            {
+                if (UIWindowsManager.TopWindow is SpecialOfferWindow advanced && !UIWindowsManager.IsAnimating)
+                    advanced.CloseButton.onClick();
+                return UIWindowsManager.TopWindow is SpecialGameAdOfferWindow && !UIWindowsManager.IsAnimating;
+            }));
             ((SpecialGameAdOfferWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
             Assert.Equal(crystals + 150, GlobalPlayerData.S.Crystals);
             Assert.True(Logged("Application.OpenURL: market://"));
@@ -159,6 +163,58 @@ namespace Tests.Client
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && UIMessageBox.settings.Message == Locale.Instance.Get("UI/Global/NotEnoughCrystals")));
             Assert.Equal(10, GlobalPlayerData.S.Crystals);
             NoException();
+        }
+
+        [Fact]
+        public void ADayAfterTheGameStartsTheDailyBonusWindowShowsTheRewardsAndTakesTheDaysOne()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            PlayerData data = GameClient.player.PlayerData;
+            Assert.True(RunUntil(() => data.NextDailyBonusIndex == 0));
+            int crystals = GlobalPlayerData.S.Crystals, bandages = Count(3);
+
+            // A day later the HUD opens the window; the player takes the first day's crystals, then the next day's bandages.
+            data.NextDailyBonusTime = Useful.GetCurrentTime().AddMinutes(-1);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is DailyBonusWindow && !UIWindowsManager.IsAnimating));
+            var window = (DailyBonusWindow)UIWindowsManager.TopWindow;
+            Assert.Equal(5, window.RewardsGroup.GetComponentsInChildren<UICustomButton>().Length);
+            window.ActionButton.onClick();
+            Assert.True(RunUntil(() => GlobalPlayerData.S.Crystals == crystals + 10 && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            Assert.True(data.NextDailyBonusTime > Useful.GetCurrentTime().AddHours(23));
+
+            data.NextDailyBonusTime = Useful.GetCurrentTime().AddMinutes(-1);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is DailyBonusWindow && !UIWindowsManager.IsAnimating));
+            ((DailyBonusWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
+            Assert.True(RunUntil(() => Count(3) == bandages + 2 && data.NextDailyBonusIndex == 2));
+            NoException();
+        }
+
+        [Fact]
+        public void AVipPassBoughtInTheBaseShopDoublesTheExperienceUntilItExpires()
+        {
+            StartInBase();
+            PlayerData data = GameClient.player.PlayerData;
+            data.SoftCurrency = 500;
+
+            UIShopItem vip = OpenStore(ShopWindow.Filters.ARTIFACTS, i => i.CurrentItem != null && i.CurrentItem.Type == Item.Types.VIP, special: false);
+            vip.ActionButton.onClick();
+            Assert.True(RunUntil(() => data.SoftCurrency == 0 && data.ExperienceMultiplier == 200));
+            long experience = data.Experience;
+            data.AddExperience(10);
+            Assert.Equal(experience + 20, data.Experience);
+
+            // A day later the pass has expired.
+            ((VIPItem)GameClient.player.Inventory.GetItemsByType(Item.Types.VIP)[0]).ExpirationRealTime = ServerTime.Now.AddMinutes(-1);
+            Assert.Equal(100, data.ExperienceMultiplier);
+            NoException();
+        }
+
+        /// <summary>The story level, then the base, as the player returns to it.</summary>
+        private void StartInBase()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer.Instance.ReturnToBase();
+            Assert.True(RunUntil(() => BaseModeController.Instance != null && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating, 40f));
         }
 
         private void StartInLevelWithStore()
@@ -210,8 +266,9 @@ namespace Tests.Client
             ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.onClick();
         }
 
+        /// <summary>No exception, and no message box showing a raw locale key.</summary>
         private static void NoException() =>
-            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]") || l.StartsWith("UIMessageBox: UI/"));
 
         /// <summary>A new process starts with no store handlers; the launcher adds its own in each earlier test.</summary>
         private static void ForgetStoreHandlers()
