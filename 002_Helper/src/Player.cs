@@ -589,7 +589,7 @@ public class Player {
 		bool bRes = false;
 
         // Spending currency and analytics are skipped during synchronization, since the purchase
-        // was already paid and recorded.
+        // was already paid and recorded, and for real money, which the store charges.
         if (!bSynchronization && container.CurrencyType != CommonNetwork.CurrencyType.REAL_MONEY)
         {
             // Ad-rewarded containers cost no currency but are still recorded as bought for virtual
