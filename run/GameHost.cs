@@ -175,6 +175,8 @@ namespace Run
 			grid.width = grid.height = 3;
 			grid.bounds = new Bounds(Vector3.zero, new Vector3(300f, 100f, 300f));
 			SetField(grid, "scaleFactor", new Vector2(0.01f, 0.01f));
+			if (Application.loadedLevelName == GameClient.BaseMapName)
+				Child(level, "BaseModeController").AddComponent<BaseModeController>(); // the base's gold shop
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();

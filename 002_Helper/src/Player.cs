@@ -589,8 +589,8 @@ public class Player {
 		bool bRes = false;
 
         // Spending currency and analytics are skipped during synchronization, since the purchase
-        // was already paid and recorded.
-        if (!bSynchronization && container.CurrencyType != CommonNetwork.CurrencyType.NONE)
+        // was already paid and recorded, and for real money, which the store charges.
+        if (!bSynchronization && container.CurrencyType != CommonNetwork.CurrencyType.REAL_MONEY)
         {
             // Ad-rewarded containers cost no currency but are still recorded as bought for virtual
             // currency.
