@@ -149,6 +149,7 @@ namespace Run
 
 			Child(level, "DayController").AddComponent<DayController>();
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			Child(level, "Grid").AddComponent<Grid>();
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();

@@ -9,7 +9,9 @@
 //    Loading gives a template object (not in the scene, gets no messages); Instantiate builds a live copy. Every
 //    serialized field (public or [SerializeField]) of the template's components that refers to a component or a
 //    game object and is still unset gets a component of that type on the same object if there is one, else a fresh
-//    child named after the field holding it (to a depth of 4); unset strings, arrays and lists get empty values.
+//    child named after the field holding it (to a depth of 4); an array of components gets the children of the child
+//    named after the field ("Field/0: Type", "Field/1: Type"...), in order; other unset strings, arrays and lists get
+//    empty values.
 //  - <path>.bytes, .txt, .xml, .json, .csv or the bare file: a TextAsset.
 //  - art (a type deriving from Texture, Sprite, AudioClip, Material, Font, Shader, Mesh or AnimationClip requested, or
 //    an image/sound/material/font/shader file at the path): a blank placeholder object of that type.
@@ -222,19 +224,39 @@ namespace UnityEngine
                     FillTree(child.gameObject, depth + 1);
         }
 
+        // An array of components gets, in order, each child of the child named after the field holding one ("Field/0: Type"
+        // lines); empty without that child.
+        private static Array ChildrenArray(GameObject owner, string field, Type element)
+        {
+            Transform holder = typeof(Component).IsAssignableFrom(element) ? owner.transform.Find(field) : null;
+            List<Component> found = new List<Component>();
+            if (holder != null)
+                foreach (Transform child in holder._children)
+                {
+                    Component held = child.GetComponent(element);
+                    if (held != null)
+                        found.Add(held);
+                }
+            Array array = Array.CreateInstance(element, found.Count);
+            for (int i = 0; i < found.Count; i++)
+                array.SetValue(found[i], i);
+            return array;
+        }
+
         // Unset serialized references get something to bind to (see the top of this file).
         private static void FillFields(Component c, GameObject owner, int depth)
         {
             foreach (FieldInfo f in Instantiator.SerializedFields(c.GetType(), false))
             {
-                if (f.GetValue(c) != null)
-                    continue;
                 Type ft = f.FieldType;
+                Array given = f.GetValue(c) as Array;
+                if (f.GetValue(c) != null && !(given != null && given.Length == 0))
+                    continue;
                 object value = null;
                 if (ft == typeof(string))
                     value = string.Empty;
                 else if (ft.IsArray)
-                    value = Array.CreateInstance(ft.GetElementType(), 0);
+                    value = ChildrenArray(owner, f.Name, ft.GetElementType());
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     value = Activator.CreateInstance(ft);
                 else if (depth < 4 && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
