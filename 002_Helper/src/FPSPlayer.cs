@@ -2316,7 +2316,7 @@ public class FPSPlayer : CachedMonoBehaviour
 				continue;
 
 			distanceFromPlayer = (objectTransform.position - playerPosition).sqrMagnitude;
-			bIsWithinRange = distanceFromPlayer < distanceFromPlayer2;
+			bIsWithinRange = distanceFromPlayer < sightDistance2;
 
 			if(objectGameObject.activeSelf != bIsWithinRange)
 				objectGameObject.SetActive(bIsWithinRange);

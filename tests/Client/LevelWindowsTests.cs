@@ -55,5 +55,58 @@ namespace Tests.Client
             Assert.Equal(Locale.Instance.Get("UI/Settings/ReturnToMenuConfirmation"), UIMessageBox.settings.Message);
             NoException(logged);
         }
+            [Fact]
+        public void ACodeLockedBoxOpensOnTheRightCodeOnlyAndItsItemsMoveToAndFromTheInventory()
+        {
+            int logged = StartLevel();
+            Player player = GameClient.player;
+            // A box with a code lock beside the player, holding two items.
+            WarehouseTrigger box = new GameObject("box").AddComponent<WarehouseTrigger>();
+            box.Code = 351;
+            box.Warehouse = new ItemsStorage();
+            box.CachedTransform.position = FPSPlayer.Instance.CachedTransform.position;
+            Item[] goods = ShopsManager.S.GetShopData(0).ItemsList.ToArray().Take(2).Select(i => i.Clone()).ToArray();
+            foreach (Item good in goods)
+                box.Warehouse.AddItem(good, false);
+            Assert.Equal(2, box.Warehouse.ItemsCount);
+
+            // Its button in the HUD opens the lock; a wrong code leaves it shut, the right one opens it.
+            UICustomButton interact = null;
+            Assert.True(RunUntil(() => (interact = UnityEngine.Object.FindObjectsOfType<UICustomButton>().FirstOrDefault(b => b.Text == Locale.Instance.Get("UI/Warehouse/Interact"))) != null));
+            interact.SendMessage("OnClick");
+            CodeLockWindow codeLock = Opened<CodeLockWindow>();
+            Assert.Equal(10, codeLock.DigitButtons.Length);
+            foreach (char digit in "123")
+                codeLock.DigitButtons[digit - '0'].SendMessage("OnClick");
+            Assert.Same(codeLock, UIWindowsManager.TopWindow);
+            Assert.Equal(351, box.Code);
+            foreach (char digit in "351")
+                codeLock.DigitButtons[digit - '0'].SendMessage("OnClick");
+
+            // The box opens into the inventory window beside the player's inventory.
+            InventoryWindow inventory = Opened<InventoryWindow>();
+            Assert.Equal(0, box.Code);
+            Assert.True(HUD.Instance.InventoryButton.IsChecked);
+            UICustomButton[] boxItems = inventory.WarehouseItemsGroup.GetComponentsInChildren<UICustomButton>();
+            Assert.Equal(2, boxItems.Length);
+            boxItems[0].SendMessage("OnClick");
+            Assert.Equal(1, box.Warehouse.ItemsCount);
+            Assert.True(player.Inventory.GetTotalAmount(goods[0].ID) > 0);
+            int carried = player.Inventory.GetTotalAmount(goods[1].ID);
+            EngineHost.RunFrame(); // the list is made anew; the old buttons go at the frame's end
+            inventory.WarehouseItemsGroup.GetComponentsInChildren<UICustomButton>()[0].SendMessage("OnClick");
+            Assert.Equal(0, box.Warehouse.ItemsCount);
+            Assert.True(player.Inventory.GetTotalAmount(goods[1].ID) > carried);
+            // And one goes back into the box.
+            EngineHost.RunFrame();
+            inventory.InventoryItemsGroup.GetComponentsInChildren<UICustomButton>().First(b => ((Item)b.UserData).ID == goods[1].ID).SendMessage("OnClick");
+            Assert.Equal(1, box.Warehouse.ItemsCount);
+            Assert.Equal(carried, player.Inventory.GetTotalAmount(goods[1].ID));
+
+            inventory.CloseButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            Assert.False(HUD.Instance.InventoryButton.IsChecked);
+            NoException(logged);
+        }
     }
 }
