@@ -15,16 +15,42 @@ public class ContractWindow : UIWindow
 	public static QuestTaskData Contract;
 	public static Modes Mode;
 
+	public UILabel HeaderLabel;
 	public UILabel TitleLabel;
 	public UILabel DescriptionLabel;
+	public UICustomButton ActionButton;
 	public UICustomButton CloseButton;
+
+	private Modes mode;
 
 	protected override void Awake()
 	{
 		base.Awake();
+		mode = Mode;
 		CloseButton.onClickAction = onCloseButtonClick;
+		HeaderLabel.text = Locale.Instance.Get("UI/Contract/" + mode);
 		TitleLabel.text = Contract != null ? Contract.Title : string.Empty;
 		DescriptionLabel.text = Contract != null ? Contract.Description : string.Empty;
+		// A contract offered for confirmation is taken with the action button; the other modes
+		// only inform, and their action button closes the window.
+		ActionButton.Text = Locale.Instance.Get(mode == Modes.CONFIRMATION ? "UI/Contract/Take" : "UI/Global/Ok");
+		ActionButton.onClickAction = onActionButtonClick;
+	}
+
+	private void onActionButtonClick(UICustomButton button)
+	{
+		if (mode == Modes.CONFIRMATION && Contract != null)
+		{
+			Player player = GameClient.player;
+			QuestTaskDescriptor descriptor = QuestTasksSettings.S.GetQuestDescriptor(Contract.ID);
+			player.tasksManager.RegisterQuestTask(descriptor, Contract);
+			player.tasksManager.ProcessCustomQuestTaking(descriptor);
+			if (HUD.Instance != null)
+			{
+				HUD.Instance.OnTakeOptionalQuest(Contract);
+			}
+		}
+		Close(AnimationTypes.FADE_AND_SCALE);
 	}
 
 	private void onCloseButtonClick(UICustomButton button)

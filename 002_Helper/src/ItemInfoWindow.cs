@@ -22,8 +22,10 @@ public class ItemInfoWindow : UIWindow
 	/// </summary>
 	public static bool PickedArtifactMode;
 
+	public UILabel HeaderLabel;
 	public UILabel TitleLabel;
 	public UILabel DescriptionLabel;
+	public UILabel RecipeLabel;
 	public UITexture DynamicTexture;
 	public UICustomButton CloseButton;
 
@@ -31,10 +33,25 @@ public class ItemInfoWindow : UIWindow
 	{
 		base.Awake();
 		CloseButton.onClickAction = onCloseButtonClick;
+		HeaderLabel.text = Locale.Instance.Get(PickedArtifactMode ? "UI/ItemInfo/PickedArtifact" : "UI/ItemInfo/Header");
+		RecipeLabel.text = string.Empty;
 		if (CurrentItem != null)
 		{
 			TitleLabel.text = CurrentItem.Title;
+			DescriptionLabel.text = CurrentItem.Information;
 			UI.LoadDynamicTexture(DynamicTexture, "/Items/" + CurrentItem.IconName);
+			RecipeData recipe = ForceRecipe || CurrentItemRecipe != null ? CurrentItemRecipe : RecipesManager.S.FindRecipe(CurrentItem.ID);
+			if (recipe != null)
+			{
+				// The ingredients, one "title xN" a line, under the recipe's header.
+				string text = Locale.Instance.Get(IsRecipeUnavailable ? "UI/ItemInfo/RecipeUnavailable" : "UI/ItemInfo/Recipe");
+				foreach (System.Collections.Generic.KeyValuePair<int, int> ingredient in recipe.RequiredIngredientsMap)
+				{
+					Item ingredientItem = ShopsManager.S.GetAnyShopItem(ingredient.Key);
+					text += "\n" + (ingredientItem != null ? ingredientItem.Title : ingredient.Key.ToString()) + " x" + ingredient.Value;
+				}
+				RecipeLabel.text = text;
+			}
 		}
 	}
 

@@ -28,10 +28,39 @@ public class MiniMapWindow : UIWindow
 	public static LocationData Location;
 	public static QuestTaskData CurrentQuest;
 
+	public UITexture MapTexture;
+	public UITexture FogTexture;
+	public UILabel LocationLabel;
+	public UILabel QuestLabel;
+	public UICustomButton CloseButton;
+
 	private static readonly Color fogColor = new Color(0f, 0f, 0f, 1f);
 	private static readonly Color clearColor = new Color(0f, 0f, 0f, 0f);
 	private static int textureZoneIndex = -1;
 	private static bool[] changedZones = new bool[0];
+
+	protected override void Awake()
+	{
+		base.Awake();
+		CloseButton.onClickAction = onCloseButtonClick;
+		// The location's map under the player's zone's fog, with the location's and the quest's titles.
+		UI.LoadDynamicTexture(MapTexture, "/Maps/" + Location.MapTextureName);
+		ProcessPlayerMovement();
+		FogTexture.mainTexture = FOWTexture;
+		LocationLabel.text = Location.Title;
+		QuestLabel.text = CurrentQuest != null ? CurrentQuest.Title : string.Empty;
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		UITexturesManager.Unload(MapTexture);
+	}
+
+	private void onCloseButtonClick(UICustomButton button)
+	{
+		Close(AnimationTypes.FADE);
+	}
 
 	/// <summary>
 	/// New fog for every zone of the current map.

@@ -16,7 +16,7 @@ namespace Tests.Client
         {
             UIWindow top = UIWindowsManager.TopWindow;
             top.Close(UIWindow.AnimationTypes.NONE);
-            Assert.True(RunUntil(() => UIWindowsManager.TopWindow != top && !UIWindowsManager.IsAnimating));
+            Assert.True(RunUntil(() => !ReferenceEquals(UIWindowsManager.TopWindow, top) && !UIWindowsManager.IsAnimating));
         }
 
         private int StartLevel()
@@ -106,6 +106,58 @@ namespace Tests.Client
             inventory.CloseButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.False(HUD.Instance.InventoryButton.IsChecked);
+            NoException(logged);
+        }
+            [Fact]
+        public void AnItemsBooksBlueprintsAndContractsWindowsShowWhatTheirCallersGiveThem()
+        {
+            int logged = StartLevel();
+            Player player = GameClient.player;
+            // An item: its description and its recipe's ingredients.
+            Item bandage = ShopsManager.S.GetAnyShopItem(3);
+            RecipeData recipe = RecipesManager.S.FindRecipe(3);
+            UI.ShowItemInformationWindow(bandage);
+            ItemInfoWindow info = Opened<ItemInfoWindow>();
+            Assert.Equal(bandage.Information, info.DescriptionLabel.text);
+            Assert.Contains(ShopsManager.S.GetAnyShopItem(recipe.RequiredIngredientsMap.Keys.First()).Title, info.RecipeLabel.text);
+            CloseTop();
+
+            // A book: the items of its recipes and its skill points.
+            BookItem book = (BookItem)ShopsManager.S.GetAnyShopItem(1501);
+            UI.ShowItemInformationWindow(book);
+            BookWindow bookWindow = Opened<BookWindow>();
+            Assert.Contains(bandage.Title, bookWindow.RecipesLabel.text);
+            Assert.Contains(book.SkillPoints.ToString(), bookWindow.SkillPointsLabel.text);
+            CloseTop();
+
+            // A found blueprint, from the HUD's message button: its components, carried and needed.
+            BlueprintData blueprint = BlueprintsManager.S[1500];
+            HUD.Instance.RegisterBlueprintMessage(blueprint);
+            Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.UserData == blueprint));
+            HUD.Instance.NightMessageButton.SendMessage("OnClick");
+            BlueprintWindow blueprintWindow = Opened<BlueprintWindow>();
+            Assert.Contains(ShopsManager.S.GetAnyShopItem(2).Title + " " + player.Inventory.GetTotalAmount(2) + "/2", blueprintWindow.ComponentsLabel.text);
+            Assert.Contains(ShopsManager.S.GetAnyShopItem(5).Title, blueprintWindow.ResultLabel.text);
+            CloseTop();
+
+            // A contract offered for confirmation is taken with its action button; a completed one only informs.
+            QuestTaskDescriptor descriptor = QuestTasksSettings.S.GetDescriptors(GlobalPlayerData.S.CurrentMapID).First();
+            QuestTaskData contract = descriptor.GenerateTask(player);
+            HUD.Instance.RegisterGeneratedQuestMessage(contract);
+            Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.UserData == contract));
+            HUD.Instance.NightMessageButton.SendMessage("OnClick");
+            ContractWindow contractWindow = Opened<ContractWindow>();
+            Assert.Equal(Locale.Instance.Get("UI/Contract/Take"), contractWindow.ActionButton.Text);
+            contractWindow.ActionButton.SendMessage("OnClick");
+            Assert.Contains(contract, player.tasksManager.QuestTasks);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            ContractWindow.Contract = contract;
+            ContractWindow.Mode = ContractWindow.Modes.COMPLETION;
+            contractWindow = UIWindowsManager.OpenWindow<ContractWindow>(UIWindow.AnimationTypes.FADE_AND_SCALE);
+            Assert.Equal(Locale.Instance.Get("UI/Contract/COMPLETION"), contractWindow.HeaderLabel.text);
+            int quests = player.tasksManager.QuestTasks.Count;
+            contractWindow.ActionButton.SendMessage("OnClick");
+            Assert.Equal(quests, player.tasksManager.QuestTasks.Count);
             NoException(logged);
         }
     }
