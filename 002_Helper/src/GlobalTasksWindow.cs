@@ -132,8 +132,8 @@ public class GlobalTasksWindow : UIWindow
     private void Start()
     {
         // Filter is set before the buttons are registered, so registerFilter can mark the
-        // requested tab as checked.
-        Filter = RequestedFilter;
+        // requested tab as checked. No request (NONE) opens the quest tab.
+        Filter = RequestedFilter != Filters.NONE ? RequestedFilter : Filters.QUEST_TASKS;
 
         // Survival mode has no quest tab.
         if (!GlobalPlayerData.S.IsSurvivalMode())
@@ -426,7 +426,7 @@ public class GlobalTasksWindow : UIWindow
                     {
                         continue;
                     }
-                    else if ((questTask.State == BaseTaskData.States.PENDING) || ((questTask.State == BaseTaskData.States.COMPLETED) && !questTask.IsDelivered))
+                    else if ((questTask.State == BaseTaskData.States.ACTIVE) || ((questTask.State == BaseTaskData.States.COMPLETED) && !questTask.IsDelivered))
                     {
                         if (questTask.IsTaken)
                         {

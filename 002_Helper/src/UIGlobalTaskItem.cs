@@ -2,11 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// One row of the tasks window: the title and description of a global or quest task, or an empty row.
+/// A taken optional quest's row has a button that abandons it.
 /// </summary>
 public class UIGlobalTaskItem : UIControl
 {
 	public UILabel TitleLabel;
 	public UILabel DescriptionLabel;
+	public UICustomButton AbandonButton;
 
 	[System.NonSerialized]
 	public GlobalTasksWindow Owner;
@@ -72,11 +74,20 @@ public class UIGlobalTaskItem : UIControl
 		currentQuestTask = null;
 		TitleLabel.text = string.Empty;
 		DescriptionLabel.text = string.Empty;
+		AbandonButton.Visible = false;
 	}
 
 	private void showTask(BaseTaskData task)
 	{
 		TitleLabel.text = task.Title;
 		DescriptionLabel.text = task.Description;
+		AbandonButton.Visible = currentQuestTask != null && !currentQuestTask.IsPrimaryQuest && currentQuestTask.State != BaseTaskData.States.COMPLETED;
+		AbandonButton.Text = Locale.Instance.Get("UI/Tasks/Abandon");
+		AbandonButton.onClickAction = onAbandonButtonClick;
+	}
+
+	private void onAbandonButtonClick(UICustomButton button)
+	{
+		Owner.AbandonOptionalQuest(currentQuestTask);
 	}
 }

@@ -140,24 +140,44 @@ namespace Tests.Client
             Assert.Contains(ShopsManager.S.GetAnyShopItem(5).Title, blueprintWindow.ResultLabel.text);
             CloseTop();
 
-            // A contract offered for confirmation is taken with its action button; a completed one only informs.
-            QuestTaskDescriptor descriptor = QuestTasksSettings.S.GetDescriptors(GlobalPlayerData.S.CurrentMapID).First();
-            QuestTaskData contract = descriptor.GenerateTask(player);
+            NoException(logged);
+        }
+            [Fact]
+        public void AnOfferedContractIsTakenAndTheJournalListsItUntilItIsAbandonedAndShowsStatisticsAndLog()
+        {
+            int logged = StartLevel();
+            Player player = GameClient.player;
+            // An optional quest offered as a contract (as a quest giver offers it), from the HUD's message button.
+            QuestTaskData contract = QuestTasksSettings.S.GetQuestDescriptor(1502).GenerateTask(player);
             HUD.Instance.RegisterGeneratedQuestMessage(contract);
             Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.UserData == contract));
             HUD.Instance.NightMessageButton.SendMessage("OnClick");
             ContractWindow contractWindow = Opened<ContractWindow>();
-            Assert.Equal(Locale.Instance.Get("UI/Contract/Take"), contractWindow.ActionButton.Text);
+            Assert.Equal(Locale.Instance.Get("UI/Contract/CONFIRMATION"), contractWindow.HeaderLabel.text);
             contractWindow.ActionButton.SendMessage("OnClick");
             Assert.Contains(contract, player.tasksManager.QuestTasks);
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
-            ContractWindow.Contract = contract;
-            ContractWindow.Mode = ContractWindow.Modes.COMPLETION;
-            contractWindow = UIWindowsManager.OpenWindow<ContractWindow>(UIWindow.AnimationTypes.FADE_AND_SCALE);
-            Assert.Equal(Locale.Instance.Get("UI/Contract/COMPLETION"), contractWindow.HeaderLabel.text);
-            int quests = player.tasksManager.QuestTasks.Count;
-            contractWindow.ActionButton.SendMessage("OnClick");
-            Assert.Equal(quests, player.tasksManager.QuestTasks.Count);
+
+            // The journal opens on the quest tab with the contract's row; its abandon button drops it.
+            HUD.Instance.OpenTasksWindow();
+            GlobalTasksWindow journal = Opened<GlobalTasksWindow>();
+            Assert.Equal(GlobalTasksWindow.Filters.QUEST_TASKS, journal.Filter);
+            UIGlobalTaskItem row = journal.GlobalTasksListView.GetComponentsInChildren<UIGlobalTaskItem>().Single(r => r.CurrentQuestTask == contract);
+            Assert.Equal(contract.Title, row.TitleLabel.text);
+            Assert.Equal("Gather cloth", contract.Title);
+            row.AbandonButton.SendMessage("OnClick");
+            Assert.DoesNotContain(contract, player.tasksManager.QuestTasks);
+            Assert.DoesNotContain(journal.GlobalTasksListView.GetComponentsInChildren<UIGlobalTaskItem>(), r => r.CurrentQuestTask == contract);
+
+            // The statistics tab's rows show their names and values; the log tab its entries.
+            UICheckButton[] tabs = journal.FilterButtonsGroup.GetComponentsInChildren<UICheckButton>();
+            tabs.Single(t => (GlobalTasksWindow.Filters)t.UserData == GlobalTasksWindow.Filters.STATISTICS).SendMessage("OnClick");
+            UICharacteristic[] statistics = journal.StatisticsListView.GetComponentsInChildren<UICharacteristic>();
+            Assert.Contains(statistics, s => s.NameLabel.text == Locale.Instance.Get("UI/Statistics/TotalSkillPoints") && s.ValueLabel.text.StartsWith(GlobalPlayerData.S.SkillPoints.ToString()));
+            tabs.Single(t => (GlobalTasksWindow.Filters)t.UserData == GlobalTasksWindow.Filters.LOG).SendMessage("OnClick");
+            Assert.Equal(GlobalTasksWindow.Filters.LOG, journal.Filter);
+            Assert.Equal(player.PlayerData.LogEntriesList.size, journal.LogListView.GetComponentsInChildren<UILogItem>().Count(i => i.TextLabel.text.Length > 0));
+            Assert.Equal(player.PlayerData.LogEntriesList.size == 0, journal.NoLogEntriesLabel.Visible);
             NoException(logged);
         }
     }
