@@ -39,7 +39,10 @@ namespace Tests.Client
             Assert.Equal(Locale.Instance.Get("UI/IngameMenu/MapWindow"), items[0].Text);
 
             items[0].SendMessage("OnClick");
-            Opened<MiniMapWindow>();
+            MiniMapWindow map = Opened<MiniMapWindow>();
+            Assert.Equal(LocationsManager.S[GameClient.S.CurrentLocationID].Title, map.LocationLabel.text);
+            Assert.Same(MiniMapWindow.FOWTexture, map.FogTexture.mainTexture);
+            Assert.NotNull(map.MapTexture.mainTexture);
             CloseTop();
             items[1].SendMessage("OnClick");
             Opened<GlobalTasksWindow>();
@@ -120,6 +123,16 @@ namespace Tests.Client
             ItemInfoWindow info = Opened<ItemInfoWindow>();
             Assert.Equal(bandage.Information, info.DescriptionLabel.text);
             Assert.Contains(ShopsManager.S.GetAnyShopItem(recipe.RequiredIngredientsMap.Keys.First()).Title, info.RecipeLabel.text);
+            CloseTop();
+            // Shown without its recipe (as a recipe's ingredient is), then as the artifact just picked up.
+            ItemInfoWindow.ForceRecipe = true;
+            ItemInfoWindow.CurrentItemRecipe = null;
+            UI.ShowItemInformationWindow(bandage);
+            Assert.Equal(string.Empty, Opened<ItemInfoWindow>().RecipeLabel.text);
+            CloseTop();
+            ItemInfoWindow.PickedArtifactMode = true;
+            UI.ShowItemInformationWindow(bandage);
+            Assert.Equal(Locale.Instance.Get("UI/ItemInfo/PickedArtifact"), Opened<ItemInfoWindow>().HeaderLabel.text);
             CloseTop();
 
             // A book: the items of its recipes and its skill points.
