@@ -16,6 +16,7 @@ namespace Run
 		public readonly string ServerConfigFolder;
 		public readonly string ServerCustomFilesFolder;
 		public readonly GameServer.Server Server;
+		public readonly UploadServer.Backend Uploads;
 
 		/// <summary>Folders under <paramref name="root"/>; the server serves its config and custom files from there.</summary>
 		public GameHost(string root, Action<string> serverLog = null)
@@ -42,6 +43,8 @@ namespace Run
 				Log = serverLog
 			});
 			Server.Start();
+			Uploads = new UploadServer.Backend(Path.Combine(Root, "Server", "Uploads"), serverLog);
+			Uploads.Start();
 
 			EngineHost.RegisterScene("loader", BuildLoaderScene);
 			EngineHost.RegisterScene("start", BuildStartScene);
@@ -59,6 +62,7 @@ namespace Run
 		public void Start()
 		{
 			Debug.Log("host: game server stand-in on 127.0.0.1:" + Server.Port);
+			Debug.Log("host: upload backend stand-in on " + Uploads.Url);
 			EngineHost.LoadLevel("loader");
 		}
 
@@ -87,6 +91,12 @@ namespace Run
 			network.SetActive(true);
 
 			new GameObject("GameLauncher").AddComponent<GameLauncher>();
+
+			// The crash and save upload client, pointed at the backend stand-in before it wakes.
+			var uploads = new GameObject("Server");
+			uploads.SetActive(false);
+			SetField(uploads.AddComponent<global::Server>(), "_server", Uploads.Url);
+			uploads.SetActive(true);
 		}
 
 		// The UI root and its camera, which the screens are added under (UICamera.list).
@@ -117,16 +127,21 @@ namespace Run
 			player.AddComponent<FPSRigidBodyWalker>();
 			player.AddComponent<CapsuleCollider>();
 			player.AddComponent<AudioSource>();
-			player.AddComponent<Ironsights>();
+			player.AddComponent<Rigidbody>();
+			var ironsights = player.AddComponent<Ironsights>();
 			var mainCamera = Child(player, "Main Camera");
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
 			mainCamera.AddComponent<SmoothMouseLook>();
+			ironsights.HorizontalBob = mainCamera.AddComponent<Behaviour>(); // the camera's head-bob scripts
+			ironsights.VerticalBob = mainCamera.AddComponent<Behaviour>();
 			var viewPort = Child(mainCamera, "ViewPort Camera");
 			viewPort.AddComponent<Camera>();
 			Child(viewPort, "ViewPort Model").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/ViewPortWithColorCorrection"));
 			Child(mainCamera, "Displace Camera").AddComponent<Camera>();
 			mainCamera.AddComponent<G>();
+			mainCamera.AddComponent<Animation>(); // the melee swings' camera moves
+			mainCamera.AddComponent<CameraKick>(); // snapped to the head on a teleport
 			var weaponCamera = Child(player, "Weapon Camera");
 			weaponCamera.AddComponent<Camera>();
 			var weapons = Child(player, "Weapons");
@@ -137,10 +152,14 @@ namespace Run
 			fists.AddComponent<Animation>();
 			var fistsModel = Child(fists, "Model");
 			fistsModel.AddComponent<WeaponData>().WeaponMesh = fistsModel;
+			fistsModel.AddComponent<Animation>();
 			var fistsBehavior = fists.AddComponent<WeaponBehavior>();
 			fistsBehavior.playerObj = player;
 			fistsBehavior.weaponObj = weapons;
 			fistsBehavior.cameraObj = mainCamera;
+			// A melee swing hits 0.2 s in; it strikes mobs and the world.
+			fistsBehavior.meleeSwingDelay = 0.2f;
+			fistsBehavior.bulletMask = (1 << Layers.NPCsLayerIndex) | (1 << Layers.WorldCollisionLayerIndex);
 			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior };
 			var fpsPlayer = player.AddComponent<FPSPlayer>();
 			fpsPlayer.weaponCameraObj = weaponCamera;
@@ -148,17 +167,41 @@ namespace Run
 			fpsPlayer.levelLoadFadeObj = Resources.Load<GameObject>("LevelLoadFadeObj");
 
 			Child(level, "DayController").AddComponent<DayController>();
+			Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
-			Child(level, "Grid").AddComponent<Grid>();
+			// The streaming grid: 3 x 3 chunks of 100 m around the origin (Location/<level>/Prefabs/chunk_XX_ZZ).
+			var grid = Child(level, "GridStreaming").AddComponent<GridStreaming>();
+			grid.sceneName = Application.loadedLevelName;
+			grid.width = grid.height = 3;
+			grid.bounds = new Bounds(Vector3.zero, new Vector3(300f, 100f, 300f));
+			SetField(grid, "scaleFactor", new Vector2(0.01f, 0.01f));
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();
+			// The ground (world-collision layer) under the player and a pond (water layer) on it ahead, 1.5 deep.
+			var ground = Child(level, "Ground");
+			ground.layer = Layers.WorldCollisionLayerIndex;
+			ground.transform.position = new Vector3(0f, -0.5f, 0f);
+			ground.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
+			var pond = Child(water, "Pond");
+			pond.layer = Layers.WaterLayerIndex;
+			pond.transform.position = new Vector3(0f, 0.75f, 30f);
+			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
 
 			// The HUD asset's button arrays, which the prefab text gives as children.
 			HUD hud = Resources.Load<HUD>("UI/Global/HUD");
 			hud.ThrowableButtons = Elements<UIThrowableButton>(hud, "ThrowableButtons");
 			hud.WeaponButtons = Elements<UIWeaponButton>(hud, "WeaponButtons");
 			hud.QuestButtons = Elements<UIQuestButton>(hud, "QuestButtons");
+			Resources.Load<Lightning>("Rain/Lightning").ThunderSounds = new[] { Resources.Load<AudioClip>("Rain/Thunder") };
+			// The story intro window asset's pages and their slides, likewise.
+			StoryIntroWindow intro = Resources.Load<StoryIntroWindow>("UI/Windows/StoryIntroWindow");
+			foreach (UIStoryIntroData story in new[] { intro.PrimaryStoryData, intro.SecondaryStoryData })
+			{
+				story.Pages = Elements<UIStoryIntroPage>(story, "Pages");
+				foreach (UIStoryIntroPage page in story.Pages)
+					page.Slides = Elements<UITexture>(page, "Slides");
+			}
 
 			level.SetActive(true);
 		}
@@ -186,6 +229,7 @@ namespace Run
 			if (!EngineHost.HasQuit)
 				EngineHost.Quit();
 			Server.Stop();
+			Uploads.Stop();
 		}
 	}
 }

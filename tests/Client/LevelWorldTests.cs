@@ -1,0 +1,115 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client
+{
+    public class LevelWorldTests : ClientHost
+    {
+        private static bool NoExceptionInLevel() =>
+            !EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")).Any(l => l.StartsWith("[Exception]"));
+
+        private static GameObject Box(string name, int layer, Vector3 position, Vector3 size)
+        {
+            var go = new GameObject(name) { layer = layer };
+            go.transform.position = position;
+            go.AddComponent<BoxCollider>().size = size;
+            return go;
+        }
+
+        [Fact]
+        public void ThePlayersRaysFindTheGroundTheWaterAndARoofOnItsLayer()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            Vector3 at = fps.CachedTransform.position;
+            // The level's ground is under the player, its pond ahead; a roof on another layer is not a house.
+            bool inWater, inPuddle; float depth; var zone = WaterFreeZoneTrigger.ZoneTypes.WATER;
+            fps.GetWaterSpeedModifier(new Vector3(0f, 0f, 25f), out inWater, out inPuddle, out depth, ref zone);
+            Assert.True(inWater);
+            Assert.Equal(1.5f, depth, 3);
+            GameObject roof = Box("roof building", Layers.ObjectsLayerIndex, at + Vector3.up * 4f, new Vector3(6f, 0.2f, 6f));
+            EngineHost.RunFrames(10);
+            Assert.False(fps.IsInsideTheHouse);
+            roof.layer = Layers.WorldCollisionLayerIndex;
+            Assert.True(RunUntil(() => fps.IsInsideTheHouse));
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        // A mob (health on the NPC layer) standing the distance ahead of the player's view.
+        private static CharacterDamage MobAhead(float distance)
+        {
+            Transform view = FPSPlayer.Instance.mainCamTransform;
+            var mob = new GameObject("mob") { layer = Layers.NPCsLayerIndex };
+            mob.transform.position = view.position + view.forward * distance - Vector3.up;
+            mob.AddComponent<CapsuleCollider>();
+            NPCAttack attack = mob.AddComponent<NPCAttack>();
+            attack.damage = 2f;
+            attack.minDamageDelta = attack.maxDamageDelta = 0.5f;
+            return mob.AddComponent<CharacterDamage>();
+        }
+
+        [Fact]
+        public void TheFistsSwingAndHitAMobAhead()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f)); // the story's first view of the level
+            CharacterDamage near = MobAhead(1.2f), far = MobAhead(8f);
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => near.hitPoints < 100f, 5f));
+            Assert.Equal(100f, far.hitPoints);
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void AMobThatHearsAShotRunsToThePlayerAndStrikesIt()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            FPSPlayer fps = FPSPlayer.Instance;
+            CharacterDamage near = MobAhead(10f), far = MobAhead(40f);
+            near.gameObject.AddComponent<BetterAI>();
+            far.gameObject.AddComponent<BetterAI>();
+            Vector3 farAt = far.transform.position;
+            float hp = fps.hitPoints;
+            // A shot at the player's place, heard 30 m around.
+            AI.OnHeardSound(new HeardSoundData(30f, fps.CachedTransform.position, 10f, 150f, false));
+            Assert.True(RunUntil(() => fps.hitPoints < hp, 10f));
+            Assert.True(Vector3.Distance(near.transform.position, fps.CachedTransform.position) <= 1.5f + 1.1f);
+            Assert.Equal(farAt, far.transform.position);
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void TheStreamingGridLoadsTheChunksAroundTheSavedPosition()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // The player moves off, and the level is entered again (the position is saved as it is left).
+            FPSPlayer first = FPSPlayer.Instance;
+            first.TeleportToPosition(new Vector3(20f, 0f, -40f));
+            GameClient.S.LoadScene("story", true);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
+            Assert.Equal(new Vector3(20f, 0f, -40f), FPSPlayer.Instance.CachedTransform.position);
+            GridStreaming grid = GridStreaming.S;
+            Assert.NotNull(grid);
+            // All nine chunks lie within the view distance of the player near the middle: each is placed and adds 1 %.
+            Assert.True(RunUntil(() => grid.transform.childCount == 9));
+            Assert.Equal(35 + 9, LoadingScreenController.Instance.Percent);
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void TheStoryMapsSpawnerPlacesItsMobsAndPickups()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // Spawn zone 1700 of the map's spawner file: a wolf, a bear and two bundles of firewood, once.
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 2 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
+            Assert.Equal(new[] { 1, 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID).OrderBy(id => id));
+            Assert.All(UnityEngine.Object.FindObjectsOfType<PickupObject>(), p => Assert.Equal(1, p.GetItemData().ID));
+            Assert.True(NoExceptionInLevel());
+        }
+    }
+}
