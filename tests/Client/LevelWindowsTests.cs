@@ -1,0 +1,197 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client
+{
+    public class LevelWindowsTests : ClientHost
+    {
+        private static T Opened<T>() where T : UIWindow
+        {
+            T window = null;
+            Assert.True(RunUntil(() => (window = UIWindowsManager.TopWindow as T) != null && !UIWindowsManager.IsAnimating), "no " + typeof(T).Name);
+            return window;
+        }
+
+        private static void CloseTop()
+        {
+            UIWindow top = UIWindowsManager.TopWindow;
+            top.Close(UIWindow.AnimationTypes.NONE);
+            Assert.True(RunUntil(() => !ReferenceEquals(UIWindowsManager.TopWindow, top) && !UIWindowsManager.IsAnimating));
+        }
+
+        private int StartLevel()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            return EngineHost.LogLines.Count;
+        }
+
+        private static void NoException(int logged) =>
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") || l.Contains("was not found"));
+
+        [Fact]
+        public void ThePauseMenuOpensFromTheHudAndEachOfItsItemsOpensItsWindow()
+        {
+            int logged = StartLevel();
+            HUD.Instance.PauseButton.SendMessage("OnClick");
+            UIIngameMenuWindow menu = Opened<UIIngameMenuWindow>();
+            UICustomButton[] items = menu.MenuButtonsGroup.GetComponentsInChildren<UICustomButton>();
+            Assert.Equal(5, items.Length);
+            Assert.Equal(Locale.Instance.Get("UI/IngameMenu/MapWindow"), items[0].Text);
+
+            items[0].SendMessage("OnClick");
+            MiniMapWindow map = Opened<MiniMapWindow>();
+            Assert.Equal(LocationsManager.S[GameClient.S.CurrentLocationID].Title, map.LocationLabel.text);
+            Assert.Same(MiniMapWindow.FOWTexture, map.FogTexture.mainTexture);
+            Assert.NotNull(map.MapTexture.mainTexture);
+            CloseTop();
+            items[1].SendMessage("OnClick");
+            Opened<GlobalTasksWindow>();
+            CloseTop();
+            items[2].SendMessage("OnClick");
+            Opened<StoryModeSkillsWindow>();
+            CloseTop();
+            items[3].SendMessage("OnClick");
+            Opened<SettingsWindow>();
+            CloseTop();
+            items[4].SendMessage("OnClick");
+            Opened<UIMessageBox>();
+            Assert.Equal(Locale.Instance.Get("UI/Settings/ReturnToMenuConfirmation"), UIMessageBox.settings.Message);
+            NoException(logged);
+        }
+            [Fact]
+        public void ACodeLockedBoxOpensOnTheRightCodeOnlyAndItsItemsMoveToAndFromTheInventory()
+        {
+            int logged = StartLevel();
+            Player player = GameClient.player;
+            // A box with a code lock beside the player, holding two items.
+            WarehouseTrigger box = new GameObject("box").AddComponent<WarehouseTrigger>();
+            box.Code = 351;
+            box.Warehouse = new ItemsStorage();
+            box.CachedTransform.position = FPSPlayer.Instance.CachedTransform.position;
+            Item[] goods = ShopsManager.S.GetShopData(0).ItemsList.ToArray().Take(2).Select(i => i.Clone()).ToArray();
+            foreach (Item good in goods)
+                box.Warehouse.AddItem(good, false);
+            Assert.Equal(2, box.Warehouse.ItemsCount);
+
+            // Its button in the HUD opens the lock; a wrong code leaves it shut, the right one opens it.
+            UICustomButton interact = null;
+            Assert.True(RunUntil(() => (interact = UnityEngine.Object.FindObjectsOfType<UICustomButton>().FirstOrDefault(b => b.Text == Locale.Instance.Get("UI/Warehouse/Interact"))) != null));
+            interact.SendMessage("OnClick");
+            CodeLockWindow codeLock = Opened<CodeLockWindow>();
+            Assert.Equal(10, codeLock.DigitButtons.Length);
+            foreach (char digit in "123")
+                codeLock.DigitButtons[digit - '0'].SendMessage("OnClick");
+            Assert.Same(codeLock, UIWindowsManager.TopWindow);
+            Assert.Equal(351, box.Code);
+            foreach (char digit in "351")
+                codeLock.DigitButtons[digit - '0'].SendMessage("OnClick");
+
+            // The box opens into the inventory window beside the player's inventory.
+            InventoryWindow inventory = Opened<InventoryWindow>();
+            Assert.Equal(0, box.Code);
+            Assert.True(HUD.Instance.InventoryButton.IsChecked);
+            UICustomButton[] boxItems = inventory.WarehouseItemsGroup.GetComponentsInChildren<UICustomButton>();
+            Assert.Equal(2, boxItems.Length);
+            boxItems[0].SendMessage("OnClick");
+            Assert.Equal(1, box.Warehouse.ItemsCount);
+            Assert.True(player.Inventory.GetTotalAmount(goods[0].ID) > 0);
+            int carried = player.Inventory.GetTotalAmount(goods[1].ID);
+            EngineHost.RunFrame(); // the list is made anew; the old buttons go at the frame's end
+            inventory.WarehouseItemsGroup.GetComponentsInChildren<UICustomButton>()[0].SendMessage("OnClick");
+            Assert.Equal(0, box.Warehouse.ItemsCount);
+            Assert.True(player.Inventory.GetTotalAmount(goods[1].ID) > carried);
+            // And one goes back into the box.
+            EngineHost.RunFrame();
+            inventory.InventoryItemsGroup.GetComponentsInChildren<UICustomButton>().First(b => ((Item)b.UserData).ID == goods[1].ID).SendMessage("OnClick");
+            Assert.Equal(1, box.Warehouse.ItemsCount);
+            Assert.Equal(carried, player.Inventory.GetTotalAmount(goods[1].ID));
+
+            inventory.CloseButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            Assert.False(HUD.Instance.InventoryButton.IsChecked);
+            NoException(logged);
+        }
+            [Fact]
+        public void AnItemsBooksBlueprintsAndContractsWindowsShowWhatTheirCallersGiveThem()
+        {
+            int logged = StartLevel();
+            Player player = GameClient.player;
+            // An item: its description and its recipe's ingredients.
+            Item bandage = ShopsManager.S.GetAnyShopItem(3);
+            RecipeData recipe = RecipesManager.S.FindRecipe(3);
+            UI.ShowItemInformationWindow(bandage);
+            ItemInfoWindow info = Opened<ItemInfoWindow>();
+            Assert.Equal(bandage.Information, info.DescriptionLabel.text);
+            Assert.Contains(ShopsManager.S.GetAnyShopItem(recipe.RequiredIngredientsMap.Keys.First()).Title, info.RecipeLabel.text);
+            CloseTop();
+            // Shown without its recipe (as a recipe's ingredient is), then as the artifact just picked up.
+            ItemInfoWindow.ForceRecipe = true;
+            ItemInfoWindow.CurrentItemRecipe = null;
+            UI.ShowItemInformationWindow(bandage);
+            Assert.Equal(string.Empty, Opened<ItemInfoWindow>().RecipeLabel.text);
+            CloseTop();
+            ItemInfoWindow.PickedArtifactMode = true;
+            UI.ShowItemInformationWindow(bandage);
+            Assert.Equal(Locale.Instance.Get("UI/ItemInfo/PickedArtifact"), Opened<ItemInfoWindow>().HeaderLabel.text);
+            CloseTop();
+
+            // A book: the items of its recipes and its skill points.
+            BookItem book = (BookItem)ShopsManager.S.GetAnyShopItem(1501);
+            UI.ShowItemInformationWindow(book);
+            BookWindow bookWindow = Opened<BookWindow>();
+            Assert.Contains(bandage.Title, bookWindow.RecipesLabel.text);
+            Assert.Contains(book.SkillPoints.ToString(), bookWindow.SkillPointsLabel.text);
+            CloseTop();
+
+            // A found blueprint, from the HUD's message button: its components, carried and needed.
+            BlueprintData blueprint = BlueprintsManager.S[1500];
+            HUD.Instance.RegisterBlueprintMessage(blueprint);
+            Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.UserData == blueprint));
+            HUD.Instance.NightMessageButton.SendMessage("OnClick");
+            BlueprintWindow blueprintWindow = Opened<BlueprintWindow>();
+            Assert.Contains(ShopsManager.S.GetAnyShopItem(2).Title + " " + player.Inventory.GetTotalAmount(2) + "/2", blueprintWindow.ComponentsLabel.text);
+            Assert.Contains(ShopsManager.S.GetAnyShopItem(5).Title, blueprintWindow.ResultLabel.text);
+            CloseTop();
+
+            NoException(logged);
+        }
+            [Fact]
+        public void AnOfferedContractIsTakenAndTheJournalListsItUntilItIsAbandonedAndShowsStatisticsAndLog()
+        {
+            int logged = StartLevel();
+            Player player = GameClient.player;
+            // An optional quest offered as a contract (as a quest giver offers it), from the HUD's message button.
+            QuestTaskData contract = QuestTasksSettings.S.GetQuestDescriptor(1502).GenerateTask(player);
+            HUD.Instance.RegisterGeneratedQuestMessage(contract);
+            Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.UserData == contract));
+            HUD.Instance.NightMessageButton.SendMessage("OnClick");
+            ContractWindow contractWindow = Opened<ContractWindow>();
+            Assert.Equal(Locale.Instance.Get("UI/Contract/CONFIRMATION"), contractWindow.HeaderLabel.text);
+            contractWindow.ActionButton.SendMessage("OnClick");
+            Assert.Contains(contract, player.tasksManager.QuestTasks);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+
+            // The journal opens on the quest tab with the contract's row; its abandon button drops it.
+            HUD.Instance.OpenTasksWindow();
+            GlobalTasksWindow journal = Opened<GlobalTasksWindow>();
+            Assert.Equal(GlobalTasksWindow.Filters.QUEST_TASKS, journal.Filter);
+            UIGlobalTaskItem row = journal.GlobalTasksListView.GetComponentsInChildren<UIGlobalTaskItem>().Single(r => r.CurrentQuestTask == contract);
+            Assert.Equal(contract.Title, row.TitleLabel.text);
+            Assert.Equal("Gather cloth", contract.Title);
+            row.AbandonButton.SendMessage("OnClick");
+            Assert.DoesNotContain(contract, player.tasksManager.QuestTasks);
+            Assert.DoesNotContain(journal.GlobalTasksListView.GetComponentsInChildren<UIGlobalTaskItem>(), r => r.CurrentQuestTask == contract);
+
+            // The statistics tab's rows show their names and values; the log tab its entries.
+            UICheckButton[] tabs = journal.FilterButtonsGroup.GetComponentsInChildren<UICheckButton>();
+            tabs.Single(t => (GlobalTasksWindow.Filters)t.UserData == GlobalTasksWindow.Filters.STATISTICS).SendMessage("OnClick");
+            UICharacteristic[] statistics = journal.StatisticsListView.GetComponentsInChildren<UICharacteristic>();
+            Assert.Contains(statistics, s => s.NameLabel.text == Locale.Instance.Get("UI/Statistics/TotalSkillPoints") && s.ValueLabel.text.StartsWith(GlobalPlayerData.S.SkillPoints.ToString()));
+            tabs.Single(t => (GlobalTasksWindow.Filters)t.UserData == GlobalTasksWindow.Filters.LOG).SendMessage("OnClick");
+            Assert.Equal(GlobalTasksWindow.Filters.LOG, journal.Filter);
+            Assert.Equal(player.PlayerData.LogEntriesList.size, journal.LogListView.GetComponentsInChildren<UILogItem>().Count(i => i.TextLabel.text.Length > 0));
+            Assert.Equal(player.PlayerData.LogEntriesList.size == 0, journal.NoLogEntriesLabel.Visible);
+            NoException(logged);
+        }
+    }
+}
