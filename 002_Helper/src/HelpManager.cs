@@ -13,6 +13,21 @@ public class HelpManager : ISerializable
 
 	private readonly List<string> topicKeys = new List<string>();
 
+	/// <summary>
+	/// The topics' locale keys, loaded on first use.
+	/// </summary>
+	public static List<string> TopicKeys
+	{
+		get
+		{
+			if (instance == null)
+			{
+				Reload();
+			}
+			return instance.topicKeys;
+		}
+	}
+
 	public static void Reload()
 	{
 		if (instance == null)
