@@ -1646,6 +1646,9 @@ public class FPSPlayer : CachedMonoBehaviour
 		{
 			loadingFadeInTime = 0f;
 			loadingFade.FadeIn(2f);
+			// The level shows: the loading screen added in Awake goes.
+			if(LoadingScreenController.Instance != null)
+				Destroy(LoadingScreenController.Instance.CachedGameObject);
 		}
 
 		if(IsInBattleMode && gameTime >= battleModeEndTime)

@@ -22,7 +22,7 @@ public class HotKeysWindow : UIWindow
 		{
 			UICharacteristic row = UI.AddUIObject<UICharacteristic>(KeysGroup.CachedGameObject, KeyPrefab);
 			row.NameLabel.text = Locale.Instance.Get("UI/HotKeys/" + field.Name);
-			row.ValueLabel.text = ((HotKeySettingsData.HotKey)field.GetValue(keys)).Code.ToString();
+			row.ValueLabel.text = UI.LocalizeHotKey(((HotKeySettingsData.HotKey)field.GetValue(keys)).Code);
 		}
 		KeysGroup.Reposition(false);
 	}

@@ -26,6 +26,8 @@ namespace Tests.Client
             Assert.Equal(descriptor.QuestTaskID, quest.ID);
             Assert.True(quest.IsTaken && quest.IsPrimaryQuest);
             Assert.Equal(BaseTaskData.States.ACTIVE, quest.State);
+            // The HUD shows its description in an info box; the player reads it and presses OK.
+            Assert.Equal(quest.Description, DismissInfoBox());
 
             // The items it asks for are picked up in the level; the quest is completed.
             int pooled = player.PlayerData.PooledSkillPoints;
@@ -45,6 +47,17 @@ namespace Tests.Client
             Assert.Equal(pooled + descriptor.SkillPoints, player.PlayerData.PooledSkillPoints);
             Assert.Equal(journalEntries + 1, player.PlayerData.LogEntriesList.size);
             Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]"));
+        }
+
+        /// <summary>Waits for the info box, presses its OK button and gives its message.</summary>
+        private static string DismissInfoBox()
+        {
+            UIInfoBox box = null;
+            Assert.True(RunUntil(() => (box = UIWindowsManager.TopWindow as UIInfoBox) != null && !UIWindowsManager.IsAnimating));
+            string message = box.MessageLabel.text;
+            box.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => box == null && !UIWindowsManager.IsAnimating));
+            return message;
         }
     }
 }

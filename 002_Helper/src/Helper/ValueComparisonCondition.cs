@@ -39,12 +39,10 @@ namespace Helper
       if (Mode == Modes.PERCENTS)
       {
         float maxValue = GetMaxValue();
-        // Current and max values are divided and rounded to a whole number, so the ratio is 0 or 1
-        // in most cases: 30 of 100 gives 0 and 60 of 100 gives 1. A max of zero always yields 0.
-        float relativePercentsDone = maxValue == 0.0f ? 0.0f : UnityEngine.Mathf.Round(GetCurrentValue() / maxValue);
-        // Value is a percent and is rounded the same way, so 40 becomes 0 and 50 or more becomes 1
-        // before the compare.
-        float requestedPercents = UnityEngine.Mathf.Round(Value / 100.0f);
+        // The current value as a whole percent of the max (30 of 120 gives 25), compared with Value in percent. A max of
+        // zero always yields 0.
+        float relativePercentsDone = maxValue == 0.0f ? 0.0f : UnityEngine.Mathf.Round(GetCurrentValue() / maxValue * 100.0f);
+        float requestedPercents = UnityEngine.Mathf.Round(Value);
         return HelperData.Compare(relativePercentsDone, requestedPercents, ComparisonType);
       }
       else
