@@ -931,7 +931,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 			messageHideTime = Time.time;
 			return;
 		}
-		else if (messageData.MessageSource is QuestTaskData)
+		else if (messageData.MessageSource is QuestTaskData || messageData.MessageSource is ChallengeTaskData)
 		{
 			messageHideTime = Time.time;
 			return;

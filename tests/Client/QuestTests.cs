@@ -50,7 +50,7 @@ namespace Tests.Client
         }
 
         /// <summary>Waits for the info box, presses its OK button and gives its message.</summary>
-        private static string DismissInfoBox()
+        internal static string DismissInfoBox()
         {
             UIInfoBox box = null;
             Assert.True(RunUntil(() => (box = UIWindowsManager.TopWindow as UIInfoBox) != null && !UIWindowsManager.IsAnimating));
