@@ -42,10 +42,12 @@ namespace Tests.Client
             Assert.True(GlobalPlayerData.S.WasStoryQuestEverCompleted(quest.ID));
             Assert.Equal(journalEntries, player.PlayerData.LogEntriesList.size);
 
-            // The HUD reports it: the journal gets the quest's entry, the reward's skill points go to the pool paid at the next report, and the quest leaves the list.
+            // The HUD reports it in an info box; the journal gets the quest's description and its conclusion, and once the player
+            // presses OK the reward's skill points go to the pool paid at the next report and the quest leaves the list.
+            Assert.EndsWith(Locale.Instance.Get("QuestTasks/STORY_FIND_CLOTH/CompletionMessage"), DismissInfoBox());
             Assert.True(RunUntil(() => player.tasksManager.QuestTasks.Count == 0));
             Assert.Equal(pooled + descriptor.SkillPoints, player.PlayerData.PooledSkillPoints);
-            Assert.Equal(journalEntries + 1, player.PlayerData.LogEntriesList.size);
+            Assert.Equal(journalEntries + 2, player.PlayerData.LogEntriesList.size);
             Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]"));
         }
 
