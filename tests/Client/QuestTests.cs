@@ -26,6 +26,8 @@ namespace Tests.Client
             Assert.Equal(descriptor.QuestTaskID, quest.ID);
             Assert.True(quest.IsTaken && quest.IsPrimaryQuest);
             Assert.Equal(BaseTaskData.States.ACTIVE, quest.State);
+            // The HUD shows its description in an info box; the player reads it and presses OK.
+            Assert.Equal(quest.Description, DismissInfoBox());
 
             // The items it asks for are picked up in the level; the quest is completed.
             int pooled = player.PlayerData.PooledSkillPoints;
@@ -40,11 +42,24 @@ namespace Tests.Client
             Assert.True(GlobalPlayerData.S.WasStoryQuestEverCompleted(quest.ID));
             Assert.Equal(journalEntries, player.PlayerData.LogEntriesList.size);
 
-            // The HUD reports it: the journal gets the quest's entry, the reward's skill points go to the pool paid at the next report, and the quest leaves the list.
+            // The HUD reports it in an info box; the journal gets the quest's description and its conclusion, and once the player
+            // presses OK the reward's skill points go to the pool paid at the next report and the quest leaves the list.
+            Assert.EndsWith(Locale.Instance.Get("QuestTasks/STORY_FIND_CLOTH/CompletionMessage"), DismissInfoBox());
             Assert.True(RunUntil(() => player.tasksManager.QuestTasks.Count == 0));
             Assert.Equal(pooled + descriptor.SkillPoints, player.PlayerData.PooledSkillPoints);
-            Assert.Equal(journalEntries + 1, player.PlayerData.LogEntriesList.size);
+            Assert.Equal(journalEntries + 2, player.PlayerData.LogEntriesList.size);
             Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]"));
+        }
+
+        /// <summary>Waits for the info box, presses its OK button and gives its message.</summary>
+        internal static string DismissInfoBox()
+        {
+            UIInfoBox box = null;
+            Assert.True(RunUntil(() => (box = UIWindowsManager.TopWindow as UIInfoBox) != null && !UIWindowsManager.IsAnimating));
+            string message = box.MessageLabel.text;
+            box.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => box == null && !UIWindowsManager.IsAnimating));
+            return message;
         }
     }
 }
