@@ -9,8 +9,8 @@ public partial class UIGameMenu
     /// maps (tutorial first, then the first and, if allowed, the second campaign), survival,
     /// adventures, characters, store, settings and help; on the PC layout, where the campaigns, the
     /// shop and the settings window have buttons of their own, survival, adventures, characters, the
-    /// two settings pages, help and exit. SURVIVAL, ADVENTURE and PERSONA list their maps or characters with BACK last,
-    /// since the setter checks the first entry right after the rebuild.
+    /// two settings pages, help and exit. SURVIVAL, ADVENTURE and PERSONA list their maps or
+    /// characters with BACK last, since the setter checks the first entry right after the rebuild.
     /// </summary>
     private void fillStatesList()
     {
