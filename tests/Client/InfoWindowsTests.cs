@@ -151,6 +151,35 @@ namespace Tests.Client
             Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
         }
 
+        [Fact]
+        public void ACraftRefusedForWantOfIngredientsListsTheMissingOnes()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            int logged = EngineHost.LogLines.Count;
+            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.DEFAULT);
+            int clothID = recipe.RequiredIngredientsMap.Keys.Single();
+
+            // The HUD's store button opens the shop; the player picks the crafting tab and, without cloth, presses the bandage's
+            // craft button.
+            HUD.Instance.StoreButton.IsChecked = true;
+            UICheckButton crafting = null;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && !UIWindowsManager.IsAnimating && (crafting = ShopWindow.Instance.GetComponentsInChildren<UICheckButton>()
+                .FirstOrDefault(b => Equals(b.UserData?.GetType().GetField("FilterType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(b.UserData), ShopWindow.Filters.WEAPONS))) != null));
+            crafting.IsChecked = true;
+            UIShopItem bandage = null;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null
+                && (bandage = ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().FirstOrDefault(i => i.Recipe == recipe)) != null));
+            bandage.ActionButton.onClick();
+            IngredientsWindow window = OpenedWindow<IngredientsWindow>();
+            UIRequiredIngredientInfo row = window.ItemsGroup.GetComponentsInChildren<UIRequiredIngredientInfo>().Single();
+            Assert.Equal(clothID, row.DataID);
+            Assert.Equal(ShopsManager.S.GetAnyShopItem(clothID).Title + " x " + recipe.RequiredIngredientsMap[clothID], row.PostfixLabel.text);
+            Assert.False(GameClient.player.CraftedItemsMap.ContainsKey(recipe.ID));
+            window.CloseButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == ShopWindow.Instance && !UIWindowsManager.IsAnimating));
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
+        }
+
         private static UIMenuStateButton MenuButton(UIGameMenu menu, Func<UIMenuStateButton, bool> which)
         {
             UIMenuStateButton button = null;
