@@ -768,8 +768,8 @@ public class TasksManager : ISerializable
         for (int i = 0; i < descriptors.Count; i++)
         {
             // The limit is checked before each descriptor. Delayed entries do not count toward it
-            // until they are activated.
-            if (challengeTasksList.Count >= GameSettings.S.ChallengeTasksLimit)
+            // until they are activated. Challenges start only in a level (with a player to save).
+            if (challengeTasksList.Count >= GameSettings.S.ChallengeTasksLimit || FPSPlayer.Instance == null)
             {
                 break;
             }

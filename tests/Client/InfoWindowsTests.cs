@@ -180,6 +180,33 @@ namespace Tests.Client
             Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
         }
 
+        [Fact]
+        public void AShopSetShowsItsItems()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            int logged = EngineHost.LogLines.Count;
+            IAPContainer kit = IAPData.S[IAPIdentifiers.S.FindIDByValue("SURVIVAL_KIT_1550")];
+
+            // What the launcher does once the build check has passed; then the premium items store, as the HUD opens it; the player
+            // taps the survival kit.
+            Soomla.Store.SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
+            ShopWindow.RequestedFilter = ShopWindow.Filters.SPECIAL_IAP_ITEMS;
+            ShopWindow.SpecialShopMode = true;
+            UIWindowsManager.OpenWindow<ShopWindow>(UIWindow.AnimationTypes.TOP);
+            UIShopItem item = null;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && !UIWindowsManager.IsAnimating
+                && (item = ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().FirstOrDefault(i => i.CurrentIAPContainer == kit)) != null));
+            item.onClick();
+            SetInfoWindow window = OpenedWindow<SetInfoWindow>();
+            Assert.Equal(Locale.Instance.Get("IAP/SURVIVAL_KIT_1550"), window.HeaderLabel.text);
+            var rows = window.ItemsGroup.GetComponentsInChildren<UIRequiredIngredientInfo>();
+            Assert.Equal(kit.SetItems.Select(i => i.EntityID), rows.Select(r => r.DataID));
+            Assert.Equal(ShopsManager.S.GetAnyShopItem(kit.SetItems[0].EntityID).Title + " x 2", rows[0].PostfixLabel.text);
+            window.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => window == null && !UIWindowsManager.IsAnimating));
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
+        }
+
         private static UIMenuStateButton MenuButton(UIGameMenu menu, Func<UIMenuStateButton, bool> which)
         {
             UIMenuStateButton button = null;
