@@ -151,6 +151,62 @@ namespace Tests.Client
             Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
         }
 
+        [Fact]
+        public void ACraftRefusedForWantOfIngredientsListsTheMissingOnes()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            int logged = EngineHost.LogLines.Count;
+            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.DEFAULT);
+            int clothID = recipe.RequiredIngredientsMap.Keys.Single();
+
+            // The HUD's store button opens the shop; the player picks the crafting tab and, without cloth, presses the bandage's
+            // craft button.
+            HUD.Instance.StoreButton.IsChecked = true;
+            UICheckButton crafting = null;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && !UIWindowsManager.IsAnimating && (crafting = ShopWindow.Instance.GetComponentsInChildren<UICheckButton>()
+                .FirstOrDefault(b => Equals(b.UserData?.GetType().GetField("FilterType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(b.UserData), ShopWindow.Filters.WEAPONS))) != null));
+            crafting.IsChecked = true;
+            UIShopItem bandage = null;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null
+                && (bandage = ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().FirstOrDefault(i => i.Recipe == recipe)) != null));
+            bandage.ActionButton.onClick();
+            IngredientsWindow window = OpenedWindow<IngredientsWindow>();
+            UIRequiredIngredientInfo row = window.ItemsGroup.GetComponentsInChildren<UIRequiredIngredientInfo>().Single();
+            Assert.Equal(clothID, row.DataID);
+            Assert.Equal(ShopsManager.S.GetAnyShopItem(clothID).Title + " x " + recipe.RequiredIngredientsMap[clothID], row.PostfixLabel.text);
+            Assert.False(GameClient.player.CraftedItemsMap.ContainsKey(recipe.ID));
+            window.CloseButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == ShopWindow.Instance && !UIWindowsManager.IsAnimating));
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
+        }
+
+        [Fact]
+        public void AShopSetShowsItsItems()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            int logged = EngineHost.LogLines.Count;
+            IAPContainer kit = IAPData.S[IAPIdentifiers.S.FindIDByValue("SURVIVAL_KIT_1550")];
+
+            // What the launcher does once the build check has passed; then the premium items store, as the HUD opens it; the player
+            // taps the survival kit.
+            Soomla.Store.SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
+            ShopWindow.RequestedFilter = ShopWindow.Filters.SPECIAL_IAP_ITEMS;
+            ShopWindow.SpecialShopMode = true;
+            UIWindowsManager.OpenWindow<ShopWindow>(UIWindow.AnimationTypes.TOP);
+            UIShopItem item = null;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && !UIWindowsManager.IsAnimating
+                && (item = ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().FirstOrDefault(i => i.CurrentIAPContainer == kit)) != null));
+            item.onClick();
+            SetInfoWindow window = OpenedWindow<SetInfoWindow>();
+            Assert.Equal(Locale.Instance.Get("IAP/SURVIVAL_KIT_1550"), window.HeaderLabel.text);
+            var rows = window.ItemsGroup.GetComponentsInChildren<UIRequiredIngredientInfo>();
+            Assert.Equal(kit.SetItems.Select(i => i.EntityID), rows.Select(r => r.DataID));
+            Assert.Equal(ShopsManager.S.GetAnyShopItem(kit.SetItems[0].EntityID).Title + " x 2", rows[0].PostfixLabel.text);
+            window.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => window == null && !UIWindowsManager.IsAnimating));
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
+        }
+
         private static UIMenuStateButton MenuButton(UIGameMenu menu, Func<UIMenuStateButton, bool> which)
         {
             UIMenuStateButton button = null;
