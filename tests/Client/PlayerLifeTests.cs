@@ -154,6 +154,37 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void CannedFoodIsCookedIntoStewAtACampfire()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CAMPFIRE);
+            int foodID = recipe.RequiredIngredientsMap.Keys.Single();
+            Func<int, int> count = id => player.Inventory.GetItemsByID(id)?.Sum(i => i.Amount) ?? 0;
+            player.Inventory.AddClonedItem(ShopsManager.S.GetAnyShopItem(foodID), 1);
+            bool? eaten = null;
+            player.UseItem(player.Inventory.GetItemsByID(foodID)[0], b => eaten = b);
+            Assert.False(eaten); // canned food is not eaten as it is
+
+            // At a campfire the HUD offers its cooking: refused while the fire is out, done over the craft time once it burns.
+            var campfire = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Constructions/Campfire"), FPSPlayer.Instance.CachedTransform.position, Quaternion.identity)).GetComponent<Campfire>();
+            campfire.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            UICraftShortcutButton shortcut = null;
+            Assert.True(RunUntil(() => (shortcut = HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>().FirstOrDefault(b => b.Visible && b.CurrentRecipe == recipe)) != null));
+            shortcut.onClick();
+            Assert.Equal(1, count(foodID));
+            Assert.True(Logged(Locale.Instance.Get("UI/Shop/CampfireCraftNotPossible")));
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).LeftButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            campfire.Initialize(ShopsManager.S.GetAnyShopItem(RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CONSTRUCTION).ResultingItemID));
+            shortcut.onClick();
+            Assert.Equal(0, count(foodID));
+            Assert.True(RunUntil(() => count(recipe.ResultingItemID) == 1, 15f));
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
