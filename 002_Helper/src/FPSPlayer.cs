@@ -1156,11 +1156,7 @@ public class FPSPlayer : CachedMonoBehaviour
 
 	private bool saveDroppedInventory(ItemsStorage inventory, string inventoryName)
 	{
-		CommonNetwork.GameModes gameMode = GlobalPlayerData.S.CurrentGameMode;
-		// STORY2 files are grouped by map ID, and other modes by mode name.
-		string nameInFile = (gameMode == CommonNetwork.GameModes.STORY2) ? MapIdentifiers.S.GetValue(GlobalPlayerData.S.CurrentMapID) : gameMode.ToString();
-
-		return Useful.SaveFile(nameInFile + "/" + inventoryName, delegate(BinaryWriter writer)
+		return Useful.SaveFile(GetDroppedInventoryFolder() + "/" + inventoryName, delegate(BinaryWriter writer)
 			{
 				inventory.Save(writer);
 			});
@@ -3667,6 +3663,13 @@ public class FPSPlayer : CachedMonoBehaviour
 		deathDescription.Position = CachedTransform.position;
 		// Story modes keep the inventory, because the last argument is false only there.
 		GameClient.player.Die(GameClient.player.LoadedLocationID, deathDescription, !bIsStoryMode);
+		// Outside the story modes the inventory stays behind in a bag where the player fell, kept until recovered.
+		if(!bIsStoryMode)
+		{
+			DroppedItemsStorage droppedInventory = dropInventoryItems();
+			if(droppedInventory != null)
+				saveDroppedInventory(droppedInventory, GetDroppedInventoryFileName(droppedInventory.ServerID));
+		}
 
 		// The overweight debuff is checked again because dying may have emptied the inventory.
 		ProcessOverweightDebuff();	// Player might be dead and inventory can be cleared.
@@ -4315,7 +4318,7 @@ public class FPSPlayer : CachedMonoBehaviour
 		// is 256.
 		for(; i < 256; i++)
 		{
-			string fileName = NativePlugin.GetDocumentsDirectory() + GetDroppedInventoryFileName(i);
+			string fileName = NativePlugin.GetDocumentsDirectory() + GetDroppedInventoryFolder() + "/" + GetDroppedInventoryFileName(i);
 
 			if(!Useful.IsFileExists(fileName))
 				return i;
@@ -4326,14 +4329,21 @@ public class FPSPlayer : CachedMonoBehaviour
 
 	private bool loadDroppedInventory(ItemsStorage droppedInventory, string inventoryName)
 	{
-		CommonNetwork.GameModes gameMode = GlobalPlayerData.S.CurrentGameMode;
-		string nameInFile = (gameMode == CommonNetwork.GameModes.STORY2) ? MapIdentifiers.S.GetValue(GlobalPlayerData.S.CurrentMapID) : gameMode.ToString();
-		
-		return (Useful.LoadFile(nameInFile + "/" + inventoryName,
+		return (Useful.LoadFile(GetDroppedInventoryFolder() + "/" + inventoryName,
 			delegate(BinaryReader reader)
 			{
 				return loadDroppedInventory(droppedInventory, reader);
 			}) == DeserializationResults.LOADED_DATA);
+	}
+
+	/// <summary>
+	/// The documents' folder the mode's dropped inventories are kept in: STORY2 files are grouped by map ID, other
+	/// modes by mode name.
+	/// </summary>
+	public static string GetDroppedInventoryFolder()
+	{
+		CommonNetwork.GameModes gameMode = GlobalPlayerData.S.CurrentGameMode;
+		return (gameMode == CommonNetwork.GameModes.STORY2) ? MapIdentifiers.S.GetValue(GlobalPlayerData.S.CurrentMapID) : gameMode.ToString();
 	}
 
 	public static string GetDroppedInventoryFileName(int index)

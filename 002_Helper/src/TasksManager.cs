@@ -2439,7 +2439,7 @@ public class TasksManager : ISerializable
     {
         if (task.Type == TaskTypes.RECOVER_INVENTORY)
         {
-            string path = NativePlugin.GetDocumentsDirectory() + FPSPlayer.GetDroppedInventoryFileName(task.UserIndex);
+            string path = NativePlugin.GetDocumentsDirectory() + FPSPlayer.GetDroppedInventoryFolder() + "/" + FPSPlayer.GetDroppedInventoryFileName(task.UserIndex);
             if (Useful.IsFileExists(path))
             {
                 File.Delete(path);

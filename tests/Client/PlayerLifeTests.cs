@@ -185,6 +185,25 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void OutsideTheStoryADeathLeavesTheInventoryInABagOnFile()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.SURVIVAL; // the level played in survival
+            Item bandage = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.HEALTH_KIT);
+            player.Inventory.AddClonedItem(bandage, 2);
+            Assert.Equal(0, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
+
+            // The death (as processed when the game quits while the player dies) drops the bag, kept on file for its recovery task.
+            FPSPlayer.Instance.ProcessPlayerDeath(DeathReason.MONSTER, false, true);
+            Assert.Null(player.Inventory.GetItemsByID(bandage.ID));
+            TaskData recover = player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY);
+            Assert.Equal(0, recover.UserIndex);
+            Assert.Equal(1, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
