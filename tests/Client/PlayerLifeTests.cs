@@ -204,6 +204,17 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
+        [Fact]
+        public void TheLevelsLoadingScreenIsRemovedOnceTheLevelIsSetUp()
+        {
+            StartInStoryLevel();
+            Assert.True(RunUntil(() => LoadingScreenController.Instance != null));
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            Assert.Null(LoadingScreenController.Instance);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<LoadingScreenController>());
+            Assert.True(NoException());
+        }
+
         private static ResurrectionWindow Die(FPSPlayer fps)
         {
             fps.ApplyDamage(null, fps.hitPoints, DamageType.NOTYPE, DeathReason.MONSTER, false);
