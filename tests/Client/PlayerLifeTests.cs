@@ -110,7 +110,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void SleepingInTheBagPassesItsHours()
+        public void SleepingInTheBagOrASanctuaryPassesItsHours()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
@@ -119,11 +119,25 @@ namespace Tests.Client
             byte hour = DayController.S.CurrentHour;
             bool? slept = null;
             player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
-            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
-            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            ConfirmSleep();
             Assert.True(RunUntil(() => slept == true));
             Assert.Equal((hour + bag.SleepData.SleepingHours) % 24, DayController.S.CurrentHour);
+
+            // A sanctuary built at the player's feet: its sleep passes its hours too (and the player rests in it).
+            SanctuaryItem item = (SanctuaryItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SanctuaryItem);
+            var sanctuary = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(item.PrefabName), FPSPlayer.Instance.CachedTransform.position, Quaternion.identity)).GetComponent<Sanctuary>();
+            sanctuary.Initialize(item);
+            hour = DayController.S.CurrentHour;
+            sanctuary.Interact();
+            ConfirmSleep();
+            Assert.True(RunUntil(() => DayController.S.CurrentHour == (hour + item.SleepData.SleepingHours) % 24 && FatigueController.Instance != null));
             Assert.True(NoException());
+        }
+
+        private static void ConfirmSleep()
+        {
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
         }
 
         [Fact]
