@@ -25,17 +25,26 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void DeathOffersResurrectionPayingRevivesDecliningProcessesTheDeath()
+        public void DeathOffersResurrectionAnItemOrTokensReviveDecliningProcessesTheDeath()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             FPSPlayer fps = FPSPlayer.Instance;
             GlobalPlayerData.S.GainCurrency(global::CommonNetwork.CurrencyType.GOLD_TOKENS, GameSettings.S.PlayerResurrectionCostInGoldTokens, global::CommonNetwork.CurrencyChangeReason.UNKNOWN);
 
-            // Paying the tokens revives the player with the settings' share of HP.
+            // A revival item carried is offered first: using it revives the player with the settings' share of HP.
+            Item kit = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.RESURRECTION);
+            GameClient.player.Inventory.AddClonedItem(kit, 1);
             ResurrectionWindow offer = Die(fps);
-            offer.LeftTextureButton.SendMessage("OnClick");
+            offer.RightButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => fps.hitPoints > 0f && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.Equal(Mathf.Round(GameClient.player.PlayerData.MaxHP * GameSettings.S.PlayerHitPointsAfterResurrection / 100f), fps.hitPoints);
+            Assert.Null(GameClient.player.Inventory.GetItemsByID(kit.ID));
+
+            // Without one, paying the tokens revives the player.
+            fps.IsInvulnerable = false;
+            offer = Die(fps);
+            offer.LeftTextureButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => fps.hitPoints > 0f && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.Equal(0, GlobalPlayerData.S.GoldTokens);
 
             // Declining (and confirming) lets the death run: it is counted, and the story revives the player.
