@@ -25,17 +25,26 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void DeathOffersResurrectionPayingRevivesDecliningProcessesTheDeath()
+        public void DeathOffersResurrectionAnItemOrTokensReviveDecliningProcessesTheDeath()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             FPSPlayer fps = FPSPlayer.Instance;
             GlobalPlayerData.S.GainCurrency(global::CommonNetwork.CurrencyType.GOLD_TOKENS, GameSettings.S.PlayerResurrectionCostInGoldTokens, global::CommonNetwork.CurrencyChangeReason.UNKNOWN);
 
-            // Paying the tokens revives the player with the settings' share of HP.
+            // A revival item carried is offered first: using it revives the player with the settings' share of HP.
+            Item kit = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.RESURRECTION);
+            GameClient.player.Inventory.AddClonedItem(kit, 1);
             ResurrectionWindow offer = Die(fps);
-            offer.LeftTextureButton.SendMessage("OnClick");
+            offer.RightButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => fps.hitPoints > 0f && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.Equal(Mathf.Round(GameClient.player.PlayerData.MaxHP * GameSettings.S.PlayerHitPointsAfterResurrection / 100f), fps.hitPoints);
+            Assert.Null(GameClient.player.Inventory.GetItemsByID(kit.ID));
+
+            // Without one, paying the tokens revives the player.
+            fps.IsInvulnerable = false;
+            offer = Die(fps);
+            offer.LeftTextureButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => fps.hitPoints > 0f && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.Equal(0, GlobalPlayerData.S.GoldTokens);
 
             // Declining (and confirming) lets the death run: it is counted, and the story revives the player.
@@ -110,7 +119,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void SleepingInTheBagPassesItsHours()
+        public void SleepingInTheBagOrASanctuaryPassesItsHours()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
@@ -119,11 +128,25 @@ namespace Tests.Client
             byte hour = DayController.S.CurrentHour;
             bool? slept = null;
             player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
-            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
-            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            ConfirmSleep();
             Assert.True(RunUntil(() => slept == true));
             Assert.Equal((hour + bag.SleepData.SleepingHours) % 24, DayController.S.CurrentHour);
+
+            // A sanctuary built at the player's feet: its sleep passes its hours too (and the player rests in it).
+            SanctuaryItem item = (SanctuaryItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SanctuaryItem);
+            var sanctuary = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(item.PrefabName), FPSPlayer.Instance.CachedTransform.position, Quaternion.identity)).GetComponent<Sanctuary>();
+            sanctuary.Initialize(item);
+            hour = DayController.S.CurrentHour;
+            sanctuary.Interact();
+            ConfirmSleep();
+            Assert.True(RunUntil(() => DayController.S.CurrentHour == (hour + item.SleepData.SleepingHours) % 24 && FatigueController.Instance != null));
             Assert.True(NoException());
+        }
+
+        private static void ConfirmSleep()
+        {
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
         }
 
         [Fact]
@@ -151,6 +174,67 @@ namespace Tests.Client
             Assert.True(RunUntil(() => !far.activeSelf));
             EngineHost.RunFor(0.5f);
             Assert.True(near.activeSelf);
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void CannedFoodIsCookedIntoStewAtACampfire()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CAMPFIRE);
+            int foodID = recipe.RequiredIngredientsMap.Keys.Single();
+            Func<int, int> count = id => player.Inventory.GetItemsByID(id)?.Sum(i => i.Amount) ?? 0;
+            player.Inventory.AddClonedItem(ShopsManager.S.GetAnyShopItem(foodID), 1);
+            bool? eaten = null;
+            player.UseItem(player.Inventory.GetItemsByID(foodID)[0], b => eaten = b);
+            Assert.False(eaten); // canned food is not eaten as it is
+
+            // At a campfire the HUD offers its cooking: refused while the fire is out, done over the craft time once it burns.
+            var campfire = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Constructions/Campfire"), FPSPlayer.Instance.CachedTransform.position, Quaternion.identity)).GetComponent<Campfire>();
+            campfire.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            UICraftShortcutButton shortcut = null;
+            Assert.True(RunUntil(() => (shortcut = HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>().FirstOrDefault(b => b.Visible && b.CurrentRecipe == recipe)) != null));
+            shortcut.onClick();
+            Assert.Equal(1, count(foodID));
+            Assert.True(Logged(Locale.Instance.Get("UI/Shop/CampfireCraftNotPossible")));
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).LeftButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            campfire.Initialize(ShopsManager.S.GetAnyShopItem(RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CONSTRUCTION).ResultingItemID));
+            shortcut.onClick();
+            Assert.Equal(0, count(foodID));
+            Assert.True(RunUntil(() => count(recipe.ResultingItemID) == 1, 15f));
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void OutsideTheStoryADeathLeavesTheInventoryInABagOnFile()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.SURVIVAL; // the level played in survival
+            Item bandage = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.HEALTH_KIT);
+            player.Inventory.AddClonedItem(bandage, 2);
+            Assert.Equal(0, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
+
+            // The death (as processed when the game quits while the player dies) drops the bag, kept on file for its recovery task.
+            FPSPlayer.Instance.ProcessPlayerDeath(DeathReason.MONSTER, false, true);
+            Assert.Null(player.Inventory.GetItemsByID(bandage.ID));
+            TaskData recover = player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY);
+            Assert.Equal(0, recover.UserIndex);
+            Assert.Equal(1, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
+            Assert.True(NoException());
+        }
+
+        [Fact]
+        public void TheLevelsLoadingScreenIsRemovedOnceTheLevelIsSetUp()
+        {
+            StartInStoryLevel();
+            Assert.True(RunUntil(() => LoadingScreenController.Instance != null));
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            Assert.Null(LoadingScreenController.Instance);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<LoadingScreenController>());
             Assert.True(NoException());
         }
 
