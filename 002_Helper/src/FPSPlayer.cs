@@ -1347,9 +1347,6 @@ public class FPSPlayer : CachedMonoBehaviour
 		loadingFade = levelLoadFadeObj.GetComponent<LevelLoadFade>();
 
 		loadingFade.ClearScreen(Color.black);
-		// The level is set up: the black screen takes over from the loading screen shown since Awake.
-		if(LoadingScreenController.Instance != null)
-			Destroy(LoadingScreenController.Instance.CachedGameObject);
 		// The black loading screen lasts 0.7 s of game time before the 2 s fade-in.
 		loadingFadeInTime = Time.time + 0.7f;
 

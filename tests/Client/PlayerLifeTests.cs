@@ -98,23 +98,31 @@ namespace Tests.Client
             trigger.AddComponent<BoxCollider>().isTrigger = true;
             trigger.AddComponent<QuestSystemActivationTrigger>().IsLoaded = true;
             trigger.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            QuestTests.DismissInfoBox();
 
             // The level is played as an adventure whose last quest this is: finding its items completes the adventure
             // (the player kept from the level's out-of-bounds fall, as the map's ground would).
             FPSPlayer.GodMode = true;
-            GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.ADVENTURE;
-            PickupObject pickup = new GameObject("quest item").AddComponent<PickupObject>();
-            Item item = ShopsManager.S.GetAnyShopItem(descriptor.TargetID).Clone();
-            item.Amount = descriptor.TargetObjectsCount;
-            pickup.SetItemData(item);
-            pickup.TryToPickItem();
-            AdventureCompletionWindow report = null;
-            Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<AdventureCompletionWindow>()) != null && !UIWindowsManager.IsAnimating));
-            Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
-            Assert.True(GlobalPlayerData.S.IsAdventureCompleted(GlobalPlayerData.S.CurrentMapID));
-            report.ActionButton.SendMessage("OnClick");
-            Assert.True(RunUntil(() => FPSPlayer.Instance == null));
-            FPSPlayer.GodMode = false;
+            try
+            {
+                GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.ADVENTURE;
+                PickupObject pickup = new GameObject("quest item").AddComponent<PickupObject>();
+                Item item = ShopsManager.S.GetAnyShopItem(descriptor.TargetID).Clone();
+                item.Amount = descriptor.TargetObjectsCount;
+                pickup.SetItemData(item);
+                pickup.TryToPickItem();
+                QuestTests.DismissInfoBox();
+                AdventureCompletionWindow report = null;
+                Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<AdventureCompletionWindow>()) != null && !UIWindowsManager.IsAnimating));
+                Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
+                Assert.True(GlobalPlayerData.S.IsAdventureCompleted(GlobalPlayerData.S.CurrentMapID));
+                report.ActionButton.SendMessage("OnClick");
+                Assert.True(RunUntil(() => FPSPlayer.Instance == null));
+            }
+            finally
+            {
+                FPSPlayer.GodMode = false;
+            }
             Assert.True(NoException());
         }
 
@@ -233,7 +241,7 @@ namespace Tests.Client
             StartInStoryLevel();
             Assert.True(RunUntil(() => LoadingScreenController.Instance != null));
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
-            Assert.Null(LoadingScreenController.Instance);
+            Assert.True(RunUntil(() => LoadingScreenController.Instance == null));
             Assert.Null(UnityEngine.Object.FindObjectOfType<LoadingScreenController>());
             Assert.True(NoException());
         }
