@@ -109,6 +109,18 @@ namespace Tests.Client
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 2 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
             Assert.Equal(new[] { 1, 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID).OrderBy(id => id));
             Assert.All(UnityEngine.Object.FindObjectsOfType<PickupObject>(), p => Assert.Equal(1, p.GetItemData().ID));
+            // Past the build check the launcher lets the fog of war load; the level entered again then keeps it,
+            // and leaving the level saves the spawned world and the fog of the map's zone the player is in.
+            GameLauncher.IsFogOfWarLoadingAllowed = true;
+            FPSPlayer first = FPSPlayer.Instance;
+            GameClient.S.LoadScene("story", true);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
+            Assert.NotNull(MiniMapWindow.FOWTexture);
+            GameClient.S.LoadScene("story", true);
+            string mode = System.IO.Path.Combine(Host.DocumentsFolder, "STORY");
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mode, "spawn.bin")));
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mode, "fogOfWar_1.bin")));
+            Assert.False(Logged("no data for map"));
             Assert.True(NoExceptionInLevel());
         }
     }
