@@ -123,5 +123,28 @@ namespace Tests.Client
             Assert.False(Logged("no data for map"));
             Assert.True(NoExceptionInLevel());
         }
+    
+
+        [Fact]
+        public void AThrowingStoneIsThrownAtAMobAhead()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            Player player = GameClient.player;
+            Item stones = ShopsManager.S.GetAnyShopItem(1701).Clone();
+            stones.Amount = 2;
+            player.Inventory.AddItem(stones);
+            CharacterDamage mob = MobAhead(10f);
+            UIThrowableButton button = HUD.Instance.ThrowableButtons[0];
+            Assert.True(RunUntil(() => button.Visible && button.CurrentItem != null && button.CurrentItem.ID == 1701));
+            // A press and release of the throwable button throws one stone from the hands.
+            button.SendMessage("OnPress", true);
+            button.SendMessage("OnPress", false);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<Throwable>() != null, 5f));
+            Assert.Equal(1, player.Inventory.GetItemsByID(1701).Sum(i => i.Amount));
+            Assert.True(RunUntil(() => mob.hitPoints < 100f, 5f));
+            Assert.False(Logged("can't be loaded"));
+            Assert.True(NoExceptionInLevel());
+        }
     }
 }
