@@ -155,6 +155,16 @@ namespace Run
 
 			Child(level, "DayController").AddComponent<DayController>();
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			// A random anomaly and its generator (placed within 10 m of (0, 0, -20) when the anomalies are regenerated):
+			// a 2 m patch, at full growth from the start, that burns the player inside once a second and hurts mobs.
+			var anomaly = Child(level, "Anomaly");
+			anomaly.AddComponent<SphereCollider>().radius = 2f;
+			anomaly.AddComponent<AnomalyCollisionController>();
+			anomaly.AddComponent<AnomalyConditionsController>();
+			anomaly.AddComponent<AnomalyEffectsController>().Effects.Add(new Debuffs.BaseDebuff(Debuffs.DebuffType.DOTDAMAGE, 1f, 3f, 0f, 1f, null, false) { DamageType = Debuffs.DamageType.PHYSICAL });
+			anomaly.AddComponent<AnomalyGrowCurveController>().GrowCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+			anomaly.AddComponent<RandomAnomalyGenerator>().ZoneCenter = new Vector3(0f, 0f, -20f);
+			anomaly.AddComponent<Anomalies.RandomAnomaly>();
 			// The streaming grid: 3 x 3 chunks of 100 m around the origin (Location/<level>/Prefabs/chunk_XX_ZZ).
 			var grid = Child(level, "GridStreaming").AddComponent<GridStreaming>();
 			grid.sceneName = Application.loadedLevelName;
@@ -164,12 +174,13 @@ namespace Run
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();
-			// The ground (world-collision layer) under the player and a pond (water layer) on it ahead, 1.5 deep.
+			// The ground (world-collision layer) under the player and a pond (water layer) on it ahead, 1.5 deep (its
+			// body stays when the water surface is turned off).
 			var ground = Child(level, "Ground");
 			ground.layer = Layers.WorldCollisionLayerIndex;
 			ground.transform.position = new Vector3(0f, -0.5f, 0f);
 			ground.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
-			var pond = Child(water, "Pond");
+			var pond = Child(level, "Pond");
 			pond.layer = Layers.WaterLayerIndex;
 			pond.transform.position = new Vector3(0f, 0.75f, 30f);
 			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);

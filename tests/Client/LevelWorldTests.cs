@@ -146,5 +146,30 @@ namespace Tests.Client
             Assert.False(Logged("can't be loaded"));
             Assert.True(NoExceptionInLevel());
         }
+    
+
+        [Fact]
+        public void AnAnomalyRegeneratedInItsZoneHurtsThePlayerAndAMobInside()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            Assert.Equal(1, Anomalies.RandomAnomaly.AnomaliesList.size);
+            Anomalies.RandomAnomaly anomaly = Anomalies.RandomAnomaly.AnomaliesList[0];
+            Anomalies.RandomAnomaly.ReGenerateAnomalies();
+            Vector3 at = anomaly.CachedTransform.position;
+            Assert.InRange(at.x, -10f, 10f);
+            Assert.InRange(at.z, -30f, -10f);
+            // The player and a mob step in; the player's health runs down, the mob is hurt.
+            FPSPlayer fps = FPSPlayer.Instance;
+            fps.TeleportToPosition(at);
+            CharacterDamage mob = MobAhead(1f);
+            mob.CachedTransform.position = at;
+            var trigger = anomaly.GetComponent<AnomalyCollisionController>();
+            float hp = fps.hitPoints;
+            trigger.SendMessage("OnTriggerEnter", fps.Collision);
+            trigger.SendMessage("OnTriggerEnter", mob.GetComponent<Collider>());
+            Assert.True(RunUntil(() => fps.hitPoints < hp && mob.hitPoints < 100f, 5f));
+            Assert.True(NoExceptionInLevel());
+        }
     }
 }
