@@ -171,5 +171,23 @@ namespace Tests.Client
             Assert.True(RunUntil(() => fps.hitPoints < hp && mob.hitPoints < 100f, 5f));
             Assert.True(NoExceptionInLevel());
         }
+    
+
+        [Fact]
+        public void FishingIsAllowedFacingThePondAndACatchRollsTheDefaultDropList()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            // 15 m short of the pond, facing it: the cast lands on water deep enough; 15 m to its side, on the ground.
+            fps.MoveAndRotate(new Vector3(0f, 0f, 5f), Vector3.zero);
+            Assert.True(FishingRod.IsFishingAllowed());
+            fps.MoveAndRotate(new Vector3(15f, 0f, 5f), Vector3.zero);
+            Assert.False(FishingRod.IsFishingAllowed());
+            // A fish caught with the default drop list lands in the inventory.
+            UI.ProcessCaughtFish(GameSettings.S.FishingDefaultDropList);
+            Assert.Equal(1, GameClient.player.Inventory.GetItemsByID(1704).Sum(i => i.Amount));
+            Assert.Equal(1, GameClient.player.PlayerStatistics.TotalCaughtFishCount);
+            Assert.True(NoExceptionInLevel());
+        }
     }
 }
