@@ -36,6 +36,9 @@ namespace Tests.Client
         }
     
 
+        // The player steps away from the spawner's mobs (out of their hearing).
+        private static void AwayFromTheSpawner() => FPSPlayer.Instance.TeleportToPosition(new Vector3(-60f, 0f, -60f));
+
         // A mob (health on the NPC layer) standing the distance ahead of the player's view.
         private static CharacterDamage MobAhead(float distance)
         {
@@ -54,6 +57,7 @@ namespace Tests.Client
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f)); // the story's first view of the level
+            AwayFromTheSpawner();
             CharacterDamage near = MobAhead(1.2f), far = MobAhead(8f);
             HUD.Instance.FireButton.SendMessage("OnPress", true);
             Assert.True(RunUntil(() => near.hitPoints < 100f, 5f));
@@ -68,6 +72,7 @@ namespace Tests.Client
             StartInStoryLevel(untilPlayerIsReady: true);
             Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
             FPSPlayer fps = FPSPlayer.Instance;
+            AwayFromTheSpawner();
             CharacterDamage near = MobAhead(10f), far = MobAhead(40f);
             near.gameObject.AddComponent<BetterAI>();
             far.gameObject.AddComponent<BetterAI>();
@@ -134,6 +139,7 @@ namespace Tests.Client
             Item stones = ShopsManager.S.GetAnyShopItem(1701).Clone();
             stones.Amount = 2;
             player.Inventory.AddItem(stones);
+            AwayFromTheSpawner();
             CharacterDamage mob = MobAhead(10f);
             UIThrowableButton button = HUD.Instance.ThrowableButtons[0];
             Assert.True(RunUntil(() => button.Visible && button.CurrentItem != null && button.CurrentItem.ID == 1701));
