@@ -107,28 +107,36 @@ namespace Tests.Client
     
 
         [Fact]
-        public void TheStoryMapsSpawnerPlacesItsMobsAndPickups()
+        public void TheStoryMapsSpawnerPlacesItsMobsAndPickupsWhichTheSaveAndReloadTestKeeps()
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
+            // Past the build check the launcher lets the fog of war load; then the story level is entered as the menu does
+            // (as StartInStoryLevel does, whose clean-up this test needs too).
+            typeof(ClientHost).GetField("_levelEntered", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, true);
+            // A new process has no save problem to report yet.
+            FPSPlayer.ReportCorruptedSpawnerSave = FPSPlayer.ReportCorruptedSave = FPSPlayer.ReportSaveVersionsMismatch = FPSPlayer.ReportCorruptedGlobalSave = false;
+            FPSPlayer.ReportCorruptedSaveCheckpointRecovery = FPSPlayer.ReportFailedIAPTransactionsRecovery = FPSPlayer.ReportSuccessfulIAPTransactionsRecovery = false;
+            Host.Start();
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            GameLauncher.IsFogOfWarLoadingAllowed = true;
+            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY);
+            GlobalPlayerData.S.CurrentGameMode = map.Mode;
+            GlobalPlayerData.S.CurrentMapID = map.ID;
+            Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
             // Spawn zone 1700 of the map's spawner file: a wolf, a bear and two bundles of firewood, once.
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 2 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
             Assert.Equal(new[] { 1, 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID).OrderBy(id => id));
             Assert.All(UnityEngine.Object.FindObjectsOfType<PickupObject>(), p => Assert.Equal(1, p.GetItemData().ID));
-            // Past the build check the launcher lets the fog of war load; the level entered again then keeps it,
-            // and leaving the level saves the spawned world and the fog of the map's zone the player is in.
-            GameLauncher.IsFogOfWarLoadingAllowed = true;
-            FPSPlayer first = FPSPlayer.Instance;
-            GameClient.S.LoadScene("story", true);
-            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
-            Assert.NotNull(MiniMapWindow.FOWTexture);
-            GameClient.S.LoadScene("story", true);
+            // Each round saves the spawned world (spawn.bin) and the fog of the map's zone, and loads them back unharmed.
+            GameClient.S.StartSaveLoadTest(3);
+            Assert.True(RunUntil(() => EngineHost.LogLines.ToArray().Count(l => l.Contains("host: level 'story' loaded")) == 4, 40f));
             string mode = System.IO.Path.Combine(Host.DocumentsFolder, "STORY");
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mode, "spawn.bin")));
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mode, "fogOfWar_1.bin")));
-            Assert.False(Logged("no data for map"));
+            Assert.False(FPSPlayer.ReportCorruptedSpawnerSave);
+            Assert.False(Logged("no data for map") || Logged("error occured while testloading"));
             Assert.True(NoExceptionInLevel());
         }
-    
 
         [Fact]
         public void AThrowingStoneIsThrownAtAMobAhead()
