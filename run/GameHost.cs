@@ -147,7 +147,21 @@ namespace Run
 			// A melee swing hits 0.2 s in; it strikes mobs and the world.
 			fistsBehavior.meleeSwingDelay = 0.2f;
 			fistsBehavior.bulletMask = (1 << Layers.NPCsLayerIndex) | (1 << Layers.WorldCollisionLayerIndex);
-			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior };
+			// The primary weapon's place: a rifle, put away until the player takes one in hand.
+			var rifle = Child(weapons, "Rifle");
+			rifle.SetActive(false);
+			rifle.AddComponent<Animation>();
+			var rifleBehavior = rifle.AddComponent<WeaponBehavior>();
+			rifleBehavior.weaponNumber = 1;
+			rifleBehavior.WeaponType = WeaponItem.Types.ASSAULT_RIFLE;
+			rifleBehavior.EquipmentType = Item.EquipmentTypes.PRIMARY_WEAPON;
+			rifleBehavior.playerObj = player;
+			rifleBehavior.weaponObj = weapons;
+			rifleBehavior.cameraObj = mainCamera;
+			rifleBehavior.bulletMask = fistsBehavior.bulletMask;
+			rifleBehavior.FireAnimation = new AnimationClip { name = "RifleFire" };
+			rifleBehavior.ReloadAnimation = new AnimationClip { name = "RifleReload" };
+			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior, rifleBehavior };
 			var fpsPlayer = player.AddComponent<FPSPlayer>();
 			fpsPlayer.weaponCameraObj = weaponCamera;
 			fpsPlayer.weaponObj = weapons;

@@ -3252,7 +3252,8 @@ public class Player {
 							// Sticks are equipped but never made the active weapon.
 							if (equippedSlotID > 0 && weaponItem.WeaponType != WeaponItem.Types.STICK && InventorySlots.WeaponSlotID != equippedSlotID && FPSPlayer.Instance != null)
 							{
-								InventorySlots.SetWeapon(weaponItem);
+								// The copy in the slot is the one chosen (the item given may be the picked-up instance).
+								InventorySlots.SetWeapon(InventorySlots.GetItemForSlot(equippedSlotID) as WeaponItem);
 							}
 						}
 					}

@@ -91,6 +91,15 @@ public class PlayerWeapons : MonoBehaviour
 
 	void Update()
 	{
+		// The weapon the player chose in the inventory is taken in hand (bare hands when it has no place here).
+		WeaponItem chosen = GameClient.HasPlayer ? GameClient.player.InventorySlots.GetWeapon(GameClient.player.InventorySlots.GetWeaponIndex()) : null;
+		int wanted = 0;
+		for (int i = 1; i < weaponOrder.Length && chosen != null; i++)
+			if (weaponOrder[i] != null && weaponOrder[i].WeaponType == chosen.WeaponType && weaponOrder[i].EquipmentType == chosen.EquipmentType)
+				wanted = i;
+		if (!switching && !WeaponBehavior.HideWeapon && wanted != currentWeapon)
+			StartCoroutine(SelectWeapon(wanted, false, null));
+
 		CurrentAATarget = null;
 		CurrentAAOffset = Vector3.zero;
 		Camera camera = Camera.main;

@@ -381,6 +381,9 @@ public class WeaponBehavior : CachedMonoBehaviour
         }
 
         initializeFists();
+        // A weapon first taken in hand learns its item only here, so its model is loaded now.
+        if (Data == null)
+            initializeData();
 
         if (WeaponItem != null)
         {

@@ -203,5 +203,33 @@ namespace Tests.Client
             Assert.Equal(1, GameClient.player.PlayerStatistics.TotalCaughtFishCount);
             Assert.True(NoExceptionInLevel());
         }
+    
+
+        [Fact]
+        public void ARifleTakenInHandFiresAtAMobSpendingAmmoAndWearing()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            Player player = GameClient.player;
+            Item rounds = ShopsManager.S.GetAnyShopItem(1702).Clone();
+            rounds.Amount = 10;
+            player.Inventory.AddItem(rounds);
+            // A rifle lying in the level is picked up: it is equipped and taken in hand.
+            PickupObject pickup = new GameObject("rifle").AddComponent<PickupObject>();
+            pickup.SetItemData(ShopsManager.S.GetAnyShopItem(1703).Clone());
+            pickup.TryToPickItem();
+            WeaponItem rifle = (WeaponItem)player.Inventory.GetItemsByID(1703)[0];
+            PlayerWeapons weapons = FPSPlayer.Instance.weaponObj.GetComponent<PlayerWeapons>();
+            Assert.True(RunUntil(() => weapons.currentWeapon == 1 && !weapons.switching && weapons.weaponOrder[1].WeaponItem == rifle));
+            AwayFromTheSpawner();
+            CharacterDamage mob = MobAhead(20f);
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => mob.hitPoints < 100f, 10f));
+            HUD.Instance.FireButton.SendMessage("OnPress", false);
+            Assert.True(player.Inventory.GetItemsByID(1702).Sum(i => i.Amount) < 10);
+            Assert.True(rifle.Durability < 1f);
+            Assert.False(Logged("can't be loaded"));
+            Assert.True(NoExceptionInLevel());
+        }
     }
 }
