@@ -36,6 +36,17 @@ namespace Tests.Client
         }
     
 
+        // The story level, past its first view, with the shop's item in the player's inventory.
+        private Player InLevelHolding(int itemID, int amount)
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            Item item = ShopsManager.S.GetAnyShopItem(itemID).Clone();
+            item.Amount = amount;
+            GameClient.player.Inventory.AddItem(item);
+            return GameClient.player;
+        }
+
         // The player steps away from the spawner's mobs (out of their hearing).
         private static void AwayFromTheSpawner() => FPSPlayer.Instance.TeleportToPosition(new Vector3(-60f, 0f, -60f));
 
@@ -141,12 +152,7 @@ namespace Tests.Client
         [Fact]
         public void AThrowingStoneIsThrownAtAMobAhead()
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
-            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
-            Player player = GameClient.player;
-            Item stones = ShopsManager.S.GetAnyShopItem(1701).Clone();
-            stones.Amount = 2;
-            player.Inventory.AddItem(stones);
+            Player player = InLevelHolding(1701, 2);
             AwayFromTheSpawner();
             CharacterDamage mob = MobAhead(10f);
             UIThrowableButton button = HUD.Instance.ThrowableButtons[0];
@@ -208,12 +214,7 @@ namespace Tests.Client
         [Fact]
         public void ARifleTakenInHandFiresAtAMobSpendingAmmoAndWearing()
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
-            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
-            Player player = GameClient.player;
-            Item rounds = ShopsManager.S.GetAnyShopItem(1702).Clone();
-            rounds.Amount = 10;
-            player.Inventory.AddItem(rounds);
+            Player player = InLevelHolding(1702, 10);
             // A rifle lying in the level is picked up: it is equipped and taken in hand.
             PickupObject pickup = new GameObject("rifle").AddComponent<PickupObject>();
             pickup.SetItemData(ShopsManager.S.GetAnyShopItem(1703).Clone());
