@@ -36,6 +36,20 @@ namespace Tests.Client
         }
     
 
+        // The story level, past its first view, with the shop's item in the player's inventory.
+        private Player InLevelHolding(int itemID, int amount)
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            Item item = ShopsManager.S.GetAnyShopItem(itemID).Clone();
+            item.Amount = amount;
+            GameClient.player.Inventory.AddItem(item);
+            return GameClient.player;
+        }
+
+        // The player steps away from the spawner's mobs (out of their hearing).
+        private static void AwayFromTheSpawner() => FPSPlayer.Instance.TeleportToPosition(new Vector3(-60f, 0f, -60f));
+
         // A mob (health on the NPC layer) standing the distance ahead of the player's view.
         private static CharacterDamage MobAhead(float distance)
         {
@@ -54,6 +68,7 @@ namespace Tests.Client
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f)); // the story's first view of the level
+            AwayFromTheSpawner();
             CharacterDamage near = MobAhead(1.2f), far = MobAhead(8f);
             HUD.Instance.FireButton.SendMessage("OnPress", true);
             Assert.True(RunUntil(() => near.hitPoints < 100f, 5f));
@@ -68,6 +83,7 @@ namespace Tests.Client
             StartInStoryLevel(untilPlayerIsReady: true);
             Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
             FPSPlayer fps = FPSPlayer.Instance;
+            AwayFromTheSpawner();
             CharacterDamage near = MobAhead(10f), far = MobAhead(40f);
             near.gameObject.AddComponent<BetterAI>();
             far.gameObject.AddComponent<BetterAI>();
@@ -102,13 +118,118 @@ namespace Tests.Client
     
 
         [Fact]
-        public void TheStoryMapsSpawnerPlacesItsMobsAndPickups()
+        public void TheStoryMapsSpawnerPlacesItsMobsAndPickupsWhichTheSaveAndReloadTestKeeps()
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
+            // Past the build check the launcher lets the fog of war load; then the story level is entered as the menu does
+            // (as StartInStoryLevel does, whose clean-up this test needs too).
+            typeof(ClientHost).GetField("_levelEntered", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, true);
+            // A new process has no save problem to report yet.
+            FPSPlayer.ReportCorruptedSpawnerSave = FPSPlayer.ReportCorruptedSave = FPSPlayer.ReportSaveVersionsMismatch = FPSPlayer.ReportCorruptedGlobalSave = false;
+            FPSPlayer.ReportCorruptedSaveCheckpointRecovery = FPSPlayer.ReportFailedIAPTransactionsRecovery = FPSPlayer.ReportSuccessfulIAPTransactionsRecovery = false;
+            Host.Start();
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            GameLauncher.IsFogOfWarLoadingAllowed = true;
+            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY);
+            GlobalPlayerData.S.CurrentGameMode = map.Mode;
+            GlobalPlayerData.S.CurrentMapID = map.ID;
+            Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
             // Spawn zone 1700 of the map's spawner file: a wolf, a bear and two bundles of firewood, once.
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 2 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
             Assert.Equal(new[] { 1, 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID).OrderBy(id => id));
             Assert.All(UnityEngine.Object.FindObjectsOfType<PickupObject>(), p => Assert.Equal(1, p.GetItemData().ID));
+            // Each round saves the spawned world (spawn.bin) and the fog of the map's zone, and loads them back unharmed.
+            GameClient.S.StartSaveLoadTest(3);
+            Assert.True(RunUntil(() => EngineHost.LogLines.ToArray().Count(l => l.Contains("host: level 'story' loaded")) == 4, 40f));
+            string mode = System.IO.Path.Combine(Host.DocumentsFolder, "STORY");
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mode, "spawn.bin")));
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mode, "fogOfWar_1.bin")));
+            Assert.False(FPSPlayer.ReportCorruptedSpawnerSave);
+            Assert.False(Logged("no data for map") || Logged("error occured while testloading"));
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
+        public void AThrowingStoneIsThrownAtAMobAhead()
+        {
+            Player player = InLevelHolding(1701, 2);
+            AwayFromTheSpawner();
+            CharacterDamage mob = MobAhead(10f);
+            UIThrowableButton button = HUD.Instance.ThrowableButtons[0];
+            Assert.True(RunUntil(() => button.Visible && button.CurrentItem != null && button.CurrentItem.ID == 1701));
+            // A press and release of the throwable button throws one stone from the hands.
+            button.SendMessage("OnPress", true);
+            button.SendMessage("OnPress", false);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<Throwable>() != null, 5f));
+            Assert.Equal(1, player.Inventory.GetItemsByID(1701).Sum(i => i.Amount));
+            Assert.True(RunUntil(() => mob.hitPoints < 100f, 5f));
+            Assert.False(Logged("can't be loaded"));
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void AnAnomalyRegeneratedInItsZoneHurtsThePlayerAndAMobInside()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            Assert.Equal(1, Anomalies.RandomAnomaly.AnomaliesList.size);
+            Anomalies.RandomAnomaly anomaly = Anomalies.RandomAnomaly.AnomaliesList[0];
+            Anomalies.RandomAnomaly.ReGenerateAnomalies();
+            Vector3 at = anomaly.CachedTransform.position;
+            Assert.InRange(at.x, -10f, 10f);
+            Assert.InRange(at.z, -30f, -10f);
+            // The player and a mob step in; the player's health runs down, the mob is hurt.
+            FPSPlayer fps = FPSPlayer.Instance;
+            fps.TeleportToPosition(at);
+            CharacterDamage mob = MobAhead(1f);
+            mob.CachedTransform.position = at;
+            var trigger = anomaly.GetComponent<AnomalyCollisionController>();
+            float hp = fps.hitPoints;
+            trigger.SendMessage("OnTriggerEnter", fps.Collision);
+            trigger.SendMessage("OnTriggerEnter", mob.GetComponent<Collider>());
+            Assert.True(RunUntil(() => fps.hitPoints < hp && mob.hitPoints < 100f, 5f));
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void FishingIsAllowedFacingThePondAndACatchRollsTheDefaultDropList()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer fps = FPSPlayer.Instance;
+            // 15 m short of the pond, facing it: the cast lands on water deep enough; 15 m to its side, on the ground.
+            fps.MoveAndRotate(new Vector3(0f, 0f, 5f), Vector3.zero);
+            Assert.True(FishingRod.IsFishingAllowed());
+            fps.MoveAndRotate(new Vector3(15f, 0f, 5f), Vector3.zero);
+            Assert.False(FishingRod.IsFishingAllowed());
+            // A fish caught with the default drop list lands in the inventory.
+            UI.ProcessCaughtFish(GameSettings.S.FishingDefaultDropList);
+            Assert.Equal(1, GameClient.player.Inventory.GetItemsByID(1704).Sum(i => i.Amount));
+            Assert.Equal(1, GameClient.player.PlayerStatistics.TotalCaughtFishCount);
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void ARifleTakenInHandFiresAtAMobSpendingAmmoAndWearing()
+        {
+            Player player = InLevelHolding(1702, 10);
+            // A rifle lying in the level is picked up: it is equipped and taken in hand.
+            PickupObject pickup = new GameObject("rifle").AddComponent<PickupObject>();
+            pickup.SetItemData(ShopsManager.S.GetAnyShopItem(1703).Clone());
+            pickup.TryToPickItem();
+            WeaponItem rifle = (WeaponItem)player.Inventory.GetItemsByID(1703)[0];
+            PlayerWeapons weapons = FPSPlayer.Instance.weaponObj.GetComponent<PlayerWeapons>();
+            Assert.True(RunUntil(() => weapons.currentWeapon == 1 && !weapons.switching && weapons.weaponOrder[1].WeaponItem == rifle));
+            AwayFromTheSpawner();
+            CharacterDamage mob = MobAhead(20f);
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => mob.hitPoints < 100f, 10f));
+            HUD.Instance.FireButton.SendMessage("OnPress", false);
+            Assert.True(player.Inventory.GetItemsByID(1702).Sum(i => i.Amount) < 10);
+            Assert.True(rifle.Durability < 1f);
+            Assert.False(Logged("can't be loaded"));
             Assert.True(NoExceptionInLevel());
         }
     }
