@@ -146,6 +146,8 @@ namespace Tests.Client
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             GameClient.player.RestartGame(true);
+            // The reset player's health is low: the hint shows over the fade, and the player reads it.
+            QuestTests.DismissInfoBox();
             Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null));
             Assert.False(Logged("FATAL error - global desync"));
             Assert.True(NoException());
