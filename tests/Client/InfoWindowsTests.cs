@@ -187,10 +187,11 @@ namespace Tests.Client
             int logged = EngineHost.LogLines.Count;
             IAPContainer kit = IAPData.S[IAPIdentifiers.S.FindIDByValue("SURVIVAL_KIT_1550")];
 
-            // What the launcher does once the build check has passed; then the premium items store, as the HUD opens it; the player
-            // taps the survival kit.
+            // What the launcher does once the build check has passed; then the premium items store scrolled to the survival kit, as
+            // an offer opens it; the player taps the kit.
             Soomla.Store.SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
             ShopWindow.RequestedFilter = ShopWindow.Filters.SPECIAL_IAP_ITEMS;
+            ShopWindow.RequestedIAPContainersList = new System.Collections.Generic.List<IAPContainer> { kit };
             ShopWindow.SpecialShopMode = true;
             UIWindowsManager.OpenWindow<ShopWindow>(UIWindow.AnimationTypes.TOP);
             UIShopItem item = null;
