@@ -135,12 +135,13 @@ public class TasksManager : ISerializable
     }
     
     /// <summary>
-    /// Clears tasks, ID sets, fetch counters and refresh timers. It leaves
-    /// delayedChallengeTasksMap, generatedQuestsMap and both contract DateTimes untouched.
+    /// Clears tasks, ID sets, fetch counters and refresh timers. It leaves the recover-inventory tasks (the bags
+    /// dropped at the death that restarts the game), delayedChallengeTasksMap, generatedQuestsMap and both contract
+    /// DateTimes untouched.
     /// </summary>
     public void Reset()
     {
-        tasksList.Clear();
+        tasksList.RemoveAll(task => task.Type != TaskTypes.RECOVER_INVENTORY);
         challengeTasksList.Clear();
         challengeTaskIDs.Clear();
         globalTasksList.Clear();

@@ -226,12 +226,25 @@ namespace Tests.Client
             player.Inventory.AddClonedItem(bandage, 2);
             Assert.Equal(0, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
 
-            // The death (as processed when the game quits while the player dies) drops the bag, kept on file for its recovery task.
+            // The death's processing drops the bag, kept on file for its recovery task.
             FPSPlayer.Instance.ProcessPlayerDeath(DeathReason.MONSTER, false, true);
             Assert.Null(player.Inventory.GetItemsByID(bandage.ID));
             TaskData recover = player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY);
             Assert.Equal(0, recover.UserIndex);
             Assert.Equal(1, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
+
+            // The death window's closing restarts the game at the base; back in the level the bag lies where the player
+            // fell, and walking into it returns the items and completes the task.
+            string level = Application.loadedLevelName;
+            player.RestartGame(true);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && GameClient.S.IsAtBase));
+            Application.LoadLevelAsync(level);
+            PlayerBag bag = null;
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && (bag = UnityEngine.Object.FindObjectOfType<PlayerBag>()) != null));
+            bag.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            player = GameClient.player; // as loaded back
+            Assert.Equal(2, player.Inventory.GetItemsByID(bandage.ID).Sum(i => i.Amount));
+            Assert.Equal(BaseTaskData.States.COMPLETED, player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY).State);
             Assert.True(NoException());
         }
 
