@@ -1147,6 +1147,8 @@ public class FPSPlayer : CachedMonoBehaviour
 		else
 		{
 			DayController.S.SetEnergyFactor(1f * GameClient.player.PlayerData.Boosts.StaminaFactor);
+			// The bag can be slept in again SleepingBagMinSleepDelay minutes of the day's clock after waking.
+			GameClient.player.PlayerData.NextSleepTime = DayController.S.CurrentFullTime + GameSettings.S.SleepingBagMinSleepDelay;
 			GameClient.S.saveData();
 			fade.FadeIn(2f);
 		}

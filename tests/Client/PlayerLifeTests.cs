@@ -132,7 +132,7 @@ namespace Tests.Client
             StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
             SleepingBagItem bag = (SleepingBagItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SleepingBagItem);
-            player.Inventory.AddClonedItem(bag, 1);
+            player.Inventory.AddClonedItem(bag, 2);
             byte hour = DayController.S.CurrentHour;
             bool? slept = null;
             player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
@@ -140,7 +140,16 @@ namespace Tests.Client
             Assert.True(RunUntil(() => slept == true));
             Assert.Equal((hour + bag.SleepData.SleepingHours) % 24, DayController.S.CurrentHour);
 
-            // A sanctuary built at the player's feet: its sleep passes its hours too (and the player rests in it).
+            // Slept in again before its delay between sleeps has passed, the bag is refused.
+            player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
+            Assert.False(slept);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            Assert.True(Logged(Locale.Instance.Get("UI/SleepingBagCanNotBeUsedMessage").Split('{')[0]));
+            ((UIMessageBox)UIWindowsManager.TopWindow).LeftButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            DayController.S.SkipHours((byte)(GameSettings.S.SleepingBagMinSleepDelay / 60));
+
+            // The delay passed, a sanctuary built at the player's feet: its sleep passes its hours too (and the player rests in it).
             SanctuaryItem item = (SanctuaryItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SanctuaryItem);
             var sanctuary = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(item.PrefabName), FPSPlayer.Instance.CachedTransform.position, Quaternion.identity)).GetComponent<Sanctuary>();
             sanctuary.Initialize(item);
