@@ -235,17 +235,22 @@ namespace Tests.Client
             player.Inventory.AddClonedItem(bandage, 2);
             Assert.Equal(0, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
 
-            // The death's processing drops the bag, kept on file for its recovery task.
-            FPSPlayer.Instance.ProcessPlayerDeath(DeathReason.MONSTER, false, true);
+            // The death, its revival declined, drops the bag, kept on file for its recovery task.
+            ResurrectionWindow offer = Die(FPSPlayer.Instance);
+            offer.RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            DeathWindow death = null;
+            Assert.True(RunUntil(() => (death = UIWindowsManager.GetOpenedWindow<DeathWindow>()) != null && !UIWindowsManager.IsAnimating));
             Assert.Null(player.Inventory.GetItemsByID(bandage.ID));
             TaskData recover = player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY);
             Assert.Equal(0, recover.UserIndex);
             Assert.Equal(1, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
 
-            // The death window's closing restarts the game at the base; back in the level the bag lies where the player
+            // Closing the death window restarts the game at the base; back in the level the bag lies where the player
             // fell, and walking into it returns the items and completes the task.
             string level = Application.loadedLevelName;
-            player.RestartGame(true);
+            death.ActionButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && GameClient.S.IsAtBase));
             Application.LoadLevelAsync(level);
             PlayerBag bag = null;
