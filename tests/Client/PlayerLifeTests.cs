@@ -132,7 +132,7 @@ namespace Tests.Client
             StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
             SleepingBagItem bag = (SleepingBagItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SleepingBagItem);
-            player.Inventory.AddClonedItem(bag, 1);
+            player.Inventory.AddClonedItem(bag, 2);
             byte hour = DayController.S.CurrentHour;
             bool? slept = null;
             player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
@@ -140,7 +140,16 @@ namespace Tests.Client
             Assert.True(RunUntil(() => slept == true));
             Assert.Equal((hour + bag.SleepData.SleepingHours) % 24, DayController.S.CurrentHour);
 
-            // A sanctuary built at the player's feet: its sleep passes its hours too (and the player rests in it).
+            // Slept in again before its delay between sleeps has passed, the bag is refused.
+            player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
+            Assert.False(slept);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            Assert.True(Logged(Locale.Instance.Get("UI/SleepingBagCanNotBeUsedMessage").Split('{')[0]));
+            ((UIMessageBox)UIWindowsManager.TopWindow).LeftButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            DayController.S.SkipHours((byte)(GameSettings.S.SleepingBagMinSleepDelay / 60));
+
+            // The delay passed, a sanctuary built at the player's feet: its sleep passes its hours too (and the player rests in it).
             SanctuaryItem item = (SanctuaryItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SanctuaryItem);
             var sanctuary = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(item.PrefabName), FPSPlayer.Instance.CachedTransform.position, Quaternion.identity)).GetComponent<Sanctuary>();
             sanctuary.Initialize(item);
@@ -226,12 +235,30 @@ namespace Tests.Client
             player.Inventory.AddClonedItem(bandage, 2);
             Assert.Equal(0, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
 
-            // The death (as processed when the game quits while the player dies) drops the bag, kept on file for its recovery task.
-            FPSPlayer.Instance.ProcessPlayerDeath(DeathReason.MONSTER, false, true);
+            // The death, its revival declined, drops the bag, kept on file for its recovery task.
+            ResurrectionWindow offer = Die(FPSPlayer.Instance);
+            offer.RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            DeathWindow death = null;
+            Assert.True(RunUntil(() => (death = UIWindowsManager.GetOpenedWindow<DeathWindow>()) != null && !UIWindowsManager.IsAnimating));
             Assert.Null(player.Inventory.GetItemsByID(bandage.ID));
             TaskData recover = player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY);
             Assert.Equal(0, recover.UserIndex);
             Assert.Equal(1, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
+
+            // Closing the death window restarts the game at the base; back in the level the bag lies where the player
+            // fell, and walking into it returns the items and completes the task.
+            string level = Application.loadedLevelName;
+            death.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && GameClient.S.IsAtBase));
+            Application.LoadLevelAsync(level);
+            PlayerBag bag = null;
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && (bag = UnityEngine.Object.FindObjectOfType<PlayerBag>()) != null));
+            bag.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            player = GameClient.player; // as loaded back
+            Assert.Equal(2, player.Inventory.GetItemsByID(bandage.ID).Sum(i => i.Amount));
+            Assert.Equal(BaseTaskData.States.COMPLETED, player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY).State);
             Assert.True(NoException());
         }
 
