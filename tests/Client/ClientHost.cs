@@ -11,7 +11,6 @@ namespace Tests.Client
     {
         protected readonly GameHost Host;
         private readonly string _root;
-        private bool _levelEntered;
 
         protected ClientHost()
         {
@@ -52,7 +51,6 @@ namespace Tests.Client
         /// and no window is up.</summary>
         protected void StartInStoryLevel(bool untilPlayerIsReady = false)
         {
-            _levelEntered = true;
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
             MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY);
@@ -73,15 +71,12 @@ namespace Tests.Client
         {
             Host.Dispose();
             EngineHost.Reset();
-            if (_levelEntered)
-            {
-                // The next test's process would start with no game client: a fresh player, not this level's (whose
-                // handlers point at the level's destroyed objects).
-                SetStatic(typeof(GameClient), "_S", null);
-                SetStatic(typeof(GameClient), "WasInstantiated", false);
-                SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
-                SetStatic(typeof(GameClient), "_player", new Player());
-            }
+            // The next test's process starts with no game client: a fresh player, not this test's (whose handlers point
+            // at its destroyed objects), whichever way a level was entered.
+            SetStatic(typeof(GameClient), "_S", null);
+            SetStatic(typeof(GameClient), "WasInstantiated", false);
+            SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
+            SetStatic(typeof(GameClient), "_player", new Player());
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
     }

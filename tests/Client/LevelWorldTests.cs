@@ -121,8 +121,7 @@ namespace Tests.Client
         public void TheStoryMapsSpawnerPlacesItsMobsAndPickupsWhichTheSaveAndReloadTestKeeps()
         {
             // Past the build check the launcher lets the fog of war load; then the story level is entered as the menu does
-            // (as StartInStoryLevel does, whose clean-up this test needs too).
-            typeof(ClientHost).GetField("_levelEntered", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, true);
+            // (as StartInStoryLevel does).
             // A new process has no save problem to report yet.
             FPSPlayer.ReportCorruptedSpawnerSave = FPSPlayer.ReportCorruptedSave = FPSPlayer.ReportSaveVersionsMismatch = FPSPlayer.ReportCorruptedGlobalSave = false;
             FPSPlayer.ReportCorruptedSaveCheckpointRecovery = FPSPlayer.ReportFailedIAPTransactionsRecovery = FPSPlayer.ReportSuccessfulIAPTransactionsRecovery = false;
