@@ -174,7 +174,19 @@ namespace Run
 			rifleBehavior.bulletMask = fistsBehavior.bulletMask;
 			rifleBehavior.FireAnimation = new AnimationClip { name = "RifleFire" };
 			rifleBehavior.ReloadAnimation = new AnimationClip { name = "RifleReload" };
-			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior, rifleBehavior };
+			// The fishing rod's place: put away until the player takes one in hand; a cast leaves it 0.5 s in.
+			var rod = Child(weapons, "FishingRod");
+			rod.SetActive(false);
+			rod.AddComponent<Animation>();
+			var rodBehavior = rod.AddComponent<WeaponBehavior>();
+			rodBehavior.weaponNumber = 2;
+			rodBehavior.WeaponType = WeaponItem.Types.FISHING_ROD;
+			rodBehavior.EquipmentType = Item.EquipmentTypes.FISHING_ROD;
+			rodBehavior.playerObj = player;
+			rodBehavior.weaponObj = weapons;
+			rodBehavior.cameraObj = mainCamera;
+			rodBehavior.meleeSwingDelay = 0.5f;
+			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior, rifleBehavior, rodBehavior };
 			var fpsPlayer = player.AddComponent<FPSPlayer>();
 			fpsPlayer.weaponCameraObj = weaponCamera;
 			fpsPlayer.weaponObj = weapons;

@@ -203,10 +203,29 @@ namespace Tests.Client
             Assert.True(FishingRod.IsFishingAllowed());
             fps.MoveAndRotate(new Vector3(15f, 0f, 5f), Vector3.zero);
             Assert.False(FishingRod.IsFishingAllowed());
-            // A fish caught with the default drop list lands in the inventory.
-            UI.ProcessCaughtFish(GameSettings.S.FishingDefaultDropList);
+            // A rod picked up facing the pond is taken in hand; cast away from the water, it is refused.
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            fps.MoveAndRotate(new Vector3(0f, 0f, 5f), Vector3.zero);
+            PickupObject pickup = new GameObject("rod").AddComponent<PickupObject>();
+            pickup.SetItemData(ShopsManager.S.GetAnyShopItem(1750).Clone());
+            pickup.TryToPickItem();
+            PlayerWeapons weapons = fps.weaponObj.GetComponent<PlayerWeapons>();
+            Assert.True(RunUntil(() => weapons.currentWeapon == 2 && !weapons.switching));
+            fps.MoveAndRotate(new Vector3(15f, 0f, 5f), Vector3.zero);
+            EngineHost.RunFor(1f); // the rod raised
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => HUD.Instance.InfoMessageLabel.text == Locale.Instance.Get("UI/Fishing/CantFishNoWater")));
+            HUD.Instance.FireButton.SendMessage("OnPress", false);
+            // A tap of fire facing the pond casts: a bite, and the catch rolls the default drop list into the inventory.
+            fps.MoveAndRotate(new Vector3(0f, 0f, 5f), Vector3.zero);
+            EngineHost.RunFor(1f);
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            EngineHost.RunFrames(2);
+            HUD.Instance.FireButton.SendMessage("OnPress", false);
+            Assert.True(RunUntil(() => GameClient.player.Inventory.GetItemsByID(1704) != null, 5f));
             Assert.Equal(1, GameClient.player.Inventory.GetItemsByID(1704).Sum(i => i.Amount));
             Assert.Equal(1, GameClient.player.PlayerStatistics.TotalCaughtFishCount);
+            Assert.False(Logged("can't be loaded"));
             Assert.True(NoExceptionInLevel());
         }
     
