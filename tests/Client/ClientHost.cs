@@ -19,6 +19,7 @@ namespace Tests.Client
             ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
             StartupNetworkSyncronization.Reset();
             UI.IsInputBlocked = false; // a new process starts with input free, whatever the last test left blocked
+            WeaponBehavior.HideWeapon = FPSPlayer.IsObserverMode = false; // and the weapon in hand, out of observer mode
             _root = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N"));
             Host = new GameHost(_root, line => Debug.Log("server: " + line));
         }
