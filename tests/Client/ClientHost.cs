@@ -22,6 +22,12 @@ namespace Tests.Client
             WeaponBehavior.HideWeapon = FPSPlayer.IsObserverMode = false; // and the weapon in hand, out of observer mode
             _root = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N"));
             Host = new GameHost(_root, line => Debug.Log("server: " + line));
+            // A new process starts with no game client: a fresh player made now, in this test's folders, not the last
+            // test's (whose handlers point at its destroyed objects).
+            SetStatic(typeof(GameClient), "_S", null);
+            SetStatic(typeof(GameClient), "WasInstantiated", false);
+            SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
+            SetStatic(typeof(GameClient), "_player", new Player());
         }
 
         /// <summary>
@@ -72,12 +78,6 @@ namespace Tests.Client
         {
             Host.Dispose();
             EngineHost.Reset();
-            // The next test's process starts with no game client: a fresh player, not this test's (whose handlers point
-            // at its destroyed objects), whichever way a level was entered.
-            SetStatic(typeof(GameClient), "_S", null);
-            SetStatic(typeof(GameClient), "WasInstantiated", false);
-            SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
-            SetStatic(typeof(GameClient), "_player", new Player());
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
     }
