@@ -22,12 +22,6 @@ namespace Tests.Client
             WeaponBehavior.HideWeapon = FPSPlayer.IsObserverMode = false; // and the weapon in hand, out of observer mode
             _root = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N"));
             Host = new GameHost(_root, line => Debug.Log("server: " + line));
-            // A new process starts with no game client: a fresh player made now, in this test's folders, not the last
-            // test's (whose handlers point at its destroyed objects).
-            SetStatic(typeof(GameClient), "_S", null);
-            SetStatic(typeof(GameClient), "WasInstantiated", false);
-            SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
-            SetStatic(typeof(GameClient), "_player", new Player());
         }
 
         /// <summary>
@@ -76,8 +70,18 @@ namespace Tests.Client
 
         public void Dispose()
         {
+            bool levelEntered = Logged("host: level '");
             Host.Dispose();
             EngineHost.Reset();
+            if (levelEntered)
+            {
+                // The next test's process would start with no game client: a fresh player, not this level's (whose
+                // handlers point at the level's destroyed objects), however the level was entered.
+                SetStatic(typeof(GameClient), "_S", null);
+                SetStatic(typeof(GameClient), "WasInstantiated", false);
+                SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
+                SetStatic(typeof(GameClient), "_player", new Player());
+            }
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
     }
