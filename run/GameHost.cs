@@ -160,31 +160,28 @@ namespace Run
 			// A melee swing hits 0.2 s in; it strikes mobs and the world.
 			fistsBehavior.meleeSwingDelay = 0.2f;
 			fistsBehavior.bulletMask = (1 << Layers.NPCsLayerIndex) | (1 << Layers.WorldCollisionLayerIndex);
-			// The primary weapon's place: a rifle, put away until the player takes one in hand.
-			var rifle = Child(weapons, "Rifle");
-			rifle.SetActive(false);
-			rifle.AddComponent<Animation>();
-			var rifleBehavior = rifle.AddComponent<WeaponBehavior>();
-			rifleBehavior.weaponNumber = 1;
-			rifleBehavior.WeaponType = WeaponItem.Types.ASSAULT_RIFLE;
-			rifleBehavior.EquipmentType = Item.EquipmentTypes.PRIMARY_WEAPON;
-			rifleBehavior.playerObj = player;
-			rifleBehavior.weaponObj = weapons;
-			rifleBehavior.cameraObj = mainCamera;
+			// A weapon's place, put away until the player takes one of its kind in hand.
+			WeaponBehavior WeaponPlace(string name, int number, WeaponItem.Types type, Item.EquipmentTypes equipment)
+			{
+				var place = Child(weapons, name);
+				place.SetActive(false);
+				place.AddComponent<Animation>();
+				var behavior = place.AddComponent<WeaponBehavior>();
+				behavior.weaponNumber = number;
+				behavior.WeaponType = type;
+				behavior.EquipmentType = equipment;
+				behavior.playerObj = player;
+				behavior.weaponObj = weapons;
+				behavior.cameraObj = mainCamera;
+				return behavior;
+			}
+			// The primary weapon's place: a rifle.
+			var rifleBehavior = WeaponPlace("Rifle", 1, WeaponItem.Types.ASSAULT_RIFLE, Item.EquipmentTypes.PRIMARY_WEAPON);
 			rifleBehavior.bulletMask = fistsBehavior.bulletMask;
 			rifleBehavior.FireAnimation = new AnimationClip { name = "RifleFire" };
 			rifleBehavior.ReloadAnimation = new AnimationClip { name = "RifleReload" };
-			// The fishing rod's place: put away until the player takes one in hand; a cast leaves it 0.5 s in.
-			var rod = Child(weapons, "FishingRod");
-			rod.SetActive(false);
-			rod.AddComponent<Animation>();
-			var rodBehavior = rod.AddComponent<WeaponBehavior>();
-			rodBehavior.weaponNumber = 2;
-			rodBehavior.WeaponType = WeaponItem.Types.FISHING_ROD;
-			rodBehavior.EquipmentType = Item.EquipmentTypes.FISHING_ROD;
-			rodBehavior.playerObj = player;
-			rodBehavior.weaponObj = weapons;
-			rodBehavior.cameraObj = mainCamera;
+			// The fishing rod's place: a cast leaves it 0.5 s in.
+			var rodBehavior = WeaponPlace("FishingRod", 2, WeaponItem.Types.FISHING_ROD, Item.EquipmentTypes.FISHING_ROD);
 			rodBehavior.meleeSwingDelay = 0.5f;
 			weapons.AddComponent<PlayerWeapons>().weaponOrder = new[] { fistsBehavior, rifleBehavior, rodBehavior };
 			var fpsPlayer = player.AddComponent<FPSPlayer>();

@@ -18,8 +18,11 @@ namespace Tests.Client
             EngineHost.LogToConsole = false;
             ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
             StartupNetworkSyncronization.Reset();
-            UI.IsInputBlocked = false; // a new process starts with input free, whatever the last test left blocked
-            WeaponBehavior.HideWeapon = FPSPlayer.IsObserverMode = false; // and the weapon in hand, out of observer mode
+            SetStatic(typeof(UI), "blocksCounter", 0); // a new process starts with input free, whatever the last test left blocked
+            WeaponBehavior.HideWeapon = FPSGestures.AreGesturesBlocked = false; // and the weapon in hand, gestures free,
+            foreach (var flag in typeof(FPSPlayer).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (flag.FieldType == typeof(bool) && !flag.IsLiteral && !flag.IsInitOnly)
+                    flag.SetValue(null, false); // and the player's flags off (observer mode; no death carried over as a revival)
             _root = Path.Combine(Path.GetTempPath(), "client-test-" + Guid.NewGuid().ToString("N"));
             Host = new GameHost(_root, line => Debug.Log("server: " + line));
         }

@@ -67,7 +67,7 @@ namespace Tests.Client
 
             // The player picks up something to eat and uses it.
             Item meal = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is RemedyItem r && r.MyEffects.DebuffsList.Any(d => d.type == Debuffs.DebuffType.SATIATION));
-            player.Inventory.AddClonedItem(meal, 1);
+            player.Inventory.AddClonedItem(meal.Clone(), 1);
             Item carried = player.Inventory.GetItemsByID(meal.ID)[0];
             satiation = player.PlayerData.Satiation;
             bool? used = null;

@@ -33,7 +33,7 @@ namespace Tests.Client
 
             // A revival item carried is offered first: using it revives the player with the settings' share of HP.
             Item kit = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.RESURRECTION);
-            GameClient.player.Inventory.AddClonedItem(kit, 1);
+            GameClient.player.Inventory.AddClonedItem(kit.Clone(), 1);
             ResurrectionWindow offer = Die(fps);
             offer.RightButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => fps.hitPoints > 0f && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
@@ -132,7 +132,7 @@ namespace Tests.Client
             StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
             SleepingBagItem bag = (SleepingBagItem)ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is SleepingBagItem);
-            player.Inventory.AddClonedItem(bag, 2);
+            player.Inventory.AddClonedItem(bag.Clone(), 2);
             byte hour = DayController.S.CurrentHour;
             bool? slept = null;
             player.UseItem(player.Inventory.GetItemsByID(bag.ID)[0], b => slept = b);
@@ -202,7 +202,7 @@ namespace Tests.Client
             RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CAMPFIRE);
             int foodID = recipe.RequiredIngredientsMap.Keys.Single();
             Func<int, int> count = id => player.Inventory.GetItemsByID(id)?.Sum(i => i.Amount) ?? 0;
-            player.Inventory.AddClonedItem(ShopsManager.S.GetAnyShopItem(foodID), 1);
+            player.Inventory.AddClonedItem(ShopsManager.S.GetAnyShopItem(foodID).Clone(), 1);
             bool? eaten = null;
             player.UseItem(player.Inventory.GetItemsByID(foodID)[0], b => eaten = b);
             Assert.False(eaten); // canned food is not eaten as it is
@@ -232,7 +232,7 @@ namespace Tests.Client
             Player player = GameClient.player;
             GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.SURVIVAL; // the level played in survival
             Item bandage = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.HEALTH_KIT);
-            player.Inventory.AddClonedItem(bandage, 2);
+            player.Inventory.AddClonedItem(bandage.Clone(), 2);
             Assert.Equal(0, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
 
             // The death, its revival declined, drops the bag, kept on file for its recovery task.
