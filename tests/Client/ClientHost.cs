@@ -18,6 +18,7 @@ namespace Tests.Client
             EngineHost.LogToConsole = false;
             ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
             StartupNetworkSyncronization.Reset();
+            SetStatic(typeof(StartupNetworkSyncronization), "StartSyncFinished", null); // no listener left by a client quit before its sync ended
             SetStatic(typeof(UI), "blocksCounter", 0); // a new process starts with input free, whatever the last test left blocked
             WeaponBehavior.HideWeapon = FPSGestures.AreGesturesBlocked = false; // and the weapon in hand, gestures free,
             foreach (var flag in typeof(FPSPlayer).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
