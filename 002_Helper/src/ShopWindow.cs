@@ -1128,7 +1128,7 @@ public class ShopWindow : UIWindow, IShopOwner
 			recipesLookupTypesSet.Add(craftFilterData.RecipeType);
 			filterButton.Phase = 0;
 		}
-		else if (filterType != Filters.FAVOURITES && filterType != Filters.BLUEPRINTS && filterType != Filters.IAP && filterType != Filters.SPECIAL_IAP_CRYSTALS && filterType != Filters.SPECIAL_IAP_ITEMS && filterType != Filters.SPECIAL_INGREDIENT)
+		else if (filterType != Filters.FAVOURITES && filterType != Filters.BLUEPRINTS && filterType != Filters.EQUIPMENT && filterType != Filters.ARTIFACTS && filterType != Filters.RESOURCES && filterType != Filters.IAP && filterType != Filters.SPECIAL_IAP_CRYSTALS && filterType != Filters.SPECIAL_IAP_ITEMS && filterType != Filters.SPECIAL_INGREDIENT)
 		{
 			filterButton.Phase = 1;
 			UITexture texture = filterButton.GetTexture(0);

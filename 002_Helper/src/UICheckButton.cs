@@ -32,6 +32,11 @@ public class UICheckButton : UICustomButton
 			if (bChecked == value)
 				return;
 			bChecked = value;
+			// A button added from a prefab wakes before it has its parent, so it joins its siblings' group here.
+			if (IsRadioButton && ButtonsGroup == null && CachedTransform.parent != null)
+			{
+				CheckButtonsGroup.GetOrCreate(this);
+			}
 			if (ButtonsGroup != null)
 			{
 				if (bChecked)
@@ -72,15 +77,6 @@ public class UICheckButton : UICustomButton
 		if (onClickAction != null)
 		{
 			onClickAction(this);
-		}
-	}
-
-	protected override void Awake()
-	{
-		base.Awake();
-		if (IsRadioButton && CachedTransform.parent != null)
-		{
-			CheckButtonsGroup.GetOrCreate(this);
 		}
 	}
 

@@ -70,6 +70,94 @@ namespace Tests.Client
             Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
         }
 
+        [Fact]
+        public void TheBaseWeaponsTabListsTheRifleItsRoundsAndTheRodAndSellsTheRifle()
+        {
+            StartInBaseShop();
+            PlayerData data = GameClient.player.PlayerData;
+            data.SoftCurrency = 300;
+
+            Tab(ShopWindow.Filters.WEAPONS).SendMessage("OnClick");
+            Assert.Equal(new[] { 1702, 1703, 1750 }, Rows().Select(i => i.CurrentItem.ID).OrderBy(id => id));
+            Rows().Single(i => i.CurrentItem.ID == 1703).ActionButton.onClick();
+            Assert.True(RunUntil(() => GameClient.player.Inventory.GetTotalAmount(1703) == 1 && data.SoftCurrency == 0));
+        }
+
+        [Fact]
+        public void PickingTheBaseGoldShopsTabsListsThemAndLogsNoFault()
+        {
+            StartInBaseShop();
+            int logged = EngineHost.LogLines.Count;
+
+            Tab(ShopWindow.Filters.EQUIPMENT).SendMessage("OnClick");
+            Tab(ShopWindow.Filters.ARTIFACTS).SendMessage("OnClick");
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(ShopsManager.S.GetShopData(3).ItemsList.ToArray(), Rows().Select(i => i.CurrentItem));
+            Assert.Null(UIWindowsManager.TopWindow as UIMessageBox);
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Error]") || l.StartsWith("[Exception]"));
+        }
+
+        [Fact]
+        public void OneTapSwitchesTheShopsTabs()
+        {
+            StartInBaseShop();
+
+            // EQUIPMENT, then RESOURCES, then EQUIPMENT again: each tap checks its tab alone.
+            Tab(ShopWindow.Filters.EQUIPMENT).SendMessage("OnClick");
+            Tab(ShopWindow.Filters.RESOURCES).SendMessage("OnClick");
+            Tab(ShopWindow.Filters.EQUIPMENT).SendMessage("OnClick");
+            Assert.Equal(ShopWindow.Filters.EQUIPMENT, ShopWindow.Instance.Filter);
+            Assert.Equal(new[] { Tab(ShopWindow.Filters.EQUIPMENT) }, ShopWindow.Instance.FilterButtonsGroup.GetComponentsInChildren<UICheckButton>().Where(b => b.IsChecked));
+        }
+
+        [Fact]
+        public void TheShopsRowsAndHeadersAndTheRatingBoxShowNoRawKey()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // The day the HUD asks for a rating: its box.
+            GlobalPlayerData.S.NextRateDay = GameClient.player.PlayerData.Day;
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIInfoBox && !UIWindowsManager.IsAnimating));
+            Assert.DoesNotContain(UIWindowsManager.TopWindow.GetComponentsInChildren<UILabel>(), l => l.text.Contains("UI/"));
+            ((UIInfoBox)UIWindowsManager.TopWindow).CloseButton.onClick();
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+
+            // The HUD's store button; each tab in turn (the campfire's tells what it needs), its header and rows.
+            HUD.Instance.StoreButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && !UIWindowsManager.IsAnimating));
+            foreach (UICheckButton tab in ShopWindow.Instance.FilterButtonsGroup.GetComponentsInChildren<UICheckButton>())
+            {
+                tab.SendMessage("OnClick");
+                EngineHost.RunFor(0.5f);
+                Assert.DoesNotContain(ShopWindow.Instance.GetComponentsInChildren<UILabel>(), l => l.text.Contains("UI/"));
+                Assert.True(RunUntil(() =>
+                {
+                    if (UIWindowsManager.TopWindow is UIMessageBox box && !UIWindowsManager.IsAnimating)
+                        box.RightButton.onClick();
+                    return UIWindowsManager.TopWindow == ShopWindow.Instance && !UIWindowsManager.IsAnimating;
+                }));
+            }
+            Assert.True(Logged("UIMessageBox: You need"));
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("UIMessageBox: ") && l.Contains("UI/"));
+        }
+
+        /// <summary>The story level, then the base, as the player returns to it; there the HUD's store button opens the shop.</summary>
+        private void StartInBaseShop()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            FPSPlayer.Instance.ReturnToBase();
+            Assert.True(RunUntil(() => BaseModeController.Instance != null && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating, 40f));
+            HUD.Instance.StoreButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && !UIWindowsManager.IsAnimating));
+        }
+
+        /// <summary>The shop's tab of the filter.</summary>
+        private static UICheckButton Tab(ShopWindow.Filters filter) =>
+            ShopWindow.Instance.FilterButtonsGroup.GetComponentsInChildren<UICheckButton>().Single(b => Equals(b.UserData.GetType().GetField("FilterType").GetValue(b.UserData), filter));
+
+        /// <summary>The shop's rows that show an item.</summary>
+        private static UIShopItem[] Rows() =>
+            ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().Where(i => i.Visible && i.CurrentItem != null).ToArray();
+
         /// <summary>Presses "Yes" on the premium purchase confirmation once it is shown.</summary>
         private static void Confirm()
         {
