@@ -157,7 +157,14 @@ namespace GameServer
             currency == CurrencyType.CRYSTALS || currency == CurrencyType.GOLD_TOKENS || currency == CurrencyType.SKILL_POINTS;
 
         /// <summary>
-        /// The running balance per currency, in the order of the client's record times. A currency record adds
+        /// The skill points a new user starts with: the game's starting grant (GlobalPlayerData gives it at a first launch,
+        /// as a Purchase, which the client does not report).
+        /// </summary>
+        public const int StartingSkillPoints = 150;
+
+        /// <summary>
+        /// The running balance per currency, in the order of the client's record times, from skill points at
+        /// StartingSkillPoints and the other currencies at 0. A currency record adds
         /// its delta. A purchase record carries the balance of its currency when the purchase was made, before
         /// the client spent on it (the client records the purchase first and reports the spending as its own
         /// currency record), so it sets the running balance to that value; this corrects for changes the client
@@ -172,7 +179,7 @@ namespace GameServer
                 .Concat(user.Restores.SelectMany(r => new[] { CurrencyType.CRYSTALS, CurrencyType.GOLD_TOKENS, CurrencyType.SKILL_POINTS }
                     .Select(currency => (time: r.Time, order: 2, currency, value: currency == CurrencyType.CRYSTALS ? r.Crystals : 0, record: (CurrencyStatistics)null))))
                 .OrderBy(s => s.time).ThenBy(s => s.order);
-            var result = new Dictionary<CurrencyType, int>();
+            var result = new Dictionary<CurrencyType, int> { { CurrencyType.SKILL_POINTS, StartingSkillPoints } };
             foreach (var s in steps)
             {
                 int value;

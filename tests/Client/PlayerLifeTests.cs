@@ -263,6 +263,39 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void ASurvivalNewGameStandsAliveAndAPlayerOutOfBoundsIsBroughtBackOrKilledByAFall()
+        {
+            StartSurvivalNewGame();
+            FPSPlayer fps = FPSPlayer.Instance;
+            GameSettings settings = GameSettings.S;
+            Assert.True(RunUntil(() => LoadingScreenController.Instance == null));
+            EngineHost.RunFor(5f);
+            Assert.Equal(GameClient.player.PlayerData.MaxHP, fps.hitPoints);
+
+            // Pushed below the ground but within the rays' reach, the player is put back on it; pushed far below, the
+            // first miss waits the time limit and the second kills the player by a fall.
+            fps.CachedTransform.position = new Vector3(0f, -settings.PlayerOutOfBoundsCheckRayDistance, 0f);
+            Assert.True(RunUntil(() => fps.CachedTransform.position.y > 0f, 2f * settings.PlayerOutOfBoundsCheckPeriod));
+            fps.CachedTransform.position = new Vector3(0f, -3f * settings.PlayerOutOfBoundsCheckRayDistance, 0f);
+            EngineHost.RunFor(settings.PlayerOutOfBoundsCheckPeriod + 0.5f * settings.PlayerOutOfBoundsCheckTimeLimit);
+            Assert.True(fps.hitPoints > 0f);
+            Assert.True(RunUntil(() => fps.hitPoints <= 0f && fps.LastDeathReason == DeathReason.FALL, settings.PlayerOutOfBoundsCheckTimeLimit));
+            Assert.True(NoException());
+        }
+
+        /// <summary>The menu's new game on the survival map it picks first (survival unlocked, as the story's progress
+        /// unlocks it), until the player is ready and no window is up.</summary>
+        private void StartSurvivalNewGame()
+        {
+            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(Host);
+            GlobalPlayerData.S.UnlockGameMode(global::CommonNetwork.GameModes.SURVIVAL);
+            StartNetworkMenuTests.Click(menu, UIGameMenu.States.SURVIVAL);
+            Assert.True(RunUntil(() => GlobalPlayerData.S.CurrentGameMode == global::CommonNetwork.GameModes.SURVIVAL && menu.LeftButton.Visible));
+            menu.LeftButton.onClick();
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+        }
+
+        [Fact]
         public void TheLevelsLoadingScreenIsRemovedOnceTheLevelIsSetUp()
         {
             StartInStoryLevel();

@@ -146,9 +146,8 @@ namespace Tests.Client
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             GameClient.player.RestartGame(true);
-            // The reset player's health is low: the hint shows over the fade, and the player reads it.
-            QuestTests.DismissInfoBox();
-            Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null));
+            Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            Assert.Equal(100f, FPSPlayer.Instance.hitPoints); // the reset player at the character's full health
             Assert.False(Logged("FATAL error - global desync"));
             Assert.True(NoException());
         }
@@ -161,10 +160,12 @@ namespace Tests.Client
             Assert.NotEqual("UI/Android/AccountNotLinkedMessage", TopBox("UI/Android/AccountNotLinkedMessage").MessageLabel.text);
         }
 
+        private UIGameMenu OpenMenu() => OpenMenu(Host);
+
         /// <summary>The menu, once past the startup sync, as the launcher opens it after the tutorial.</summary>
-        private UIGameMenu OpenMenu()
+        internal static UIGameMenu OpenMenu(Run.GameHost host)
         {
-            Host.Start();
+            host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
             // The build check's box closed, as the launcher closes it once its check has passed.
             TopBox("UI/CompromisedBuild/Message").Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
@@ -186,7 +187,7 @@ namespace Tests.Client
         }
 
         /// <summary>Scrolls the states list to the entry, as the player's drag does, and clicks its button.</summary>
-        private static void Click(UIGameMenu menu, UIGameMenu.States state, int linkedID = -1)
+        internal static void Click(UIGameMenu menu, UIGameMenu.States state, int linkedID = -1)
         {
             object list = typeof(UIGameMenu).GetField("statesList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
             var items = (BetterList<UIGameMenuStatesListConfigurator>)list.GetType().GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);

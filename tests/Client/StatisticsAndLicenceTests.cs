@@ -53,6 +53,30 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void ANewPlayersStartingSkillPointsOutliveTheBalanceAnsweredAtTheNextStart()
+        {
+            Host.Start();
+            Assert.True(RunUntil(() => ServerCurrencyStatisticsManager.Instance != null));
+            uint userId = ServerConnection.UserId;
+            Assert.Equal(150, GlobalPlayerData.S.SkillPoints); // the first launch's grant
+            GlobalPlayerData.S.GainCurrency(CurrencyType.SKILL_POINTS, 4, CurrencyChangeReason.AwardForLevelup);
+            GlobalPlayerData.S.SaveData();
+            Assert.True(RunUntil(() => Host.Server.GetUser(userId).Currency.Count == 1));
+            EngineHost.Quit();
+
+            // The next start: its balance (answered once the statistics are sent) keeps the grant and the earned points.
+            EngineHost.Reset();
+            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
+            StartupNetworkSyncronization.Reset();
+            using (var restarted = new GameHost(Host.Root))
+            {
+                restarted.Start();
+                Assert.True(RunUntil(() => ServerCurrencyStatisticsManager.Instance != null));
+                Assert.Equal(154, GlobalPlayerData.S.SkillPoints);
+            }
+        }
+
+        [Fact]
         public void ARefusedLicenceIsSavedInTheProfileAndReportedToTheServer()
         {
             // GameLauncher.checkLicense runs once the startup sync has finished.
