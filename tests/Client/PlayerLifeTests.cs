@@ -228,14 +228,16 @@ namespace Tests.Client
         [Fact]
         public void OutsideTheStoryADeathLeavesTheInventoryInABagOnFile()
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
+            StartSurvivalNewGame();
             Player player = GameClient.player;
-            GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.SURVIVAL; // the level played in survival
-            Item bandage = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.HEALTH_KIT);
+            Item[] items = ShopsManager.S.GetShopData(0).ItemsList.ToArray();
+            Item bandage = items.First(i => i.Type == Item.Types.HEALTH_KIT), firewood = items.First(i => i.Type == Item.Types.FIREWOOD);
             player.Inventory.AddClonedItem(bandage.Clone(), 2);
+            player.Inventory.AddClonedItem(firewood.Clone(), 4);
             Assert.Equal(0, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
 
             // The death, its revival declined, drops the bag, kept on file for its recovery task.
+            Vector3 fell = FPSPlayer.Instance.CachedTransform.position;
             ResurrectionWindow offer = Die(FPSPlayer.Instance);
             offer.RightButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
@@ -246,19 +248,31 @@ namespace Tests.Client
             TaskData recover = player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY);
             Assert.Equal(0, recover.UserIndex);
             Assert.Equal(1, FPSPlayer.Instance.getAvailableDroppedInventoryIndex());
+            string expiry = Locale.Instance.Get("UI/LostBagExpirationMessage").Split('{')[0]; // the HUD tells the time left
+            Assert.True(RunUntil(() => HUD.Instance.MessageLabel.text.StartsWith(expiry)));
+            Assert.Contains(" " + Locale.Instance.Get("UI/LostBagExpirationMessageMinutes"), HUD.Instance.MessageLabel.text);
+            Assert.DoesNotContain("UI/", HUD.Instance.MessageLabel.text);
 
-            // Closing the death window restarts the game at the base; back in the level the bag lies where the player
-            // fell, and walking into it returns the items and completes the task.
-            string level = Application.loadedLevelName;
+            // Closing the death window restarts the game at the base; back in the menu, Continue enters the level again,
+            // where the bag lies where the player fell: walking into it returns the items and completes the task.
             death.ActionButton.SendMessage("OnClick");
-            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && GameClient.S.IsAtBase));
-            Application.LoadLevelAsync(level);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && GameClient.S.IsAtBase && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            UI.ShowReturnToMenuConfirmation();
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
+            Assert.True(RunUntil(() => menu.RightButton.Visible && !menu.RightButton.IsDisabled));
+            menu.RightButton.onClick();
             PlayerBag bag = null;
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && (bag = UnityEngine.Object.FindObjectOfType<PlayerBag>()) != null));
+            Assert.Equal(fell, bag.transform.position);
             bag.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
             player = GameClient.player; // as loaded back
             Assert.Equal(2, player.Inventory.GetItemsByID(bandage.ID).Sum(i => i.Amount));
+            Assert.Equal(4, player.Inventory.GetItemsByID(firewood.ID).Sum(i => i.Amount));
             Assert.Equal(BaseTaskData.States.COMPLETED, player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY).State);
+            Assert.True(RunUntil(() => HUD.Instance.MessageLabel.text == Locale.Instance.Get("UI/LostBagSuccessfulRecoveryMessage")));
+            Assert.DoesNotContain("UI/", HUD.Instance.MessageLabel.text);
             Assert.True(NoException());
         }
 

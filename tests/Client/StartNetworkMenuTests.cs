@@ -162,10 +162,11 @@ namespace Tests.Client
 
         private UIGameMenu OpenMenu() => OpenMenu(Host);
 
-        /// <summary>The menu, once past the startup sync, as the launcher opens it after the tutorial.</summary>
+        /// <summary>The menu, once past the startup sync, as the launcher opens it after the tutorial (the host started
+        /// first unless the start scene is loaded again).</summary>
         internal static UIGameMenu OpenMenu(Run.GameHost host)
         {
-            host.Start();
+            host?.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
             // The build check's box closed, as the launcher closes it once its check has passed.
             TopBox("UI/CompromisedBuild/Message").Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
