@@ -223,6 +223,18 @@ namespace Run
 			pond.layer = Layers.WaterLayerIndex;
 			pond.transform.position = new Vector3(0f, 0.75f, 30f);
 			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
+			// The story level's zone exit to the base, 40 m to the left of the player's start: a 4 m trigger (layer 11, the
+			// player's) whose MapLoader loads the base when the player walks into it.
+			if (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName)
+			{
+				var exit = Child(level, "ZoneExit");
+				exit.layer = Layers.PlayerLayerIndex;
+				exit.transform.position = new Vector3(-40f, 1f, 0f);
+				var exitTrigger = exit.AddComponent<BoxCollider>();
+				exitTrigger.size = new Vector3(4f, 2f, 4f);
+				exitTrigger.isTrigger = true;
+				exit.AddComponent<MapLoader>().MapName = GameClient.BaseMapName;
+			}
 
 			// The HUD asset's button arrays, which the prefab text gives as children.
 			HUD hud = Resources.Load<HUD>("UI/Global/HUD");

@@ -12,7 +12,7 @@ public class MapLoader : MonoBehaviour
     {
         if (col.gameObject.layer == 11)
         {
-            GameClient.S.LoadScene(MapName, false);
+            GameClient.S.LoadScene(MapName, true);
         }
     }
 }

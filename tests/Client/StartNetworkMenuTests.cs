@@ -153,6 +153,37 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void TheStoryLevelsZoneExitLoadsTheBaseWithTheAccountSavedWalkingPastItDoesNothing()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Vector3 exit = UnityEngine.Object.FindObjectOfType<MapLoader>().transform.position;
+            Item bandage = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.HEALTH_KIT);
+            GameClient.player.Inventory.AddClonedItem(bandage.Clone(), 2);
+            string account = Path.Combine(Host.DocumentsFolder, "STORY", "account.bin");
+            DateTime saved = File.GetLastWriteTimeUtc(account);
+
+            WalkTo(exit + new Vector3(0f, -1f, 5f)); // beside it
+            EngineHost.RunFor(3f);
+            Assert.NotEqual(GameClient.BaseMapName, Application.loadedLevelName);
+            WalkTo(exit + new Vector3(0f, -1f, 0f));
+            Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            Assert.True(File.GetLastWriteTimeUtc(account) > saved);
+            Assert.Equal(2, GameClient.player.Inventory.GetItemsByID(bandage.ID).Sum(i => i.Amount));
+            Assert.True(NoException());
+        }
+
+        /// <summary>Puts the player at the point (its feet); each trigger its collider then overlaps gets OnTriggerEnter, as
+        /// the engine sends it.</summary>
+        private static void WalkTo(Vector3 point)
+        {
+            FPSPlayer.Instance.CachedTransform.position = point;
+            Collider body = FPSPlayer.Instance.Collision;
+            foreach (Collider trigger in UnityEngine.Object.FindObjectsOfType<Collider>())
+                if (trigger.isTrigger && trigger.bounds.Intersects(body.bounds))
+                    trigger.SendMessage("OnTriggerEnter", body);
+        }
+
+        [Fact]
         public void LinkAccountSaysTheGameIsNotLinked()
         {
             MenuSettingsWindow settings = EnterSettings(OpenMenu());
