@@ -146,11 +146,41 @@ namespace Tests.Client
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             GameClient.player.RestartGame(true);
-            // The reset player's health is low: the hint shows over the fade, and the player reads it.
-            QuestTests.DismissInfoBox();
-            Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null));
+            Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            Assert.Equal(100f, FPSPlayer.Instance.hitPoints); // the reset player at the character's full health
             Assert.False(Logged("FATAL error - global desync"));
             Assert.True(NoException());
+        }
+
+        [Fact]
+        public void TheStoryLevelsZoneExitLoadsTheBaseWithTheAccountSavedWalkingPastItDoesNothing()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Vector3 exit = UnityEngine.Object.FindObjectOfType<MapLoader>().transform.position;
+            Item bandage = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i.Type == Item.Types.HEALTH_KIT);
+            GameClient.player.Inventory.AddClonedItem(bandage.Clone(), 2);
+            string account = Path.Combine(Host.DocumentsFolder, "STORY", "account.bin");
+            DateTime saved = File.GetLastWriteTimeUtc(account);
+
+            WalkTo(exit + new Vector3(0f, -1f, 5f)); // beside it
+            EngineHost.RunFor(3f);
+            Assert.NotEqual(GameClient.BaseMapName, Application.loadedLevelName);
+            WalkTo(exit + new Vector3(0f, -1f, 0f));
+            Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            Assert.True(File.GetLastWriteTimeUtc(account) > saved);
+            Assert.Equal(2, GameClient.player.Inventory.GetItemsByID(bandage.ID).Sum(i => i.Amount));
+            Assert.True(NoException());
+        }
+
+        /// <summary>Puts the player at the point (its feet); each trigger its collider then overlaps gets OnTriggerEnter, as
+        /// the engine sends it.</summary>
+        private static void WalkTo(Vector3 point)
+        {
+            FPSPlayer.Instance.CachedTransform.position = point;
+            Collider body = FPSPlayer.Instance.Collision;
+            foreach (Collider trigger in UnityEngine.Object.FindObjectsOfType<Collider>())
+                if (trigger.isTrigger && trigger.bounds.Intersects(body.bounds))
+                    trigger.SendMessage("OnTriggerEnter", body);
         }
 
         [Fact]
@@ -161,10 +191,13 @@ namespace Tests.Client
             Assert.NotEqual("UI/Android/AccountNotLinkedMessage", TopBox("UI/Android/AccountNotLinkedMessage").MessageLabel.text);
         }
 
-        /// <summary>The menu, once past the startup sync, as the launcher opens it after the tutorial.</summary>
-        private UIGameMenu OpenMenu()
+        private UIGameMenu OpenMenu() => OpenMenu(Host);
+
+        /// <summary>The menu, once past the startup sync, as the launcher opens it after the tutorial (the host started
+        /// first unless the start scene is loaded again).</summary>
+        internal static UIGameMenu OpenMenu(Run.GameHost host)
         {
-            Host.Start();
+            host?.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
             // The build check's box closed, as the launcher closes it once its check has passed.
             TopBox("UI/CompromisedBuild/Message").Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
@@ -186,7 +219,7 @@ namespace Tests.Client
         }
 
         /// <summary>Scrolls the states list to the entry, as the player's drag does, and clicks its button.</summary>
-        private static void Click(UIGameMenu menu, UIGameMenu.States state, int linkedID = -1)
+        internal static void Click(UIGameMenu menu, UIGameMenu.States state, int linkedID = -1)
         {
             object list = typeof(UIGameMenu).GetField("statesList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
             var items = (BetterList<UIGameMenuStatesListConfigurator>)list.GetType().GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
