@@ -13,6 +13,7 @@ public class DeathWindow : UIWindow
 	{
 		base.Awake();
 		ActionButton.onClickAction = onActionButtonClick;
+		ActionButton.Text = Locale.Instance.Get("UI/DeathWindow/Continue");
 	}
 
 	public override void Close(AnimationTypes animationType)

@@ -22,7 +22,7 @@ public class UILogItem : UIControl
 				text = UI.GetQuestCompletionMessage(entry.ID);
 				break;
 			case LogEntry.EntryTypes.QUEST_TASK_DESCRIPTION:
-				text = UI.GetQuestTaskText(entry.ID);
+				text = QuestTasksSettings.S.GetQuestDescriptor(entry.ID).GenerateTask(GameClient.player, false).Description;
 				break;
 			case LogEntry.EntryTypes.QUEST_TASK_DELIVERY_MESSAGE:
 				text = UI.GetQuestDeliveryMessage(entry.ID);

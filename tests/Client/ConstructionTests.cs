@@ -10,8 +10,8 @@ namespace Tests.Client
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
-            // The campfire: the construction recipe, from firewood.
-            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CONSTRUCTION);
+            // The campfire: its construction recipe, from firewood.
+            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CONSTRUCTION && ShopsManager.S.GetAnyShopItem(r.ResultingItemID) is CampfireItem);
             Item campfire = ShopsManager.S.GetAnyShopItem(recipe.ResultingItemID);
             int firewoodID = recipe.RequiredIngredientsMap.Keys.Single();
             int needed = recipe.RequiredIngredientsMap[firewoodID];
@@ -62,5 +62,90 @@ namespace Tests.Client
             ConstructionPlaceholderTrigger.UseManualPlaceholderPlacementMode = false;
             Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]"));
         }
+
+        [Fact]
+        public void TheLevelsFirewoodBuildsASanctuaryWhoseButtonPutsThePlayerToSleep()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // The sanctuary: its construction recipe, from the firewood the level's spawner lays out; the build is reported with
+            // the recipe's identifier.
+            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CONSTRUCTION && ShopsManager.S.GetAnyShopItem(r.ResultingItemID) is SanctuaryItem);
+            SanctuaryItem item = (SanctuaryItem)ShopsManager.S.GetAnyShopItem(recipe.ResultingItemID);
+            PickUpTheLevelsFirewood();
+            Build(item, recipe);
+            Assert.Single(Sanctuary.AllSanctuaries);
+            Assert.True(Logged("AppsFlyer: event Story Built construction = SANCTUARY"));
+
+            // Its button in the HUD offers sleep; pressed and confirmed, the player sleeps its hours in it.
+            byte hour = DayController.S.CurrentHour;
+            UICustomButton sleep = null;
+            Assert.True(RunUntil(() => (sleep = UnityEngine.Object.FindObjectsOfType<UICustomButton>().FirstOrDefault(b => b.Text == Locale.Instance.Get("UI/Sanctuary/Sleep"))) != null));
+            sleep.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
+            ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => DayController.S.CurrentHour == (hour + item.SleepData.SleepingHours) % 24 && FatigueController.Instance != null));
+            NoExceptionOrRawKey();
+        }
+
+        [Fact]
+        public void TheLevelsFirewoodBuildsAWorkbenchAndAFishingRodIsMadeAtItOnly()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            // The fishing rod: the recipe made at a workbench, from firewood; the workbench's construction recipe, from firewood.
+            RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.WORKBENCH);
+            RecipeData bench = RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CONSTRUCTION && ShopsManager.S.GetAnyShopItem(r.ResultingItemID).Type == Item.Types.WORKBENCH);
+            Func<int, int> count = id => player.Inventory.GetItemsByID(id)?.Sum(i => i.Amount) ?? 0;
+            PickUpTheLevelsFirewood();
+
+            // Away from a workbench the HUD offers no rod, though the firewood is carried.
+            EngineHost.RunFor(1f);
+            Assert.False(player.IsPlayerNearRequiredConstruction(recipe));
+            Assert.DoesNotContain(HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>(), b => b.Visible && b.CurrentRecipe == recipe);
+
+            // The workbench is built; the player steps into it and the HUD offers the rod; pressed, it is made over its craft time.
+            Build(ShopsManager.S.GetAnyShopItem(bench.ResultingItemID), bench);
+            Workbench workbench = Workbench.AllWorkbenches.Single();
+            Assert.True(Logged("AppsFlyer: event Story Built construction = WORKBENCH"));
+            workbench.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            UICraftShortcutButton shortcut = null;
+            Assert.True(RunUntil(() => (shortcut = HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>().FirstOrDefault(b => b.Visible && b.CurrentRecipe == recipe)) != null));
+            int firewood = count(recipe.RequiredIngredientsMap.Keys.Single());
+            shortcut.onClick();
+            Assert.Equal(firewood - recipe.RequiredIngredientsMap.Values.Single(), count(recipe.RequiredIngredientsMap.Keys.Single()));
+            Assert.True(RunUntil(() => count(recipe.ResultingItemID) == 1, 15f));
+            Assert.True(Logged("AppsFlyer: event Story item craft = FISHING_ROD"));
+            NoExceptionOrRawKey();
+        }
+
+        /// <summary>The firewood bundles the level's spawner lays out are picked up.</summary>
+        private static void PickUpTheLevelsFirewood()
+        {
+            PickupObject[] firewood = null;
+            Assert.True(RunUntil(() => (firewood = UnityEngine.Object.FindObjectsOfType<PickupObject>().Where(p => p.GetItemData().ID == 1).ToArray()).Length == 2));
+            foreach (PickupObject pickup in firewood)
+                pickup.TryToPickItem();
+        }
+
+        /// <summary>The construction's site is put down before the player, who steps in and brings each ingredient with the
+        /// HUD's buttons; the construction is then built over its craft time and the site goes.</summary>
+        private static void Build(Item item, RecipeData recipe)
+        {
+            Assert.True(GameClient.player.BuildConstructionPlaceholder(item, recipe, true));
+            Assert.True(RunUntil(() => ConstructionPlaceholderTrigger.AllPlaceholders.Count == 1));
+            ConstructionPlaceholderTrigger site = ConstructionPlaceholderTrigger.AllPlaceholders[0];
+            site.OnTriggerEnter(FPSPlayer.Instance.Collision);
+            foreach (KeyValuePair<int, int> ingredient in recipe.RequiredIngredientsMap)
+                for (int i = 0; i < ingredient.Value; i++)
+                {
+                    UICustomButton fuel = null;
+                    Assert.True(RunUntil(() => (fuel = HUD.Instance.GetComponentsInChildren<UICustomButton>().FirstOrDefault(b => b.Visible && b.UserData is HUD.IngredientData d && d.ItemID == ingredient.Key && b.IsClickable)) != null));
+                    fuel.onClick();
+                }
+            Assert.True(RunUntil(() => site == null && ConstructionPlaceholderTrigger.AllPlaceholders.Count == 0, 20f));
+        }
+
+        private static void NoExceptionOrRawKey() =>
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]") || l.Contains("can't be loaded") || l.Contains("UI/"));
     }
 }

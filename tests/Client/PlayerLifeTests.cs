@@ -218,7 +218,7 @@ namespace Tests.Client
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
             ((UIMessageBox)UIWindowsManager.TopWindow).LeftButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
-            campfire.Initialize(ShopsManager.S.GetAnyShopItem(RecipesManager.S.RecipesMap.Values.Single(r => r.Type == RecipeData.Types.CONSTRUCTION).ResultingItemID));
+            campfire.Initialize(ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is CampfireItem));
             shortcut.onClick();
             Assert.Equal(0, count(foodID));
             Assert.True(RunUntil(() => count(recipe.ResultingItemID) == 1, 15f));
