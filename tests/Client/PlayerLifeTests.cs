@@ -242,6 +242,7 @@ namespace Tests.Client
             ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
             DeathWindow death = null;
             Assert.True(RunUntil(() => (death = UIWindowsManager.GetOpenedWindow<DeathWindow>()) != null && !UIWindowsManager.IsAnimating));
+            Assert.Equal("Continue", death.ActionButton.Text);
             Assert.Null(player.Inventory.GetItemsByID(bandage.ID));
             TaskData recover = player.tasksManager.Tasks.Single(t => t.Type == TaskTypes.RECOVER_INVENTORY);
             Assert.Equal(0, recover.UserIndex);
