@@ -46,6 +46,11 @@ public class AI : MobBrain<AI>
 		get { return AggressionLimit; }
 	}
 
+	protected override float MeleeReach
+	{
+		get { return attackRange; }
+	}
+
 	/// <summary>
 	/// Every mob and anomaly that hears the noise grows angrier by its points; the player's own
 	/// noise level hears it too.

@@ -143,6 +143,12 @@ public class BetterAI : MobBrain<BetterAI>
 		get { return SearchingProperties.AttackAgression; }
 	}
 
+	// The description's attack range, which its Init gives this brain as the vision range.
+	protected override float MeleeReach
+	{
+		get { return VisionProperties.visionRange; }
+	}
+
 	protected override void OnEnable()
 	{
 		AgressionProperties.Owner = CachedTransform;

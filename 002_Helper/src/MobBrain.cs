@@ -16,8 +16,6 @@ public abstract class MobBrain<T> : CachedMonoBehaviour where T : MobBrain<T>
 
 	/// <summary>Metres a second the mob runs toward its target.</summary>
 	public float RunSpeed = 3f;
-	/// <summary>How near the target must be for a melee strike.</summary>
-	public float MeleeReach = 1.5f;
 	/// <summary>Seconds between two strikes.</summary>
 	public float AttackCooldown = 1f;
 
@@ -34,6 +32,9 @@ public abstract class MobBrain<T> : CachedMonoBehaviour where T : MobBrain<T>
 
 	/// <summary>Aggression from which the mob attacks.</summary>
 	protected abstract float AttackingAgression { get; }
+
+	/// <summary>How near the target must be for a strike: the attack range the mob's description gives it.</summary>
+	protected abstract float MeleeReach { get; }
 
 	public static void ForeachActiveMob(Action<T> action)
 	{

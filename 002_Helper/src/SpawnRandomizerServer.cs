@@ -480,12 +480,24 @@ public class SpawnRandomizerServer
 		writer.Write(version);
 		int count = 0;
 		for (int i = 0; i < allObjects.Count; i++)
-			if (allObjects[i].Instance != null || isStreaming)
+			if (isKept(allObjects[i], isStreaming))
 				count++;
 		writer.Write(count);
 		for (int i = 0; i < allObjects.Count; i++)
-			if (allObjects[i].Instance != null || isStreaming)
+			if (isKept(allObjects[i], isStreaming))
 				allObjects[i].Save(writer);
+	}
+
+	// A record is saved while its object lives or, streaming, while it waits for its chunk (not once killed or taken).
+	private static bool isKept(StreamingObject so, bool isStreaming)
+	{
+		if (so.Instance != null)
+			return true;
+		if (isStreaming)
+			foreach (List<StreamingObject> list in pendingChunks.Values)
+				if (list.Contains(so))
+					return true;
+		return false;
 	}
 
 	public static void LoadScene(BinaryReader reader, bool isStreaming)

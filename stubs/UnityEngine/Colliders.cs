@@ -21,7 +21,13 @@ namespace UnityEngine
             Bounds b = bounds;
             b.extents += new Vector3(radius, radius, radius);
             if (b.Contains(ray.origin))
-                return false;
+            {
+                // A sphere that already overlaps the collider at its start touches it at distance 0 (point unknown).
+                if (radius <= 0f) return false;
+                hitInfo.normal = -ray.direction;
+                hitInfo.collider = this;
+                return true;
+            }
             float near = 0f, far = maxDistance;
             int axis = -1;
             for (int i = 0; i < 3; i++)

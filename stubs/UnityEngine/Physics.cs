@@ -65,7 +65,7 @@ namespace UnityEngine
         }
 
         // A ray (swept by a sphere of the radius) against each collider's bounds grown by the radius; nearest first.
-        // As in the engine, a collider the ray starts inside is not hit.
+        // As in the engine, a collider the ray starts inside is not hit; one the sphere starts overlapping is, at distance 0.
         private static RaycastHit[] Cast(Ray ray, float radius, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();

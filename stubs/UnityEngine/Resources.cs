@@ -6,6 +6,8 @@
 //    "UnityEngine.AudioSource") to put on the prefab's root object; a line "child/path: Type" puts the component on a
 //    child object at that path (made as needed; "child/path:" alone just makes the child). Blank lines and lines
 //    starting with '#' are skipped. A line "name: X" is not special: use the file name for the root's name.
+//    A type may be followed by settings of the component, "member=value" separated by spaces (a field or property;
+//    a vector is written "x,y,z"); a line of settings alone sets the object itself (e.g. "layer=13").
 //    Loading gives a template object (not in the scene, gets no messages); Instantiate builds a live copy. Every
 //    serialized field (public or [SerializeField]) of the template's components that refers to a component or a
 //    game object and is still unset gets a component of that type on the same object if there is one, else a fresh
@@ -19,6 +21,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 
@@ -183,16 +186,40 @@ namespace UnityEngine
                     if (line.Length == 0)
                         continue;
                 }
-                Type type = FindType(line);
-                if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
+                string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words[0].Contains("="))
                 {
-                    Debug.LogWarning("Prefab " + path + ": no component type '" + line + "'");
+                    Set(target, words, 0);
                     continue;
                 }
-                target.AddComponent(type);
+                Type type = FindType(words[0]);
+                if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
+                {
+                    Debug.LogWarning("Prefab " + path + ": no component type '" + words[0] + "'");
+                    continue;
+                }
+                Set(target.AddComponent(type), words, 1);
             }
             FillTree(root, 0);
             return root;
+        }
+
+        // The "member=value" settings from the index on, given to the object's fields or properties.
+        private static void Set(object target, string[] settings, int from)
+        {
+            for (int i = from; i < settings.Length; i++)
+            {
+                string[] pair = settings[i].Split('=');
+                FieldInfo f = target.GetType().GetField(pair[0]);
+                PropertyInfo p = f == null ? target.GetType().GetProperty(pair[0]) : null;
+                Type t = f != null ? f.FieldType : p.PropertyType;
+                float[] xyz = t == typeof(Vector3) ? Array.ConvertAll(pair[1].Split(','), v => float.Parse(v, CultureInfo.InvariantCulture)) : null;
+                object value = xyz != null ? new Vector3(xyz[0], xyz[1], xyz[2]) : t.IsEnum ? Enum.Parse(t, pair[1]) : Convert.ChangeType(pair[1], t, CultureInfo.InvariantCulture);
+                if (f != null)
+                    f.SetValue(target, value);
+                else
+                    p.SetValue(target, value);
+            }
         }
 
         private static GameObject Child(GameObject parent, string childPath)

@@ -63,6 +63,25 @@ namespace Tests.Client
             return mob.AddComponent<CharacterDamage>();
         }
 
+        // The mob of the ID that the story map's spawner placed (zone 1700: a wolf, 1, and a bear, 2).
+        private static CharacterDamage SpawnedMob(int id)
+        {
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Any(c => c.ID == id)));
+            return UnityEngine.Object.FindObjectsOfType<CharacterDamage>().First(c => c.ID == id);
+        }
+
+        // A rifle lying in the level is picked up: it is equipped and taken in hand.
+        private static WeaponItem RifleInHand(Player player)
+        {
+            PickupObject pickup = new GameObject("rifle").AddComponent<PickupObject>();
+            pickup.SetItemData(ShopsManager.S.GetAnyShopItem(1703).Clone());
+            pickup.TryToPickItem();
+            WeaponItem rifle = (WeaponItem)player.Inventory.GetItemsByID(1703)[0];
+            PlayerWeapons weapons = FPSPlayer.Instance.weaponObj.GetComponent<PlayerWeapons>();
+            Assert.True(RunUntil(() => weapons.currentWeapon == 1 && !weapons.switching && weapons.weaponOrder[1].WeaponItem == rifle));
+            return rifle;
+        }
+
         [Fact]
         public void TheFistsSwingAndHitAMobAhead()
         {
@@ -78,22 +97,24 @@ namespace Tests.Client
     
 
         [Fact]
-        public void AMobThatHearsAShotRunsToThePlayerAndStrikesIt()
+        public void TheSpawnedMobsHearAShotRunToThePlayerAndStrikeItFromTheirOwnAttackRanges()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
             FPSPlayer fps = FPSPlayer.Instance;
-            AwayFromTheSpawner();
-            CharacterDamage near = MobAhead(10f), far = MobAhead(40f);
-            near.gameObject.AddComponent<BetterAI>();
-            far.gameObject.AddComponent<BetterAI>();
-            Vector3 farAt = far.transform.position;
+            Vector3 at = fps.CachedTransform.position;
+            // The wolf (attack range 2 in its description) 10 m away, the bear (15, and hearing 24 m) 23 m away.
+            CharacterDamage wolf = SpawnedMob(1), bear = SpawnedMob(2);
+            wolf.CachedTransform.position = at + Vector3.right * 10f;
+            bear.CachedTransform.position = at - Vector3.right * 23f;
             float hp = fps.hitPoints;
-            // A shot at the player's place, heard 30 m around.
-            AI.OnHeardSound(new HeardSoundData(30f, fps.CachedTransform.position, 10f, 150f, false));
-            Assert.True(RunUntil(() => fps.hitPoints < hp, 10f));
-            Assert.True(Vector3.Distance(near.transform.position, fps.CachedTransform.position) <= 1.5f + 1.1f);
-            Assert.Equal(farAt, far.transform.position);
+            // A shot at the player's place, heard 30 m around: both run up to their reach and strike.
+            AI.OnHeardSound(new HeardSoundData(30f, at, 10f, 150f, false));
+            Assert.True(RunUntil(() => fps.hitPoints < hp && Vector3.Distance(wolf.CachedTransform.position, at) <= 2.01f
+                && Vector3.Distance(bear.CachedTransform.position, at) <= 15.01f, 10f));
+            EngineHost.RunFor(1f);
+            Assert.InRange(Vector3.Distance(wolf.CachedTransform.position, at), 1.99f, 2.01f);
+            Assert.InRange(Vector3.Distance(bear.CachedTransform.position, at), 14.99f, 15.01f);
             Assert.True(NoExceptionInLevel());
         }
     
@@ -117,11 +138,10 @@ namespace Tests.Client
         }
     
 
-        [Fact]
-        public void TheStoryMapsSpawnerPlacesItsMobsAndPickupsWhichTheSaveAndReloadTestKeeps()
+        // Past the build check the launcher lets the fog of war load (and so the level's world be saved as it is left); then
+        // the story level is entered as the menu does (as StartInStoryLevel does).
+        private void EnterTheStoryLevelPastTheBuildCheck()
         {
-            // Past the build check the launcher lets the fog of war load; then the story level is entered as the menu does
-            // (as StartInStoryLevel does).
             // A new process has no save problem to report yet.
             FPSPlayer.ReportCorruptedSpawnerSave = FPSPlayer.ReportCorruptedSave = FPSPlayer.ReportSaveVersionsMismatch = FPSPlayer.ReportCorruptedGlobalSave = false;
             FPSPlayer.ReportCorruptedSaveCheckpointRecovery = FPSPlayer.ReportFailedIAPTransactionsRecovery = FPSPlayer.ReportSuccessfulIAPTransactionsRecovery = false;
@@ -133,6 +153,12 @@ namespace Tests.Client
             GlobalPlayerData.S.CurrentMapID = map.ID;
             Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+        }
+
+        [Fact]
+        public void TheStoryMapsSpawnerPlacesItsMobsAndPickupsWhichTheSaveAndReloadTestKeeps()
+        {
+            EnterTheStoryLevelPastTheBuildCheck();
             // Spawn zone 1700 of the map's spawner file: a wolf, a bear and two bundles of firewood, once.
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 2 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
             Assert.Equal(new[] { 1, 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID).OrderBy(id => id));
@@ -233,13 +259,7 @@ namespace Tests.Client
         public void ARifleTakenInHandFiresAtAMobSpendingAmmoAndWearing()
         {
             Player player = InLevelHolding(1702, 10);
-            // A rifle lying in the level is picked up: it is equipped and taken in hand.
-            PickupObject pickup = new GameObject("rifle").AddComponent<PickupObject>();
-            pickup.SetItemData(ShopsManager.S.GetAnyShopItem(1703).Clone());
-            pickup.TryToPickItem();
-            WeaponItem rifle = (WeaponItem)player.Inventory.GetItemsByID(1703)[0];
-            PlayerWeapons weapons = FPSPlayer.Instance.weaponObj.GetComponent<PlayerWeapons>();
-            Assert.True(RunUntil(() => weapons.currentWeapon == 1 && !weapons.switching && weapons.weaponOrder[1].WeaponItem == rifle));
+            WeaponItem rifle = RifleInHand(player);
             AwayFromTheSpawner();
             CharacterDamage mob = MobAhead(20f);
             HUD.Instance.FireButton.SendMessage("OnPress", true);
@@ -248,6 +268,76 @@ namespace Tests.Client
             Assert.True(player.Inventory.GetItemsByID(1702).Sum(i => i.Amount) < 10);
             Assert.True(rifle.Durability < 1f);
             Assert.False(Logged("can't be loaded"));
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
+        public void ARifleShotAtASpawnedMobsHeadHurtsIt()
+        {
+            Player player = InLevelHolding(1702, 10);
+            RifleInHand(player);
+            CharacterDamage wolf = SpawnedMob(1);
+            // Away from the bear, the wolf stands on the ground 8 m ahead; the player aims at its head (1.75 m up), out of the
+            // auto-aim's cone.
+            AwayFromTheSpawner();
+            FPSPlayer fps = FPSPlayer.Instance;
+            wolf.CachedTransform.position = fps.CachedTransform.position + Vector3.forward * 8f;
+            Vector3 head = wolf.CachedTransform.position + Vector3.up * 1.75f;
+            fps.MoveAndRotate(fps.CachedTransform.position, Quaternion.LookRotation(head - fps.mainCamTransform.position).eulerAngles);
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => player.PlayerStatistics.TotalHeadshotsCount > 0, 10f));
+            HUD.Instance.FireButton.SendMessage("OnPress", false);
+            Assert.True(wolf.hitPoints < wolf.defaultHitPoints);
+            EngineHost.RunFor(3f); // the headshot label shows and goes
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
+        public void ASpawnedBearStandingAheadIsHitByTheAimedRounds()
+        {
+            Player player = InLevelHolding(1702, 5);
+            RifleInHand(player);
+            CharacterDamage bear = SpawnedMob(2);
+            // Away from the wolf, the bear stands on the ground 20 m ahead: the rounds are aimed at its middle.
+            AwayFromTheSpawner();
+            bear.CachedTransform.position = FPSPlayer.Instance.CachedTransform.position + Vector3.forward * 20f;
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => bear.hitPoints < bear.defaultHitPoints, 10f));
+            HUD.Instance.FireButton.SendMessage("OnPress", false);
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
+        public void AMobKilledAndAnItemTakenStayGoneWhenTheLevelIsEnteredAgain()
+        {
+            EnterTheStoryLevelPastTheBuildCheck();
+            SpawnedMob(1).ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
+            UnityEngine.Object.FindObjectsOfType<PickupObject>()[0].TryToPickItem();
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 1 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 1));
+            // The level is left and entered again (the spawned world is saved as it is left).
+            FPSPlayer first = FPSPlayer.Instance;
+            GameClient.S.LoadScene("story", true);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length > 0 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length > 0));
+            EngineHost.RunFor(2f);
+            Assert.Equal(new[] { 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID));
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<PickupObject>());
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
+        public void AFistSwingHitsASpawnedMobStandingRightAgainstThePlayer()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            CharacterDamage wolf = SpawnedMob(1);
+            // Away from the bear, the wolf stands on the ground 0.3 m ahead: its body holds the view, where the swing's sphere starts.
+            AwayFromTheSpawner();
+            wolf.CachedTransform.position = FPSPlayer.Instance.CachedTransform.position + Vector3.forward * 0.3f;
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => wolf.hitPoints < wolf.defaultHitPoints, 5f));
             Assert.True(NoExceptionInLevel());
         }
     }
