@@ -289,7 +289,8 @@ namespace Tests.Client
             Assert.True(RunUntil(() => player.PlayerStatistics.TotalHeadshotsCount > 0, 10f));
             HUD.Instance.FireButton.SendMessage("OnPress", false);
             Assert.True(wolf.hitPoints < wolf.defaultHitPoints);
-            EngineHost.RunFor(3f); // the headshot label shows and goes
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThreeDimensionalLabel>().Any(l => l.Label.text == "Headshot!"), 2f));
+            EngineHost.RunFor(3f); // the headshot label goes
             Assert.True(NoExceptionInLevel());
         }
 
