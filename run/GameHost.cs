@@ -191,7 +191,14 @@ namespace Run
 
 			Child(level, "DayController").AddComponent<DayController>();
 			Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
-			Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			// The spawner names the spawn data of the map whose scene this is.
+			var spawner = Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
+			foreach (global::CommonNetwork.GameModes mode in Enum.GetValues(typeof(global::CommonNetwork.GameModes)))
+			{
+				MapDescription map = MapsDescriptions.S.GetFirstMapByMode(mode);
+				if (map != null && map.SceneName == Application.loadedLevelName)
+					spawner.MyPath = map.SpawnerDataFile;
+			}
 			// A random anomaly and its generator (placed within 10 m of (0, 0, -20) when the anomalies are regenerated):
 			// a 2 m patch, at full growth from the start, that burns the player inside once a second and hurts mobs.
 			var anomaly = Child(level, "Anomaly");
@@ -223,6 +230,30 @@ namespace Run
 			pond.layer = Layers.WaterLayerIndex;
 			pond.transform.position = new Vector3(0f, 0.75f, 30f);
 			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
+
+			// A code-locked box (code 351) 8 m off the start, holding two pieces of cloth and a piece of firewood; a level's box,
+			// not one the player built, so not kept with the player's constructions.
+			var box = Child(level, "CodeLockedBox").AddComponent<WarehouseTrigger>();
+			box.transform.position = new Vector3(-8f, 0f, 8f);
+			box.Type = WarehouseTrigger.Types.CODE_LOCKED_BOX;
+			box.Code = 351;
+			box.Warehouse = new ItemsStorage();
+			Item cloth = ShopsManager.S.GetAnyShopItem(2).Clone();
+			cloth.Amount = 2;
+			box.Warehouse.AddItem(cloth, false);
+			box.Warehouse.AddItem(ShopsManager.S.GetAnyShopItem(1).Clone(), false);
+			SetField(box, "bLoaded", true);
+			// The story's quest givers, each a trigger the player walks into: the hermit (NPC 1550) and the trader (NPC 1551).
+			if (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName)
+			{
+				foreach (int npc in new[] { 1550, 1551 })
+				{
+					var giver = Child(level, "QuestGiver" + npc);
+					giver.transform.position = new Vector3(npc == 1550 ? 8f : 0f, 0f, npc == 1550 ? 8f : -8f);
+					giver.AddComponent<BoxCollider>().isTrigger = true;
+					giver.AddComponent<QuestGiver>().QuestGiverID = npc;
+				}
+			}
 
 			// The HUD asset's button arrays, which the prefab text gives as children.
 			HUD hud = Resources.Load<HUD>("UI/Global/HUD");

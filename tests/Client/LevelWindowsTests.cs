@@ -5,7 +5,7 @@ namespace Tests.Client
 {
     public class LevelWindowsTests : ClientHost
     {
-        private static T Opened<T>() where T : UIWindow
+        internal static T Opened<T>() where T : UIWindow
         {
             T window = null;
             Assert.True(RunUntil(() => (window = UIWindowsManager.TopWindow as T) != null && !UIWindowsManager.IsAnimating), "no " + typeof(T).Name);
@@ -17,6 +17,22 @@ namespace Tests.Client
             UIWindow top = UIWindowsManager.TopWindow;
             top.Close(UIWindow.AnimationTypes.NONE);
             Assert.True(RunUntil(() => !ReferenceEquals(UIWindowsManager.TopWindow, top) && !UIWindowsManager.IsAnimating));
+        }
+
+        /// <summary>The player walks up to the box and presses its HUD button: the code lock opens.</summary>
+        internal static CodeLockWindow OpenCodeLock(WarehouseTrigger box)
+        {
+            FPSPlayer.Instance.TeleportToPosition(box.CachedTransform.position + Vector3.right);
+            UICustomButton interact = null;
+            Assert.True(RunUntil(() => (interact = UnityEngine.Object.FindObjectsOfType<UICustomButton>().FirstOrDefault(b => b.Visible && b.Text == Locale.Instance.Get("UI/Warehouse/Interact"))) != null));
+            interact.SendMessage("OnClick");
+            return Opened<CodeLockWindow>();
+        }
+
+        internal static void EnterCode(CodeLockWindow codeLock, int code)
+        {
+            foreach (char digit in code.ToString())
+                codeLock.DigitButtons[digit - '0'].SendMessage("OnClick");
         }
 
         private int StartLevel()
@@ -63,28 +79,20 @@ namespace Tests.Client
         {
             int logged = StartLevel();
             Player player = GameClient.player;
-            // A box with a code lock beside the player, holding two items.
-            WarehouseTrigger box = new GameObject("box").AddComponent<WarehouseTrigger>();
-            box.Code = 351;
-            box.Warehouse = new ItemsStorage();
-            box.CachedTransform.position = FPSPlayer.Instance.CachedTransform.position;
-            Item[] goods = ShopsManager.S.GetShopData(0).ItemsList.ToArray().Take(2).Select(i => i.Clone()).ToArray();
-            foreach (Item good in goods)
-                box.Warehouse.AddItem(good, false);
-            Assert.Equal(2, box.Warehouse.ItemsCount);
+            // The level's code-locked box, holding two items; the player walks up to it.
+            WarehouseTrigger box = UnityEngine.Object.FindObjectOfType<WarehouseTrigger>();
+            Assert.Equal(WarehouseTrigger.Types.CODE_LOCKED_BOX, box.Type);
+            Item[] goods = { box.Warehouse[0], box.Warehouse[1] };
+            int code = box.Code;
 
             // Its button in the HUD opens the lock; a wrong code leaves it shut, the right one opens it.
-            UICustomButton interact = null;
-            Assert.True(RunUntil(() => (interact = UnityEngine.Object.FindObjectsOfType<UICustomButton>().FirstOrDefault(b => b.Text == Locale.Instance.Get("UI/Warehouse/Interact"))) != null));
-            interact.SendMessage("OnClick");
-            CodeLockWindow codeLock = Opened<CodeLockWindow>();
+            CodeLockWindow codeLock = OpenCodeLock(box);
             Assert.Equal(10, codeLock.DigitButtons.Length);
             foreach (char digit in "123")
                 codeLock.DigitButtons[digit - '0'].SendMessage("OnClick");
             Assert.Same(codeLock, UIWindowsManager.TopWindow);
-            Assert.Equal(351, box.Code);
-            foreach (char digit in "351")
-                codeLock.DigitButtons[digit - '0'].SendMessage("OnClick");
+            Assert.Equal(code, box.Code);
+            EnterCode(codeLock, code);
 
             // The box opens into the inventory window beside the player's inventory.
             InventoryWindow inventory = Opened<InventoryWindow>();
@@ -160,10 +168,13 @@ namespace Tests.Client
         {
             int logged = StartLevel();
             Player player = GameClient.player;
-            // An optional quest offered as a contract (as a quest giver offers it), from the HUD's message button.
-            QuestTaskData contract = QuestTasksSettings.S.GetQuestDescriptor(1502).GenerateTask(player);
-            HUD.Instance.RegisterGeneratedQuestMessage(contract);
-            Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.UserData == contract));
+            // The player walks up to the level's trader: his generated quest is offered as a contract on the HUD's message button.
+            QuestGiver trader = UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1551);
+            trader.OnTriggerEnter(FPSPlayer.Instance.Collision);
+            QuestTaskData contract = null;
+            Assert.True(RunUntil(() => (contract = HUD.Instance.NightMessageButton.UserData as QuestTaskData) != null && HUD.Instance.NightMessageButton.Visible));
+            Assert.True(contract.IsGeneratedQuest);
+            Assert.Equal(1502, contract.ID);
             HUD.Instance.NightMessageButton.SendMessage("OnClick");
             ContractWindow contractWindow = Opened<ContractWindow>();
             Assert.Equal(Locale.Instance.Get("UI/Contract/CONFIRMATION"), contractWindow.HeaderLabel.text);

@@ -16,11 +16,8 @@ namespace Tests.Client
             EngineHost.RunFor(0.5f);
             Assert.Empty(player.tasksManager.QuestTasks);
 
-            // The trigger as the map's spawner loads it; the player (on the player layer) steps in and the quest is taken.
-            GameObject triggerObject = new GameObject("QuestSystemActivation");
-            triggerObject.AddComponent<BoxCollider>().isTrigger = true;
-            triggerObject.AddComponent<QuestSystemActivationTrigger>().IsLoaded = true;
-            triggerObject.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            // The player (on the player layer) steps into the level's activation trigger, which the map's spawner loaded: the quest is taken.
+            UnityEngine.Object.FindObjectOfType<QuestSystemActivationTrigger>().SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
             Assert.True(player.PlayerData.AreQuestTasksAllowed);
             QuestTaskData quest = player.tasksManager.QuestTasks.Single();
             Assert.Equal(descriptor.QuestTaskID, quest.ID);
@@ -29,14 +26,15 @@ namespace Tests.Client
             // The HUD shows its description in an info box; the player reads it and presses OK.
             Assert.Equal(quest.Description, DismissInfoBox());
 
-            // The items it asks for are picked up in the level; the quest is completed.
+            // The items it asks for are taken from the level's code-locked box: its other item counts nothing, the cloth completes it.
             int pooled = player.PlayerData.PooledSkillPoints;
             int journalEntries = player.PlayerData.LogEntriesList.size;
-            PickupObject pickup = new GameObject("quest item").AddComponent<PickupObject>();
-            Item item = ShopsManager.S.GetAnyShopItem(descriptor.TargetID).Clone();
-            item.Amount = descriptor.TargetObjectsCount;
-            pickup.SetItemData(item);
-            pickup.TryToPickItem();
+            InventoryWindow box = OpenLevelBox();
+            TakeFromBox(box, i => i.ID != descriptor.TargetID);
+            Assert.Equal(0, quest.CurrentAmount);
+            TakeFromBox(box, i => i.ID == descriptor.TargetID);
+            Assert.Equal(descriptor.TargetObjectsCount, quest.CurrentAmount);
+            box.CloseButton.SendMessage("OnClick");
             Assert.Equal(BaseTaskData.States.COMPLETED, quest.State);
             Assert.True(player.PlayerData.IsQuestTaskCompleted(quest.ID));
             Assert.True(GlobalPlayerData.S.WasStoryQuestEverCompleted(quest.ID));
@@ -49,6 +47,21 @@ namespace Tests.Client
             Assert.Equal(pooled + descriptor.SkillPoints, player.PlayerData.PooledSkillPoints);
             Assert.Equal(journalEntries + 2, player.PlayerData.LogEntriesList.size);
             Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]"));
+        }
+
+        /// <summary>The player walks up to the level's code-locked box and opens it with its code: the box's items show beside the inventory.</summary>
+        internal static InventoryWindow OpenLevelBox()
+        {
+            WarehouseTrigger box = UnityEngine.Object.FindObjectOfType<WarehouseTrigger>();
+            LevelWindowsTests.EnterCode(LevelWindowsTests.OpenCodeLock(box), box.Code);
+            return LevelWindowsTests.Opened<InventoryWindow>();
+        }
+
+        /// <summary>Takes the box's item that matches into the inventory.</summary>
+        internal static void TakeFromBox(InventoryWindow box, Func<Item, bool> which)
+        {
+            EngineHost.RunFrame(); // the list is made anew; the old buttons go at the frame's end
+            box.WarehouseItemsGroup.GetComponentsInChildren<UICustomButton>().First(b => which((Item)b.UserData)).SendMessage("OnClick");
         }
 
         /// <summary>Waits for the info box, presses its OK button and gives its message.</summary>
