@@ -138,6 +138,8 @@ namespace Tests.Client
             Assert.Equal(new[] { 1, 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID).OrderBy(id => id));
             Assert.All(UnityEngine.Object.FindObjectsOfType<PickupObject>(), p => Assert.Equal(1, p.GetItemData().ID));
             // Each round saves the spawned world (spawn.bin) and the fog of the map's zone, and loads them back unharmed.
+            // The first save is one from before the spawner ids (the spawner system's renewal): its re-entry respawns the map's file.
+            MasterSpawner.S.SpawnersIDs.Clear();
             GameClient.S.StartSaveLoadTest(3);
             Assert.True(RunUntil(() => EngineHost.LogLines.ToArray().Count(l => l.Contains("host: level 'story' loaded")) == 4, 40f));
             string mode = System.IO.Path.Combine(Host.DocumentsFolder, "STORY");
@@ -145,6 +147,9 @@ namespace Tests.Client
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mode, "fogOfWar_1.bin")));
             Assert.False(FPSPlayer.ReportCorruptedSpawnerSave);
             Assert.False(Logged("no data for map") || Logged("error occured while testloading"));
+            // The world respawned from the map's file holds its quest activation trigger too.
+            Assert.False(Logged("No loadable data for SpawnZones/"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<QuestSystemActivationTrigger>());
             Assert.True(NoExceptionInLevel());
         }
 
