@@ -89,41 +89,50 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void CompletingAnAdventuresLastQuestReportsItAndReturnsToTheMenu()
+        public void AnAdventureEnteredFromTheMenuEndsWithItsLastQuestInItsReportPayingItsPoints()
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
+            Host.Start();
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            // As the launcher opens the menu: the tutorial is done and the adventures are open.
+            GlobalPlayerData.S.WasTutorialModeCompleted = true;
+            GlobalPlayerData.S.UnlockGameMode(global::CommonNetwork.GameModes.ADVENTURE);
+            UIGameMenu.AddToScene();
+            UIGameMenu menu = UIGameMenu.Instance;
+            Assert.True(RunUntil(() => menu.CurrentState != UIGameMenu.States.NONE));
+            // The player opens the adventures: the map's is picked; he starts it.
+            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.ADVENTURE);
+            MenuButton(menu, b => b.State == UIGameMenu.States.ADVENTURE && b.LinkedID == -1).onClick();
+            Assert.True(RunUntil(() => menu.CurrentState == UIGameMenu.States.ADVENTURE && menu.CurrentStateID == map.ID && menu.LeftButton.Visible));
+            menu.LeftButton.onClick();
+            Assert.True(RunUntil(() => Application.loadedLevelName == map.SceneName && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+
+            // An adventure takes its quest at once; its items are in the level's code-locked box.
             Player player = GameClient.player;
-            QuestTaskDescriptor descriptor = QuestTasksSettings.S.GetDescriptors(GlobalPlayerData.S.CurrentMapID).Single(d => d.IsPrimaryQuest);
-            GameObject trigger = new GameObject("QuestSystemActivation");
-            trigger.AddComponent<BoxCollider>().isTrigger = true;
-            trigger.AddComponent<QuestSystemActivationTrigger>().IsLoaded = true;
-            trigger.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            QuestTaskData quest = null;
+            Assert.True(RunUntil(() => (quest = player.tasksManager.QuestTasks.SingleOrDefault(q => q.IsPrimaryQuest)) != null));
+            int points = GlobalPlayerData.S.AdventurePoints;
+            InventoryWindow box = QuestTests.OpenLevelBox();
+            QuestTests.TakeFromBox(box, i => i.ID == quest.TargetID);
+            box.CloseButton.SendMessage("OnClick");
             QuestTests.DismissInfoBox();
 
-            // The level is played as an adventure whose last quest this is: finding its items completes the adventure
-            // (the player kept from the level's out-of-bounds fall, as the map's ground would).
-            FPSPlayer.GodMode = true;
-            try
-            {
-                GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.ADVENTURE;
-                PickupObject pickup = new GameObject("quest item").AddComponent<PickupObject>();
-                Item item = ShopsManager.S.GetAnyShopItem(descriptor.TargetID).Clone();
-                item.Amount = descriptor.TargetObjectsCount;
-                pickup.SetItemData(item);
-                pickup.TryToPickItem();
-                QuestTests.DismissInfoBox();
-                AdventureCompletionWindow report = null;
-                Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<AdventureCompletionWindow>()) != null && !UIWindowsManager.IsAnimating));
-                Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
-                Assert.True(GlobalPlayerData.S.IsAdventureCompleted(GlobalPlayerData.S.CurrentMapID));
-                report.ActionButton.SendMessage("OnClick");
-                Assert.True(RunUntil(() => FPSPlayer.Instance == null));
-            }
-            finally
-            {
-                FPSPlayer.GodMode = false;
-            }
+            // Its last quest done, the adventure ends in its report with its points paid; the report returns to the menu.
+            AdventureCompletionWindow report = null;
+            Assert.True(RunUntil(() => (report = UIWindowsManager.GetOpenedWindow<AdventureCompletionWindow>()) != null && !UIWindowsManager.IsAnimating));
+            Assert.Equal(8, report.StatisticsGroup.GetComponentsInChildren<UICharacteristic>().Length);
+            Assert.True(GlobalPlayerData.S.IsAdventureCompleted(map.ID));
+            Assert.Equal(points + map.AdventurePointsReward, GlobalPlayerData.S.AdventurePoints);
+            Assert.True(map.AdventurePointsReward > 0);
+            report.ActionButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => FPSPlayer.Instance == null));
             Assert.True(NoException());
+        }
+
+        private static UIMenuStateButton MenuButton(UIGameMenu menu, Func<UIMenuStateButton, bool> which)
+        {
+            UIMenuStateButton button = null;
+            Assert.True(RunUntil(() => (button = menu.StatesListView.GetComponentsInChildren<UIMenuStateButton>().FirstOrDefault(b => b.Visible && which(b))) != null));
+            return button;
         }
 
         [Fact]
