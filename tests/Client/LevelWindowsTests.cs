@@ -75,23 +75,8 @@ namespace Tests.Client
             Assert.Equal(Locale.Instance.Get("UI/Settings/ReturnToMenuConfirmation"), UIMessageBox.settings.Message);
             NoException(logged);
         }
+
         [Fact]
-        public void TheJournalsLogShowsACompletedQuestsTextAsTheQuestBuildsIt()
-        {
-            int logged = StartLevel();
-            Player player = GameClient.player;
-            // The map's first quest completed: the HUD logs its description (HUD.13.cs, HUD.8.cs); the journal's log tab shows it.
-            QuestTaskDescriptor descriptor = QuestTasksSettings.S.GetDescriptors(GlobalPlayerData.S.CurrentMapID).Single(d => d.IsPrimaryQuest);
-            player.PlayerData.RegisterLogEntry(Helper.MessageTypes.QUEST, LogEntry.EntryTypes.QUEST_TASK_DESCRIPTION, descriptor.QuestTaskID);
-            HUD.Instance.OpenLogWindow();
-            GlobalTasksWindow journal = Opened<GlobalTasksWindow>();
-            Assert.Equal(GlobalTasksWindow.Filters.LOG, journal.Filter);
-            string text = journal.LogListView.GetComponentsInChildren<UILogItem>().Single(i => i.TextLabel.text.Length > 0).TextLabel.text;
-            Assert.Equal(descriptor.GenerateTask(player, false).Description, text);
-            Assert.DoesNotContain("{", text);
-            NoException(logged);
-        }
-            [Fact]
         public void ACodeLockedBoxOpensOnTheRightCodeOnlyAndItsItemsMoveToAndFromTheInventory()
         {
             int logged = StartLevel();

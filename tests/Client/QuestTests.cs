@@ -46,6 +46,10 @@ namespace Tests.Client
             Assert.True(RunUntil(() => player.tasksManager.QuestTasks.Count == 0));
             Assert.Equal(pooled + descriptor.SkillPoints, player.PlayerData.PooledSkillPoints);
             Assert.Equal(journalEntries + 2, player.PlayerData.LogEntriesList.size);
+            // The journal's log tab shows the quest's description as the quest builds it, not its template.
+            HUD.Instance.OpenLogWindow();
+            GlobalTasksWindow journal = LevelWindowsTests.Opened<GlobalTasksWindow>();
+            Assert.Contains(journal.LogListView.GetComponentsInChildren<UILogItem>(), i => i.TextLabel.text == descriptor.GenerateTask(player, false).Description);
             Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]"));
         }
 
