@@ -228,6 +228,10 @@ namespace Tests.Client
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             FPSPlayer fps = FPSPlayer.Instance;
+            // The pond in clear sight: the spawner's mobs, which may stand in it, are taken away.
+            SpawnedMob(2);
+            foreach (CharacterDamage mob in UnityEngine.Object.FindObjectsOfType<CharacterDamage>())
+                UnityEngine.Object.Destroy(mob.gameObject);
             // 15 m short of the pond, facing it: the cast lands on water deep enough; 15 m to its side, on the ground.
             fps.MoveAndRotate(new Vector3(0f, 0f, 5f), Vector3.zero);
             Assert.True(FishingRod.IsFishingAllowed());
