@@ -230,19 +230,6 @@ namespace Run
 			pond.layer = Layers.WaterLayerIndex;
 			pond.transform.position = new Vector3(0f, 0.75f, 30f);
 			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
-			// The story level's zone exit to the base, 40 m to the left of the player's start: a 4 m trigger (layer 11, the
-			// player's) whose MapLoader loads the base when the player walks into it.
-			if (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName)
-			{
-				var exit = Child(level, "ZoneExit");
-				exit.layer = Layers.PlayerLayerIndex;
-				exit.transform.position = new Vector3(-40f, 1f, 0f);
-				var exitTrigger = exit.AddComponent<BoxCollider>();
-				exitTrigger.size = new Vector3(4f, 2f, 4f);
-				exitTrigger.isTrigger = true;
-				exit.AddComponent<MapLoader>().MapName = GameClient.BaseMapName;
-			}
-
 			// A code-locked box (code 351) 8 m off the start, holding two pieces of cloth and a piece of firewood; a level's box,
 			// not one the player built, so not kept with the player's constructions.
 			var box = Child(level, "CodeLockedBox").AddComponent<WarehouseTrigger>();
@@ -255,9 +242,19 @@ namespace Run
 			box.Warehouse.AddItem(cloth, false);
 			box.Warehouse.AddItem(ShopsManager.S.GetAnyShopItem(1).Clone(), false);
 			SetField(box, "bLoaded", true);
-			// The story's quest givers, each a trigger the player walks into: the hermit (NPC 1550) and the trader (NPC 1551).
 			if (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName)
 			{
+				// The story level's zone exit to the base, 40 m to the left of the player's start: a 4 m trigger (layer 11, the
+				// player's) whose MapLoader loads the base when the player walks into it.
+				var exit = Child(level, "ZoneExit");
+				exit.layer = Layers.PlayerLayerIndex;
+				exit.transform.position = new Vector3(-40f, 1f, 0f);
+				var exitTrigger = exit.AddComponent<BoxCollider>();
+				exitTrigger.size = new Vector3(4f, 2f, 4f);
+				exitTrigger.isTrigger = true;
+				exit.AddComponent<MapLoader>().MapName = GameClient.BaseMapName;
+
+				// The story's quest givers, each a trigger the player walks into: the hermit (NPC 1550) and the trader (NPC 1551).
 				foreach (int npc in new[] { 1550, 1551 })
 				{
 					var giver = Child(level, "QuestGiver" + npc);

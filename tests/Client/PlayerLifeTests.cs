@@ -91,20 +91,10 @@ namespace Tests.Client
         [Fact]
         public void AnAdventureEnteredFromTheMenuEndsWithItsLastQuestInItsReportPayingItsPoints()
         {
-            Host.Start();
-            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
-            // As the launcher opens the menu: the tutorial is done and the adventures are open.
-            GlobalPlayerData.S.WasTutorialModeCompleted = true;
-            GlobalPlayerData.S.UnlockGameMode(global::CommonNetwork.GameModes.ADVENTURE);
-            UIGameMenu.AddToScene();
-            UIGameMenu menu = UIGameMenu.Instance;
-            Assert.True(RunUntil(() => menu.CurrentState != UIGameMenu.States.NONE));
-            // The player opens the adventures: the map's is picked; he starts it.
+            // The player opens the adventures (open to him): the map's is picked; he starts it.
             MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.ADVENTURE);
-            MenuButton(menu, b => b.State == UIGameMenu.States.ADVENTURE && b.LinkedID == -1).onClick();
-            Assert.True(RunUntil(() => menu.CurrentState == UIGameMenu.States.ADVENTURE && menu.CurrentStateID == map.ID && menu.LeftButton.Visible));
-            menu.LeftButton.onClick();
-            Assert.True(RunUntil(() => Application.loadedLevelName == map.SceneName && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            StartNewGameFromMenu(UIGameMenu.States.ADVENTURE, global::CommonNetwork.GameModes.ADVENTURE);
+            Assert.Equal(map.SceneName, Application.loadedLevelName);
 
             // An adventure takes its quest at once; its items are in the level's code-locked box.
             Player player = GameClient.player;
@@ -126,13 +116,6 @@ namespace Tests.Client
             report.ActionButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => FPSPlayer.Instance == null));
             Assert.True(NoException());
-        }
-
-        private static UIMenuStateButton MenuButton(UIGameMenu menu, Func<UIMenuStateButton, bool> which)
-        {
-            UIMenuStateButton button = null;
-            Assert.True(RunUntil(() => (button = menu.StatesListView.GetComponentsInChildren<UIMenuStateButton>().FirstOrDefault(b => b.Visible && which(b))) != null));
-            return button;
         }
 
         [Fact]
@@ -237,7 +220,7 @@ namespace Tests.Client
         [Fact]
         public void OutsideTheStoryADeathLeavesTheInventoryInABagOnFile()
         {
-            StartSurvivalNewGame();
+            StartNewGameFromMenu(UIGameMenu.States.SURVIVAL, global::CommonNetwork.GameModes.SURVIVAL);
             Player player = GameClient.player;
             Item[] items = ShopsManager.S.GetShopData(0).ItemsList.ToArray();
             Item bandage = items.First(i => i.Type == Item.Types.HEALTH_KIT), firewood = items.First(i => i.Type == Item.Types.FIREWOOD);
@@ -289,7 +272,7 @@ namespace Tests.Client
         [Fact]
         public void ASurvivalNewGameStandsAliveAndAPlayerOutOfBoundsIsBroughtBackOrKilledByAFall()
         {
-            StartSurvivalNewGame();
+            StartNewGameFromMenu(UIGameMenu.States.SURVIVAL, global::CommonNetwork.GameModes.SURVIVAL);
             FPSPlayer fps = FPSPlayer.Instance;
             GameSettings settings = GameSettings.S;
             Assert.True(RunUntil(() => LoadingScreenController.Instance == null));
@@ -307,14 +290,14 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
-        /// <summary>The menu's new game on the survival map it picks first (survival unlocked, as the story's progress
+        /// <summary>The menu's new game on the first map of the mode's state (the mode unlocked, as the story's progress
         /// unlocks it), until the player is ready and no window is up.</summary>
-        private void StartSurvivalNewGame()
+        private void StartNewGameFromMenu(UIGameMenu.States state, global::CommonNetwork.GameModes mode)
         {
             UIGameMenu menu = StartNetworkMenuTests.OpenMenu(Host);
-            GlobalPlayerData.S.UnlockGameMode(global::CommonNetwork.GameModes.SURVIVAL);
-            StartNetworkMenuTests.Click(menu, UIGameMenu.States.SURVIVAL);
-            Assert.True(RunUntil(() => GlobalPlayerData.S.CurrentGameMode == global::CommonNetwork.GameModes.SURVIVAL && menu.LeftButton.Visible));
+            GlobalPlayerData.S.UnlockGameMode(mode);
+            StartNetworkMenuTests.Click(menu, state);
+            Assert.True(RunUntil(() => GlobalPlayerData.S.CurrentGameMode == mode && menu.LeftButton.Visible));
             menu.LeftButton.onClick();
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
         }
