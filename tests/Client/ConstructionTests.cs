@@ -39,7 +39,8 @@ namespace Tests.Client
             Assert.Contains(site, ConstructionPlaceholderTrigger.AllPlaceholders);
 
             // The player steps into the site; each press of the HUD's firewood button brings one log to it.
-            site.OnTriggerEnter(FPSPlayer.Instance.Collision);
+            StartNetworkMenuTests.WalkTo(site.CachedTransform.position); // within the quest system's trigger too
+            QuestTests.DismissInfoBox();
             UICustomButton fuel = null;
             for (int i = 0; i < needed; i++)
             {
@@ -73,10 +74,11 @@ namespace Tests.Client
             SanctuaryItem item = (SanctuaryItem)ShopsManager.S.GetAnyShopItem(recipe.ResultingItemID);
             PickUpTheLevelsFirewood();
             Build(item, recipe);
-            Assert.Single(Sanctuary.AllSanctuaries);
             Assert.True(Logged("AppsFlyer: event Story Built construction = SANCTUARY"));
 
-            // Its button in the HUD offers sleep; pressed and confirmed, the player sleeps its hours in it.
+            // The player walks in; its button in the HUD offers sleep; pressed and confirmed, the player sleeps its hours in it.
+            StartNetworkMenuTests.WalkTo(Sanctuary.AllSanctuaries.Single().CachedTransform.position);
+            Assert.True(RunUntil(() => GameClient.player.PlayerData.IsNearSanctuary));
             byte hour = DayController.S.CurrentHour;
             UICustomButton sleep = null;
             Assert.True(RunUntil(() => (sleep = UnityEngine.Object.FindObjectsOfType<UICustomButton>().FirstOrDefault(b => b.Text == Locale.Instance.Get("UI/Sanctuary/Sleep"))) != null));
@@ -107,7 +109,7 @@ namespace Tests.Client
             Build(ShopsManager.S.GetAnyShopItem(bench.ResultingItemID), bench);
             Workbench workbench = Workbench.AllWorkbenches.Single();
             Assert.True(Logged("AppsFlyer: event Story Built construction = WORKBENCH"));
-            workbench.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            StartNetworkMenuTests.WalkTo(workbench.CachedTransform.position);
             UICraftShortcutButton shortcut = null;
             Assert.True(RunUntil(() => (shortcut = HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>().FirstOrDefault(b => b.Visible && b.CurrentRecipe == recipe)) != null));
             int firewood = count(recipe.RequiredIngredientsMap.Keys.Single());
@@ -134,7 +136,8 @@ namespace Tests.Client
             Assert.True(GameClient.player.BuildConstructionPlaceholder(item, recipe, true));
             Assert.True(RunUntil(() => ConstructionPlaceholderTrigger.AllPlaceholders.Count == 1));
             ConstructionPlaceholderTrigger site = ConstructionPlaceholderTrigger.AllPlaceholders[0];
-            site.OnTriggerEnter(FPSPlayer.Instance.Collision);
+            StartNetworkMenuTests.WalkTo(site.CachedTransform.position); // within the quest system's trigger too
+            QuestTests.DismissInfoBox();
             foreach (KeyValuePair<int, int> ingredient in recipe.RequiredIngredientsMap)
                 for (int i = 0; i < ingredient.Value; i++)
                 {

@@ -201,7 +201,8 @@ namespace Tests.Client
 
             // At a campfire the HUD offers its cooking: refused while the fire is out, done over the craft time once it burns.
             var campfire = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Constructions/Campfire"), FPSPlayer.Instance.CachedTransform.position, Quaternion.identity)).GetComponent<Campfire>();
-            campfire.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            StartNetworkMenuTests.WalkTo(campfire.CachedTransform.position); // within the quest system's trigger too
+            QuestTests.DismissInfoBox();
             UICraftShortcutButton shortcut = null;
             Assert.True(RunUntil(() => (shortcut = HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>().FirstOrDefault(b => b.Visible && b.CurrentRecipe == recipe)) != null));
             shortcut.onClick();
@@ -259,7 +260,7 @@ namespace Tests.Client
             PlayerBag bag = null;
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && (bag = UnityEngine.Object.FindObjectOfType<PlayerBag>()) != null));
             Assert.Equal(fell, bag.transform.position);
-            bag.SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            StartNetworkMenuTests.WalkTo(bag.transform.position);
             player = GameClient.player; // as loaded back
             Assert.Equal(2, player.Inventory.GetItemsByID(bandage.ID).Sum(i => i.Amount));
             Assert.Equal(4, player.Inventory.GetItemsByID(firewood.ID).Sum(i => i.Amount));
