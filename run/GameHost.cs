@@ -121,7 +121,8 @@ namespace Run
 			level.SetActive(false);
 
 			// The player: its walker, collider and sound, its camera (mouse look, G and G's view-port and displace
-			// cameras, the view-port model first under its camera), weapon camera and weapons (the fists in hand).
+			// cameras, the view-port model first under its camera) and under it, turning with the view, the weapon
+			// camera and weapons (the fists in hand).
 			var player = Child(level, "Player");
 			player.layer = Layers.PlayerLayerIndex;
 			player.AddComponent<FPSRigidBodyWalker>();
@@ -142,9 +143,9 @@ namespace Run
 			mainCamera.AddComponent<G>();
 			mainCamera.AddComponent<Animation>(); // the melee swings' camera moves
 			mainCamera.AddComponent<CameraKick>(); // snapped to the head on a teleport
-			var weaponCamera = Child(player, "Weapon Camera");
+			var weaponCamera = Child(mainCamera, "Weapon Camera");
 			weaponCamera.AddComponent<Camera>();
-			var weapons = Child(player, "Weapons");
+			var weapons = Child(mainCamera, "Weapons");
 			weapons.AddComponent<AudioSource>();
 			weapons.AddComponent<AudioSource>();
 			weapons.AddComponent<WeaponEffects>();

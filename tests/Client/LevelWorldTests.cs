@@ -286,18 +286,20 @@ namespace Tests.Client
         {
             Player player = InLevelHolding(1702, 10);
             RifleInHand(player);
-            CharacterDamage wolf = SpawnedMob(1);
-            // Away from the bear, the wolf stands on the ground 8 m ahead; the player aims at its head (1.75 m up), out of the
-            // auto-aim's cone.
+            CharacterDamage wolf = SpawnedMob(1), bear = SpawnedMob(2);
+            // Away from the spawner, the wolf stands on the ground 8 m to the body's right, the bear 8 m ahead of it; the
+            // player turns the view (as the mouse look does) onto the wolf's head (1.75 m up), out of the auto-aim's cone.
             AwayFromTheSpawner();
             FPSPlayer fps = FPSPlayer.Instance;
-            wolf.CachedTransform.position = fps.CachedTransform.position + Vector3.forward * 8f;
+            wolf.CachedTransform.position = fps.CachedTransform.position + Vector3.right * 8f;
+            bear.CachedTransform.position = fps.CachedTransform.position + Vector3.forward * 8f;
             Vector3 head = wolf.CachedTransform.position + Vector3.up * 1.75f;
-            fps.MoveAndRotate(fps.CachedTransform.position, Quaternion.LookRotation(head - fps.mainCamTransform.position).eulerAngles);
+            fps.FPSWalkerComponent.SmoothMouseLookComponent.SetRotation(Quaternion.LookRotation(head - fps.mainCamTransform.position).eulerAngles);
             HUD.Instance.FireButton.SendMessage("OnPress", true);
             Assert.True(RunUntil(() => player.PlayerStatistics.TotalHeadshotsCount > 0, 10f));
             HUD.Instance.FireButton.SendMessage("OnPress", false);
             Assert.True(wolf.hitPoints < wolf.defaultHitPoints);
+            Assert.Equal(bear.defaultHitPoints, bear.hitPoints); // out of view
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThreeDimensionalLabel>().Any(l => l.Label.text == "Headshot!"), 2f));
             EngineHost.RunFor(3f); // the headshot label goes
             Assert.True(NoExceptionInLevel());
