@@ -11,6 +11,7 @@ public class CustomInterpolator
 	private readonly bool bUseRealTime;
 	private float startTime;
 	private bool bStarted;
+	private bool bEnded;
 
 	public float StartValue = 0f;
 	public float TargetValue = 1f;
@@ -31,13 +32,13 @@ public class CustomInterpolator
 	}
 
 	/// <summary>
-	/// True from Start until Duration has passed or Stop is called.
+	/// True from Start until a GetValue has returned the end value or Stop is called.
 	/// </summary>
 	public bool IsActive
 	{
 		get
 		{
-			return bStarted && getElapsedTime() < Duration;
+			return bStarted && !bEnded;
 		}
 	}
 
@@ -56,6 +57,7 @@ public class CustomInterpolator
 	{
 		startTime = getTime();
 		bStarted = true;
+		bEnded = false;
 	}
 
 	public void Stop()
@@ -71,6 +73,7 @@ public class CustomInterpolator
 	{
 		float elapsed = bStarted ? getElapsedTime() + timeOffset : 0f;
 		float factor = Duration > 0f ? Mathf.Clamp01(elapsed / Duration) : 1f;
+		bEnded |= bStarted && factor >= 1f;
 		float curveValue = curve != null && curve.length > 0 ? curve.Evaluate(factor) : factor;
 		return StartValue + (TargetValue - StartValue) * curveValue;
 	}

@@ -300,8 +300,13 @@ namespace Tests.Client
             HUD.Instance.FireButton.SendMessage("OnPress", false);
             Assert.True(wolf.hitPoints < wolf.defaultHitPoints);
             Assert.Equal(bear.defaultHitPoints, bear.hitPoints); // out of view
-            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThreeDimensionalLabel>().Any(l => l.Label.text == "Headshot!"), 2f));
-            EngineHost.RunFor(3f); // the headshot label goes
+            // The headshot labels hide after their animation (2 s); the next headshot shows one of them again.
+            EngineHost.RunFor(0.5f);
+            ThreeDimensionalLabel[] shown = UnityEngine.Object.FindObjectsOfType<ThreeDimensionalLabel>().Where(l => l.Label.text == "Headshot!").ToArray();
+            Assert.NotEmpty(shown);
+            Assert.True(RunUntil(() => !shown.Any(l => l.Visible), 3f));
+            HUD.Instance.FireButton.SendMessage("OnPress", true);
+            Assert.True(RunUntil(() => shown.Any(l => l.Visible), 5f));
             Assert.True(NoExceptionInLevel());
         }
 
