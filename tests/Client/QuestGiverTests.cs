@@ -45,6 +45,7 @@ namespace Tests.Client
             Assert.Equal(0, global.CurrentAmount);
             HUD.Instance.StartItemCrafting(bandage, ShopsManager.S.GetAnyShopItem(bandage.ResultingItemID));
             Assert.True(RunUntil(() => global.CurrentAmount == 1, 15f));
+            Assert.True(RunUntil(() => HUD.Instance.InfoMessageLabel.text == "Task completed: Craft a bandage"));
 
             // The journal's abandon button drops the hermit's quest.
             HUD.Instance.OpenTasksWindow();
