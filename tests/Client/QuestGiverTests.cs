@@ -15,10 +15,11 @@ namespace Tests.Client
             QuestTaskData primary = player.tasksManager.QuestTasks.Single();
             QuestTests.DismissInfoBox();
 
-            // The player walks up to the level's hermit: the HUD offers his quest; the player takes it.
-            UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1550).OnTriggerEnter(FPSPlayer.Instance.Collision);
+            // The player walks up to the level's hermit: the HUD offers his quest for some seconds; the player takes it.
+            StartNetworkMenuTests.WalkTo(UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1550).transform.position);
             QuestTaskDescriptor offered = QuestTasksSettings.S.GetQuestDescriptor(2);
-            Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.Visible && HUD.Instance.NightMessageButton.UserData == offered));
+            EngineHost.RunFor(2f);
+            Assert.True(HUD.Instance.NightMessageButton.Visible && HUD.Instance.NightMessageButton.UserData == offered);
             HUD.Instance.NightMessageButton.SendMessage("OnClick");
             QuestTaskData optional = player.tasksManager.QuestTasks.Single(q => q.ID == 2);
             Assert.True(optional.IsTaken && !optional.IsPrimaryQuest);

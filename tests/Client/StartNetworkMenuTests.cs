@@ -174,7 +174,7 @@ namespace Tests.Client
 
         /// <summary>Puts the player at the point (its feet); each trigger its collider then overlaps gets OnTriggerEnter, as
         /// the engine sends it.</summary>
-        private static void WalkTo(Vector3 point)
+        internal static void WalkTo(Vector3 point)
         {
             FPSPlayer.Instance.CachedTransform.position = point;
             Collider body = FPSPlayer.Instance.Collision;
