@@ -42,7 +42,7 @@ namespace Tests.Client
         }
 
         private static void NoException(int logged) =>
-            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") || l.Contains("was not found"));
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") || l.StartsWith("[Error]") || l.Contains("was not found"));
 
         [Fact]
         public void ThePauseMenuOpensFromTheHudAndEachOfItsItemsOpensItsWindow()
@@ -171,10 +171,10 @@ namespace Tests.Client
             int logged = StartLevel();
             Player player = GameClient.player;
             // The player walks up to the level's trader: his generated quest is offered as a contract on the HUD's message button.
-            QuestGiver trader = UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1551);
-            trader.OnTriggerEnter(FPSPlayer.Instance.Collision);
-            QuestTaskData contract = null;
-            Assert.True(RunUntil(() => (contract = HUD.Instance.NightMessageButton.UserData as QuestTaskData) != null && HUD.Instance.NightMessageButton.Visible));
+            StartNetworkMenuTests.WalkTo(UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1551).transform.position);
+            EngineHost.RunFor(2f);
+            QuestTaskData contract = HUD.Instance.NightMessageButton.UserData as QuestTaskData;
+            Assert.True(contract != null && HUD.Instance.NightMessageButton.Visible);
             Assert.True(contract.IsGeneratedQuest);
             Assert.Equal(1502, contract.ID);
             HUD.Instance.NightMessageButton.SendMessage("OnClick");
@@ -182,6 +182,7 @@ namespace Tests.Client
             Assert.Equal(Locale.Instance.Get("UI/Contract/CONFIRMATION"), contractWindow.HeaderLabel.text);
             contractWindow.ActionButton.SendMessage("OnClick");
             Assert.Contains(contract, player.tasksManager.QuestTasks);
+            QuestTests.DismissInfoBox(); // the story's quest, on since the player walked into the level's quest activation
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
 
             // The journal opens on the quest tab with the contract's row; its abandon button drops it.
