@@ -230,18 +230,6 @@ namespace Run
 			pond.layer = Layers.WaterLayerIndex;
 			pond.transform.position = new Vector3(0f, 0.75f, 30f);
 			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
-			// A code-locked box (code 351) 8 m off the start, holding two pieces of cloth and a piece of firewood; a level's box,
-			// not one the player built, so not kept with the player's constructions.
-			var box = Child(level, "CodeLockedBox").AddComponent<WarehouseTrigger>();
-			box.transform.position = new Vector3(-8f, 0f, 8f);
-			box.Type = WarehouseTrigger.Types.CODE_LOCKED_BOX;
-			box.Code = 351;
-			box.Warehouse = new ItemsStorage();
-			Item cloth = ShopsManager.S.GetAnyShopItem(2).Clone();
-			cloth.Amount = 2;
-			box.Warehouse.AddItem(cloth, false);
-			box.Warehouse.AddItem(ShopsManager.S.GetAnyShopItem(1).Clone(), false);
-			SetField(box, "bLoaded", true);
 			if (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName)
 			{
 				// The story level's zone exit to the base, 40 m to the left of the player's start: a 4 m trigger (layer 11, the
@@ -280,6 +268,25 @@ namespace Run
 			}
 
 			level.SetActive(true);
+
+			// A code-locked box (code 351) 8 m off the start, holding two pieces of cloth and a piece of firewood, in the levels
+			// whose quests take its cloth (the story's and the adventure's). Saved like any box, it is placed once the level has
+			// woken (and its save is loaded) only if the save restored none.
+			if (!Array.Exists(WarehouseTrigger.AllWarehouses.ToArray(), w => w.Type == WarehouseTrigger.Types.CODE_LOCKED_BOX)
+				&& (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName
+				|| Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.ADVENTURE).SceneName))
+			{
+				var box = Child(level, "CodeLockedBox").AddComponent<WarehouseTrigger>();
+				box.PrefabName = "Constructions/CodeLockedBox";
+				box.transform.position = new Vector3(-8f, 0f, 8f);
+				box.Type = WarehouseTrigger.Types.CODE_LOCKED_BOX;
+				box.Code = 351;
+				box.Warehouse = new ItemsStorage();
+				Item cloth = ShopsManager.S.GetAnyShopItem(2).Clone();
+				cloth.Amount = 2;
+				box.Warehouse.AddItem(cloth, false);
+				box.Warehouse.AddItem(ShopsManager.S.GetAnyShopItem(1).Clone(), false);
+			}
 		}
 
 		private static GameObject Child(GameObject parent, string name)

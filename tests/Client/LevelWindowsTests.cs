@@ -77,7 +77,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void ACodeLockedBoxOpensOnTheRightCodeOnlyAndItsItemsMoveToAndFromTheInventory()
+        public void ACodeLockedBoxOpensOnTheRightCodeOnlyItsItemsMoveToAndFromTheInventoryAndItIsSoWhenTheLevelIsEnteredAgain()
         {
             int logged = StartLevel();
             Player player = GameClient.player;
@@ -119,6 +119,14 @@ namespace Tests.Client
             inventory.CloseButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.False(HUD.Instance.InventoryButton.IsChecked);
+
+            // Left and entered again, the box is still open and holds what the player left in it.
+            FPSPlayer first = FPSPlayer.Instance;
+            GameClient.S.LoadScene(Application.loadedLevelName, true);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
+            box = UnityEngine.Object.FindObjectsOfType<WarehouseTrigger>().Single();
+            Assert.Equal(0, box.Code);
+            Assert.Equal(goods[1].ID, box.Warehouse.ItemsCount == 1 ? box.Warehouse[0].ID : -1);
             NoException(logged);
         }
             [Fact]
