@@ -42,7 +42,7 @@ namespace Tests.Client
         }
 
         private static void NoException(int logged) =>
-            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") || l.Contains("was not found"));
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") || l.StartsWith("[Error]") || l.Contains("was not found"));
 
         [Fact]
         public void ThePauseMenuOpensFromTheHudAndEachOfItsItemsOpensItsWindow()
@@ -77,7 +77,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void ACodeLockedBoxOpensOnTheRightCodeOnlyAndItsItemsMoveToAndFromTheInventory()
+        public void ACodeLockedBoxOpensOnTheRightCodeOnlyItsItemsMoveToAndFromTheInventoryAndItIsSoWhenTheLevelIsEnteredAgain()
         {
             int logged = StartLevel();
             Player player = GameClient.player;
@@ -119,6 +119,14 @@ namespace Tests.Client
             inventory.CloseButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.False(HUD.Instance.InventoryButton.IsChecked);
+
+            // Left and entered again, the box is still open and holds what the player left in it.
+            FPSPlayer first = FPSPlayer.Instance;
+            GameClient.S.LoadScene(Application.loadedLevelName, true);
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
+            box = UnityEngine.Object.FindObjectsOfType<WarehouseTrigger>().Single();
+            Assert.Equal(0, box.Code);
+            Assert.Equal(goods[1].ID, box.Warehouse.ItemsCount == 1 ? box.Warehouse[0].ID : -1);
             NoException(logged);
         }
             [Fact]
@@ -171,10 +179,10 @@ namespace Tests.Client
             int logged = StartLevel();
             Player player = GameClient.player;
             // The player walks up to the level's trader: his generated quest is offered as a contract on the HUD's message button.
-            QuestGiver trader = UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1551);
-            trader.OnTriggerEnter(FPSPlayer.Instance.Collision);
-            QuestTaskData contract = null;
-            Assert.True(RunUntil(() => (contract = HUD.Instance.NightMessageButton.UserData as QuestTaskData) != null && HUD.Instance.NightMessageButton.Visible));
+            StartNetworkMenuTests.WalkTo(UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1551).transform.position);
+            EngineHost.RunFor(2f);
+            QuestTaskData contract = HUD.Instance.NightMessageButton.UserData as QuestTaskData;
+            Assert.True(contract != null && HUD.Instance.NightMessageButton.Visible);
             Assert.True(contract.IsGeneratedQuest);
             Assert.Equal(1502, contract.ID);
             HUD.Instance.NightMessageButton.SendMessage("OnClick");
@@ -182,6 +190,7 @@ namespace Tests.Client
             Assert.Equal(Locale.Instance.Get("UI/Contract/CONFIRMATION"), contractWindow.HeaderLabel.text);
             contractWindow.ActionButton.SendMessage("OnClick");
             Assert.Contains(contract, player.tasksManager.QuestTasks);
+            QuestTests.DismissInfoBox(); // the story's quest, on since the player walked into the level's quest activation
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
 
             // The journal opens on the quest tab with the contract's row; its abandon button drops it.
