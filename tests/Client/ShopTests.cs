@@ -1,4 +1,5 @@
 using CommonNetwork;
+using Debuffs;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
@@ -138,6 +139,59 @@ namespace Tests.Client
             }
             Assert.True(Logged("UIMessageBox: You need"));
             Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("UIMessageBox: ") && l.Contains("UI/"));
+        }
+
+        [Fact]
+        public void AnArtifactBoughtInTheArtifactsTabIsPutOnInTheFirstArtifactSlot()
+        {
+            StartInBaseShop();
+            GameClient.player.PlayerData.SoftCurrency = 150;
+            Tab(ShopWindow.Filters.ARTIFACTS).SendMessage("OnClick");
+            UIShopItem artifact = Rows().Single(i => i.CurrentItem.Type == Item.Types.ARTIFACT);
+            artifact.ActionButton.onClick();
+            Assert.True(RunUntil(() => GameClient.player.Inventory.GetTotalAmount(artifact.CurrentItem.ID) == 1));
+            // The artifact's call puts it on.
+            Assert.True(GameClient.player.AutoEquipArtifact(artifact.CurrentItem.ID));
+            Assert.Equal(artifact.CurrentItem.ID, GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.FirstArtifactSlot).ID);
+            Assert.False(Logged("No loadable data for Artifacts"));
+        }
+
+        [Fact]
+        public void AnAntidoteBoughtInTheEquipmentTabGoesOnTheBeltAndATapCuresThePoison()
+        {
+            StartInBaseShop();
+            GameClient.player.PlayerData.SoftCurrency = 15;
+            Tab(ShopWindow.Filters.EQUIPMENT).SendMessage("OnClick");
+            UIShopItem antidote = Rows().Single(i => i.CurrentItem is RemedyItem r && r.MyEffects.DebuffsList.Any(d => d.type == DebuffType.CANCELLER));
+            antidote.ActionButton.onClick();
+            UICustomButton belt = null;
+            Assert.True(RunUntil(() => (belt = HUD.Instance.GetSpecificSlotButton(antidote.CurrentItem.ID)) != null));
+            // Poisoned, the player taps it on the belt: the poison ends.
+            DebuffsController debuffs = GameClient.player.PlayerData.myDebuffsController;
+            debuffs.ApplyDebuff(new BaseDebuff(DebuffType.POISON, 1f, 60f, 0f, 1f, null, false));
+            belt.onClick();
+            Assert.Equal(0, debuffs.GetDebuffsCount(DebuffType.POISON, false));
+            Assert.Equal(0, GameClient.player.Inventory.GetTotalAmount(antidote.CurrentItem.ID));
+        }
+
+        [Fact]
+        public void AnEvacuationPassBoughtInTheBaseTakesThePlayerFromTheLevelBackToTheBase()
+        {
+            StartInBaseShop();
+            GameClient.player.PlayerData.SoftCurrency = 100;
+            Tab(ShopWindow.Filters.ARTIFACTS).SendMessage("OnClick");
+            UIShopItem pass = Rows().Single(i => i.CurrentItem is VIPItem v && v.EffectType == VIPItem.Types.EVACUATION);
+            pass.ActionButton.onClick();
+            Assert.True(RunUntil(() => GameClient.player.PlayerData.SoftCurrency == 0));
+            // The shop closed and the level entered again, the player taps it on the belt and is taken to the base.
+            int id = pass.CurrentItem.ID;
+            ShopWindow.Instance.Close();
+            Assert.True(RunUntil(() => ShopWindow.Instance == null && !UIWindowsManager.IsAnimating));
+            GameClient.S.LoadScene("story", true);
+            UICustomButton belt = null;
+            Assert.True(RunUntil(() => BaseModeController.Instance == null && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && (belt = HUD.Instance.GetSpecificSlotButton(id)) != null, 40f));
+            belt.onClick();
+            Assert.True(RunUntil(() => BaseModeController.Instance != null && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized, 40f));
         }
 
         /// <summary>The story level, then the base, as the player returns to it; there the HUD's store button opens the shop.</summary>
