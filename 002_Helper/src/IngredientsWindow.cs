@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Lists the ingredients missing for an item (item ID to amount), with the recipe that needs them.
+/// Lists the ingredients missing for an item (item ID to amount), with the recipe that needs them
+/// and the recipe's workstation when it is missing or out of reach.
 /// </summary>
 public class IngredientsWindow : UIWindow
 {
@@ -35,6 +36,14 @@ public class IngredientsWindow : UIWindow
 			info.PostfixLabel.text = (item != null ? item.Title : requirement.Key.ToString()) + " x " + requirement.Value;
 			if (item != null)
 				UI.LoadDynamicTexture(info.DynamicTexture, "/Items/" + item.IconName);
+			info.ActionButton.Visible = false;
+			info.AdditionalLabel.Visible = false;
+		}
+		// A recipe's workstation that is not built or not at hand is named among the rows.
+		if (Recipe != null && !(GameClient.player.HasPlayerBuiltRequiredConstruction(Recipe) && GameClient.player.IsPlayerNearRequiredConstruction(Recipe)))
+		{
+			UIRequiredIngredientInfo info = UI.AddUIObject<UIRequiredIngredientInfo>(ItemsGroup.CachedGameObject, ItemInfoPrefab);
+			info.PostfixLabel.text = UI.GetConstructionTitle(Recipe.Type);
 			info.ActionButton.Visible = false;
 			info.AdditionalLabel.Visible = false;
 		}

@@ -102,6 +102,14 @@ namespace Tests.Client
             EngineHost.RunFor(1f);
             Assert.False(player.IsPlayerNearRequiredConstruction(recipe));
             Assert.DoesNotContain(HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>(), b => b.Visible && b.CurrentRecipe == recipe);
+            // Asked for there through the shop (the call its rows make), it is refused, the workbench named among its needs.
+            HUD.Instance.StoreButton.IsChecked = true;
+            Assert.True(RunUntil(() => ShopWindow.Instance != null && !UIWindowsManager.IsAnimating));
+            ShopWindow.Instance.PurchaseItem(null, ShopsManager.S.GetAnyShopItem(recipe.ResultingItemID), recipe);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is IngredientsWindow && !UIWindowsManager.IsAnimating));
+            Assert.Contains(UIWindowsManager.TopWindow.GetComponentsInChildren<UIRequiredIngredientInfo>(), r => r.PostfixLabel.text.Contains(Locale.Instance.Get("UI/Constructions/WORKBENCH")));
+            UIWindowsManager.CloseAllWindows(UIWindow.AnimationTypes.TOP);
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
 
             // The workbench is built; the player steps into it and the HUD offers the rod; pressed, it is made over its craft time.
             Build(ShopsManager.S.GetAnyShopItem(bench.ResultingItemID), bench);
