@@ -217,6 +217,9 @@ namespace Run
 			SetField(grid, "scaleFactor", new Vector2(0.01f, 0.01f));
 			if (Application.loadedLevelName == GameClient.BaseMapName)
 				Child(level, "BaseModeController").AddComponent<BaseModeController>(); // the base's gold shop
+			// A secondary map's radiation: the virus grades' boundaries (of 100 at most).
+			if (Useful.GetCurrentMapType() == MapTypes.SECONDARY)
+				Child(level, "RadiationController").AddComponent<Debuffs.RadiationController>().RadiationChangePlaces.AddRange(new[] { 25f, 50f, 75f });
 			var water = Child(level, "Water");
 			water.AddComponent<MeshRenderer>();
 			water.AddComponent<TasharenWater>();
