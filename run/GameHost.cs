@@ -191,14 +191,8 @@ namespace Run
 
 			Child(level, "DayController").AddComponent<DayController>();
 			Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
-			// The spawner names the spawn data of the map whose scene this is.
-			var spawner = Child(level, "MasterSpawner").AddComponent<MasterSpawner>();
-			foreach (global::CommonNetwork.GameModes mode in Enum.GetValues(typeof(global::CommonNetwork.GameModes)))
-			{
-				MapDescription map = MapsDescriptions.S.GetFirstMapByMode(mode);
-				if (map != null && map.SceneName == Application.loadedLevelName)
-					spawner.MyPath = map.SpawnerDataFile;
-			}
+			// The spawner names the spawn data of the current map.
+			Child(level, "MasterSpawner").AddComponent<MasterSpawner>().MyPath = MapsDescriptions.S.GetMapByID(GlobalPlayerData.S.CurrentMapID).SpawnerDataFile;
 			// A random anomaly and its generator (placed within 10 m of (0, 0, -20) when the anomalies are regenerated):
 			// a 2 m patch, at full growth from the start, that burns the player inside once a second and hurts mobs.
 			var anomaly = Child(level, "Anomaly");

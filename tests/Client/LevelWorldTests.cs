@@ -6,7 +6,7 @@ namespace Tests.Client
     public class LevelWorldTests : ClientHost
     {
         private static bool NoExceptionInLevel() =>
-            !EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")).Any(l => l.StartsWith("[Exception]"));
+            !EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level '")).Any(l => l.StartsWith("[Exception]"));
 
         private static GameObject Box(string name, int layer, Vector3 position, Vector3 size)
         {
@@ -139,8 +139,8 @@ namespace Tests.Client
     
 
         // Past the build check the launcher lets the fog of war load (and so the level's world be saved as it is left); then
-        // the story level is entered as the menu does (as StartInStoryLevel does).
-        private void EnterTheStoryLevelPastTheBuildCheck()
+        // the story level (or the mode's) is entered as the menu does (as StartInStoryLevel does).
+        private void EnterTheStoryLevelPastTheBuildCheck(global::CommonNetwork.GameModes mode = global::CommonNetwork.GameModes.STORY)
         {
             // A new process has no save problem to report yet.
             FPSPlayer.ReportCorruptedSpawnerSave = FPSPlayer.ReportCorruptedSave = FPSPlayer.ReportSaveVersionsMismatch = FPSPlayer.ReportCorruptedGlobalSave = false;
@@ -148,11 +148,26 @@ namespace Tests.Client
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
             GameLauncher.IsFogOfWarLoadingAllowed = true;
-            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY);
+            MapDescription map = MapsDescriptions.S.GetFirstMapByMode(mode);
             GlobalPlayerData.S.CurrentGameMode = map.Mode;
             GlobalPlayerData.S.CurrentMapID = map.ID;
             Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+        }
+
+        [Theory]
+        [InlineData(global::CommonNetwork.GameModes.STORY2)]
+        [InlineData(global::CommonNetwork.GameModes.SURVIVAL)]
+        [InlineData(global::CommonNetwork.GameModes.SURVIVAL2)]
+        public void TheOtherModesNewGamesSpawnTheirMapsMobsAndPickupsAndRunWithTheirZones(global::CommonNetwork.GameModes mode)
+        {
+            // Each map's spawner file places zone 1700's two mobs and two pickups; a secondary map's level runs with its
+            // radiation and the zone of its type.
+            EnterTheStoryLevelPastTheBuildCheck(mode);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 2 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
+            EngineHost.RunFor(5f);
+            Assert.False(Logged("no data for map"));
+            Assert.True(NoExceptionInLevel());
         }
 
         [Fact]
