@@ -2576,7 +2576,10 @@ public class Player {
 
         switch (GlobalPlayerData.S.CurrentGameMode)
         {
-            case CommonNetwork.GameModes.STORY: if (GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode = PlayerData.Day; break;
+            case CommonNetwork.GameModes.STORY: if (GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInStory1Mode = PlayerData.Day;
+                if (PlayerData.Day >= GameSettings.S.SurvivalModeUnlockDay) GlobalPlayerData.S.UnlockGameMode(CommonNetwork.GameModes.SURVIVAL);
+                if (PlayerData.Day >= GameSettings.S.AdventureModeUnlockDay) GlobalPlayerData.S.UnlockGameMode(CommonNetwork.GameModes.ADVENTURE);
+                break;
             case CommonNetwork.GameModes.STORY2: if (GlobalPlayerData.S.MaxSurvivedDaysInStory2Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInStory2Mode = PlayerData.Day; break;
             case CommonNetwork.GameModes.SURVIVAL: if (GlobalPlayerData.S.MaxSurvivedDaysInSurvival1Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInSurvival1Mode = PlayerData.Day; break;
             case CommonNetwork.GameModes.SURVIVAL2: if (GlobalPlayerData.S.MaxSurvivedDaysInSurvival2Mode < PlayerData.Day) GlobalPlayerData.S.MaxSurvivedDaysInSurvival2Mode = PlayerData.Day; break;

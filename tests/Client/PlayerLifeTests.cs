@@ -91,7 +91,7 @@ namespace Tests.Client
         [Fact]
         public void AnAdventureEnteredFromTheMenuEndsWithItsLastQuestInItsReportPayingItsPoints()
         {
-            // The player opens the adventures (open to him): the map's is picked; he starts it.
+            // The player opens the adventures (open to him once he survived the story's days): the map's is picked; he starts it.
             MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.ADVENTURE);
             StartNewGameFromMenu(UIGameMenu.States.ADVENTURE, global::CommonNetwork.GameModes.ADVENTURE);
             Assert.Equal(map.SceneName, Application.loadedLevelName);
@@ -290,12 +290,22 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
-        /// <summary>The menu's new game on the first map of the mode's state (the mode unlocked, as the story's progress
-        /// unlocks it), until the player is ready and no window is up.</summary>
+        /// <summary>The menu's new game on the first map of the mode's state (the mode opened by the story's days survived up
+        /// to its setting, each day's report closed), until the player is ready and no window is up.</summary>
         private void StartNewGameFromMenu(UIGameMenu.States state, global::CommonNetwork.GameModes mode)
         {
-            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(Host);
-            GlobalPlayerData.S.UnlockGameMode(mode);
+            StartInStoryLevel(untilPlayerIsReady: true);
+            for (int day = 0; day < (mode == global::CommonNetwork.GameModes.ADVENTURE ? GameSettings.S.AdventureModeUnlockDay : GameSettings.S.SurvivalModeUnlockDay); day++)
+            {
+                DayController.S.SkipHours(24);
+                Assert.True(RunUntil(() => UIWindowsManager.GetOpenedWindow<SurvivalWindow>() != null && !UIWindowsManager.IsAnimating));
+                UIWindowsManager.GetOpenedWindow<SurvivalWindow>().ActionButton.SendMessage("OnClick");
+                Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            }
+            // Awake all along, the player tires (the fatigue's overlay shown) before he leaves for the menu.
+            Assert.True(RunUntil(() => FatigueController.Instance != null && !UI.IsInputBlocked));
+            Useful.ReturnToGameMenu();
+            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
             StartNetworkMenuTests.Click(menu, state);
             Assert.True(RunUntil(() => GlobalPlayerData.S.CurrentGameMode == mode && menu.LeftButton.Visible));
             menu.LeftButton.onClick();
