@@ -228,7 +228,8 @@ namespace Run
 			pond.layer = Layers.WaterLayerIndex;
 			pond.transform.position = new Vector3(0f, 0.75f, 30f);
 			pond.AddComponent<BoxCollider>().size = new Vector3(20f, 1.5f, 20f);
-			if (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName)
+			bool storyLevel = Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName;
+			if (storyLevel)
 			{
 				// The story level's zone exit to the base, 40 m to the left of the player's start: a 4 m trigger (layer 11, the
 				// player's) whose MapLoader loads the base when the player walks into it.
@@ -271,8 +272,7 @@ namespace Run
 			// whose quests take its cloth (the story's and the adventure's). Saved like any box, it is placed once the level has
 			// woken (and its save is loaded) only if the save restored none.
 			if (!Array.Exists(WarehouseTrigger.AllWarehouses.ToArray(), w => w.Type == WarehouseTrigger.Types.CODE_LOCKED_BOX)
-				&& (Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).SceneName
-				|| Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.ADVENTURE).SceneName))
+				&& (storyLevel || Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.ADVENTURE).SceneName))
 			{
 				var box = Child(level, "CodeLockedBox").AddComponent<WarehouseTrigger>();
 				box.PrefabName = "Constructions/CodeLockedBox";
