@@ -3884,6 +3884,7 @@ public class FPSPlayer : CachedMonoBehaviour
 		player.PlayerData.ChangeSatiation(-player.PlayerData.Satiation + 50f, DeathReason.UNKNOWN);
 
 		HUD hud = HUD.Instance;
+		hud.Visible = true;
 		hud.UpdateHealth();
 
 		IsInvulnerable = true;

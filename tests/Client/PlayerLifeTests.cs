@@ -55,6 +55,11 @@ namespace Tests.Client
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating));
             ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => GlobalPlayerData.S.DeathsCount == deaths + 1 && fps.hitPoints > 0f));
+
+            // The revived player has the HUD back: its pause button opens the pause menu.
+            Assert.True(HUD.Instance.gameObject.activeInHierarchy);
+            HUD.Instance.PauseButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIIngameMenuWindow && !UIWindowsManager.IsAnimating));
             Assert.True(NoException());
         }
 
