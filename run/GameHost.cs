@@ -190,8 +190,20 @@ namespace Run
 			fpsPlayer.weaponObj = weapons;
 			fpsPlayer.levelLoadFadeObj = Resources.Load<GameObject>("LevelLoadFadeObj");
 
-			Child(level, "DayController").AddComponent<DayController>();
-			Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
+			// The sky, fog and ambient light over the day (midnight, noon, midnight), the low-end device's too; a dark
+			// night's darker still.
+			Gradient Sky(Color night, Color noon)
+			{
+				var gradient = new Gradient();
+				gradient.SetKeys(new[] { new GradientColorKey(night, 0f), new GradientColorKey(noon, 0.5f), new GradientColorKey(night, 1f) },
+					new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) });
+				return gradient;
+			}
+			var day = Child(level, "DayController").AddComponent<DayController>();
+			day.SkyboxGradient = day.FogColor = day.AmbientLightColor = day.LowendSkyboxGradient = day.LowendFogColor = day.LowendAmbientLightColor =
+				Sky(new Color(0.05f, 0.05f, 0.1f), new Color(0.8f, 0.85f, 0.9f));
+			var darkNight = Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
+			darkNight.SkyboxGradient = darkNight.FogColor = darkNight.AmbientLightColor = Sky(new Color(0.01f, 0.01f, 0.02f), new Color(0.3f, 0.3f, 0.35f));
 			// The spawner names the spawn data of the current map.
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>().MyPath = MapsDescriptions.S.GetMapByID(GlobalPlayerData.S.CurrentMapID).SpawnerDataFile;
 			// A random anomaly and its generator (placed within 10 m of (0, 0, -20) when the anomalies are regenerated):

@@ -12,12 +12,7 @@ namespace Tests.Client
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
             int logged = EngineHost.LogLines.Count;
             DayController day = DayController.S;
-            // The level's sky and fog gradients (scene data): dark at midnight, bright at noon.
-            var night = new Color(0.05f, 0.05f, 0.1f, 1f);
-            var noon = new Color(0.8f, 0.85f, 0.9f, 1f);
-            day.FogColor = Sky(night, noon);
-            day.AmbientLightColor = Sky(night, noon);
-
+            // The level's own sky and fog: bright by day, dark at night, darker still on a dark night.
             EngineHost.RunFrame();
             byte hour = day.CurrentHour;
             int dayNumber = GameClient.player.PlayerData.Day;
@@ -28,6 +23,11 @@ namespace Tests.Client
             EngineHost.RunFrame();
             Assert.Equal((hour + 12) % 24, day.CurrentHour);
             Assert.True(RenderSettings.fogColor.r < dayFog.r - 0.3f && RenderSettings.ambientLight.g < dayAmbient.g - 0.3f);
+            Color nightFog = RenderSettings.fogColor, nightAmbient = RenderSettings.ambientLight;
+            FPSPlayer.Instance.StartDarkNight();
+            EngineHost.RunFrame();
+            Assert.True(RenderSettings.fogColor.r < nightFog.r && RenderSettings.ambientLight.g < nightAmbient.g);
+            FPSPlayer.Instance.StopDarkNight();
 
             day.SkipHours(12);
             EngineHost.RunFrame();
@@ -48,14 +48,6 @@ namespace Tests.Client
             Assert.NotNull(GameClient.player); // the new client loads the mode's save
             Assert.Equal(minutes, DayController.S.curMinutes, 0);
             Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") && l.Contains("DayController"));
-        }
-
-        private static Gradient Sky(Color night, Color noon)
-        {
-            var g = new Gradient();
-            g.SetKeys(new[] { new GradientColorKey(night, 0f), new GradientColorKey(noon, 0.5f), new GradientColorKey(night, 1f) },
-                new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) });
-            return g;
         }
     }
 }
