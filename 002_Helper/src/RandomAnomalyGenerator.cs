@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Anomalies;
 using UnityEngine;
 
@@ -10,6 +11,15 @@ public class RandomAnomalyGenerator : CachedMonoBehaviour
 {
 	public Vector3 ZoneCenter;
 	public Vector3 ZoneExtents = new Vector3(10f, 0f, 10f);
+	/// <summary>
+	/// The artifacts that sense the anomaly, given to it when the level starts.
+	/// </summary>
+	public List<int> ArtifactReactionIDs = new List<int>();
+
+	void Start()
+	{
+		CachedGameObject.GetComponent<RandomAnomaly>().ArtifactReactionIDs.AddRange(ArtifactReactionIDs);
+	}
 
 	public void ReAwake()
 	{

@@ -152,8 +152,17 @@ namespace Tests.Client
             Assert.True(RunUntil(() => GameClient.player.Inventory.GetTotalAmount(artifact.CurrentItem.ID) == 1));
             // The artifact's call puts it on.
             Assert.True(GameClient.player.AutoEquipArtifact(artifact.CurrentItem.ID));
-            Assert.Equal(artifact.CurrentItem.ID, GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.FirstArtifactSlot).ID);
+            var worn = (ArtifactItem)GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.FirstArtifactSlot);
+            Assert.Equal(artifact.CurrentItem.ID, worn.ID);
             Assert.False(Logged("No loadable data for Artifacts"));
+            // Worn, it stirs by the level's anomaly and the HUD shows its indicator; 60 m away, neither.
+            ShopWindow.Instance.Close();
+            Vector3 anomaly = Anomalies.RandomAnomaly.AnomaliesList[0].CachedTransform.position;
+            Func<bool> indicated = () => HUD.Instance.ArtifactIndicatorsGroup.GetComponentsInChildren<UIArtifactIndicatorButton>().Any(b => b.Visible && b.Artifact == worn);
+            StartNetworkMenuTests.WalkTo(anomaly + new Vector3(3f, 0f, 3f));
+            Assert.True(RunUntil(() => worn.CurrentReactionState > 0f && indicated()));
+            StartNetworkMenuTests.WalkTo(anomaly + new Vector3(60f, 0f, 0f));
+            Assert.True(RunUntil(() => worn.CurrentReactionState == 0f && !indicated()));
         }
 
         [Fact]
