@@ -190,19 +190,34 @@ namespace Run
 			fpsPlayer.weaponObj = weapons;
 			fpsPlayer.levelLoadFadeObj = Resources.Load<GameObject>("LevelLoadFadeObj");
 
-			Child(level, "DayController").AddComponent<DayController>();
-			Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
+			// The sky, fog and ambient light over the day (midnight, noon, midnight), the low-end device's too; a dark
+			// night's darker still.
+			Gradient Sky(Color night, Color noon)
+			{
+				var gradient = new Gradient();
+				gradient.SetKeys(new[] { new GradientColorKey(night, 0f), new GradientColorKey(noon, 0.5f), new GradientColorKey(night, 1f) },
+					new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) });
+				return gradient;
+			}
+			var day = Child(level, "DayController").AddComponent<DayController>();
+			day.SkyboxGradient = day.FogColor = day.AmbientLightColor = day.LowendSkyboxGradient = day.LowendFogColor = day.LowendAmbientLightColor =
+				Sky(new Color(0.05f, 0.05f, 0.1f), new Color(0.8f, 0.85f, 0.9f));
+			var darkNight = Child(level, "DarkNightSettings").AddComponent<DarkNightSettings>();
+			darkNight.SkyboxGradient = darkNight.FogColor = darkNight.AmbientLightColor = Sky(new Color(0.01f, 0.01f, 0.02f), new Color(0.3f, 0.3f, 0.35f));
 			// The spawner names the spawn data of the current map.
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>().MyPath = MapsDescriptions.S.GetMapByID(GlobalPlayerData.S.CurrentMapID).SpawnerDataFile;
 			// A random anomaly and its generator (placed within 10 m of (0, 0, -20) when the anomalies are regenerated):
-			// a 2 m patch, at full growth from the start, that burns the player inside once a second and hurts mobs.
+			// a 2 m patch, at full growth from the start, that burns the player inside once a second and hurts mobs, and
+			// that the amber (artifact 1605) senses.
 			var anomaly = Child(level, "Anomaly");
 			anomaly.AddComponent<SphereCollider>().radius = 2f;
 			anomaly.AddComponent<AnomalyCollisionController>();
 			anomaly.AddComponent<AnomalyConditionsController>();
 			anomaly.AddComponent<AnomalyEffectsController>().Effects.Add(new Debuffs.BaseDebuff(Debuffs.DebuffType.DOTDAMAGE, 1f, 3f, 0f, 1f, null, false) { DamageType = Debuffs.DamageType.PHYSICAL });
 			anomaly.AddComponent<AnomalyGrowCurveController>().GrowCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
-			anomaly.AddComponent<RandomAnomalyGenerator>().ZoneCenter = new Vector3(0f, 0f, -20f);
+			var generator = anomaly.AddComponent<RandomAnomalyGenerator>();
+			generator.ZoneCenter = new Vector3(0f, 0f, -20f);
+			generator.ArtifactReactionIDs.Add(1605);
 			anomaly.AddComponent<Anomalies.RandomAnomaly>();
 			// The streaming grid: 3 x 3 chunks of 100 m around the origin (Location/<level>/Prefabs/chunk_XX_ZZ).
 			var grid = Child(level, "GridStreaming").AddComponent<GridStreaming>();
