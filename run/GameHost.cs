@@ -211,7 +211,10 @@ namespace Run
 			grid.bounds = new Bounds(Vector3.zero, new Vector3(300f, 100f, 300f));
 			SetField(grid, "scaleFactor", new Vector2(0.01f, 0.01f));
 			if (Application.loadedLevelName == GameClient.BaseMapName)
+			{
 				Child(level, "BaseModeController").AddComponent<BaseModeController>(); // the base's gold shop
+				Child(level, "Purgatory").AddComponent<UIPurgatory>(); // marks the base: its saves leave the level's spawn and fog files
+			}
 			// A secondary map's radiation: the virus grades' boundaries (of 100 at most).
 			if (Useful.GetCurrentMapType() == MapTypes.SECONDARY)
 				Child(level, "RadiationController").AddComponent<Debuffs.RadiationController>().RadiationChangePlaces.AddRange(new[] { 25f, 50f, 75f });

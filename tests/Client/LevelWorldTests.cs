@@ -348,7 +348,14 @@ namespace Tests.Client
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
             UnityEngine.Object.FindObjectsOfType<PickupObject>()[0].TryToPickItem();
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 1 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 1));
-            // The level is left and entered again (the spawned world is saved as it is left).
+            // The level is left by its zone exit (the spawned world is saved as it is left); a save in the base leaves that
+            // world's file as it was, and the level is entered again from there.
+            StartNetworkMenuTests.WalkTo(UnityEngine.Object.FindObjectOfType<MapLoader>().transform.position + Vector3.down);
+            Assert.True(RunUntil(() => Application.loadedLevelName == GameClient.BaseMapName && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
+            string spawn = System.IO.Path.Combine(Host.DocumentsFolder, "STORY", "spawn.bin");
+            byte[] left = System.IO.File.ReadAllBytes(spawn);
+            GameClient.S.saveData();
+            Assert.Equal(left, System.IO.File.ReadAllBytes(spawn));
             FPSPlayer first = FPSPlayer.Instance;
             GameClient.S.LoadScene("story", true);
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
