@@ -120,10 +120,15 @@ namespace Tests.Client
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Assert.False(HUD.Instance.InventoryButton.IsChecked);
 
-            // Left and entered again, the box is still open and holds what the player left in it.
-            FPSPlayer first = FPSPlayer.Instance;
-            GameClient.S.LoadScene(Application.loadedLevelName, true);
-            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance != first && FPSPlayer.Instance.IsInitialized));
+            // Left by the pause menu and continued from the menu's story, the one box is still open and holds what the player left in it.
+            HUD.Instance.PauseButton.SendMessage("OnClick");
+            Opened<UIIngameMenuWindow>().MenuButtonsGroup.GetComponentsInChildren<UICustomButton>()[4].SendMessage("OnClick");
+            Opened<UIMessageBox>().RightButton.SendMessage("OnClick");
+            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
+            StartNetworkMenuTests.Click(menu, UIGameMenu.States.STORY, MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY).ID);
+            Assert.True(RunUntil(() => menu.CurrentState == UIGameMenu.States.STORY && menu.RightButton.Visible && !menu.RightButton.IsDisabled));
+            menu.RightButton.onClick();
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized));
             box = UnityEngine.Object.FindObjectsOfType<WarehouseTrigger>().Single();
             Assert.Equal(0, box.Code);
             Assert.Equal(goods[1].ID, box.Warehouse.ItemsCount == 1 ? box.Warehouse[0].ID : -1);
