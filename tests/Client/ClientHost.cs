@@ -58,6 +58,7 @@ namespace Tests.Client
         {
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            PastTheBuildCheck();
             MapDescription map = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY);
             GlobalPlayerData.S.CurrentGameMode = map.Mode;
             GlobalPlayerData.S.CurrentMapID = map.ID;
@@ -66,6 +67,16 @@ namespace Tests.Client
             Assert.True(RunUntil(() => GameLauncher.InstanceGameObject == null));
             if (untilPlayerIsReady)
                 Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+        }
+
+        /// <summary>What the launcher does once its build check has passed (GameLauncher.Start): the store's
+        /// initialisation and the start-time pair; the check itself stays in force and the store unpaid.</summary>
+        protected static void PastTheBuildCheck()
+        {
+            Soomla.Store.SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
+            Soomla.Store.SoomlaStore.StartIabServiceInBg();
+            GameLauncher.UTCTimeOnGameStart = DateTime.UtcNow;
+            GameLauncher.RealTimeDeltaOnGameStart = NativePlugin.GetSystemUptime();
         }
 
         protected static bool RunUntil(Func<bool> condition, float seconds = 20f) => EngineHost.RunUntil(condition, seconds);

@@ -11,6 +11,7 @@ namespace Tests.Client
         {
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            PastTheBuildCheck();
             // As the launcher opens the menu: the tutorial is done; the story lost 3 lives so far.
             GlobalPlayerData.S.WasTutorialModeCompleted = true;
             GlobalPlayerData.S.Story1ModeCurrentDeathsCount = 3;

@@ -38,6 +38,7 @@ namespace Tests.Client
         {
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            PastTheBuildCheck();
             GlobalPlayerData.S.WasTutorialModeCompleted = true;
             UIGameMenu.AddToScene();
             UIGameMenu menu = UIGameMenu.Instance;
@@ -187,9 +188,7 @@ namespace Tests.Client
             int logged = EngineHost.LogLines.Count;
             IAPContainer kit = IAPData.S[IAPIdentifiers.S.FindIDByValue("SURVIVAL_KIT_1550")];
 
-            // What the launcher does once the build check has passed; then the premium items store scrolled to the survival kit, as
-            // an offer opens it; the player taps the kit.
-            Soomla.Store.SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
+            // The premium items store scrolled to the survival kit, as an offer opens it; the player taps the kit.
             ShopWindow.RequestedFilter = ShopWindow.Filters.SPECIAL_IAP_ITEMS;
             ShopWindow.RequestedIAPContainersList = new System.Collections.Generic.List<IAPContainer> { kit };
             ShopWindow.SpecialShopMode = true;

@@ -147,6 +147,7 @@ namespace Tests.Client
             FPSPlayer.ReportCorruptedSaveCheckpointRecovery = FPSPlayer.ReportFailedIAPTransactionsRecovery = FPSPlayer.ReportSuccessfulIAPTransactionsRecovery = false;
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            PastTheBuildCheck();
             GameLauncher.IsFogOfWarLoadingAllowed = true;
             MapDescription map = MapsDescriptions.S.GetFirstMapByMode(mode);
             GlobalPlayerData.S.CurrentGameMode = map.Mode;

@@ -14,20 +14,12 @@ namespace Tests.Client
             Player player = GameClient.player;
             try
             {
-                StartClock();
                 SleepAndWake(player);
             }
             finally
             {
                 GameLauncher.UTCTimeOnGameStart = DateTime.MinValue;
             }
-        }
-
-        // The launcher captures the UTC clock's baseline once the build-integrity check has passed (GameLauncher.cs:241).
-        private static void StartClock()
-        {
-            GameLauncher.UTCTimeOnGameStart = DateTime.UtcNow;
-            GameLauncher.RealTimeDeltaOnGameStart = NativePlugin.GetSystemUptime();
         }
 
         private static void SleepAndWake(Player player)
@@ -48,7 +40,7 @@ namespace Tests.Client
             Assert.False(player.PlayerData.IsFatigueState);
             Assert.Equal(player.PlayerData.Boosts.StaminaFactor, DayController.S.GetEnergyFactor(), 2);
             Assert.True(RunUntil(() => DayController.S.timeLeft < timeLeft - 0.2f, 5f));
-            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
         }
 
         [Fact]

@@ -6,7 +6,7 @@ namespace Tests.Client
 {
     public class PlayerLifeTests : ClientHost
     {
-        private static bool NoException() => !EngineHost.LogLines.ToArray().Any(l => l.StartsWith("[Exception]"));
+        private static bool NoException() => !EngineHost.LogLines.ToArray().Any(l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
 
         [Fact]
         public void HitsShowPainAndAPoisonTicksOncePerPeriod()

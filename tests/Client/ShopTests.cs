@@ -42,7 +42,7 @@ namespace Tests.Client
             Host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
             // What the launcher does once the build check has passed, then the menu.
-            SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
+            PastTheBuildCheck();
             GlobalPlayerData.S.WasTutorialModeCompleted = true;
             UIGameMenu.AddToScene();
             UIGameMenu menu = UIGameMenu.Instance;

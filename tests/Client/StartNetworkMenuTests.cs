@@ -199,6 +199,8 @@ namespace Tests.Client
         {
             host?.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
+            if (host != null)
+                PastTheBuildCheck();
             // The build check's box closed, as the launcher closes it once its check has passed.
             TopBox("UI/CompromisedBuild/Message").Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));

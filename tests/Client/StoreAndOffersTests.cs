@@ -221,8 +221,7 @@ namespace Tests.Client
         {
             ForgetStoreHandlers();
             StartInStoryLevel(untilPlayerIsReady: true);
-            // What the launcher does once the build check has passed; the story's store opens once the tutorial is over.
-            SoomlaStore.Initialize(GameLauncher.SoomlaStoreAssets);
+            // The story's store opens once the tutorial is over.
             GameClient.player.PlayerData.IsTutorialOver = true;
         }
 
