@@ -31,8 +31,8 @@ public class ContractWindow : UIWindow
 		HeaderLabel.text = Locale.Instance.Get("UI/Contract/" + mode);
 		TitleLabel.text = Contract != null ? Contract.Title : string.Empty;
 		DescriptionLabel.text = Contract != null ? Contract.Description : string.Empty;
-		// A contract offered for confirmation is taken with the action button; the other modes
-		// only inform, and their action button closes the window.
+		// A contract offered for confirmation is taken with the action button, a finished one is
+		// completed with it; the other modes only inform, and their action button closes the window.
 		ActionButton.Text = Locale.Instance.Get(mode == Modes.CONFIRMATION ? "UI/Contract/Take" : "UI/Global/Ok");
 		ActionButton.onClickAction = onActionButtonClick;
 	}
@@ -49,6 +49,10 @@ public class ContractWindow : UIWindow
 			{
 				HUD.Instance.OnTakeOptionalQuest(Contract);
 			}
+		}
+		else if (mode == Modes.COMPLETION && Contract != null)
+		{
+			GameClient.player.tasksManager.CompleteQuestTask(Contract);
 		}
 		Close(AnimationTypes.FADE_AND_SCALE);
 	}

@@ -174,22 +174,28 @@ namespace Tests.Client
             NoException(logged);
         }
             [Fact]
-        public void AnOfferedContractIsTakenAndTheJournalListsItUntilItIsAbandonedAndShowsStatisticsAndLog()
+        public void AnOfferedContractIsTakenAndTheJournalListsItUntilItIsAbandonedAndShowsStatisticsAndLogAndAnotherIsCompletedWithItsCloth()
         {
             int logged = StartLevel();
             Player player = GameClient.player;
             // The player walks up to the level's trader: his generated quest is offered as a contract on the HUD's message button.
-            StartNetworkMenuTests.WalkTo(UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1551).transform.position);
-            EngineHost.RunFor(2f);
-            QuestTaskData contract = HUD.Instance.NightMessageButton.UserData as QuestTaskData;
-            Assert.True(contract != null && HUD.Instance.NightMessageButton.Visible);
+            QuestGiver trader = UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1551);
+            QuestTaskData TakeContract()
+            {
+                StartNetworkMenuTests.WalkTo(trader.transform.position);
+                EngineHost.RunFor(2f);
+                QuestTaskData offered = HUD.Instance.NightMessageButton.UserData as QuestTaskData;
+                Assert.True(offered != null && HUD.Instance.NightMessageButton.Visible);
+                HUD.Instance.NightMessageButton.SendMessage("OnClick");
+                ContractWindow confirmation = Opened<ContractWindow>();
+                Assert.Equal(Locale.Instance.Get("UI/Contract/CONFIRMATION"), confirmation.HeaderLabel.text);
+                confirmation.ActionButton.SendMessage("OnClick");
+                Assert.Contains(offered, player.tasksManager.QuestTasks);
+                return offered;
+            }
+            QuestTaskData contract = TakeContract();
             Assert.True(contract.IsGeneratedQuest);
             Assert.Equal(1502, contract.ID);
-            HUD.Instance.NightMessageButton.SendMessage("OnClick");
-            ContractWindow contractWindow = Opened<ContractWindow>();
-            Assert.Equal(Locale.Instance.Get("UI/Contract/CONFIRMATION"), contractWindow.HeaderLabel.text);
-            contractWindow.ActionButton.SendMessage("OnClick");
-            Assert.Contains(contract, player.tasksManager.QuestTasks);
             QuestTests.DismissInfoBox(); // the story's quest, on since the player walked into the level's quest activation
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
 
@@ -213,6 +219,25 @@ namespace Tests.Client
             Assert.Equal(GlobalTasksWindow.Filters.LOG, journal.Filter);
             Assert.Equal(player.PlayerData.LogEntriesList.size, journal.LogListView.GetComponentsInChildren<UILogItem>().Count(i => i.TextLabel.text.Length > 0));
             Assert.Equal(player.PlayerData.LogEntriesList.size == 0, journal.NoLogEntriesLabel.Visible);
+            CloseTop();
+
+            // The player walks away and back and takes the trader's new contract; he gathers its cloth from the level's box and,
+            // once the story's quest (done by the same cloth) is reported, the completion window's button completes it: the
+            // contract leaves the list, its cloth is taken and its skill points are paid.
+            trader.SendMessage("OnTriggerExit", FPSPlayer.Instance.Collision);
+            contract = TakeContract();
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            InventoryWindow box = QuestTests.OpenLevelBox();
+            QuestTests.TakeFromBox(box, i => i.ID == contract.TargetID);
+            box.CloseButton.SendMessage("OnClick");
+            QuestTests.DismissInfoBox(); // the story's quest, done by the same cloth
+            ContractWindow completion = Opened<ContractWindow>();
+            Assert.Equal(Locale.Instance.Get("UI/Contract/COMPLETION"), completion.HeaderLabel.text);
+            int cloth = player.Inventory.GetTotalAmount(contract.TargetID), skillPoints = GlobalPlayerData.S.SkillPoints;
+            completion.ActionButton.SendMessage("OnClick");
+            Assert.DoesNotContain(contract, player.tasksManager.QuestTasks);
+            Assert.Equal(cloth - contract.TargetObjectsCount, player.Inventory.GetTotalAmount(contract.TargetID));
+            Assert.Equal(skillPoints + 5, GlobalPlayerData.S.SkillPoints);
             NoException(logged);
         }
     }
