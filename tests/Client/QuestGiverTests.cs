@@ -40,6 +40,10 @@ namespace Tests.Client
             Assert.Equal("Find 2 pieces of cloth in time", challenge.Description);
             box.CloseButton.SendMessage("OnClick");
             QuestTests.DismissInfoBox(); // the primary quest is completed
+            // So is the hermit's: its completion message reads as text on the HUD.
+            Assert.True(RunUntil(() => HUD.Instance.InfoMessageLabel.Visible && HUD.Instance.InfoMessageLabel.text.EndsWith(UI.GetQuestCompletionMessage(2))));
+            Assert.DoesNotContain(HUD.Instance.GetComponentsInChildren<UILabel>(), l => l.text.Contains("QuestTasks/"));
+            Assert.DoesNotContain(optional, player.tasksManager.QuestTasks);
 
             // The player crafts a bandage from the cloth: the global task advances.
             RecipeData bandage = RecipesManager.S.RecipesMap.Values.First(r => r.ResultingItemID == global.TargetID);
@@ -48,11 +52,11 @@ namespace Tests.Client
             Assert.True(RunUntil(() => global.CurrentAmount == 1, 15f));
             Assert.True(RunUntil(() => HUD.Instance.InfoMessageLabel.text == "Task completed: Craft a bandage"));
 
-            // The journal's abandon button drops the hermit's quest.
-            HUD.Instance.OpenTasksWindow();
-            GlobalTasksWindow journal = LevelWindowsTests.Opened<GlobalTasksWindow>();
-            journal.GlobalTasksListView.GetComponentsInChildren<UIGlobalTaskItem>().Single(r => r.CurrentQuestTask == optional).AbandonButton.SendMessage("OnClick");
-            Assert.DoesNotContain(optional, player.tasksManager.QuestTasks);
+            // The journal's log gives the hermit's quest's completion as text too.
+            HUD.Instance.OpenLogWindow();
+            UILogItem[] log = LevelWindowsTests.Opened<GlobalTasksWindow>().LogListView.GetComponentsInChildren<UILogItem>();
+            Assert.Contains(log, i => i.TextLabel.text == UI.GetQuestCompletionMessage(2));
+            Assert.DoesNotContain(log, i => i.TextLabel.text.Contains("QuestTasks/"));
 
             Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
         }
