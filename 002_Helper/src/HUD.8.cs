@@ -718,7 +718,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		if ( questMessagesList.size > 0 )
 		{
 			QuestMessageData data = questMessagesList.buffer[0];
-			if ( showQuestMessage( data.Message, data.bUseInfoBox ) )
+			if ( showQuestMessage( data.Message, data.bUseInfoBox, false ) )
 			{
 				questMessagesList.RemoveAt( 0 );
 			}
