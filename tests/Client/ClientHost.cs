@@ -79,6 +79,32 @@ namespace Tests.Client
             GameLauncher.RealTimeDeltaOnGameStart = NativePlugin.GetSystemUptime();
         }
 
+        /// <summary>Starts the client and, past the startup sync, goes on as the launcher does once its check has passed
+        /// (GameLauncher.Start, from the fog flag): its build check's box closed, the menu for a player who has finished the
+        /// tutorial (its own canOpenGameMenu), else the tutorial's first map.</summary>
+        protected void StartAsTheLauncherRoutes()
+        {
+            Host.Start();
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
+            PastTheBuildCheck();
+            UIWindowsManager.GetOpenedWindow<UIMessageBox>().Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
+            GameLauncher.IsFogOfWarLoadingAllowed = true;
+            GameLauncher launcher = GameLauncher.InstanceGameObject.GetComponent<GameLauncher>();
+            if ((bool)typeof(GameLauncher).GetMethod("canOpenGameMenu", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(launcher, null))
+            {
+                UIGameMenu.AddToScene();
+                return;
+            }
+            UIFade.AddToScene();
+            LoadingScreenController.ResetSavedIndicatorDegrees = true;
+            LoadingScreenController.AddToScene();
+            LoadingScreenController.Instance.PanelDepth = 205;
+            GlobalPlayerData.S.CurrentGameMode = global::CommonNetwork.GameModes.TUTORIAL;
+            GlobalPlayerData.S.CurrentMapID = MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.TUTORIAL).ID;
+            GlobalPlayerData.S.SaveData();
+            Application.LoadLevelAsync(Useful.GetSceneNameToLoad());
+        }
+
         protected static bool RunUntil(Func<bool> condition, float seconds = 20f) => EngineHost.RunUntil(condition, seconds);
 
         protected static bool Logged(string text) => EngineHost.LogLines.ToArray().Any(l => l.Contains(text));
