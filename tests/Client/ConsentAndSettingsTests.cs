@@ -1,3 +1,4 @@
+using Run;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,80 @@ namespace Tests.Client
             ForgetLastRun(typeof(GlobalPlayerData));
             Assert.Equal(chosen, GlobalPlayerData.S.GameLanguage);
             Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
+        }
+
+        [Fact]
+        public void EachLanguageChosenWithTheSettingsArrowShowsTheTermsAndTheMenuInItAfterARestart()
+        {
+            Dictionary<string, string> english = Texts("en");
+            for (int step = 1; step < Enum.GetValues<Locale.Languages>().Length; step++)
+            {
+                // A new player each time: the menu's settings, the language arrow pressed that many times, the settings left.
+                string root = Path.Combine(Host.Root, "player" + step);
+                using (var first = new GameHost(root))
+                {
+                    UIGameMenu menu = StartNetworkMenuTests.OpenMenu(first);
+                    MenuSettingsWindow settings = StartNetworkMenuTests.EnterSettings(menu);
+                    for (int i = 0; i < step; i++)
+                        settings.NextLanguageButton.onClick();
+                    StartNetworkMenuTests.Click(menu, UIGameMenu.States.HELP);
+                    Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && UIMessageBox.settings.Message == Locale.Instance.Get("UI/Settings/RestartNeededMessage")));
+                    Assert.False(Logged("[Exception]"));
+                }
+                Restart();
+
+                // The restart in the same folder, as the launcher goes on past its build check: the start screen (the terms are
+                // not accepted yet), its terms window, then the menu; all in the chosen language, which has every English key.
+                using (var restarted = new GameHost(root))
+                {
+                    restarted.Start();
+                    Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
+                    PastTheBuildCheck();
+                    UIWindowsManager.GetOpenedWindow<UIMessageBox>().Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
+                    Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+                    LoginScreenController.AddToScene();
+                    EngineHost.RunFor(0.1f);
+                    string code = Locale.Instance.LoadedLocale;
+                    Assert.True(code != "en", GlobalPlayerData.S.GameLanguage + " has no texts");
+                    Dictionary<string, string> texts = Texts(code);
+                    Assert.Empty(english.Keys.Except(texts.Keys));
+
+                    LoginScreenController.Instance.AgeCheckBox.onClick();
+                    LoginScreenController.Instance.StartGameButton.onClick();
+                    Assert.True(RunUntil(() => UIWindowsManager.TopWindow is AgreementWindow && !UIWindowsManager.IsAnimating));
+                    string shown = string.Concat(((AgreementWindow)UIWindowsManager.TopWindow).TextListtView.GetComponentsInChildren<UITextListEntry>().Select(e => e.TextLabel.text));
+                    Assert.NotEmpty(shown);
+                    Assert.StartsWith(shown.Replace(" ", ""), Resources.Load<TextAsset>("Data/TOS_" + code).text.Replace(" ", "").Replace("\n", ""));
+                    AcceptAgreement(AgreementWindow.AgreementTypes.TERMS_OF_USE);
+                    AcceptAgreement(AgreementWindow.AgreementTypes.PRIVACY_POLICY);
+                    Assert.True(RunUntil(() => LoginScreenController.Instance == null));
+                    GlobalPlayerData.S.WasTutorialModeCompleted = true; // the menu, as OpenMenu opens it
+                    UIGameMenu.AddToScene();
+                    Assert.True(RunUntil(() => UIGameMenu.Instance.CurrentState != UIGameMenu.States.NONE));
+                    Assert.Equal(texts["UI/GameMenu/NewGame"], UIGameMenu.Instance.LeftButton.Text);
+                    Assert.DoesNotContain(UIGameMenu.Instance.GetComponentsInChildren<UILabel>(), l => l.text.Length > 0 && (english.ContainsKey(l.text) || english.ContainsValue(l.text)));
+                    Assert.False(Logged("[Exception]"));
+                }
+                Restart();
+            }
+        }
+
+        /// <summary>After the client has quit (its host disposed), the next start is a new process's.</summary>
+        private static void Restart()
+        {
+            EngineHost.Reset();
+            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager), typeof(Locale));
+            StartupNetworkSyncronization.Reset();
+        }
+
+        /// <summary>A language's texts as Locale reads them through Resources: "key=value" lines, '#' lines skipped.</summary>
+        private static Dictionary<string, string> Texts(string code)
+        {
+            var texts = new Dictionary<string, string>();
+            foreach (string line in Resources.Load<TextAsset>("Locale/" + code).text.Split('\n'))
+                if (!line.StartsWith('#') && line.IndexOf('=') > 0)
+                    texts[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).TrimEnd('\r');
+            return texts;
         }
 
         /// <summary>Waits for the agreement window of that type to open and finish its animation, then presses Accept.</summary>

@@ -212,7 +212,7 @@ namespace Tests.Client
             return menu;
         }
 
-        private static MenuSettingsWindow EnterSettings(UIGameMenu menu)
+        internal static MenuSettingsWindow EnterSettings(UIGameMenu menu)
         {
             Click(menu, UIGameMenu.States.SETTINGS);
             Assert.True(RunUntil(() => UIWindowsManager.GetOpenedWindow<MenuSettingsWindow>() != null && !UIWindowsManager.IsAnimating));
