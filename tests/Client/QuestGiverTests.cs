@@ -40,8 +40,10 @@ namespace Tests.Client
             Assert.Equal("Find 2 pieces of cloth in time", challenge.Description);
             box.CloseButton.SendMessage("OnClick");
             QuestTests.DismissInfoBox(); // the primary quest is completed
-            // So is the hermit's: its completion message reads as text on the HUD.
+            // So is the hermit's: its completion message reads as text on the HUD, and stays up for a readable time.
             Assert.True(RunUntil(() => HUD.Instance.InfoMessageLabel.Visible && HUD.Instance.InfoMessageLabel.text.EndsWith(UI.GetQuestCompletionMessage(2))));
+            EngineHost.RunFor(2f);
+            Assert.True(HUD.Instance.InfoMessageLabel.Visible && HUD.Instance.InfoMessageLabel.text.EndsWith(UI.GetQuestCompletionMessage(2)));
             Assert.DoesNotContain(HUD.Instance.GetComponentsInChildren<UILabel>(), l => l.text.Contains("QuestTasks/"));
             Assert.DoesNotContain(optional, player.tasksManager.QuestTasks);
 
@@ -50,7 +52,9 @@ namespace Tests.Client
             Assert.Equal(0, global.CurrentAmount);
             HUD.Instance.StartItemCrafting(bandage, ShopsManager.S.GetAnyShopItem(bandage.ResultingItemID));
             Assert.True(RunUntil(() => global.CurrentAmount == 1, 15f));
-            Assert.True(RunUntil(() => HUD.Instance.InfoMessageLabel.text == "Task completed: Craft a bandage"));
+            Assert.True(RunUntil(() => HUD.Instance.InfoMessageLabel.Visible && HUD.Instance.InfoMessageLabel.text == "Task completed: Craft a bandage"));
+            EngineHost.RunFor(2f);
+            Assert.True(HUD.Instance.InfoMessageLabel.Visible && HUD.Instance.InfoMessageLabel.text == "Task completed: Craft a bandage");
 
             // The journal's log gives the hermit's quest's completion as text too.
             HUD.Instance.OpenLogWindow();
