@@ -32,7 +32,8 @@ public class ContractWindow : UIWindow
 		TitleLabel.text = Contract != null ? Contract.Title : string.Empty;
 		DescriptionLabel.text = Contract != null ? Contract.Description : string.Empty;
 		// A contract offered for confirmation is taken with the action button, a finished one is
-		// completed with it; the other modes only inform, and their action button closes the window.
+		// completed with it or the close button; the other modes only inform, and their action
+		// button closes the window.
 		ActionButton.Text = Locale.Instance.Get(mode == Modes.CONFIRMATION ? "UI/Contract/Take" : "UI/Global/Ok");
 		ActionButton.onClickAction = onActionButtonClick;
 	}
@@ -57,8 +58,12 @@ public class ContractWindow : UIWindow
 		Close(AnimationTypes.FADE_AND_SCALE);
 	}
 
+	// A finished contract is completed when its window is closed, as with the action button.
 	private void onCloseButtonClick(UICustomButton button)
 	{
-		Close(AnimationTypes.FADE_AND_SCALE);
+		if (mode == Modes.COMPLETION)
+			onActionButtonClick(button);
+		else
+			Close(AnimationTypes.FADE_AND_SCALE);
 	}
 }

@@ -227,8 +227,8 @@ namespace Tests.Client
             CloseTop();
 
             // The player walks away and back and takes the trader's new contract; he gathers its cloth from the level's box and,
-            // once the story's quest (done by the same cloth) is reported, the completion window's button completes it: the
-            // contract leaves the list, its cloth is taken and its skill points are paid.
+            // once the story's quest (done by the same cloth) is reported, the completion window's close button completes it (as
+            // its action button does): the contract leaves the list, its cloth is taken and its skill points are paid.
             trader.SendMessage("OnTriggerExit", FPSPlayer.Instance.Collision);
             contract = TakeContract();
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
@@ -239,7 +239,7 @@ namespace Tests.Client
             ContractWindow completion = Opened<ContractWindow>();
             Assert.Equal(Locale.Instance.Get("UI/Contract/COMPLETION"), completion.HeaderLabel.text);
             int cloth = player.Inventory.GetTotalAmount(contract.TargetID), skillPoints = GlobalPlayerData.S.SkillPoints;
-            completion.ActionButton.SendMessage("OnClick");
+            completion.CloseButton.SendMessage("OnClick");
             Assert.DoesNotContain(contract, player.tasksManager.QuestTasks);
             Assert.Equal(cloth - contract.TargetObjectsCount, player.Inventory.GetTotalAmount(contract.TargetID));
             Assert.Equal(skillPoints + 5, GlobalPlayerData.S.SkillPoints);
