@@ -206,17 +206,19 @@ namespace Run
 			darkNight.SkyboxGradient = darkNight.FogColor = darkNight.AmbientLightColor = Sky(new Color(0.01f, 0.01f, 0.02f), new Color(0.3f, 0.3f, 0.35f));
 			// The spawner names the spawn data of the current map.
 			Child(level, "MasterSpawner").AddComponent<MasterSpawner>().MyPath = MapsDescriptions.S.GetMapByID(GlobalPlayerData.S.CurrentMapID).SpawnerDataFile;
-			// A random anomaly and its generator (placed within 10 m of (0, 0, -20) when the anomalies are regenerated):
-			// a 2 m patch, at full growth from the start, that burns the player inside once a second and hurts mobs, and
-			// that the amber (artifact 1605) senses.
+			// A random anomaly and its generator (at its zone's centre, (0, 0, -20), and placed within 10 m of it when the
+			// anomalies are regenerated): a 2 m trigger, at full growth from the start, that burns the player inside once a
+			// second and hurts mobs, and that the amber (artifact 1605) senses.
 			var anomaly = Child(level, "Anomaly");
-			anomaly.AddComponent<SphereCollider>().radius = 2f;
+			var anomalyTrigger = anomaly.AddComponent<SphereCollider>();
+			anomalyTrigger.radius = 2f;
+			anomalyTrigger.isTrigger = true;
 			anomaly.AddComponent<AnomalyCollisionController>();
 			anomaly.AddComponent<AnomalyConditionsController>();
 			anomaly.AddComponent<AnomalyEffectsController>().Effects.Add(new Debuffs.BaseDebuff(Debuffs.DebuffType.DOTDAMAGE, 1f, 3f, 0f, 1f, null, false) { DamageType = Debuffs.DamageType.PHYSICAL });
 			anomaly.AddComponent<AnomalyGrowCurveController>().GrowCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
 			var generator = anomaly.AddComponent<RandomAnomalyGenerator>();
-			generator.ZoneCenter = new Vector3(0f, 0f, -20f);
+			anomaly.transform.position = generator.ZoneCenter = new Vector3(0f, 0f, -20f);
 			generator.ArtifactReactionIDs.Add(1605);
 			anomaly.AddComponent<Anomalies.RandomAnomaly>();
 			// The streaming grid: 3 x 3 chunks of 100 m around the origin (Location/<level>/Prefabs/chunk_XX_ZZ).

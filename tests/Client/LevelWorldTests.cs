@@ -215,26 +215,24 @@ namespace Tests.Client
     
 
         [Fact]
-        public void AnAnomalyRegeneratedInItsZoneHurtsThePlayerAndAMobInside()
+        public void TheLevelsAnomalyStandsInItsZoneAndHurtsThePlayerAndAMobWhoWalkInAndNoOneAtTheStart()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
             Assert.Equal(1, Anomalies.RandomAnomaly.AnomaliesList.size);
-            Anomalies.RandomAnomaly anomaly = Anomalies.RandomAnomaly.AnomaliesList[0];
-            Anomalies.RandomAnomaly.ReGenerateAnomalies();
-            Vector3 at = anomaly.CachedTransform.position;
+            Vector3 at = Anomalies.RandomAnomaly.AnomaliesList[0].CachedTransform.position;
             Assert.InRange(at.x, -10f, 10f);
             Assert.InRange(at.z, -30f, -10f);
-            // The player and a mob step in; the player's health runs down, the mob is hurt.
+            // The player at the start is not in it; the player and the level's wolf that walk in are hurt.
             FPSPlayer fps = FPSPlayer.Instance;
-            fps.TeleportToPosition(at);
-            CharacterDamage mob = MobAhead(1f);
-            mob.CachedTransform.position = at;
-            var trigger = anomaly.GetComponent<AnomalyCollisionController>();
             float hp = fps.hitPoints;
-            trigger.SendMessage("OnTriggerEnter", fps.Collision);
-            trigger.SendMessage("OnTriggerEnter", mob.GetComponent<Collider>());
-            Assert.True(RunUntil(() => fps.hitPoints < hp && mob.hitPoints < 100f, 5f));
+            StartNetworkMenuTests.WalkTo(fps.CachedTransform.position);
+            EngineHost.RunFor(3f);
+            Assert.Equal(hp, fps.hitPoints);
+            CharacterDamage wolf = SpawnedMob(1);
+            StartNetworkMenuTests.WalkTo(at);
+            StartNetworkMenuTests.WalkTo(at, wolf.GetComponent<Collider>());
+            Assert.True(RunUntil(() => fps.hitPoints < hp && wolf.hitPoints < wolf.defaultHitPoints, 5f));
             Assert.True(NoExceptionInLevel());
         }
     

@@ -172,12 +172,12 @@ namespace Tests.Client
             Assert.True(NoException());
         }
 
-        /// <summary>Puts the player at the point (its feet); each trigger its collider then overlaps gets OnTriggerEnter, as
-        /// the engine sends it.</summary>
-        internal static void WalkTo(Vector3 point)
+        /// <summary>Puts the player (or the mob of the body given) at the point (its feet); each trigger its collider then
+        /// overlaps gets OnTriggerEnter, as the engine sends it.</summary>
+        internal static void WalkTo(Vector3 point, Collider body = null)
         {
-            FPSPlayer.Instance.CachedTransform.position = point;
-            Collider body = FPSPlayer.Instance.Collision;
+            body = body ?? FPSPlayer.Instance.Collision;
+            body.transform.position = point;
             foreach (Collider trigger in UnityEngine.Object.FindObjectsOfType<Collider>())
                 if (trigger.isTrigger && trigger.bounds.Intersects(body.bounds))
                     trigger.SendMessage("OnTriggerEnter", body);
