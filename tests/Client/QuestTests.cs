@@ -53,6 +53,51 @@ namespace Tests.Client
             Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]"));
         }
 
+        [Fact]
+        public void TheHermitsNextQuestNamesTheInfectedWhoseKeywordOpensItsInfoWindowAndKillingItCompletesTheQuest()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+            QuestGiver hermit = UnityEngine.Object.FindObjectsOfType<QuestGiver>().Single(g => g.QuestGiverID == 1550);
+            QuestTaskData TakeHermitsQuest(int id)
+            {
+                StartNetworkMenuTests.WalkTo(hermit.transform.position);
+                Assert.True(RunUntil(() => HUD.Instance.NightMessageButton.Visible && HUD.Instance.NightMessageButton.UserData == QuestTasksSettings.S.GetQuestDescriptor(id)));
+                HUD.Instance.NightMessageButton.SendMessage("OnClick");
+                DismissInfoBox();
+                return player.tasksManager.QuestTasks.Single(q => q.ID == id);
+            }
+            // With quests on, the hermit's cloth quest is done with the level box's cloth (as is the first quest); the player, back
+            // from the box, is given his next one.
+            UnityEngine.Object.FindObjectOfType<QuestSystemActivationTrigger>().SendMessage("OnTriggerEnter", FPSPlayer.Instance.Collision);
+            DismissInfoBox();
+            TakeHermitsQuest(2);
+            InventoryWindow box = OpenLevelBox();
+            TakeFromBox(box, i => i.ID == QuestTasksSettings.S.GetQuestDescriptor(2).TargetID);
+            box.CloseButton.SendMessage("OnClick");
+            DismissInfoBox();
+            Assert.True(RunUntil(() => player.PlayerData.IsQuestTaskCompleted(2)));
+            hermit.SendMessage("OnTriggerExit", FPSPlayer.Instance.Collision); // the player left him for the box
+            QuestTaskData quest = TakeHermitsQuest(3);
+            Assert.Equal(TaskTypes.KILL_MOB, quest.Type);
+
+            // The HUD's task details hold the keyword of the mob its description names; a tap opens that mob's window.
+            HUD.Instance.ActiveTaskCheckButton.SendMessage("OnClick");
+            MobInfoControl keyword = HUD.Instance.GetComponentsInChildren<MobInfoControl>().Single(k => k.MobID == quest.TargetID);
+            keyword.SendMessage("OnClick");
+            MobInfoWindow info = LevelWindowsTests.Opened<MobInfoWindow>();
+            Assert.Equal("Infected", info.MobTitleLabel.text);
+            Assert.Contains("Infected", quest.Description);
+            info.CloseButton.SendMessage("OnClick");
+
+            // The player kills the level's Infected: the quest is done.
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Any(c => c.ID == quest.TargetID)));
+            UnityEngine.Object.FindObjectsOfType<CharacterDamage>().First(c => c.ID == quest.TargetID).ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
+            Assert.Equal(1, quest.CurrentAmount);
+            Assert.True(RunUntil(() => player.PlayerData.IsQuestTaskCompleted(quest.ID)));
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray().SkipWhile(l => !l.Contains("host: level 'story' loaded")), l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
+        }
+
         /// <summary>The player walks up to the level's code-locked box and opens it with its code: the box's items show beside the inventory.</summary>
         internal static InventoryWindow OpenLevelBox()
         {
