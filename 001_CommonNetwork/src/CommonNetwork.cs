@@ -27,7 +27,6 @@ namespace CommonNetwork
         STORY2,
         SURVIVAL2,
         TUTORIAL,
-        TUTORIAL_STORY,
         TOWN_EVENT,
         HARDCORE,
         BATTLE,

@@ -350,7 +350,7 @@ public static class UI
 	{
 		// This is read once, when the box is built, so the Yes handler acts on the mode that was
 		// current when the box was shown.
-		bool bTutorialSkipping = (GlobalPlayerData.S.CurrentGameMode == GameModes.TUTORIAL_STORY);
+		bool bTutorialSkipping = (GlobalPlayerData.S.CurrentGameMode == GameModes.TUTORIAL);
 		
 		UIMessageBoxSettings msgBoxSettings = new UIMessageBoxSettings()
                                               {
@@ -422,12 +422,11 @@ public static class UI
 
 			case GameModes.STORY:
 		   	case GameModes.STORY2:
-		   	case GameModes.TUTORIAL_STORY:
+		   	case GameModes.TUTORIAL:
 				locKey = "UI/Settings/StorySuicideConfirmation";
 				break;
 
 		   	case GameModes.SURVIVAL:
-		   	case GameModes.TUTORIAL:
 				locKey = "UI/Settings/SurvivalSuicideConfirmation";
 				break;
 		}
@@ -1220,7 +1219,7 @@ public static class UI
 			case GameModes.STORY2:
 				checkpointTaskID = GlobalPlayerData.S.Story2ModeCheckpointActiveTaskID;
 				break;
-			case GameModes.TUTORIAL_STORY:
+			case GameModes.TUTORIAL:
 				checkpointTaskID = GlobalPlayerData.S.TutorialModeCheckpointActiveTaskID;
 				break;
 		}
@@ -1341,7 +1340,7 @@ public static class UI
 					GlobalPlayerData.S.Story2ModeCurrentDeathsCount     = 0;
 					break;
 
-				case GameModes.TUTORIAL_STORY:
+				case GameModes.TUTORIAL:
 					GlobalPlayerData.S.TutorialModeCheckpointActiveTaskID  = -1;
 					GlobalPlayerData.S.TutorialModeCurrentDeathsCount      = 0;
 					GlobalPlayerData.S.IsCurrentTutorialModeCompleted = false;
