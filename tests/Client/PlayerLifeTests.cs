@@ -25,10 +25,12 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void DeathOffersResurrectionAnItemOrTokensReviveDecliningProcessesTheDeath()
+        public void DeathOffersResurrectionAnItemOrTokensReviveDecliningProcessesTheDeathARestartOffersTheCheckpoint()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             FPSPlayer fps = FPSPlayer.Instance;
+            UnityEngine.Object.FindObjectOfType<QuestSystemActivationTrigger>().SendMessage("OnTriggerEnter", fps.Collision); // the first quest, the story's checkpoint
+            QuestTests.DismissInfoBox();
             GlobalPlayerData.S.GainCurrency(global::CommonNetwork.CurrencyType.GOLD_TOKENS, GameSettings.S.PlayerResurrectionCostInGoldTokens, global::CommonNetwork.CurrencyChangeReason.UNKNOWN);
 
             // A revival item carried is offered first: using it revives the player with the settings' share of HP.
@@ -60,6 +62,12 @@ namespace Tests.Client
             Assert.True(HUD.Instance.gameObject.activeInHierarchy);
             HUD.Instance.PauseButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIIngameMenuWindow && !UIWindowsManager.IsAnimating));
+
+            // Its restart asks, then offers the checkpoint by its task's title, in words.
+            Assert.Equal(Locale.Instance.Get("UI/Settings/StorySuicideConfirmation"), TutorialMenuTests.Restart((UIIngameMenuWindow)UIWindowsManager.TopWindow));
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && UIMessageBox.settings.RightButtonText == "Load checkpoint" && !UIWindowsManager.IsAnimating, 10f));
+            Assert.StartsWith("Restart from the checkpoint at the task ", UIMessageBox.settings.Message);
+            Assert.Contains("]Cloth[-]", UIMessageBox.settings.Message);
             Assert.True(NoException());
         }
 
