@@ -533,6 +533,8 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 				GlobalPlayerData.S.SaveData();
 			}
 		}
+		// With no game to continue, the list starts with the tutorial's entry: a finished or skipped tutorial selects the story's.
+		bSelectStoryMode = !Useful.CanGameBeContinued(defaultGameMode, defaultMapID);
 		CurrentState = States.DEFAULT;
 		if (Useful.CanGameBeContinued(defaultGameMode, defaultMapID))
 		{

@@ -215,7 +215,7 @@ namespace Tests.Client
     
 
         [Fact]
-        public void TheLevelsAnomalyStandsInItsZoneAndHurtsThePlayerAndAMobWhoWalkInAndNoOneAtTheStart()
+        public void TheLevelsAnomalyStandsInItsZoneAndHurtsThePlayerAndAMobWhoWalkInAndNoOneAtTheStartRegeneratedItStaysThere()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
@@ -229,6 +229,11 @@ namespace Tests.Client
             StartNetworkMenuTests.WalkTo(fps.CachedTransform.position);
             EngineHost.RunFor(3f);
             Assert.Equal(hp, fps.hitPoints);
+            // Regenerated (as an outburst does), it stays in its zone.
+            Anomalies.RandomAnomaly.ReGenerateAnomalies();
+            at = Anomalies.RandomAnomaly.AnomaliesList[0].CachedTransform.position;
+            Assert.InRange(at.x, -10f, 10f);
+            Assert.InRange(at.z, -30f, -10f);
             CharacterDamage wolf = SpawnedMob(1);
             StartNetworkMenuTests.WalkTo(at);
             StartNetworkMenuTests.WalkTo(at, wolf.GetComponent<Collider>());

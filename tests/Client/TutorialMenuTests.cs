@@ -56,11 +56,11 @@ namespace Tests.Client
             ForgetTheGameClient();
             using (var restarted = new GameHost(Host.Root))
             {
-                Assert.Equal(GameModes.STORY, GlobalPlayerData.S.CurrentGameMode);
                 StartAsTheLauncherRoutes(restarted);
                 Assert.True(RunUntil(() => UIGameMenu.Instance != null && UIGameMenu.Instance.CurrentState != UIGameMenu.States.NONE));
                 EngineHost.RunFor(1f);
                 Assert.Equal("start", Application.loadedLevelName);
+                Assert.Equal(GameModes.STORY, GlobalPlayerData.S.CurrentGameMode); // the menu has the story selected
                 Assert.True(NoException());
             }
         }
