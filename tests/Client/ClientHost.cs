@@ -79,12 +79,12 @@ namespace Tests.Client
             GameLauncher.RealTimeDeltaOnGameStart = NativePlugin.GetSystemUptime();
         }
 
-        /// <summary>Starts the client and, past the startup sync, goes on as the launcher does once its check has passed
-        /// (GameLauncher.Start, from the fog flag): its build check's box closed, the menu for a player who has finished the
-        /// tutorial (its own canOpenGameMenu), else the tutorial's first map.</summary>
-        protected void StartAsTheLauncherRoutes()
+        /// <summary>Starts the client (or a restarted one) and, past the startup sync, goes on as the launcher does once its
+        /// check has passed (GameLauncher.Start, from the fog flag): its build check's box closed, the menu for a player who has
+        /// finished the tutorial (its own canOpenGameMenu), else the tutorial's first map.</summary>
+        protected void StartAsTheLauncherRoutes(GameHost host = null)
         {
-            Host.Start();
+            (host ?? Host).Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
             PastTheBuildCheck();
             UIWindowsManager.GetOpenedWindow<UIMessageBox>().Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
@@ -109,20 +109,23 @@ namespace Tests.Client
 
         protected static bool Logged(string text) => EngineHost.LogLines.ToArray().Any(l => l.Contains(text));
 
+        /// <summary>The next process would start with no game client: a fresh player, not the entered level's (whose handlers
+        /// point at the level's destroyed objects), however the level was entered.</summary>
+        protected static void ForgetTheLevel()
+        {
+            SetStatic(typeof(GameClient), "_S", null);
+            SetStatic(typeof(GameClient), "WasInstantiated", false);
+            SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
+            SetStatic(typeof(GameClient), "_player", new Player());
+        }
+
         public void Dispose()
         {
             bool levelEntered = Logged("host: level '");
             Host.Dispose();
             EngineHost.Reset();
             if (levelEntered)
-            {
-                // The next test's process would start with no game client: a fresh player, not this level's (whose
-                // handlers point at the level's destroyed objects), however the level was entered.
-                SetStatic(typeof(GameClient), "_S", null);
-                SetStatic(typeof(GameClient), "WasInstantiated", false);
-                SetStatic(typeof(GameClient), "_HasPlayer", (byte)0);
-                SetStatic(typeof(GameClient), "_player", new Player());
-            }
+                ForgetTheLevel();
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
     }
