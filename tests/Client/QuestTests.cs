@@ -45,6 +45,8 @@ namespace Tests.Client
             Assert.EndsWith(Locale.Instance.Get("QuestTasks/STORY_FIND_CLOTH/CompletionMessage"), DismissInfoBox());
             Assert.True(RunUntil(() => player.tasksManager.QuestTasks.Count == 0));
             Assert.Equal(pooled + descriptor.SkillPoints, player.PlayerData.PooledSkillPoints);
+            // It is the story's last primary quest: the story is reported completed.
+            Assert.True(Logged("AppsFlyer: event Story mode completed"));
             Assert.Equal(journalEntries + 2, player.PlayerData.LogEntriesList.size);
             // The journal's log tab shows the quest's description as the quest builds it, not its template.
             HUD.Instance.OpenLogWindow();
