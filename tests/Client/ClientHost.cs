@@ -79,9 +79,9 @@ namespace Tests.Client
             GameLauncher.RealTimeDeltaOnGameStart = NativePlugin.GetSystemUptime();
         }
 
-        /// <summary>Starts the client and, past the startup sync, goes on as the launcher does once its check has passed
-        /// (GameLauncher.Start, from the fog flag): its build check's box closed, the menu for a player who has finished the
-        /// tutorial (its own canOpenGameMenu), else the tutorial's first map.</summary>
+        /// <summary>Starts the client (or a restarted one) and, past the startup sync, goes on as the launcher does once its
+        /// check has passed (GameLauncher.Start, from the fog flag): its build check's box closed, the menu for a player who has
+        /// finished the tutorial (its own canOpenGameMenu), else the tutorial's first map.</summary>
         protected void StartAsTheLauncherRoutes(GameHost host = null)
         {
             (host ?? Host).Start();
