@@ -64,7 +64,7 @@ namespace Tests.Client
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIIngameMenuWindow && !UIWindowsManager.IsAnimating));
 
             // Its restart asks, then offers the checkpoint by its task's title, in words.
-            Assert.Equal(Locale.Instance.Get("UI/Settings/StorySuicideConfirmation"), TutorialMenuTests.Restart((UIIngameMenuWindow)UIWindowsManager.TopWindow));
+            Assert.Equal(Locale.Instance.Get("UI/Settings/StorySuicideConfirmation"), TutorialTests.Restart((UIIngameMenuWindow)UIWindowsManager.TopWindow));
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && UIMessageBox.settings.RightButtonText == "Load checkpoint" && !UIWindowsManager.IsAnimating, 10f));
             Assert.StartsWith("Restart from the checkpoint at the task ", UIMessageBox.settings.Message);
             Assert.Contains("]Cloth[-]", UIMessageBox.settings.Message);
