@@ -58,12 +58,13 @@ public class ContractWindow : UIWindow
 		Close(AnimationTypes.FADE_AND_SCALE);
 	}
 
-	// A finished contract is completed when its window is closed, as with the action button.
 	private void onCloseButtonClick(UICustomButton button)
 	{
 		if (mode == Modes.COMPLETION)
+		{
 			onActionButtonClick(button);
-		else
-			Close(AnimationTypes.FADE_AND_SCALE);
+			return;
+		}
+		Close(AnimationTypes.FADE_AND_SCALE);
 	}
 }
