@@ -14,10 +14,8 @@ namespace Tests.Client
 
         protected ClientHost()
         {
-            EngineHost.Reset();
+            AsANewProcess();
             EngineHost.LogToConsole = false;
-            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
-            StartupNetworkSyncronization.Reset();
             SetStatic(typeof(StartupNetworkSyncronization), "StartSyncFinished", null); // no listener left by a client quit before its sync ended
             SetStatic(typeof(UI), "blocksCounter", 0); // a new process starts with input free, whatever the last test left blocked
             WeaponBehavior.HideWeapon = FPSGestures.AreGesturesBlocked = false; // and the weapon in hand, gestures free,
@@ -34,6 +32,15 @@ namespace Tests.Client
         /// </summary>
         private static void SetStatic(Type type, string name, object value) =>
             type.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, value);
+
+        /// <summary>After the client has quit, the next start is a new process's: the engine, the connection, the server time,
+        /// the global save, the currency statistics and the startup sync start empty (and the other classes given).</summary>
+        protected static void AsANewProcess(params Type[] alsoForget)
+        {
+            EngineHost.Reset();
+            ForgetLastRun(new[] { typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager) }.Concat(alsoForget).ToArray());
+            StartupNetworkSyncronization.Reset();
+        }
 
         protected static void ForgetLastRun(params Type[] types)
         {
@@ -79,15 +86,22 @@ namespace Tests.Client
             GameLauncher.RealTimeDeltaOnGameStart = NativePlugin.GetSystemUptime();
         }
 
+        /// <summary>Starts the client and, past the startup sync, makes the launcher's calls that follow its check and closes
+        /// the check's box.</summary>
+        protected static void StartPastTheBuildCheck(GameHost host)
+        {
+            host.Start();
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
+            PastTheBuildCheck();
+            UIWindowsManager.GetOpenedWindow<UIMessageBox>().Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
+        }
+
         /// <summary>Starts the client (or a restarted one) and, past the startup sync, goes on as the launcher does once its
         /// check has passed (GameLauncher.Start, from the fog flag): its build check's box closed, the menu for a player who has
         /// finished the tutorial (its own canOpenGameMenu), else the tutorial's first map.</summary>
         protected void StartAsTheLauncherRoutes(GameHost host = null)
         {
-            (host ?? Host).Start();
-            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
-            PastTheBuildCheck();
-            UIWindowsManager.GetOpenedWindow<UIMessageBox>().Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
+            StartPastTheBuildCheck(host ?? Host);
             GameLauncher.IsFogOfWarLoadingAllowed = true;
             GameLauncher launcher = GameLauncher.InstanceGameObject.GetComponent<GameLauncher>();
             if ((bool)typeof(GameLauncher).GetMethod("canOpenGameMenu", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(launcher, null))

@@ -75,16 +75,13 @@ namespace Tests.Client
                     Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && UIMessageBox.settings.Message == Locale.Instance.Get("UI/Settings/RestartNeededMessage")));
                     Assert.False(Logged("[Exception]"));
                 }
-                Restart();
+                AsANewProcess(typeof(Locale));
 
                 // The restart in the same folder, as the launcher goes on past its build check: the start screen (the terms are
                 // not accepted yet), its terms window, then the menu; all in the chosen language, which has every English key.
                 using (var restarted = new GameHost(root))
                 {
-                    restarted.Start();
-                    Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
-                    PastTheBuildCheck();
-                    UIWindowsManager.GetOpenedWindow<UIMessageBox>().Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
+                    StartPastTheBuildCheck(restarted);
                     Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
                     LoginScreenController.AddToScene();
                     EngineHost.RunFor(0.1f);
@@ -109,16 +106,8 @@ namespace Tests.Client
                     Assert.DoesNotContain(UIGameMenu.Instance.GetComponentsInChildren<UILabel>(), l => l.text.Length > 0 && (english.ContainsKey(l.text) || english.ContainsValue(l.text)));
                     Assert.False(Logged("[Exception]"));
                 }
-                Restart();
+                AsANewProcess(typeof(Locale));
             }
-        }
-
-        /// <summary>After the client has quit (its host disposed), the next start is a new process's.</summary>
-        private static void Restart()
-        {
-            EngineHost.Reset();
-            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager), typeof(Locale));
-            StartupNetworkSyncronization.Reset();
         }
 
         /// <summary>A language's texts as Locale reads them through Resources: "key=value" lines, '#' lines skipped.</summary>

@@ -37,9 +37,7 @@ namespace Tests.Client
             EngineHost.Quit();
             Assert.True(File.Exists(Path.Combine(Host.DocumentsFolder, ServerCurrencyStatisticsManager.saveFileName)));
 
-            EngineHost.Reset();
-            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
-            StartupNetworkSyncronization.Reset();
+            AsANewProcess();
             using (var restarted = new GameHost(Host.Root))
             {
                 Assert.Equal(30, GlobalPlayerData.S.GetCurrency(CurrencyType.CRYSTALS));
@@ -65,9 +63,7 @@ namespace Tests.Client
             EngineHost.Quit();
 
             // The next start: its balance (answered once the statistics are sent) keeps the grant and the earned points.
-            EngineHost.Reset();
-            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
-            StartupNetworkSyncronization.Reset();
+            AsANewProcess();
             using (var restarted = new GameHost(Host.Root))
             {
                 restarted.Start();

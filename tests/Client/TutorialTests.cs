@@ -74,9 +74,7 @@ namespace Tests.Client
         private GameHost StartAgainAtTheMenu()
         {
             EngineHost.Quit();
-            EngineHost.Reset();
-            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
-            StartupNetworkSyncronization.Reset();
+            AsANewProcess();
             ForgetTheGameClient();
             var restarted = new GameHost(Host.Root);
             StartAsTheLauncherRoutes(restarted);

@@ -29,9 +29,7 @@ namespace Tests.Client
             GlobalPlayerData.S.SaveData();
             EngineHost.Quit();
             Host.Uploads.Stop();
-            EngineHost.Reset();
-            ForgetLastRun(typeof(ServerConnection), typeof(ServerTime), typeof(GlobalPlayerData), typeof(ServerCurrencyStatisticsManager));
-            StartupNetworkSyncronization.Reset();
+            AsANewProcess();
             PlayerPrefs.SetString("asg-save-time", DateTime.Now.AddMinutes(-3).ToString());
             PlayerPrefs.Save();
             string[] documents = Directory.GetFiles(Host.DocumentsFolder).Select(Path.GetFileName).ToArray();
