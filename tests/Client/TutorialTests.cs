@@ -30,13 +30,15 @@ namespace Tests.Client
             }
             Assert.EndsWith(UI.GetQuestCompletionMessage(cloth.ID), QuestTests.DismissInfoBox());
 
-            // The next, the final one: a bandage, which the player crafts from the cloth.
+            // The next, the final one: a bandage, which the player crafts from the cloth with the HUD's shortcut.
             QuestTaskData bandage = null;
             Assert.True(RunUntil(() => (bandage = player.tasksManager.QuestTasks.SingleOrDefault(q => q.ID != cloth.ID)) != null));
             Assert.True(QuestTasksSettings.S.GetQuestDescriptor(bandage.ID).IsFinalPrimaryQuest);
             Assert.Equal(bandage.Description, QuestTests.DismissInfoBox());
             RecipeData recipe = RecipesManager.S.RecipesMap.Values.Single(r => r.ResultingItemID == bandage.TargetID);
-            HUD.Instance.StartItemCrafting(recipe, ShopsManager.S.GetAnyShopItem(recipe.ResultingItemID));
+            UICraftShortcutButton shortcut = null;
+            Assert.True(RunUntil(() => (shortcut = HUD.Instance.GetComponentsInChildren<UICraftShortcutButton>().FirstOrDefault(b => b.Visible && b.CurrentRecipe == recipe)) != null));
+            shortcut.SendMessage("OnClick");
             Assert.True(RunUntil(() => bandage.State == BaseTaskData.States.COMPLETED, 15f));
             var carried = new[] { player.Inventory.GetTotalAmount(cloth.TargetID), player.Inventory.GetTotalAmount(bandage.TargetID) };
             Assert.EndsWith(UI.GetQuestCompletionMessage(bandage.ID), QuestTests.DismissInfoBox());
