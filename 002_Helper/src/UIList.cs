@@ -129,11 +129,14 @@ public class UIList<T1, T2> where T1 : UIControl where T2 : UIListItemConfigurat
 		}
 	}
 
+	/// <summary>
+	/// The entry of the key, or null. A null key names no entry: the shop's goods all have it.
+	/// </summary>
 	public T2 GetItemByID(object uniqueID)
 	{
 		for (int i = 0; i < items.size; i++)
 		{
-			if (Equals(items.buffer[i].UniqueID, uniqueID))
+			if (uniqueID != null && Equals(items.buffer[i].UniqueID, uniqueID))
 			{
 				return items.buffer[i];
 			}

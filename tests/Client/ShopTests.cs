@@ -99,6 +99,33 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void TheBasesTabsListNeitherTheDefaultBackpackNorTheCrystals()
+        {
+            StartInBaseShop();
+            foreach (UICheckButton tab in ShopWindow.Instance.FilterButtonsGroup.GetComponentsInChildren<UICheckButton>())
+            {
+                tab.SendMessage("OnClick");
+                Assert.DoesNotContain(Entries(), e => e.CurrentItem != null && (e.CurrentItem.ID == 1800 || e.CurrentItem is SpecialItem s && s.SpecialType == SpecialItem.Types.CRYSTALS));
+            }
+        }
+
+        [Fact]
+        public void AGoodScrolledToFarDownTheEquipmentTabIsBoughtWithNoFault()
+        {
+            StartInBaseShop();
+            GameClient.player.PlayerData.SoftCurrency = 3;
+            Tab(ShopWindow.Filters.EQUIPMENT).SendMessage("OnClick");
+            int logged = EngineHost.LogLines.Count;
+            // The player drags the rows down to the fish, past the first screen, and taps it.
+            ShopItemsListConfigurator fish = Entries().Single(e => e.CurrentItem.ID == 1704);
+            Assert.True(Array.IndexOf(Entries(), fish) >= ShopWindow.Instance.VerticalItemsListView.Rows);
+            List().ScrollToItem(fish);
+            Rows().Single(i => i.CurrentItem.ID == 1704).ActionButton.onClick();
+            Assert.True(RunUntil(() => GameClient.player.Inventory.GetTotalAmount(1704) == 1 && GameClient.player.PlayerData.SoftCurrency == 0));
+            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Error]") || l.StartsWith("[Exception]"));
+        }
+
+        [Fact]
         public void OneTapSwitchesTheShopsTabs()
         {
             StartInBaseShop();
@@ -220,6 +247,13 @@ namespace Tests.Client
         /// <summary>The shop's rows that show an item.</summary>
         private static UIShopItem[] Rows() =>
             ShopWindow.Instance.GetComponentsInChildren<UIShopItem>().Where(i => i.Visible && i.CurrentItem != null).ToArray();
+
+        /// <summary>The shop's list, which the player's drag scrolls.</summary>
+        private static UIList<UIShopItem, ShopItemsListConfigurator> List() =>
+            (UIList<UIShopItem, ShopItemsListConfigurator>)typeof(ShopWindow).GetField("craftItemsList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ShopWindow.Instance);
+
+        /// <summary>Every entry of the shop's list, in view or not.</summary>
+        private static ShopItemsListConfigurator[] Entries() => Enumerable.Range(0, List().ItemsCount).Select(i => List()[i]).ToArray();
 
         /// <summary>Presses "Yes" on the premium purchase confirmation once it is shown.</summary>
         private static void Confirm()
