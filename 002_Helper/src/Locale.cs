@@ -102,8 +102,9 @@ public class Locale
 
 	private static Languages getGameLanguage()
 	{
-		// The global save is not loaded from here: before it exists the device language applies.
-		return GlobalPlayerData.IsInitialized ? GlobalPlayerData.S.GameLanguage : GetDeviceLanguage();
+		// A saved language applies from the first text, so an existing global save is loaded from
+		// here; before it exists the device language applies.
+		return GlobalPlayerData.IsInitialized || GlobalPlayerData.DoesSaveExist() ? GlobalPlayerData.S.GameLanguage : GetDeviceLanguage();
 	}
 
 	private static string getLocaleCode(Languages language)

@@ -87,13 +87,15 @@ namespace Tests.Client
         }
 
         /// <summary>Starts the client and, past the startup sync, makes the launcher's calls that follow its check and closes
-        /// the check's box.</summary>
-        protected static void StartPastTheBuildCheck(GameHost host)
+        /// the check's box; gives the box's message as shown.</summary>
+        protected static string StartPastTheBuildCheck(GameHost host)
         {
             host.Start();
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true && ServerCurrencyStatisticsManager.Instance != null));
             PastTheBuildCheck();
-            UIWindowsManager.GetOpenedWindow<UIMessageBox>().Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
+            UIMessageBox box = UIWindowsManager.GetOpenedWindow<UIMessageBox>();
+            box.Close(UIWindow.AnimationTypes.FADE_AND_SCALE);
+            return box.MessageLabel.text;
         }
 
         /// <summary>Starts the client (or a restarted one) and, past the startup sync, goes on as the launcher does once its

@@ -77,11 +77,12 @@ namespace Tests.Client
                 }
                 AsANewProcess(typeof(Locale));
 
-                // The restart in the same folder, as the launcher goes on past its build check: the start screen (the terms are
-                // not accepted yet), its terms window, then the menu; all in the chosen language, which has every English key.
+                // The restart in the same folder, as the launcher goes on past its build check: the check's box, the start screen
+                // (the terms are not accepted yet), its terms window, then the menu; all in the chosen language, which has every
+                // English key.
                 using (var restarted = new GameHost(root))
                 {
-                    StartPastTheBuildCheck(restarted);
+                    string buildCheckBox = StartPastTheBuildCheck(restarted);
                     Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
                     LoginScreenController.AddToScene();
                     EngineHost.RunFor(0.1f);
@@ -89,6 +90,7 @@ namespace Tests.Client
                     Assert.True(code != "en", GlobalPlayerData.S.GameLanguage + " has no texts");
                     Dictionary<string, string> texts = Texts(code);
                     Assert.Empty(english.Keys.Except(texts.Keys));
+                    Assert.Equal(texts["UI/CompromisedBuild/Message"], buildCheckBox);
 
                     LoginScreenController.Instance.AgeCheckBox.onClick();
                     LoginScreenController.Instance.StartGameButton.onClick();

@@ -44,6 +44,23 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void ALoadOverTheStrengthIsReportedOnTheHudInWords()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Player player = GameClient.player;
+
+            // The player carries a tenth more than the strength bears: the HUD says so in words.
+            Item heavy = ShopsManager.S.GetShopData(0).ItemsList.ToArray().OrderBy(i => i.Weight).Last();
+            player.Inventory.AddClonedItem(heavy.Clone(), (int)(player.PlayerData.StrengthValue * 1100f / heavy.Weight) + 1);
+            // Game time runs fast past the minute-long message of the failed genuineness check, queued before it.
+            string shown = null;
+            Time.timeScale = 30f;
+            Assert.True(RunUntil(() => (shown = HUD.Instance.GetComponentsInChildren<UIPopupLabel>().Select(p => p.Label.text).FirstOrDefault(t => t.Contains("Overweight"))) != null));
+            Time.timeScale = 1f;
+            Assert.Equal("Overweight", shown);
+        }
+
+        [Fact]
         public void SatiationFallsWithTimeAndEatingRaisesIt()
         {
             StartInStoryLevel();

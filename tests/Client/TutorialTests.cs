@@ -118,6 +118,10 @@ namespace Tests.Client
                 EngineHost.RunFor(1f);
                 Assert.Equal("start", Application.loadedLevelName);
                 Assert.Equal(GameModes.STORY, GlobalPlayerData.S.CurrentGameMode); // the menu has the story selected
+                // The tutorial's entry, selected, says it is completed.
+                StartNetworkMenuTests.Click(UIGameMenu.Instance, UIGameMenu.States.STORY, MapsDescriptions.S.GetFirstMapByMode(GameModes.TUTORIAL).ID);
+                Assert.True(RunUntil(() => UIGameMenu.Instance.TutorialCompletionLabel.Visible));
+                Assert.Equal("Tutorial completed", UIGameMenu.Instance.TutorialCompletionLabel.text);
                 Assert.True(NoException());
             }
         }
