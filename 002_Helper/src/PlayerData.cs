@@ -1966,7 +1966,8 @@ public class PlayerData : ISupportDebuffs, ISerializable
 			}
 
 			// Non-special goods are counted per playthrough in SynchedIAPContainersMap, which
-			// Reset clears. A new playthrough therefore grants them again.
+			// Reset clears. A new playthrough therefore grants them again, but not a set's special
+			// items (crystals): like a container's own, they are counted in the global map.
 			bool bRedeemedBefore = true;
 			int balance;
             if (!this.SynchedIAPContainersMap.TryGetValue( id, out balance ) )
@@ -1977,9 +1978,16 @@ public class PlayerData : ISupportDebuffs, ISerializable
 
 			if ( balance < soomlaBalance )
 			{
+				int globalBalance;
+				this.globalPlayerData.SynchedIAPContainersMap.TryGetValue( id, out globalBalance );
 				for ( int counter = balance; counter < soomlaBalance; ++counter )
 				{
-					this.Owner.ProcessIAPItemPurchase( container, !bIsIAPLocked, !bIsIAPLocked );
+					this.Owner.ProcessIAPItemPurchase( container, !bIsIAPLocked, !bIsIAPLocked, false, false, counter < globalBalance );
+				}
+				if ( container.Type == IAPContainer.EntityTypes.SET && globalBalance < soomlaBalance )
+				{
+					this.globalPlayerData.RegisterGlobalIAPContainerPurchase( id, soomlaBalance );
+					bGlobalIAPProcessed = true;
 				}
 			}
 			else if ( balance > soomlaBalance )

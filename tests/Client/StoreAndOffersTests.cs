@@ -45,6 +45,30 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void ABoughtPacksCrystalsAreNotPaidAgainWhenAnotherModeIsStarted()
+        {
+            StartInLevelWithStore();
+            int crystals = GlobalPlayerData.S.Crystals;
+            SoomlaStore.CompletePurchaseForTest(SoomlaAssets.STARTER_PACK_OFFER_ITEM_ID);
+            Assert.True(RunUntil(() => GlobalPlayerData.S.Crystals == crystals + 100));
+
+            // Left by the pause menu for the menu, where the player starts the second story: its start gives the pack's supplies
+            // again, not its crystals.
+            HUD.Instance.PauseButton.SendMessage("OnClick");
+            LevelWindowsTests.Opened<UIIngameMenuWindow>().MenuButtonsGroup.GetComponentsInChildren<UICustomButton>().Single(b => b.Text == Locale.Instance.Get("UI/Settings/ReturnToMenu")).SendMessage("OnClick");
+            LevelWindowsTests.Opened<UIMessageBox>().RightButton.SendMessage("OnClick");
+            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
+            StartNetworkMenuTests.Click(menu, UIGameMenu.States.STORY, MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY2).ID);
+            Assert.True(RunUntil(() => menu.LeftButton.Visible && !menu.LeftButton.IsDisabled));
+            menu.LeftButton.onClick();
+            Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && Count(3) >= 5, 40f));
+            EngineHost.RunFor(1f);
+            Assert.Equal(global::CommonNetwork.GameModes.STORY2, GlobalPlayerData.S.CurrentGameMode);
+            Assert.Equal(crystals + 100, GlobalPlayerData.S.Crystals);
+            NoException();
+        }
+
+        [Fact]
         public void TwoItemsAreBoughtWithCrystalsTooFewCrystalsAreRefusedAndAnAdItemNeedsAWatchedAd()
         {
             StartInLevelWithStore();
