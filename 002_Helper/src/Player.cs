@@ -585,7 +585,7 @@ public class Player {
     // bAllowAutoWeaponsEquip is false during the game start - all available weapons were explicitly equipped already
     // bShowPopupMessages is false during the game start - we already notified player about given items
     // bAgregatePopupMessages is true during the game session & during the game restoration, when items are returned
-	public bool ProcessIAPItemPurchase(IAPContainer container, bool bAllowAutoWeaponsEquip, bool bShowPopupMessages, bool bAgregatePopupMessages = false, bool bSynchronization = false, bool bSpecialItemsGiven = false) {
+	public bool ProcessIAPItemPurchase(IAPContainer container, bool bAllowAutoWeaponsEquip, bool bShowPopupMessages, bool bAgregatePopupMessages = false, bool bSynchronization = false) {
 		bool bRes = false;
 
         // Spending currency and analytics are skipped during synchronization, since the purchase
@@ -635,10 +635,6 @@ public class Player {
                             Debug.LogError("Unsupported IAP set container type " + container.Type + "!");
                             continue;
                         }
-
-                        // A set's special items (crystals) are global: given once, not in each playthrough.
-                        if (bSpecialItemsGiven && ShopsManager.S.GetAnyShopItem(setItem.EntityID) is SpecialItem)
-                            continue;
 
                         // For a set, only the result of the last item is returned.
                         bRes = ProcessIAPItemPurchase(setItem.EntityID, setItem.Amount, bAllowAutoWeaponsEquip, bShowPopupMessages, bAgregatePopupMessages);

@@ -1966,8 +1966,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 			}
 
 			// Non-special goods are counted per playthrough in SynchedIAPContainersMap, which
-			// Reset clears. A new playthrough therefore grants them again, but not a set's special
-			// items (crystals): like a container's own, they are counted in the global map.
+			// Reset clears. A new playthrough therefore grants them again.
 			bool bRedeemedBefore = true;
 			int balance;
             if (!this.SynchedIAPContainersMap.TryGetValue( id, out balance ) )
@@ -1978,16 +1977,9 @@ public class PlayerData : ISupportDebuffs, ISerializable
 
 			if ( balance < soomlaBalance )
 			{
-				int globalBalance;
-				this.globalPlayerData.SynchedIAPContainersMap.TryGetValue( id, out globalBalance );
 				for ( int counter = balance; counter < soomlaBalance; ++counter )
 				{
-					this.Owner.ProcessIAPItemPurchase( container, !bIsIAPLocked, !bIsIAPLocked, false, false, counter < globalBalance );
-				}
-				if ( container.Type == IAPContainer.EntityTypes.SET && globalBalance < soomlaBalance )
-				{
-					this.globalPlayerData.RegisterGlobalIAPContainerPurchase( id, soomlaBalance );
-					bGlobalIAPProcessed = true;
+					this.Owner.ProcessIAPItemPurchase( container, !bIsIAPLocked, !bIsIAPLocked );
 				}
 			}
 			else if ( balance > soomlaBalance )

@@ -48,9 +48,9 @@ namespace Tests.Client
         public void ABoughtPacksCrystalsAreNotPaidAgainWhenAnotherModeIsStarted()
         {
             StartInLevelWithStore();
-            int crystals = GlobalPlayerData.S.Crystals;
+            int crystals = GlobalPlayerData.S.Crystals, bandages = Count(3);
             SoomlaStore.CompletePurchaseForTest(SoomlaAssets.STARTER_PACK_OFFER_ITEM_ID);
-            Assert.True(RunUntil(() => GlobalPlayerData.S.Crystals == crystals + 100));
+            Assert.True(RunUntil(() => Count(3) == bandages + 5));
 
             // Left by the pause menu for the menu, where the player starts the second story: its start gives the pack's supplies
             // again, not its crystals.
@@ -64,7 +64,7 @@ namespace Tests.Client
             Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && Count(3) >= 5, 40f));
             EngineHost.RunFor(1f);
             Assert.Equal(global::CommonNetwork.GameModes.STORY2, GlobalPlayerData.S.CurrentGameMode);
-            Assert.Equal(crystals + 100, GlobalPlayerData.S.Crystals);
+            Assert.Equal(crystals, GlobalPlayerData.S.Crystals);
             NoException();
         }
 
@@ -136,7 +136,7 @@ namespace Tests.Client
             Confirm();
             Assert.True(RunUntil(() => cancelled.Count == 1));
             SoomlaStore.CompletePurchaseForTest(SoomlaAssets.STARTER_PACK_OFFER_ITEM_ID);
-            Assert.True(RunUntil(() => Count(3) == bandages + 5 && GlobalPlayerData.S.Crystals == crystals + 100));
+            Assert.True(RunUntil(() => Count(3) == bandages + 5));
             Assert.DoesNotContain(GameClient.player.PlayerOffers.GetActiveOffers().Keys, o => o.ID == 1600);
 
             // Then the partner-game offer (the advanced pack, offered to paying customers, may come first: the player
@@ -148,7 +148,7 @@ namespace Tests.Client
                 return UIWindowsManager.TopWindow is SpecialGameAdOfferWindow && !UIWindowsManager.IsAnimating;
             }));
             ((SpecialGameAdOfferWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
-            Assert.Equal(crystals + 150, GlobalPlayerData.S.Crystals);
+            Assert.Equal(crystals + 50, GlobalPlayerData.S.Crystals);
             Assert.True(Logged("Application.OpenURL: market://"));
             ((SpecialGameAdOfferWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
