@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Things lying in the world that the player can take by hand (pickups, landed throwables): once a
 /// frame they are gathered into the nearest one within the manual pickup distance in view, and the
-/// nearest one behind the player. Only those canTake allows count.
+/// nearest one behind the player. Only those canTake allows count. With automatic pickup the one
+/// the manual button would offer is taken by itself.
 /// </summary>
 public class NearestPickups<T> where T : CachedMonoBehaviour
 {
@@ -28,6 +29,12 @@ public class NearestPickups<T> where T : CachedMonoBehaviour
 	public T NearestNonVisible
 	{
 		get { aggregate(); return nearestNonVisible; }
+	}
+
+	/// <summary>With automatic pickup, whether the item is one the manual button would offer, to be taken by itself.</summary>
+	public bool IsTakenAutomatically(T item)
+	{
+		return (item == NearestVisible || item == NearestNonVisible) && GlobalPlayerData.S.Settings.AutoLootPickup;
 	}
 
 	public void Add(T item)

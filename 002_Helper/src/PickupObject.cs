@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// An item lying in the world. The enabled pickups are gathered each frame into the nearest one
 /// the player can take by hand (within the manual pickup distance): the nearest in view, and the
-/// nearest behind the player. Picking it up puts a copy of its item in the inventory.
+/// nearest behind the player. Picking it up puts a copy of its item in the inventory; with automatic
+/// pickup that nearest one is picked up by itself.
 /// </summary>
 public class PickupObject : CachedMonoBehaviour
 {
@@ -39,6 +40,12 @@ public class PickupObject : CachedMonoBehaviour
 	protected virtual void OnDisable()
 	{
 		pickups.Remove(this);
+	}
+
+	protected virtual void Update()
+	{
+		if (pickups.IsTakenAutomatically(this))
+			TryToPickItem();
 	}
 
 	public virtual Item GetItemData()

@@ -4,7 +4,8 @@ using UnityEngine;
 /// A thrown object or a shot arrow. It flies at Speed towards its target (a transform it
 /// follows, or a point); on arrival it hurts the target mob (MinDamage..MaxDamage, times the
 /// arrow multiplier) and, with an explosion radius, everything around. Afterwards it lies where
-/// it fell and the player can take it back (ItemID) from within the manual pickup distance.
+/// it fell and the player can take it back (ItemID) from within the manual pickup distance, by
+/// itself with automatic pickup.
 /// </summary>
 public class Throwable : CachedMonoBehaviour
 {
@@ -42,7 +43,11 @@ public class Throwable : CachedMonoBehaviour
 	protected virtual void Update()
 	{
 		if (bLanded)
+		{
+			if (landedThrowables.IsTakenAutomatically(this))
+				TryToPick();
 			return;
+		}
 
 		Transform aim = ArrowCurrentAATarget != null ? ArrowCurrentAATarget : TargetTransform;
 		Vector3 target = aim != null ? aim.position + (aim == ArrowCurrentAATarget ? ArrowCurrentAAOffset : Vector3.zero) : TargetPosition;

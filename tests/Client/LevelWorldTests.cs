@@ -350,7 +350,11 @@ namespace Tests.Client
             EnterTheStoryLevelPastTheBuildCheck();
             SpawnedMob(1).ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 2));
-            UnityEngine.Object.FindObjectsOfType<PickupObject>()[0].TryToPickItem();
+            StartNetworkMenuTests.WalkTo(new Vector3(0f, 0f, 2f)); // the quest system's trigger, where the items lie: its first quest
+            QuestTests.DismissInfoBox();
+            // The player walks up to one from the side away from the other, just within the 2 m reach of the first only.
+            Vector3[] lying = UnityEngine.Object.FindObjectsOfType<PickupObject>().Select(p => p.transform.position).ToArray();
+            StartNetworkMenuTests.WalkTo(lying[0] + (lying[0] - lying[1]).normalized * 1.9f);
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Length == 1 && UnityEngine.Object.FindObjectsOfType<PickupObject>().Length == 1));
             // The level is left by its zone exit (the spawned world is saved as it is left); a save in the base leaves that
             // world's file as it was, and the level is entered again from there.
@@ -367,6 +371,31 @@ namespace Tests.Client
             EngineHost.RunFor(2f);
             Assert.Equal(new[] { 2 }, UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Select(c => c.ID));
             Assert.Single(UnityEngine.Object.FindObjectsOfType<PickupObject>());
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
+        public void WithManualPickupChosenInTheSettingsAnItemLyingInReachIsTakenByTheHUDsPickupButton()
+        {
+            EnterTheStoryLevelPastTheBuildCheck();
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f)); // the story's first view of the level
+            StartNetworkMenuTests.WalkTo(new Vector3(0f, 0f, 2f)); // the quest system's trigger, where the items lie: its first quest
+            QuestTests.DismissInfoBox();
+            HUD.Instance.PauseButton.SendMessage("OnClick");
+            TutorialTests.Press(LevelWindowsTests.Opened<UIIngameMenuWindow>(), "UI/IngameMenu/SettingsWindow");
+            SettingsWindow settings = LevelWindowsTests.Opened<SettingsWindow>();
+            settings.AutomaticLootPickupCheckBox.SendMessage("OnClick");
+            settings.CloseButton.SendMessage("OnClick");
+            LevelWindowsTests.Opened<UIIngameMenuWindow>().CloseButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            // Walked up to a metre short of an item, within reach, the items stay until the button is pressed; it takes one.
+            Func<int> lying = () => UnityEngine.Object.FindObjectsOfType<PickupObject>().Length;
+            Assert.True(RunUntil(() => lying() == 2));
+            StartNetworkMenuTests.WalkTo(UnityEngine.Object.FindObjectOfType<PickupObject>().transform.position + Vector3.back);
+            Assert.True(RunUntil(() => HUD.Instance.LootPickupButton.Visible));
+            Assert.Equal(2, lying());
+            HUD.Instance.LootPickupButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => lying() == 1));
             Assert.True(NoExceptionInLevel());
         }
 

@@ -24,10 +24,11 @@ namespace Tests.Client
             PickupObject[] pickups = null;
             Assert.True(RunUntil(() => (pickups = UnityEngine.Object.FindObjectsOfType<PickupObject>().Where(p => p.GetItemData().ID == cloth.TargetID).ToArray()).Length == 2));
             foreach (PickupObject pickup in pickups)
-            {
-                StartNetworkMenuTests.WalkTo(pickup.transform.position);
-                pickup.TryToPickItem();
-            }
+                if (pickup != null) // unless taken with the other, lying within reach of it
+                {
+                    StartNetworkMenuTests.WalkTo(pickup.transform.position);
+                    Assert.True(RunUntil(() => pickup == null));
+                }
             Assert.EndsWith(UI.GetQuestCompletionMessage(cloth.ID), QuestTests.DismissInfoBox());
 
             // The next, the final one: a bandage, which the player crafts from the cloth.
@@ -83,7 +84,7 @@ namespace Tests.Client
         }
 
         /// <summary>Presses the pause menu's item of that text.</summary>
-        private static void Press(UIIngameMenuWindow menu, string item) =>
+        internal static void Press(UIIngameMenuWindow menu, string item) =>
             menu.MenuButtonsGroup.GetComponentsInChildren<UICustomButton>().Single(b => b.Text == Locale.Instance.Get(item)).SendMessage("OnClick");
 
         /// <summary>The pause menu's settings, their restart: gives the question asked, answered Yes.</summary>
