@@ -55,7 +55,7 @@ namespace Tests.Client
             // Left by the pause menu for the menu, where the player starts the second story: its start gives the pack's supplies
             // again, not its crystals.
             HUD.Instance.PauseButton.SendMessage("OnClick");
-            LevelWindowsTests.Opened<UIIngameMenuWindow>().MenuButtonsGroup.GetComponentsInChildren<UICustomButton>().Single(b => b.Text == Locale.Instance.Get("UI/Settings/ReturnToMenu")).SendMessage("OnClick");
+            TutorialTests.Press(LevelWindowsTests.Opened<UIIngameMenuWindow>(), "UI/Settings/ReturnToMenu");
             LevelWindowsTests.Opened<UIMessageBox>().RightButton.SendMessage("OnClick");
             UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
             StartNetworkMenuTests.Click(menu, UIGameMenu.States.STORY, MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.STORY2).ID);
