@@ -288,8 +288,9 @@ namespace Run
 
 			level.SetActive(true);
 
-			// A code-locked box (code 351) 8 m off the start, holding two pieces of cloth and a piece of firewood, in the levels
-			// whose quests take its cloth (the story's and the adventure's). Saved like any box, it is placed once the level has
+			// A code-locked box (code 351) 8 m off the start, behind it, away from the ground where the story's spawner lays its
+			// pickups (automatic pickup would take one lying beside the box as the player steps up to it), holding two pieces
+			// of cloth and a piece of firewood, in the levels whose quests take its cloth (the story's and the adventure's). Saved like any box, it is placed once the level has
 			// woken and its save is loaded (by the game client, made here when the level's wake made none, as after the menu's
 			// reset) only if the save restored none.
 			if (GameClient.S != null && !Array.Exists(WarehouseTrigger.AllWarehouses.ToArray(), w => w.Type == WarehouseTrigger.Types.CODE_LOCKED_BOX)
@@ -297,7 +298,7 @@ namespace Run
 			{
 				var box = Child(level, "CodeLockedBox").AddComponent<WarehouseTrigger>();
 				box.PrefabName = "Constructions/CodeLockedBox";
-				box.transform.position = new Vector3(-8f, 0f, 8f);
+				box.transform.position = new Vector3(-8f, 0f, -8f);
 				box.Type = WarehouseTrigger.Types.CODE_LOCKED_BOX;
 				box.Code = 351;
 				box.Warehouse = new ItemsStorage();
