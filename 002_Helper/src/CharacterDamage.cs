@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// A mob's health. It is set up from the mob's monster description (Init), takes damage with
 /// backstab and per-type modifiers, angers the mob's brain when hit, and on death tells the
-/// anomalies, the tasks and the wave controllers.
+/// anomalies, the player's statistics and skill points, the tasks and the wave controllers.
 /// </summary>
 public class CharacterDamage : CachedMonoBehaviour
 {
@@ -160,6 +160,8 @@ public class CharacterDamage : CachedMonoBehaviour
 		CripplingAnomaly.OnNPCDeath(CachedGameObject);
 		if (bByPlayer && GameClient.HasPlayer)
 		{
+			GameClient.player.PlayerStatistics.RegisterKilledMob(ID);
+			GameClient.player.PlayerData.AddSkillPoints(skillPoints, CommonNetwork.CurrencyChangeReason.UNKNOWN);
 			GameClient.player.tasksManager.OnMobKilled(ID, MobFamilyType);
 			if (MasterSpawner.S != null)
 				MasterSpawner.S.PassKillToWave();

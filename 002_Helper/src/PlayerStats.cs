@@ -98,6 +98,14 @@ public class PlayerStats
 		TotalBrokenWeaponsCount++;
 	}
 
+	public void RegisterKilledMob(int mobID)
+	{
+		register(mobKillsMap, mobID);
+		TotalMobsKilled++;
+		CurrentPlaythroughKilledMobs++;
+		KilledMobsPerDay++;
+	}
+
 	public int GetMobKillsCount(int mobID) { return getCount(mobKillsMap, mobID); }
 	public int GetPickedItemsCount(int itemID) { return getCount(pickedItemsMap, itemID); }
 	public int GetPickedWeaponsCount(int itemID) { return getCount(pickedWeaponsMap, itemID); }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -396,6 +397,29 @@ namespace Tests.Client
             Assert.Equal(2, lying());
             HUD.Instance.LootPickupButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => lying() == 1));
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
+        public void TheWolfKilledByThePlayerIsCountedOnTheStatisticsTabAndPaysItsSkillPoints()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            CharacterDamage wolf = SpawnedMob(1);
+            int points = wolf.skillPoints;
+            Assert.True(points > 0);
+            wolf.ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
+            // The pause menu's journal, its statistics tab: the wolf's points pooled beside the balance on the first row.
+            HUD.Instance.PauseButton.SendMessage("OnClick");
+            TutorialTests.Press(LevelWindowsTests.Opened<UIIngameMenuWindow>(), "UI/IngameMenu/TasksWindow");
+            GlobalTasksWindow journal = LevelWindowsTests.Opened<GlobalTasksWindow>();
+            journal.FilterButtonsGroup.GetComponentsInChildren<UICheckButton>().Single(t => (GlobalTasksWindow.Filters)t.UserData == GlobalTasksWindow.Filters.STATISTICS).SendMessage("OnClick");
+            Func<string, string> row = name => journal.StatisticsListView.GetComponentsInChildren<UICharacteristic>().Single(r => r.Visible && r.NameLabel.text == Locale.Instance.Get(name)).ValueLabel.text;
+            Assert.Equal(GlobalPlayerData.S.SkillPoints + " (+" + points + ")", row("UI/Statistics/TotalSkillPoints"));
+            // The player drags the rows down to the kills' row: one.
+            object list = typeof(GlobalTasksWindow).GetField("statisticsList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(journal);
+            var items = (BetterList<StatisticsListConfigurator>)list.GetType().GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+            list.GetType().GetMethod("ScrollToItem").Invoke(list, new object[] { items.ToArray().Single(i => i.Title == Locale.Instance.Get("UI/Statistics/TotalMobsKilled")) });
+            Assert.Equal("1", row("UI/Statistics/TotalMobsKilled"));
             Assert.True(NoExceptionInLevel());
         }
 
