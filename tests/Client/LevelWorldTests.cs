@@ -424,6 +424,21 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void TheWolfKilledByThePlayerIsNamedInWordsInTheKillsPopup()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            // Game time runs fast past the minute-long message of the failed genuineness check, which holds back any other.
+            Func<string[]> shown = () => HUD.Instance.GetComponentsInChildren<UIPopupLabel>().Where(p => p.Visible).Select(p => p.Label.text).ToArray();
+            Time.timeScale = 30f;
+            Assert.True(RunUntil(() => !shown().Any(t => t.Contains("genuine"))));
+            Time.timeScale = 1f;
+            SpawnedMob(1).ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
+            Assert.True(RunUntil(() => shown().Any(t => t.Length > 0), 3f));
+            Assert.Equal("Infected killed", shown().Single(t => t.Length > 0));
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
         public void AFistSwingHitsASpawnedMobStandingRightAgainstThePlayer()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
