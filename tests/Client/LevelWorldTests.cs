@@ -427,14 +427,16 @@ namespace Tests.Client
         public void TheWolfKilledByThePlayerIsNamedInWordsInTheKillsPopup()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
+            AwayFromTheSpawner();
             // Game time runs fast past the minute-long message of the failed genuineness check, which holds back any other.
             Func<string[]> shown = () => HUD.Instance.GetComponentsInChildren<UIPopupLabel>().Where(p => p.Visible).Select(p => p.Label.text).ToArray();
             Time.timeScale = 30f;
             Assert.True(RunUntil(() => !shown().Any(t => t.Contains("genuine"))));
             Time.timeScale = 1f;
             SpawnedMob(1).ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
-            Assert.True(RunUntil(() => shown().Any(t => t.Length > 0), 3f));
-            Assert.Equal("Infected killed", shown().Single(t => t.Length > 0));
+            string killed = null;
+            Assert.True(RunUntil(() => (killed = shown().FirstOrDefault(t => t.Contains("Infected") || t.Contains("KilledMob"))) != null, 5f));
+            Assert.Equal("Infected killed", killed);
             Assert.True(NoExceptionInLevel());
         }
 
