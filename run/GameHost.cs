@@ -189,6 +189,9 @@ namespace Run
 			fpsPlayer.weaponCameraObj = weaponCamera;
 			fpsPlayer.weaponObj = weapons;
 			fpsPlayer.levelLoadFadeObj = Resources.Load<GameObject>("LevelLoadFadeObj");
+			// The HUD's move stick and the drag that turns the view (off a phone, the mouse's left button): no push counts within
+			// 5 UI units of the stick's centre.
+			player.AddComponent<FPSGestures>().MoveStickThreshold = 5f;
 
 			// The sky, fog and ambient light over the day (midnight, noon, midnight), the low-end device's too; a dark
 			// night's darker still.

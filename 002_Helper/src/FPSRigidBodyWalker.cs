@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's legs: reads the movement keys into inputX/inputY (unless another script
+/// The player's legs: reads the movement keys and the HUD's move stick into inputX/inputY (unless another script
 /// drives them, as ladders do), handles sprint (only forward, when allowed and not cancelled),
 /// crouching and jumping, and moves the player along the ground at a speed scaled by the
 /// player's slowdown and the water. Climbing, swimming and falling are reported through the
@@ -68,6 +68,7 @@ public class FPSRigidBodyWalker : CachedMonoBehaviour
 				if (Input.GetKey(keys.MoveForward.Code)) inputY += 1f;
 				if (Input.GetKey(keys.MoveBack.Code)) inputY -= 1f;
 				inputX = Input.GetAxisRaw("Horizontal");
+				if (FPSGestures.S != null) { inputX += FPSGestures.S.MoveStickPosition.x; inputY += FPSGestures.S.MoveStickPosition.y; }
 				if (Input.GetKeyDown(keys.Crouch.Code))
 					crouchState = !crouchState;
 				if (Input.GetKeyDown(KeyCode.Space))

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's view: mouse movement turns it (rotationX yaw, rotationY pitch, clamped), weapon
+/// The player's view: mouse movement or a drag on the screen (FPSGestures) turns it (rotationX yaw, rotationY pitch, clamped), weapon
 /// recoil adds a kick that fades back out, and it stands still while blocked (a QTE, a knock
 /// down).
 /// </summary>
@@ -39,8 +39,10 @@ public class SmoothMouseLook : CachedMonoBehaviour
 	{
 		if (!IsBlocked && !IsPlayerKnockedDown && !UI.IsInputBlocked)
 		{
-			rotationX += Input.GetAxis("Mouse X") * sensitivityX;
-			rotationY = Mathf.Clamp(rotationY + Input.GetAxis("Mouse Y") * sensitivityY, minimumY, maximumY);
+			// A drag on the screen counts as the engine's mouse axes count a move (0.1 a pixel), in UI units.
+			Vector2 drag = FPSGestures.S != null ? FPSGestures.S.CameraRotDelta * 0.1f : Vector2.zero;
+			rotationX += (Input.GetAxis("Mouse X") + drag.x) * sensitivityX;
+			rotationY = Mathf.Clamp(rotationY + (Input.GetAxis("Mouse Y") + drag.y) * sensitivityY, minimumY, maximumY);
 		}
 
 		float recovery = Mathf.Clamp01(recoilRecovery * Time.deltaTime);

@@ -97,6 +97,34 @@ namespace Tests.Client
     
 
         [Fact]
+        public void TheHUDsMoveStickHeldOffItsCentreWalksThePlayerThatWayAndADragElsewhereTurnsTheView()
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            Assert.True(RunUntil(() => !FPSPlayer.IsObserverMode, 15f));
+            AwayFromTheSpawner();
+            FPSPlayer fps = FPSPlayer.Instance;
+            SmoothMouseLook look = fps.FPSWalkerComponent.SmoothMouseLookComponent;
+            Vector3 start = fps.CachedTransform.position, right = fps.mainCamTransform.right;
+            // Off a phone the pointer is the mouse's left button: held on the stick, right of its centre, within its radius.
+            Vector2 stick = (Vector2)HUD.Instance.JoystickBackground.cachedTransform.localPosition * UIRoot.LogicalMultiplier;
+            Input.mousePosition = stick + new Vector2(HUD.Instance.MoveStickRadius * 0.8f, 0f);
+            Input.SetKey(KeyCode.Mouse0, true);
+            EngineHost.RunFor(1f);
+            Input.SetKey(KeyCode.Mouse0, false);
+            EngineHost.RunFrames(1);
+            Assert.True(Vector3.Dot(fps.CachedTransform.position - start, right) > 1f);
+            // Released, then pressed elsewhere and dragged rightwards: the view turns right.
+            float yaw = look.rotationX;
+            Input.mousePosition = stick + new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Input.SetKey(KeyCode.Mouse0, true);
+            for (int i = 0; i < 10; i++, EngineHost.RunFrames(1))
+                Input.mousePosition += Vector3.right * 10f;
+            Input.SetKey(KeyCode.Mouse0, false);
+            Assert.True(look.rotationX > yaw + 5f);
+            Assert.True(NoExceptionInLevel());
+        }
+
+        [Fact]
         public void TheSpawnedMobsHearAShotRunToThePlayerAndStrikeItFromTheirOwnAttackRanges()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
