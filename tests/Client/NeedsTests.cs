@@ -75,7 +75,7 @@ namespace Tests.Client
             Assert.Equal(satiation - GameSettings.S.SatiationReductionPercent.CurValue, player.PlayerData.Satiation, 3);
 
             // The player picks up something to eat and uses it.
-            Item meal = ShopsManager.S.GetShopData(0).ItemsList.ToArray().First(i => i is RemedyItem r && r.MyEffects.DebuffsList.Any(d => d.type == Debuffs.DebuffType.SATIATION));
+            Item meal = ShopsManager.S.GetShopData(5).ItemsList.ToArray().First(i => i is RemedyItem r && r.MyEffects.DebuffsList.Any(d => d.type == Debuffs.DebuffType.SATIATION));
             player.Inventory.AddClonedItem(meal.Clone(), 1);
             Item carried = player.Inventory.GetItemsByID(meal.ID)[0];
             satiation = player.PlayerData.Satiation;

@@ -126,6 +126,19 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void TheBasesEquipmentTabSellsTheBookForItsPriceAndListsNoStew()
+        {
+            StartInBaseShop();
+            PlayerData data = GameClient.player.PlayerData;
+            data.SoftCurrency = 25;
+            Tab(ShopWindow.Filters.EQUIPMENT).SendMessage("OnClick");
+            Assert.DoesNotContain(Entries(), e => e.CurrentItem.ID == 7);
+            List().ScrollToItem(Entries().Single(e => e.CurrentItem.ID == 1501));
+            Rows().Single(i => i.CurrentItem.ID == 1501).ActionButton.onClick();
+            Assert.True(RunUntil(() => GameClient.player.Inventory.GetTotalAmount(1501) == 1 && data.SoftCurrency == 0));
+        }
+
+        [Fact]
         public void OneTapSwitchesTheShopsTabs()
         {
             StartInBaseShop();
