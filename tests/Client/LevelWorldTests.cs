@@ -215,6 +215,26 @@ namespace Tests.Client
     
 
         [Fact]
+        public void AThrownStoneWalkedToIsBackInTheInventory()
+        {
+            Player player = InLevelHolding(1701, 1);
+            AwayFromTheSpawner();
+            UIThrowableButton button = HUD.Instance.ThrowableButtons[0];
+            Assert.True(RunUntil(() => button.Visible && button.CurrentItem != null && button.CurrentItem.ID == 1701));
+            button.SendMessage("OnPress", true);
+            button.SendMessage("OnPress", false);
+            Throwable stone = null;
+            Assert.True(RunUntil(() => (stone = UnityEngine.Object.FindObjectOfType<Throwable>()) != null, 5f));
+            Assert.Equal(0, player.Inventory.GetTotalAmount(1701));
+            // Once it lies where it fell, the player walks there and takes it back.
+            Assert.True(RunUntil(() => stone.transform.position == stone.TargetPosition, 5f));
+            StartNetworkMenuTests.WalkTo(new Vector3(stone.TargetPosition.x, FPSPlayer.Instance.CachedTransform.position.y, stone.TargetPosition.z));
+            Assert.True(RunUntil(() => stone == null && player.Inventory.GetTotalAmount(1701) == 1, 5f));
+            Assert.True(NoExceptionInLevel());
+        }
+    
+
+        [Fact]
         public void TheLevelsAnomalyStandsInItsZoneAndHurtsThePlayerAndAMobWhoWalkInAndNoOneAtTheStartRegeneratedItStaysThere()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
