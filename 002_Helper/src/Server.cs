@@ -183,8 +183,8 @@ public class Server : MonoBehaviour
 	private void LoadLastSaveTime()
 	{
 		// With no stored time, the current time is stored, so no upload is due yet.
-		string timeString = PlayerPrefs.GetString("asg-save-time", LastSaveTime.ToString());
-		LastSaveTime = DateTime.Parse(timeString);
+		string timeString = PlayerPrefs.GetString("asg-save-time", LastSaveTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		LastSaveTime = DateTime.Parse(timeString, System.Globalization.CultureInfo.InvariantCulture);
 		PlayerPrefs.SetString("asg-save-time", timeString);
 		PlayerPrefs.Save();
 	}
@@ -192,7 +192,7 @@ public class Server : MonoBehaviour
 	private void UpdateLastSaveTime()
 	{
 		LastSaveTime = DateTime.Now;
-		PlayerPrefs.SetString("asg-save-time", LastSaveTime.ToString());
+		PlayerPrefs.SetString("asg-save-time", LastSaveTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		PlayerPrefs.Save();
 	}
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Run;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,37 @@ namespace Tests.Client
                 Assert.Equal(File.ReadAllBytes(Path.Combine(Host.DocumentsFolder, "global.bin")), File.ReadAllBytes(Path.Combine(saves, "global.bin")));
             }
             Assert.False(Logged("[Exception]"));
+        }
+
+        [Fact]
+        public void AfterAStartInEnglishACrashReportReachesTheBackendFromAStartInFrench()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                // A first start on a device in English, which keeps the time of its last upload.
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Host.Start();
+                Assert.True(RunUntil(() => PlayerPrefs.GetString("asg-user").Length > 0));
+                EngineHost.Quit();
+                AsANewProcess();
+                // A crash, then the next start on the device switched to French: the report reaches the backend.
+                string crashes = Path.Combine(Host.DocumentsFolder, "CrashReports");
+                Directory.CreateDirectory(crashes);
+                File.WriteAllText(Path.Combine(crashes, "crash.txt"), "NullReferenceException in GameClient.Update");
+                CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+                using (var restarted = new GameHost(Host.Root, line => Debug.Log("server: " + line)))
+                {
+                    restarted.Start();
+                    Assert.True(RunUntil(() => Logged("Crash reported succefully")));
+                    Assert.False(Directory.Exists(Path.Combine(restarted.Uploads.Folder, "saves"))); // its kept time read as written: no upload due yet
+                }
+                Assert.False(Logged("[Exception]"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
