@@ -6,6 +6,48 @@ namespace Tests.Client
 {
     public class GameMenuTests : ClientHost
     {
+        /// <summary>A text that begins with a locale key (as a text missing from the locale files shows).</summary>
+        internal static bool IsAKey(string text) => System.Text.RegularExpressions.Regex.IsMatch(text, @"^[A-Za-z][A-Za-z0-9_]*(/[A-Za-z0-9_]+)+");
+
+        [Fact]
+        public void EachModesMapPickedInTheMenuIsHeadedInWords()
+        {
+            // The player survives the story's days that open the survival and the adventures, and leaves for the menu.
+            StartInStoryLevel(untilPlayerIsReady: true);
+            for (int day = 0; day < GameSettings.S.AdventureModeUnlockDay; day++)
+            {
+                DayController.S.SkipHours(24);
+                Assert.True(RunUntil(() => UIWindowsManager.GetOpenedWindow<SurvivalWindow>() != null && !UIWindowsManager.IsAnimating));
+                UIWindowsManager.GetOpenedWindow<SurvivalWindow>().ActionButton.SendMessage("OnClick");
+                Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            }
+            Assert.True(RunUntil(() => FatigueController.Instance != null && !UI.IsInputBlocked));
+            Useful.ReturnToGameMenu();
+            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
+
+            // Each mode's map picked under its state: the menu's labels read in words.
+            foreach (GameModes mode in new[] { GameModes.TUTORIAL, GameModes.STORY, GameModes.STORY2, GameModes.SURVIVAL, GameModes.SURVIVAL2, GameModes.ADVENTURE })
+            {
+                UIGameMenu.States state = mode == GameModes.ADVENTURE ? UIGameMenu.States.ADVENTURE : GlobalPlayerData.S.IsSurvivalMode(mode) ? UIGameMenu.States.SURVIVAL : UIGameMenu.States.STORY;
+                // The story's maps are listed at the top; the survival's and the adventures' under their own state.
+                if (menu.CurrentState != state && (menu.CurrentState == UIGameMenu.States.SURVIVAL || menu.CurrentState == UIGameMenu.States.ADVENTURE))
+                    StartNetworkMenuTests.Click(menu, UIGameMenu.States.BACK);
+                if (menu.CurrentState != state && state != UIGameMenu.States.STORY)
+                {
+                    StartNetworkMenuTests.Click(menu, state);
+                    Assert.True(RunUntil(() => menu.CurrentState == state && menu.CheckedStateButton != null));
+                }
+                // (A state's first map is picked with it.)
+                int mapID = MapsDescriptions.S.GetFirstMapByMode(mode).ID;
+                if (menu.CheckedStateButton == null || menu.CheckedStateButton.LinkedID != mapID)
+                    StartNetworkMenuTests.Click(menu, state, mapID);
+                Assert.True(RunUntil(() => menu.CurrentState == state && GlobalPlayerData.S.CurrentGameMode == mode));
+                EngineHost.RunFor(0.5f);
+                Assert.DoesNotContain(menu.GetComponentsInChildren<UILabel>().Select(l => l.text), IsAKey);
+            }
+            Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
+        }
+
         [Fact]
         public void MenuListsItsStatesAndNewGameRemovesTheOldSaveAndLoadsTheLevel()
         {

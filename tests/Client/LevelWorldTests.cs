@@ -64,7 +64,7 @@ namespace Tests.Client
         }
 
         // The mob of the ID that the story map's spawner placed (zone 1700: a wolf, 1, and a bear, 2).
-        private static CharacterDamage SpawnedMob(int id)
+        internal static CharacterDamage SpawnedMob(int id)
         {
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<CharacterDamage>().Any(c => c.ID == id)));
             return UnityEngine.Object.FindObjectsOfType<CharacterDamage>().First(c => c.ID == id);

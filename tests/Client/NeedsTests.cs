@@ -44,20 +44,32 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void ALoadOverTheStrengthIsReportedOnTheHudInWords()
+        public void ALoadOverTheStrengthAndABlowAreReportedOnTheHudInWords()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
             Player player = GameClient.player;
+            var shown = new HashSet<string>();
+            Func<string, bool> popupShown = start =>
+            {
+                shown.UnionWith(HUD.Instance.GetComponentsInChildren<UIPopupLabel>().Select(p => p.Label.text));
+                return shown.Any(t => t.StartsWith(start));
+            };
 
-            // The player carries a tenth more than the strength bears: the HUD says so in words.
+            // The player carries a tenth more than the strength bears: the HUD says so in words, and names the slowdown.
             Item heavy = ShopsManager.S.GetShopData(0).ItemsList.ToArray().OrderBy(i => i.Weight).Last();
             player.Inventory.AddClonedItem(heavy.Clone(), (int)(player.PlayerData.StrengthValue * 1100f / heavy.Weight) + 1);
             // Game time runs fast past the minute-long message of the failed genuineness check, queued before it.
-            string shown = null;
             Time.timeScale = 30f;
-            Assert.True(RunUntil(() => (shown = HUD.Instance.GetComponentsInChildren<UIPopupLabel>().Select(p => p.Label.text).FirstOrDefault(t => t.Contains("Overweight"))) != null));
+            Assert.True(RunUntil(() => popupShown("Overweight") && popupShown(Locale.Instance.Get("Debuffs/SLOWDOWN") + " : ")));
             Time.timeScale = 1f;
-            Assert.Equal("Overweight", shown);
+            Assert.Contains("Overweight", shown);
+
+            // The level's wolf, hearing the player, runs up and strikes him: the blow's pop-up names its damage.
+            CharacterDamage wolf = LevelWorldTests.SpawnedMob(1);
+            wolf.CachedTransform.position = FPSPlayer.Instance.CachedTransform.position + Vector3.right * 10f;
+            AI.OnHeardSound(new HeardSoundData(30f, FPSPlayer.Instance.CachedTransform.position, 10f, 150f, false));
+            Assert.True(RunUntil(() => popupShown(Locale.Instance.Get("UI/Characteristics/Debuffs/PHYSICALDamage") + " ")));
+            Assert.DoesNotContain(shown, GameMenuTests.IsAKey);
         }
 
         [Fact]
