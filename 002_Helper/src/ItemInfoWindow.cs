@@ -38,7 +38,15 @@ public class ItemInfoWindow : UIWindow
 		if (CurrentItem != null)
 		{
 			TitleLabel.text = CurrentItem.Title;
-			DescriptionLabel.text = CurrentItem.Information;
+			// The item's characteristics (its description among them), one "title value" a line.
+			BetterList<ItemCharacteristic> characteristics = new BetterList<ItemCharacteristic>();
+			CurrentItem.GetCharacteristics(ref characteristics);
+			string description = string.Empty;
+			for (int i = 0; i < characteristics.size && i < UI.ItemCharacteristicsLimit; i++)
+			{
+				description += (i > 0 ? "\n" : string.Empty) + characteristics[i].Title + " " + characteristics[i].Value;
+			}
+			DescriptionLabel.text = description;
 			UI.LoadDynamicTexture(DynamicTexture, "/Items/" + CurrentItem.IconName);
 			RecipeData recipe = ForceRecipe || CurrentItemRecipe != null ? CurrentItemRecipe : RecipesManager.S.FindRecipe(CurrentItem.ID);
 			if (recipe != null)

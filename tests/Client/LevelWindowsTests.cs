@@ -144,7 +144,7 @@ namespace Tests.Client
             RecipeData recipe = RecipesManager.S.FindRecipe(3);
             UI.ShowItemInformationWindow(bandage);
             ItemInfoWindow info = Opened<ItemInfoWindow>();
-            Assert.Equal(bandage.Information, info.DescriptionLabel.text);
+            Assert.Contains(bandage.Information, info.DescriptionLabel.text);
             Assert.Contains(ShopsManager.S.GetAnyShopItem(recipe.RequiredIngredientsMap.Keys.First()).Title, info.RecipeLabel.text);
             CloseTop();
             // Shown without its recipe (as a recipe's ingredient is), then as the artifact just picked up.
