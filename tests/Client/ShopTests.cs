@@ -184,10 +184,18 @@ namespace Tests.Client
             Assert.False(Logged("No loadable data for Artifacts"));
             // Worn, it stirs by the level's anomaly and the HUD shows its indicator; 60 m away, neither.
             ShopWindow.Instance.Close();
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             Vector3 anomaly = Anomalies.RandomAnomaly.AnomaliesList[0].CachedTransform.position;
             Func<bool> indicated = () => HUD.Instance.ArtifactIndicatorsGroup.GetComponentsInChildren<UIArtifactIndicatorButton>().Any(b => b.Visible && b.Artifact == worn);
             StartNetworkMenuTests.WalkTo(anomaly + new Vector3(3f, 0f, 3f));
             Assert.True(RunUntil(() => worn.CurrentReactionState > 0f && indicated()));
+            // Its indicator pressed, the item's window tells its weight in words.
+            HUD.Instance.ArtifactIndicatorsGroup.GetComponentsInChildren<UIArtifactIndicatorButton>().First(b => b.Visible && b.Artifact == worn).SendMessage("OnClick");
+            ItemInfoWindow info = LevelWindowsTests.Opened<ItemInfoWindow>();
+            Assert.Contains("Weight " + (worn.Weight / 1000f).ToString("0.0##") + " kg", info.DescriptionLabel.text);
+            Assert.Empty(SkillsAndLevelUpTests.RawKeys(info));
+            info.CloseButton.SendMessage("OnClick");
+            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
             StartNetworkMenuTests.WalkTo(anomaly + new Vector3(60f, 0f, 0f));
             Assert.True(RunUntil(() => worn.CurrentReactionState == 0f && !indicated()));
         }

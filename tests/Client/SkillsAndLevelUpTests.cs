@@ -109,10 +109,10 @@ namespace Tests.Client
             Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
         }
 
-        /// <summary>The window's labels that begin with a key of the form X/Y that the locale lacks.</summary>
-        private static string[] RawKeys(UIWindow window) =>
-            window.GetComponentsInChildren<UILabel>(true).Select(l => System.Text.RegularExpressions.Regex.Match(l.text ?? string.Empty, @"^[A-Za-z]\w*(/\w+)+"))
-                .Where(m => m.Success && !Locale.Instance.ContainsKey(m.Value)).Select(m => m.Value).ToArray();
+        /// <summary>The window's label lines that begin with a key of the form X/Y that the locale lacks.</summary>
+        internal static string[] RawKeys(UIWindow window) =>
+            window.GetComponentsInChildren<UILabel>(true).SelectMany(l => System.Text.RegularExpressions.Regex.Matches(l.text ?? string.Empty, @"(?m)^[A-Za-z]\w*(/\w+)+"))
+                .Where(m => !Locale.Instance.ContainsKey(m.Value)).Select(m => m.Value).ToArray();
 
 
         /// <summary>The skills window's slot showing the given skill, if it is on offer.</summary>
