@@ -76,6 +76,23 @@ namespace Tests.Client
                 Assert.True(RunUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
         }
 
+        /// <summary>In the story's level, the given days survived (each day's report closed) until the player tires (the
+        /// fatigue's overlay shown); then he leaves for the menu, which is returned open.</summary>
+        protected UIGameMenu SurviveDaysAndOpenTheMenu(int days)
+        {
+            StartInStoryLevel(untilPlayerIsReady: true);
+            for (int day = 0; day < days; day++)
+            {
+                DayController.S.SkipHours(24);
+                Assert.True(RunUntil(() => UIWindowsManager.GetOpenedWindow<SurvivalWindow>() != null && !UIWindowsManager.IsAnimating));
+                UIWindowsManager.GetOpenedWindow<SurvivalWindow>().ActionButton.SendMessage("OnClick");
+                Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
+            }
+            Assert.True(RunUntil(() => FatigueController.Instance != null && !UI.IsInputBlocked));
+            Useful.ReturnToGameMenu();
+            return StartNetworkMenuTests.OpenMenu(null);
+        }
+
         /// <summary>What the launcher does once its build check has passed (GameLauncher.Start): the store's
         /// initialisation and the start-time pair; the check itself stays in force and the store unpaid.</summary>
         protected static void PastTheBuildCheck()

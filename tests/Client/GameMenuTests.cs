@@ -13,17 +13,7 @@ namespace Tests.Client
         public void EachModesMapPickedInTheMenuIsHeadedInWords()
         {
             // The player survives the story's days that open the survival and the adventures, and leaves for the menu.
-            StartInStoryLevel(untilPlayerIsReady: true);
-            for (int day = 0; day < GameSettings.S.AdventureModeUnlockDay; day++)
-            {
-                DayController.S.SkipHours(24);
-                Assert.True(RunUntil(() => UIWindowsManager.GetOpenedWindow<SurvivalWindow>() != null && !UIWindowsManager.IsAnimating));
-                UIWindowsManager.GetOpenedWindow<SurvivalWindow>().ActionButton.SendMessage("OnClick");
-                Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
-            }
-            Assert.True(RunUntil(() => FatigueController.Instance != null && !UI.IsInputBlocked));
-            Useful.ReturnToGameMenu();
-            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
+            UIGameMenu menu = SurviveDaysAndOpenTheMenu(GameSettings.S.AdventureModeUnlockDay);
 
             // Each mode's map picked under its state: the menu's labels read in words.
             foreach (GameModes mode in new[] { GameModes.TUTORIAL, GameModes.STORY, GameModes.STORY2, GameModes.SURVIVAL, GameModes.SURVIVAL2, GameModes.ADVENTURE })

@@ -126,6 +126,7 @@ namespace Tests.Client
                 data.AddExperience(LevelupData.S[2].NeededExperience / 4);
             LevelUpWindow levelUp = OpenedWindow<LevelUpWindow>();
             EngineHost.RunFrame();
+            Assert.Empty(SkillsAndLevelUpTests.RawKeys(levelUp));
 
             // The player taps the newly offered skill: its details, and the points it still lacks.
             UICustomButton offered = levelUp.AvailableSkillsListView.GetComponentsInChildren<UICustomButton>().First(b => b.UserData is Skill);

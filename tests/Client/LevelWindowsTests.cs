@@ -65,7 +65,7 @@ namespace Tests.Client
             Opened<GlobalTasksWindow>();
             CloseTop();
             items[2].SendMessage("OnClick");
-            Opened<StoryModeSkillsWindow>();
+            Assert.Empty(SkillsAndLevelUpTests.RawKeys(Opened<StoryModeSkillsWindow>()));
             CloseTop();
             items[3].SendMessage("OnClick");
             Opened<SettingsWindow>();

@@ -305,21 +305,10 @@ namespace Tests.Client
         }
 
         /// <summary>The menu's new game on the first map of the mode's state (the mode opened by the story's days survived up
-        /// to its setting, each day's report closed), until the player is ready and no window is up.</summary>
+        /// to its setting), until the player is ready and no window is up.</summary>
         private void StartNewGameFromMenu(UIGameMenu.States state, global::CommonNetwork.GameModes mode)
         {
-            StartInStoryLevel(untilPlayerIsReady: true);
-            for (int day = 0; day < (mode == global::CommonNetwork.GameModes.ADVENTURE ? GameSettings.S.AdventureModeUnlockDay : GameSettings.S.SurvivalModeUnlockDay); day++)
-            {
-                DayController.S.SkipHours(24);
-                Assert.True(RunUntil(() => UIWindowsManager.GetOpenedWindow<SurvivalWindow>() != null && !UIWindowsManager.IsAnimating));
-                UIWindowsManager.GetOpenedWindow<SurvivalWindow>().ActionButton.SendMessage("OnClick");
-                Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
-            }
-            // Awake all along, the player tires (the fatigue's overlay shown) before he leaves for the menu.
-            Assert.True(RunUntil(() => FatigueController.Instance != null && !UI.IsInputBlocked));
-            Useful.ReturnToGameMenu();
-            UIGameMenu menu = StartNetworkMenuTests.OpenMenu(null);
+            UIGameMenu menu = SurviveDaysAndOpenTheMenu(mode == global::CommonNetwork.GameModes.ADVENTURE ? GameSettings.S.AdventureModeUnlockDay : GameSettings.S.SurvivalModeUnlockDay);
             StartNetworkMenuTests.Click(menu, state);
             Assert.True(RunUntil(() => GlobalPlayerData.S.CurrentGameMode == mode && menu.LeftButton.Visible));
             menu.LeftButton.onClick();

@@ -87,28 +87,6 @@ namespace Tests.Client
             Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
         }
 
-        [Fact]
-        public void TheLevelUpWindowAndTheSkillsWindowShowNoRawKey()
-        {
-            StartInStoryLevel(untilPlayerIsReady: true);
-            int logged = EngineHost.LogLines.Count;
-            PlayerData data = GameClient.player.PlayerData;
-            // Experience comes in until the level goes up: the player's update opens the level-up window.
-            while (data.Level < 2)
-                data.AddExperience(LevelupData.S[2].NeededExperience / 4);
-            LevelUpWindow levelUp = LevelWindowsTests.Opened<LevelUpWindow>();
-            EngineHost.RunFrame();
-            Assert.Empty(RawKeys(levelUp));
-            levelUp.ActionButton.SendMessage("OnClick");
-            Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
-
-            // The HUD's pause button, then the pause menu's Skills.
-            HUD.Instance.PauseButton.SendMessage("OnClick");
-            TutorialTests.Press(LevelWindowsTests.Opened<UIIngameMenuWindow>(), "UI/IngameMenu/SkillsWindow");
-            Assert.Empty(RawKeys(LevelWindowsTests.Opened<StoryModeSkillsWindow>()));
-            Assert.DoesNotContain(EngineHost.LogLines.Skip(logged), l => l.StartsWith("[Exception]"));
-        }
-
         /// <summary>The window's label lines that begin with a key of the form X/Y that the locale lacks.</summary>
         internal static string[] RawKeys(UIWindow window) =>
             window.GetComponentsInChildren<UILabel>(true).SelectMany(l => System.Text.RegularExpressions.Regex.Matches(l.text ?? string.Empty, @"(?m)^[A-Za-z]\w*(/\w+)+"))
