@@ -38,13 +38,13 @@ public class ItemInfoWindow : UIWindow
 		if (CurrentItem != null)
 		{
 			TitleLabel.text = CurrentItem.Title;
-			// The item's characteristics (its description among them), one "title value" a line.
+			// The item's characteristics (its description among them), one "title : value" a line, as the debuffs' pop-ups show theirs.
 			BetterList<ItemCharacteristic> characteristics = new BetterList<ItemCharacteristic>();
 			CurrentItem.GetCharacteristics(ref characteristics);
 			string description = string.Empty;
 			for (int i = 0; i < characteristics.size && i < UI.ItemCharacteristicsLimit; i++)
 			{
-				description += (i > 0 ? "\n" : string.Empty) + characteristics[i].Title + " " + characteristics[i].Value;
+				description += (i > 0 ? "\n" : string.Empty) + characteristics[i].Title + " : " + characteristics[i].Value;
 			}
 			DescriptionLabel.text = description;
 			UI.LoadDynamicTexture(DynamicTexture, "/Items/" + CurrentItem.IconName);

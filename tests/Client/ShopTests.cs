@@ -205,7 +205,7 @@ namespace Tests.Client
             // Its indicator pressed, the item's window tells its weight in words.
             HUD.Instance.ArtifactIndicatorsGroup.GetComponentsInChildren<UIArtifactIndicatorButton>().First(b => b.Visible && b.Artifact == worn).SendMessage("OnClick");
             ItemInfoWindow info = LevelWindowsTests.Opened<ItemInfoWindow>();
-            Assert.Contains("Weight " + (worn.Weight / 1000f).ToString("0.0##") + " kg", info.DescriptionLabel.text);
+            Assert.Contains("Weight : " + (worn.Weight / 1000f).ToString("0.0##") + " kg", info.DescriptionLabel.text);
             Assert.Empty(SkillsAndLevelUpTests.RawKeys(info));
             info.CloseButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
