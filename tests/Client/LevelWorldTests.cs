@@ -449,13 +449,23 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void TheWolfKilledByThePlayerIsCountedOnTheStatisticsTabAndPaysItsSkillPoints()
+        public void TheWolfKilledByThePlayerIsNamedInItsPopupCountedOnTheStatisticsTabAndPaysItsSkillPoints()
         {
             StartInStoryLevel(untilPlayerIsReady: true);
+            AwayFromTheSpawner();
+            // Game time runs fast past the minute-long message of the failed genuineness check, which holds back any other.
+            Func<string[]> shown = () => HUD.Instance.GetComponentsInChildren<UIPopupLabel>().Where(p => p.Visible).Select(p => p.Label.text).ToArray();
+            Time.timeScale = 30f;
+            Assert.True(RunUntil(() => !shown().Any(t => t.Contains("genuine"))));
+            Time.timeScale = 1f;
             CharacterDamage wolf = SpawnedMob(1);
             int points = wolf.skillPoints;
             Assert.True(points > 0);
             wolf.ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
+            string killed = null;
+            Assert.True(RunUntil(() => (killed = shown().FirstOrDefault(t => t.Contains("Infected") || t.Contains("KilledMob"))) != null, 5f));
+            Assert.Equal("Infected killed", killed);
+
             // The pause menu's journal, its statistics tab: the wolf's points pooled beside the balance on the first row.
             HUD.Instance.PauseButton.SendMessage("OnClick");
             TutorialTests.Press(LevelWindowsTests.Opened<UIIngameMenuWindow>(), "UI/IngameMenu/TasksWindow");
@@ -468,23 +478,6 @@ namespace Tests.Client
             var items = (BetterList<StatisticsListConfigurator>)list.GetType().GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
             list.GetType().GetMethod("ScrollToItem").Invoke(list, new object[] { items.ToArray().Single(i => i.Title == Locale.Instance.Get("UI/Statistics/TotalMobsKilled")) });
             Assert.Equal("1", row("UI/Statistics/TotalMobsKilled"));
-            Assert.True(NoExceptionInLevel());
-        }
-
-        [Fact]
-        public void TheWolfKilledByThePlayerIsNamedInWordsInTheKillsPopup()
-        {
-            StartInStoryLevel(untilPlayerIsReady: true);
-            AwayFromTheSpawner();
-            // Game time runs fast past the minute-long message of the failed genuineness check, which holds back any other.
-            Func<string[]> shown = () => HUD.Instance.GetComponentsInChildren<UIPopupLabel>().Where(p => p.Visible).Select(p => p.Label.text).ToArray();
-            Time.timeScale = 30f;
-            Assert.True(RunUntil(() => !shown().Any(t => t.Contains("genuine"))));
-            Time.timeScale = 1f;
-            SpawnedMob(1).ApplyDamage(1000f, Vector3.zero, null, Debuffs.DamageType.PHYSICAL, 0f, true);
-            string killed = null;
-            Assert.True(RunUntil(() => (killed = shown().FirstOrDefault(t => t.Contains("Infected") || t.Contains("KilledMob"))) != null, 5f));
-            Assert.Equal("Infected killed", killed);
             Assert.True(NoExceptionInLevel());
         }
 
