@@ -31,13 +31,13 @@ namespace Tests.Client
             EngineHost.Quit();
             Host.Uploads.Stop();
             AsANewProcess();
-            PlayerPrefs.SetString("asg-save-time", DateTime.Now.AddMinutes(-3).ToString());
+            PlayerPrefs.SetString("asg-save-time", DateTime.Now.AddMinutes(-3).ToString(CultureInfo.InvariantCulture));
             PlayerPrefs.Save();
             string[] documents = Directory.GetFiles(Host.DocumentsFolder).Select(Path.GetFileName).ToArray();
             using (var restarted = new GameHost(Host.Root, line => Debug.Log("server: " + line)))
             {
                 restarted.Start();
-                Assert.True(RunUntil(() => DateTime.Parse(PlayerPrefs.GetString("asg-save-time")) > DateTime.Now.AddMinutes(-1)));
+                Assert.True(RunUntil(() => DateTime.Parse(PlayerPrefs.GetString("asg-save-time"), CultureInfo.InvariantCulture) > DateTime.Now.AddMinutes(-1)));
                 Assert.False(Logged("/register"));
                 Assert.Equal(new[] { user }, restarted.Uploads.Users);
                 string saves = Path.Combine(restarted.Uploads.Folder, "saves", user);
