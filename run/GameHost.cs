@@ -289,14 +289,17 @@ namespace Run
 					page.Slides = Elements<UITexture>(page, "Slides");
 			}
 
+			// The level's game client, as a scene holds it when its objects wake (after the menu's reset there is none; the
+			// loading screen the player adds shows its tip only with one).
+			_ = GameClient.S;
 			level.SetActive(true);
 
 			// A code-locked box (code 351) 8 m off the start, behind it, away from the ground where the story's spawner lays its
 			// pickups (automatic pickup would take one lying beside the box as the player steps up to it), holding two pieces of
 			// cloth and a piece of firewood, in the levels whose quests take its cloth (the story's and the adventure's). Saved
-			// like any box, it is placed once the level has woken and its save is loaded (by the game client, made here when the
-			// level's wake made none, as after the menu's reset) only if the save restored none.
-			if (GameClient.S != null && !Array.Exists(WarehouseTrigger.AllWarehouses.ToArray(), w => w.Type == WarehouseTrigger.Types.CODE_LOCKED_BOX)
+			// like any box, it is placed once the level has woken and its save is loaded (by the game client) only if the save
+			// restored none.
+			if (!Array.Exists(WarehouseTrigger.AllWarehouses.ToArray(), w => w.Type == WarehouseTrigger.Types.CODE_LOCKED_BOX)
 				&& (storyLevel || Application.loadedLevelName == MapsDescriptions.S.GetFirstMapByMode(global::CommonNetwork.GameModes.ADVENTURE).SceneName))
 			{
 				var box = Child(level, "CodeLockedBox").AddComponent<WarehouseTrigger>();

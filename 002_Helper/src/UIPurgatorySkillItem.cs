@@ -29,7 +29,7 @@ public class UIPurgatorySkillItem : UIControl
 			if (currentSkill == null)
 				return;
 			UI.LoadDynamicTexture(DynamicTexture, "/Skills/" + currentSkill.IconName);
-			NameLabel.text = Locale.Instance.Get(currentSkill.LocalizationKey) + " " + UI.ConvertToRoman(currentSkill.Rank);
+			NameLabel.text = string.Format(Locale.Instance.Get(currentSkill.LocalizationKey), UI.ConvertToRoman(currentSkill.Rank));
 			PriceLabel.text = currentSkill.SkillPointsCost.ToString();
 		}
 	}

@@ -66,6 +66,7 @@ namespace Tests.Client
             menu.LeftButton.onClick();
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow is UIMessageBox && !UIWindowsManager.IsAnimating && UIMessageBox.settings.Message == Locale.Instance.Get("UI/Messages/NewGameStartConfirmation")));
             ((UIMessageBox)UIWindowsManager.TopWindow).RightButton.onClick();
+            Assert.True(RunUntil(() => LoadingScreenController.Instance != null && LoadingScreenController.Instance.TipLabel.text.Length > 0));
 
             Assert.True(RunUntil(() => Application.loadedLevelName == scene));
             Assert.False(File.Exists(storySave));

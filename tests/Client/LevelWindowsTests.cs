@@ -65,7 +65,10 @@ namespace Tests.Client
             Opened<GlobalTasksWindow>();
             CloseTop();
             items[2].SendMessage("OnClick");
-            Assert.Empty(SkillsAndLevelUpTests.RawKeys(Opened<StoryModeSkillsWindow>()));
+            StoryModeSkillsWindow skills = Opened<StoryModeSkillsWindow>();
+            Assert.Empty(SkillsAndLevelUpTests.RawKeys(skills));
+            Assert.Contains("Strength I", skills.GetComponentsInChildren<UIPurgatorySkillItem>().Select(i => i.NameLabel.text));
+            Assert.DoesNotContain(skills.GetComponentsInChildren<UILabel>(true), l => (l.text ?? string.Empty).Contains("{0}"));
             CloseTop();
             items[3].SendMessage("OnClick");
             Opened<SettingsWindow>();

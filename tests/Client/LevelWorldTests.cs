@@ -105,15 +105,21 @@ namespace Tests.Client
             AwayFromTheSpawner();
             FPSPlayer fps = FPSPlayer.Instance;
             SmoothMouseLook look = fps.FPSWalkerComponent.SmoothMouseLookComponent;
-            Vector3 start = fps.CachedTransform.position, right = fps.mainCamTransform.right;
-            // Off a phone the pointer is the mouse's left button: held on the stick, right of its centre, within its radius.
+            Vector3 right = fps.mainCamTransform.right, forward = Vector3.Cross(right, Vector3.up);
+            // Off a phone the pointer is the mouse's left button: held on the screen, on the stick, right of its centre, then
+            // left of it and below it, within its radius: the player walks right, left and back.
             Vector2 stick = (Vector2)HUD.Instance.JoystickBackground.cachedTransform.localPosition * UIRoot.LogicalMultiplier;
-            Input.mousePosition = stick + new Vector2(HUD.Instance.MoveStickRadius * 0.8f, 0f);
-            Input.SetKey(KeyCode.Mouse0, true);
-            EngineHost.RunFor(1f);
-            Input.SetKey(KeyCode.Mouse0, false);
-            EngineHost.RunFrames(1);
-            Assert.True(Vector3.Dot(fps.CachedTransform.position - start, right) > 1f);
+            foreach (Vector2 push in new[] { Vector2.right, Vector2.left, Vector2.down })
+            {
+                Vector3 start = fps.CachedTransform.position;
+                Input.mousePosition = stick + push * HUD.Instance.MoveStickRadius * 0.8f;
+                Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(Input.mousePosition));
+                Input.SetKey(KeyCode.Mouse0, true);
+                EngineHost.RunFor(1f);
+                Input.SetKey(KeyCode.Mouse0, false);
+                EngineHost.RunFrames(1);
+                Assert.True(Vector3.Dot(fps.CachedTransform.position - start, push.x * right + push.y * forward) > 1f);
+            }
             // Released, then pressed elsewhere and dragged rightwards: the view turns right.
             float yaw = look.rotationX;
             Input.mousePosition = stick + new Vector2(Screen.width / 2f, Screen.height / 2f);
