@@ -120,6 +120,11 @@ namespace Run
 			var level = new GameObject("Level");
 			level.SetActive(false);
 
+			// The level's game client, first to wake (it loads the save, and the loading screen the player adds shows its tip
+			// only with one), unless one stands already.
+			if (!GameClient.HasPlayer)
+				Child(level, "GameClient").AddComponent<GameClient>();
+
 			// The player: its walker, collider and sound, its camera (mouse look, G and G's view-port and displace
 			// cameras, the view-port model first under its camera) and under it, turning with the view, the weapon
 			// camera and weapons (the fists in hand).
@@ -289,9 +294,6 @@ namespace Run
 					page.Slides = Elements<UITexture>(page, "Slides");
 			}
 
-			// The level's game client, as a scene holds it when its objects wake (after the menu's reset there is none; the
-			// loading screen the player adds shows its tip only with one).
-			_ = GameClient.S;
 			level.SetActive(true);
 
 			// A code-locked box (code 351) 8 m off the start, behind it, away from the ground where the story's spawner lays its
