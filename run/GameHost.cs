@@ -120,10 +120,9 @@ namespace Run
 			var level = new GameObject("Level");
 			level.SetActive(false);
 
-			// The level's game client, first to wake (it loads the save, and the loading screen the player adds shows its tip
-			// only with one), unless one stands already.
-			if (!GameClient.HasPlayer)
-				Child(level, "GameClient").AddComponent<GameClient>();
+			// The level's game client (the last level's went with it), first to wake: it loads the save, and the loading screen
+			// the player adds shows its tip only with one.
+			Child(level, "GameClient").AddComponent<GameClient>();
 
 			// The player: its walker, collider and sound, its camera (mouse look, G and G's view-port and displace
 			// cameras, the view-port model first under its camera) and under it, turning with the view, the weapon
