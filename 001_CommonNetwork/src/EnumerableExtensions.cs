@@ -27,13 +27,14 @@ namespace CommonNetwork
             var iEnum1 = e1.GetEnumerator();
             var iEnum2 = e2.GetEnumerator();
 
-            while (iEnum1.MoveNext() && iEnum2.MoveNext())
+            bool has1, has2;
+            while ((has1 = iEnum1.MoveNext()) & (has2 = iEnum2.MoveNext()))
             {
                 if (iEnum1.Current != iEnum2.Current)
                     return false;
             }
 
-            return true;
+            return has1 == has2;
         }
     }
 }
