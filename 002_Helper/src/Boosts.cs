@@ -61,5 +61,6 @@ public class Boosts
 		ChemicalProtectionFactor = 1.0f;
 		ElectricalProtectionFactor = 1.0f;
 		ThermalProtectionFactor = 1.0f;
+		CraftSpeedFactor = 1.0f;
 	}
 }
