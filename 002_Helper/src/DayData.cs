@@ -92,6 +92,7 @@ public class DayData : ISerializable
         GoldTokensMap.Clear();
         CrystalsMap.Clear();
         MobSkillPointsMultipliersMap.Clear();
+        ShopItemsList.Clear();
 
         var count = reader.ReadInt32();
         for (int i = 0; i < count; i++)
