@@ -44,6 +44,16 @@ public class DecalsController : MonoBehaviour
             d.decalMode = DecalMode.Dynamic;
             d.CalculateBounds();
             GetAffectedObjects(d);
+            if (d.affectedObjects != null)
+            {
+                foreach (GameObject obj in d.affectedObjects)
+                {
+                    foreach (MeshRenderer r in obj.GetComponents<MeshRenderer>())
+                    {
+                        if (!affectedRenderersList.Contains(r)) affectedRenderersList.Add(r);
+                    }
+                }
+            }
             grid.RegisterDecal(d);
             d.transform.parent = decalsFolder;
         }
