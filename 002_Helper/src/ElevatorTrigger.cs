@@ -69,10 +69,10 @@ public class ElevatorTrigger : CachedMonoBehaviour {
 				bool playerBelowElevator = CachedTransform.position.y < FPSPlayer.Instance.CachedTransform.position.y - FPSPlayer.Instance.Collision.height * 0.5f;
 				float direction2 = (direction == 1.0f ? -1.0f : 1.0f);
 				// Reverses mid-travel only when the reversed direction toward pointA agrees with
-				// playerBelowElevator. The new run starts from the current height.
+				// playerBelowElevator. The new run keeps the full span between the two points.
 				if ((direction2 == 1.0f) == playerBelowElevator) {
 					direction = direction2;
-					yStart = CachedTransform.position.y;
+					yStart = direction == -1.0f ? pointA.y : pointB.position.y;
 					yEnd = direction == -1.0f ? pointB.position.y : pointA.y;
 					float timePassed = (Time.time - elevatorMovementStartTime);
 					// The start time is moved back so the reversed run has as long left as already
