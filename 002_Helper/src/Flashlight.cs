@@ -72,6 +72,7 @@ public class Flashlight : MonoBehaviour
 			// missed.
 			nextDurabilityReductionTime = Time.time + 0.1f;
 		}
-		lightSource.intensity = MaxLightIntensity * currentWeapon.Durability;
+		if (currentWeapon != null)
+			lightSource.intensity = MaxLightIntensity * currentWeapon.Durability;
 	}
 }
