@@ -162,9 +162,10 @@ public class G : MonoBehaviour
 	//*****************************************************************************************
 	public void SetObserverModeFactor(float factor)
 	{
-		// Uses the copied material, so it needs color correction enabled in Awake; the factor is
-		// kept to 0..1.
-		viewPortPlaneMaterial.SetFloat(grayscaleFactorPropertyID, Mathf.Clamp01(factor));
+		// Uses the copied material, so it only applies when color correction was enabled in Awake;
+		// the factor is kept to 0..1.
+		if (viewPortPlaneMaterial != null)
+			viewPortPlaneMaterial.SetFloat(grayscaleFactorPropertyID, Mathf.Clamp01(factor));
 	}
 
 	//*****************************************************************************************
