@@ -153,13 +153,16 @@ public class GameClient : MonoBehaviour
     void OnDestroy()
     {
         // Static state is reset so a new GameClient starts with an empty player and spawner.
-        GridStreaming.Reset();
-        SpawnRandomizerServer.ClearAll();
-        _HasPlayer = 0;
-        _S = null;
-        _player.DropSpecialObjects();
-        _player = new Player();
-        WasInstantiated = false;
+        if (_S == this)
+        {
+            GridStreaming.Reset();
+            SpawnRandomizerServer.ClearAll();
+            _HasPlayer = 0;
+            _S = null;
+            _player.DropSpecialObjects();
+            _player = new Player();
+            WasInstantiated = false;
+        }
 
         if (OnDestroyCallback != null)
         {
@@ -410,6 +413,7 @@ public class GameClient : MonoBehaviour
         if (_S != null && _S != this)
         {
             Destroy(gameObject);
+            return;
         }
         // make this to be accessed via singleton instance
         // OR via static member let other scripts access it
