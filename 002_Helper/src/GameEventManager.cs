@@ -427,8 +427,8 @@ public class GameEventManager : SingletoneNetworkController
 			_events.TryGetValue(id, out evt);
 			return evt;
 		};
-		// For bannered types, Changed fires only after a successful download. The new data is
-		// already applied even if the download fails.
+		// For bannered types, Changed fires at once when the event has no banner, else only after a
+		// successful download. The new data is already applied even if the download fails.
 		Action<bool, GameEvent> onBannerRequestfinished = delegate (bool result, GameEvent evt)
 		{
 			if (result == true && GameEventManager.Changed != null)
@@ -468,6 +468,11 @@ public class GameEventManager : SingletoneNetworkController
 						break;
 					}
 					changingEvent.Change(obj);
+					if (string.IsNullOrEmpty(obj.banner) == true)
+					{
+						onBannerRequestfinished(true, changingEvent);
+						break;
+					}
 					CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 					{
 						onBannerRequestfinished(res, changingEvent);
@@ -483,6 +488,11 @@ public class GameEventManager : SingletoneNetworkController
 						break;
 					}
 					changingEvent.Change(obj);
+					if (string.IsNullOrEmpty(obj.banner) == true)
+					{
+						onBannerRequestfinished(true, changingEvent);
+						break;
+					}
 					CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 					{
 						onBannerRequestfinished(res, changingEvent);
@@ -496,6 +506,11 @@ public class GameEventManager : SingletoneNetworkController
 					if (changingEvent != null)
 					{
 						changingEvent.Change(obj);
+						if (string.IsNullOrEmpty(obj.banner) == true)
+						{
+							onBannerRequestfinished(true, changingEvent);
+							break;
+						}
 						CoroutineExtensions.On(CustomFilesManager.RequestFile(obj.banner, false).ContinueWith(delegate (bool res)
 						{
 							onBannerRequestfinished(res, changingEvent);
