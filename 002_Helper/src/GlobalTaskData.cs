@@ -137,7 +137,7 @@ public class GlobalTaskData : BaseTaskData
         // The item count doubles as a presence flag: zero means no chest data follows, so an empty
         // chest is written as absent.
         writer.Write(RewardsChest == null ? 0 : RewardsChest.ItemsCount);
-        if (RewardsChest != null)
+        if (RewardsChest != null && RewardsChest.ItemsCount > 0)
             RewardsChest.Save(writer);
     }
 
