@@ -406,9 +406,9 @@ public class GridStreaming : CachedMonoBehaviour {
 					}
 				}
 				
-				chunk.gameObject.SetActive(true);
+				chunk.gameObject.SetActive(false);
 			}
-			// A newly loaded tile counts as hidden even though its object is active. Activation
+			// A newly loaded tile counts as hidden and its object is inactive. Activation
 			// happens through SetActiveChunk.
 			chunk.isActive = false;
 			doDeactivateList.Remove(chunk);
