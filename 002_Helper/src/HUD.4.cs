@@ -185,6 +185,8 @@ public void StartBlackout( float maxAlpha, float fadeLength, float delayBetweenB
 
 	// The routine is queued when the HUD object is inactive, since Unity cannot start a coroutine
 	// on an inactive GameObject.
+	if ( blackoutRoutine != null )
+		StopCoroutine( blackoutRoutine );
 	blackoutRoutine = DoBlackout( maxAlpha, fadeLength, delayBetweenBlinks );
 	if ( CachedGameObject.activeInHierarchy )
 		StartCoroutine( blackoutRoutine );
