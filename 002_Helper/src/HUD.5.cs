@@ -559,7 +559,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 			float offerButtonHeightOffset = specialOfferButtons[0].GetScaleHeightDelta(scaleMultiplier) * 0.5f;
 			Useful.RepositionXY(SpecialOffersGroup.CachedTransform,
 				SpecialOffersGroup.CachedTransform.localPosition.x + offerButtonWidthOffset,
-				SpecialOffersGroup.CachedTransform.localPosition.y - additionalTimeIndicatorYOffset);
+				SpecialOffersGroup.CachedTransform.localPosition.y);
 			for (int i = 0; i < specialOfferButtons.Count; i++)
 			{
 				UICustomButton offerButton = specialOfferButtons[i];
