@@ -130,7 +130,7 @@ namespace Helper
     /// </summary>
     private bool GetEvaluationResult(bool bDryRun)
     {
-      bool result = ConditionGroupsList.Count > 0 ? ConditionGroupsList[0].GetEvaluationResult(bDryRun) : false;
+      bool result = ConditionGroupsList.Count > 0 ? (ConditionGroupsList[0] != null ? ConditionGroupsList[0].GetEvaluationResult(bDryRun) : true) : false;
       if (ConditionGroupsList.Count < 2)
         return result;
 
