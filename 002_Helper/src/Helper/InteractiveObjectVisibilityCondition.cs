@@ -18,8 +18,10 @@ namespace Helper {
 			if (EntityController.ActiveEntitiesMap.Count == 0) {
 				return false;
 			}
-			// The indexer throws when the map is non-empty but has no entry for EntityType.
-			entitiesSet = EntityController.ActiveEntitiesMap[EntityType];
+			// The map may be non-empty but still have no entry for EntityType.
+			if (!EntityController.ActiveEntitiesMap.TryGetValue(EntityType, out entitiesSet)) {
+				return false;
+			}
 			if (entitiesSet.Count == 0) {
 				return false;
 			}
