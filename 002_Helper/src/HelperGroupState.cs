@@ -24,8 +24,8 @@ public class HelperGroupState : ISerializable
   public void Load(BinaryReader reader)
   {
     byte fileVersion = reader.ReadByte();
-    // Adds the saved value back, which reverses the subtraction only when the value is negative.
-    TriggerTime = Time.time + reader.ReadSingle();
+    // Subtracts the saved elapsed time from now, which reverses the subtraction made on save.
+    TriggerTime = Time.time - reader.ReadSingle();
     TriggerCounter = reader.ReadInt32();
   }
 }
