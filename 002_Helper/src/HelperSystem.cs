@@ -42,6 +42,9 @@ public class HelperSystem : CachedMonoBehaviour, ISerializable
     // An existing instance reloads in place and keeps its GameObject.
     if (instance != null)
     {
+      HelperGroup[] oldGroups = instance.GetComponentsInChildren<HelperGroup>(true);
+      for (int i = 0; i < oldGroups.Length; i++)
+        DestroyImmediate(oldGroups[i].gameObject);
       instance.LoadData();
     }
     else
