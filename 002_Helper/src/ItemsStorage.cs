@@ -175,6 +175,10 @@ public class ItemsStorage : ISerializable
 		typesMap.Clear();
 		typedItemsMap.Clear();
 		//
+		Properties.Clear();
+		PropertiesAmount.Clear();
+		RefreshProperties();
+		//
 		reportChanges();
 	}
 	//
@@ -480,11 +484,15 @@ public class ItemsStorage : ISerializable
 	//
 	public void Clone(ItemsStorage clonedInventory)
 	{
-		// Adds the same instances without changing their amounts and reports once at the end.
+		// Adds copies of the items without changing the source amounts and reports once at the end.
 		clonedInventory.bReportChanges = false;
 		//
 		for (int i = 0; i < itemsList.Count; i++)
-			clonedInventory.AddItem(itemsList[i], false);
+		{
+			Item copy = itemsList[i].Clone();
+			copy.OnAmountChange = null;
+			clonedInventory.AddItem(copy, false);
+		}
 		//
 		clonedInventory.bReportChanges = true;
 		clonedInventory.reportChanges();
