@@ -534,8 +534,11 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 			}
 		}
 
-		// Unlike the other lists, DescribedTypes, Restrictions and Weights are not cleared first,
-		// so each load appends to whatever is already there.
+		// DescribedTypes, Restrictions and Weights are cleared first, as the other lists are, so
+		// each load replaces what is already there.
+		DescribedTypes.Clear();
+		Restrictions.Clear();
+		Weights.Clear();
 		if (ver >= 1)
 		{
 			if (ver < 6)
@@ -1116,8 +1119,10 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 		}
 		else
 		{
-			// If every zone was filtered out by map zone, the index is still -1 and this lookup
-			// throws.
+			// If every zone was filtered out by map zone, the index is still -1 and no zone is
+			// returned.
+			if (furthestZoneIndex < 0)
+				return null;
 			return InsanitySpawners[furthestZoneIndex];
 		}
 	}
