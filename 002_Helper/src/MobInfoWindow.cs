@@ -64,8 +64,8 @@ public class MobInfoWindow : UIWindow
 
         UI.LoadDynamicTexture(MobBackgroundTexture, "/Tasks/kill_task_bg");
 
-        // May return null for an unknown id. Only the icon load checks for this; Start
-        // dereferences mobDescriptor without a check.
+        // May return null for an unknown id. The icon load and Start both check for this
+        // before using mobDescriptor.
         mobDescriptor = MonstersDescriptions.S.GetMonsterByID(MobID);
 
         if (mobDescriptor != null && mobDescriptor.IconName.Length > 0)
@@ -74,6 +74,8 @@ public class MobInfoWindow : UIWindow
 
     private void Start()
     {
+        if (mobDescriptor == null)
+            return;
         // Every level-dependent stat is evaluated at the player's account level and the scene
         // start time, so the values stay fixed while the window is open.
         string attackRange = mobDescriptor.AttackRange.GetValue(GameClient.player.Account.Level, GameClient.S.SceneStartTime).ToString();
