@@ -122,6 +122,7 @@ public class MovingAnomaly : CripplingAnomaly
 	protected virtual void OnEnable()
 	{
 		isMoving = false;
+		isReallyFollowing = false;
 	}
 	
 	protected override void Update()
