@@ -98,7 +98,7 @@ public class ObbDownloader : MonoBehaviour
             }
         }
 
-        if (bDownloading && www != null)
+        if (bDownloading && www != null && www.isDone)
         {
             if (www.error == null)
             {
@@ -107,6 +107,7 @@ public class ObbDownloader : MonoBehaviour
             else
             {
                 Debug.LogError("WWW error; " + www.error);
+                bDownloading = false;
             }
 			
 			// Reset WWW after loading.
