@@ -1443,9 +1443,20 @@ public class Player {
             // Removing the whole entry drops every queued batch of this recipe at once.
             CraftedItemsMap.Remove(recipeID);
 
-            // Cancelling releases one movement block for the whole recipe, whatever the number of
-            // queued batches.
-            PlayerData.MovementBlocksCount--;
+            // Cancelling releases one movement block for each queued batch of a blocking recipe.
+            if (recipe.IsBlockingCraft)
+                PlayerData.MovementBlocksCount -= craftDatasList.size;
+
+            // Each queued artifact activation batch no longer counts toward the activation limit.
+            if (recipe.InteractionType == RecipeData.InteractionTypes.ACTIVATION)
+            {
+                Item resultingItem = ShopsManager.S.GetAnyShopItem(recipe.ResultingItemID);
+                if (resultingItem == null)
+                    resultingItem = ArtifactsDescriptions.S.GetItemByID(recipe.ResultingItemID);
+
+                if (resultingItem != null && resultingItem.Type == Item.Types.ARTIFACT)
+                    PlayerData.ActivatedArtifactsCount -= craftDatasList.size;
+            }
         }
     }
 
@@ -2442,10 +2453,13 @@ public class Player {
         ItemsStorage.AdditionStatus status = ItemsStorage.AdditionStatus.NOT_ENOUGH_SPACE;
         if (warehouseItem.Type == Item.Types.SPECIAL)
         {
-            AddSpecialItem(warehouseItem, true);
-            tasksManager.OnItemPickup(warehouseItem, amount, !warehouse.bWithdrawalOnly && !warehouse.bNoExpiration);
-            // One special unit is applied per call, whatever amount was asked for.
-            warehouseItem.Amount--;
+            int takenAmount = Mathf.Min(amount, warehouseItem.Amount);
+            Item takenItem = warehouseItem.Clone();
+            takenItem.Amount = takenAmount;
+            AddSpecialItem(takenItem, true);
+            tasksManager.OnItemPickup(warehouseItem, takenAmount, !warehouse.bWithdrawalOnly && !warehouse.bNoExpiration);
+            // The units taken are applied and removed from the stack.
+            warehouseItem.Amount -= takenAmount;
             return warehouseItem;
         }
         else
@@ -3572,6 +3586,7 @@ public class Player {
 
         for (int i = 0; i < dropList.Count; i++)
         {
+            extraVariants.Clear();
             LootGroup group = LootGroupsManager.S.GetLootGroup(dropList[i]);
             if (group == null)
             {

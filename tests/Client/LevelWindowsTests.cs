@@ -113,11 +113,16 @@ namespace Tests.Client
             inventory.WarehouseItemsGroup.GetComponentsInChildren<UICustomButton>()[0].SendMessage("OnClick");
             Assert.Equal(0, box.Warehouse.ItemsCount);
             Assert.True(player.Inventory.GetTotalAmount(goods[1].ID) > carried);
-            // And one goes back into the box.
+            // And one goes back into the box, which also holds 5 crystals now: taken, all 5 are paid and leave the box.
+            box.Warehouse.AddItem(new SpecialItem(Item.Types.SPECIAL) { SpecialType = SpecialItem.Types.CRYSTALS, Amount = 5 });
             EngineHost.RunFrame();
             inventory.InventoryItemsGroup.GetComponentsInChildren<UICustomButton>().First(b => ((Item)b.UserData).ID == goods[1].ID).SendMessage("OnClick");
-            Assert.Equal(1, box.Warehouse.ItemsCount);
+            Assert.Equal(2, box.Warehouse.ItemsCount);
             Assert.Equal(carried, player.Inventory.GetTotalAmount(goods[1].ID));
+            int crystals = GlobalPlayerData.S.Crystals;
+            QuestTests.TakeFromBox(inventory, i => i is SpecialItem);
+            Assert.Equal(crystals + 5, GlobalPlayerData.S.Crystals);
+            Assert.Equal(1, box.Warehouse.ItemsCount);
 
             inventory.CloseButton.SendMessage("OnClick");
             Assert.True(RunUntil(() => UIWindowsManager.TopWindow == null && !UIWindowsManager.IsAnimating));
