@@ -973,7 +973,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 			AnomalyDetectorItem anomalyItem = ( AnomalyDetectorItem ) this.Owner.InventorySlots.GetItemForSlot( 2 );
 			if ( anomalyItem != null )
 			{
-				this.bAnomalyDetectorResistsInterference = anomalyItem.DoesResistInterference = true;
+				this.bAnomalyDetectorResistsInterference = anomalyItem.DoesResistInterference;
 			}
 		}
 	}
@@ -3314,6 +3314,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 	/// </summary>
 	public void Load( BinaryReader reader )
 	{
+		this.DamageModificators.Clear();
 		this.InitPlayer();
 
 		this.MaxPlasm = GameSettings.S.DefaultPlasmMax;
