@@ -356,10 +356,10 @@ public class PlayerSettingsData : ISerializable
             currentQuality = reader.ReadInt32();
         }
 
-        // This goes through the property setter, so it overwrites VisibilityDistance,
-        // GrassVisibilityDistance and the retina flag that were just read.
+        // This sets the backing field directly, so VisibilityDistance,
+        // GrassVisibilityDistance and the retina flag that were just read are kept.
         if ( readVer >= 1 )
-            GraphicsQuality = (GraphicsQualityTypes)reader.ReadByte();
+            graphicsQuality = (GraphicsQualityTypes)reader.ReadByte();
 
         if ( readVer >= 12 )
         {

@@ -45,6 +45,7 @@ namespace Tests.Client
             EngineHost.RunFor(0.3f);
             MenuSettingsWindow settings = UIWindowsManager.GetOpenedWindow<MenuSettingsWindow>();
             settings.NextLanguageButton.onClick();
+            GlobalPlayerData.S.Settings.GrassVisibilityDistance = 50; // as the level's settings slider sets it
             Locale.Languages chosen = GlobalPlayerData.S.GameLanguage;
             Assert.NotEqual(language, chosen);
             Assert.Equal(Locale.Instance.Get("UI/Language/" + chosen), settings.CurrentLanguageLabel.text);
@@ -54,6 +55,7 @@ namespace Tests.Client
 
             ForgetLastRun(typeof(GlobalPlayerData));
             Assert.Equal(chosen, GlobalPlayerData.S.GameLanguage);
+            Assert.Equal(50, GlobalPlayerData.S.Settings.GrassVisibilityDistance);
             Assert.DoesNotContain(EngineHost.LogLines.ToArray(), l => l.StartsWith("[Exception]"));
         }
 
