@@ -463,7 +463,7 @@ public class QuestTaskData : BaseTaskData
 
         // The item count doubles as a presence flag for the chest block that follows.
         writer.Write(RewardsChest == null ? 0 : RewardsChest.ItemsCount);
-        if (RewardsChest != null)
+        if (RewardsChest != null && RewardsChest.ItemsCount > 0)
             RewardsChest.Save(writer);
 
         writer.Write(UnlockedRecipeIDsList.Count);
