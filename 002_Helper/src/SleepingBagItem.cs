@@ -53,13 +53,14 @@ public class SleepingBagItem : Item
 
     public override void LowerDurability(float cost)
     {
-        // Durability is not reset after Amount drops, so the next bag in the stack starts at zero
-        // or below.
+        // Durability is reset after Amount drops, so the next bag in the stack starts at full
+        // durability.
         Durability -= cost;
 
         if (Durability <= 0)
         {          
             Amount--;
+            Durability = 1.0f;
         }
     }
 
