@@ -199,6 +199,7 @@ public class SocketSession
                             {
                                 int toReceive = (int)Math.Min((long)chunk.Length, length - accumReceived);
                                 int receivedOnIter = _socket.Receive(chunk, 0, toReceive, SocketFlags.None);
+                                if(receivedOnIter == 0) throw new SocketException((int)SocketError.ConnectionReset);
                                 stream.Write(chunk, 0, receivedOnIter);
                                 accumReceived += receivedOnIter;
                                 ++iterations;
