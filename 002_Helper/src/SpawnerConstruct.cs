@@ -180,6 +180,7 @@ public class SpawnerConstruct : Construction
 	public void OnTimeSkipped (float seconds)
 	{
 		// Decrease the time to live
+		float activeSeconds = Mathf.Min(seconds, curLifetime);
 		float newLifetime = curLifetime - seconds;
 		// Lifetime is clamped at 0; Update destroys the construct on the next frame.
 		if(newLifetime < 0)
@@ -190,10 +191,11 @@ public class SpawnerConstruct : Construction
 		// Perform spawning iterations
 		float nextSpawnTime = NextSpawnTime - Time.time;
 
-		// Runs one spawn for each delay period that fits into the skipped time. With next spawn in
+		// Runs one spawn for each delay period that fits into the skipped time the construct was
+		// still alive for. With next spawn in
 		// 10s, a delay of 30 and a skip of 70, spawns happen at 10, 40 and 70. Every ProcessSpawn
 		// resets NextSpawnTime from the current time.
-		while(nextSpawnTime <= seconds)
+		while(nextSpawnTime <= activeSeconds)
 		{
 			// Spawn when we have the time to do this
 			ProcessSpawn();
