@@ -22,8 +22,12 @@ public class SpecialGameAdOfferData : ISerializable
 
 	public string GetCurrentPlatformLink()
 	{
-		// Only the Android link is returned on every platform.
+		// The iOS link is returned on iOS and the Android link on every other platform.
+#if UNITY_IOS || UNITY_IPHONE
+		return this.iOSOfferLink;
+#else
 		return this.AndroidOfferLink;
+#endif
 	}
 
 	public bool IsValidLocale()
