@@ -159,8 +159,11 @@ public class SpecialOffersContoller : ISerializable
 	{
 		this.activeOffersMap.Remove( offerData );
 		// Completion is recorded even if the offer was not active; an ID that is already completed
-		// makes Add throw.
-		this.completedOffersMap.Add( offerData.ID, Useful.GetCurrentTime() );
+		// keeps its first completion time.
+		if ( !this.completedOffersMap.ContainsKey( offerData.ID ) )
+		{
+			this.completedOffersMap.Add( offerData.ID, Useful.GetCurrentTime() );
+		}
 	}
 
 	private bool canActivateOffer( SpecialOfferData offer, DateTime currentTime )

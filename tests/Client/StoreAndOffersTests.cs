@@ -140,13 +140,16 @@ namespace Tests.Client
             Assert.DoesNotContain(GameClient.player.PlayerOffers.GetActiveOffers().Keys, o => o.ID == 1600);
 
             // Then the partner-game offer (the advanced pack, offered to paying customers, may come first: the player
-            // closes it): its button opens the partner's store page and pays the reward once.
+            // closes it): its button opens the partner's store page and pays the reward once, also when the window was
+            // left open until the offer's time ran out.
             Assert.True(RunUntil(() =>
             {
                 if (UIWindowsManager.TopWindow is SpecialOfferWindow advanced && !UIWindowsManager.IsAnimating)
                     advanced.CloseButton.onClick();
                 return UIWindowsManager.TopWindow is SpecialGameAdOfferWindow && !UIWindowsManager.IsAnimating;
             }));
+            GameClient.player.PlayerOffers.DebugChangeExpirationTimes(1000);
+            GameClient.player.PlayerOffers.Tick();
             ((SpecialGameAdOfferWindow)UIWindowsManager.TopWindow).ActionButton.onClick();
             Assert.Equal(crystals + 50, GlobalPlayerData.S.Crystals);
             Assert.True(Logged("Application.OpenURL: market://"));
