@@ -90,6 +90,15 @@ public class TargetDetector : CachedMonoBehaviour
 		}
 		if (CurrentTarget == null)
 		{
+			while (victims.size > 0 && victims.buffer[0] == null)
+			{
+				victims.RemoveAt(0);
+			}
+			if (victims.size == 0)
+			{
+				CurrentTarget = null;
+				return;
+			}
 			CurrentTarget = victims.buffer[0];
 			TargetIsNew = true;
 		}
