@@ -170,7 +170,7 @@ public class TasksManager : ISerializable
         writer.Write(completedFetchTasks);
         // Stored as the time remaining rather than an absolute time, because Time.time restarts
         // each session. If no refresh was pending, this is a negative number (0 - Time.time), and
-        // Load turns it back into a time already in the past.
+        // Load turns it back into zero.
         writer.Write(nextQuestTasksRefreshTime - Time.time);
         
         writer.Write(delayedChallengeTasksMap.Count);
@@ -231,9 +231,10 @@ public class TasksManager : ISerializable
         
         contractsBoard.Load(reader);
         completedFetchTasks = reader.ReadInt32();
-        // Adds the saved remaining delay to the current clock. A saved negative value lands in the
-        // past, so the next Tick triggers a refresh if the result is above zero.
-        nextQuestTasksRefreshTime = Time.time + reader.ReadSingle();
+        // Adds the saved remaining delay to the current clock. A saved value of zero or less means
+        // no refresh is pending, so the time stays zero.
+        float questRefreshDelay = reader.ReadSingle();
+        nextQuestTasksRefreshTime = questRefreshDelay > 0f ? Time.time + questRefreshDelay : 0f;
 	    // Rebuilds the return-to-base flag from the loaded counter, since the flag itself is not
 	    // saved.
 	    this.ShouldPlayerReturnToBase = (completedFetchTasks > 0);
@@ -614,7 +615,10 @@ public class TasksManager : ISerializable
 
     public void ReduceDailyContractTime(float hours)
     {
-        daiylContractExpirationTime = daiylContractExpirationTime.AddHours(-hours);
+        if (daiylContractExpirationTime != DateTime.MinValue)
+        {
+            daiylContractExpirationTime = daiylContractExpirationTime.AddHours(-hours);
+        }
     }
 
     /// <summary>
@@ -1414,6 +1418,8 @@ public class TasksManager : ISerializable
     {
         if (player.ReportCompletedGlobalTask(globalTask))
         {
+            globalTasksList.Remove(globalTask);
+            globalTaskIDs.Remove(globalTask.ID);
             if (null != OnGlobalTasksChanged)
             {
                 OnGlobalTasksChanged();
@@ -1483,11 +1489,11 @@ public class TasksManager : ISerializable
     }
 
     /// <summary>
-    /// Lowers the fetch counter for any fetch task, whatever its state.
+    /// Lowers the fetch counter only for completed fetch tasks, since only those were counted.
     /// </summary>
     public void RevokeTask(TaskData task)
     {
-        if (task.IsFetchTask)
+        if (task.State == BaseTaskData.States.COMPLETED && task.IsFetchTask)
         {
             completedFetchTasks--;
             if (completedFetchTasks <= 0)
