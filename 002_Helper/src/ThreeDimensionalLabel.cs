@@ -126,7 +126,7 @@ public class ThreeDimensionalLabel: CachedMonoBehaviour
 			if (distance <= minDistance )
 				Label.fontSize = Mathf.RoundToInt( defaultFontSize );
 			else
-				Label.fontSize = Mathf.RoundToInt( defaultFontSize * (Mathf.Sqrt(distance - minDistance) * hud.TDLMultiplier ) );
+				Label.fontSize = Mathf.RoundToInt( defaultFontSize * ( 1f + Mathf.Sqrt(distance - minDistance) * hud.TDLMultiplier ) );
 		}
 		
 		if( Interpolator.IsActive )
