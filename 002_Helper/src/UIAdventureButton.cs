@@ -62,7 +62,7 @@ public class UIAdventureButton : UICheckButton
             Phase = bLocked ? (int)Phases.DEFAULT : (int)Phases.CURRENT_ADVENTURE;
 			TitleLabel.text = Locale.Instance.Get( "Adventures/" + adventureType + "/Title" );
 			DescriptionLabel.text = Locale.Instance.Get( "Adventures/" + adventureType + "/Description" ).Replace( "\\n", "\n" );
-			DifficultyLabel.text = Locale.Instance.Get( "Adventues/Difficulty/" + adventure.Difficulty );
+			DifficultyLabel.text = Locale.Instance.Get( "Adventures/Difficulty/" + adventure.Difficulty );
 			TitleLabel.color = bLocked ? DisabledTitleColor : defaultTitleColor;
 			DescriptionLabel.color = bLocked ? DisabledTitleColor : defaultDescriptionColor;
 			DifficultyLabel.color = bLocked ? DisabledTitleColor : defaultDifficultyColor;
