@@ -432,15 +432,14 @@ public class UIShopItem : UIControl
                     Background.Phase = bIsBonusRecipe ? (int)BackgroundPhases.SPECIAL : (int)BackgroundPhases.DEFAULT;
 
                     bool bIsRecipeLocked = false;
-                    bool bIsPlayerNearRequiredConstruction = Recipe != null && GameClient.player.HasPlayerBuiltRequiredConstruction(Recipe);
+                    bool bIsPlayerNearRequiredConstruction = Recipe == null || GameClient.player.HasPlayerBuiltRequiredConstruction(Recipe);
                     // The lab check runs only after the construction check passes, so "near the
                     // lab" implies "lab is built"; bRecipeIsUnavailable below is therefore true
                     // exactly when either check fails.
-                    bool bIsPlayerNearRequiredLab = bIsPlayerNearRequiredConstruction && Recipe != null && GameClient.player.IsPlayerNearRequiredConstruction(Recipe);
+                    bool bIsPlayerNearRequiredLab = bIsPlayerNearRequiredConstruction && (Recipe == null || GameClient.player.IsPlayerNearRequiredConstruction(Recipe));
 
-                    // Without a recipe both proximity flags are false, so bItemIsUnavailable is
-                    // always true for plain shop items and the collectibles call is
-                    // short-circuited; bIsRecipeLocked then keeps its false default.
+                    // Without a recipe both proximity flags are true, so availability of plain
+                    // shop items depends only on the collectibles check.
                     bItemIsUnavailable = !bIsPlayerNearRequiredLab || !GameClient.player.DoesPlayerHaveEnoughCollectiblesForPurchase(currentItem, Recipe, out bIsRecipeLocked);
                     bRecipeIsUnavailable = false;
 
