@@ -197,6 +197,10 @@ public static class UIWindowsManager
 			{
 				uICustomButton.UnPress();
 			}
+			else
+			{
+				UICustomButton.CurrentPressedButtons.RemoveAt(i);
+			}
 			i--;
 		}
 		UIWindow uIWindow = UI.AddUIObject<UIWindow>(UICamera.list[0].CachedGameObject, gameObject);
