@@ -2800,7 +2800,6 @@ public class WeaponBehavior : CachedMonoBehaviour
 							{
 								IronsightsComponent.reloading = false;
 								bulletsReloaded = 0;
-								yield break;
 							}
 
 							// On the last shell the reload-last sound plays and
