@@ -252,7 +252,7 @@ public class Campfire : Construction, ICampfireConstruction
 
 	public void OnTriggerEnter(Collider col)
 	{
-		if (!HasPlayerInside && col.gameObject.layer == 11)
+		if (!HasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			HasPlayerInside = true;
 			setCamp(true);
@@ -261,7 +261,7 @@ public class Campfire : Construction, ICampfireConstruction
 
 	public void OnTriggerExit(Collider col)
 	{
-		if (HasPlayerInside && col.gameObject.layer == 11)
+		if (HasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			HasPlayerInside = false;
 			setCamp(false);

@@ -192,13 +192,13 @@ public class ConstructionPlaceholderTrigger : CachedMonoBehaviour
 
 	public void OnTriggerEnter(Collider col)
 	{
-		if (col.gameObject.layer == 11)
+		if (col.gameObject.layer == Layers.PlayerLayerIndex)
 			NearestPlaceholder = this;
 	}
 
 	public void OnTriggerExit(Collider col)
 	{
-		if (col.gameObject.layer == 11 && NearestPlaceholder == this)
+		if (col.gameObject.layer == Layers.PlayerLayerIndex && NearestPlaceholder == this)
 			NearestPlaceholder = null;
 	}
 

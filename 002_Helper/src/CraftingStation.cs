@@ -106,7 +106,7 @@ public abstract class CraftingStation<T> : Construction where T : CraftingStatio
 
 	public void OnTriggerEnter(Collider col)
 	{
-		if (!bHasPlayerInside && col.gameObject.layer == 11)
+		if (!bHasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			bHasPlayerInside = true;
 			checkState();
@@ -115,7 +115,7 @@ public abstract class CraftingStation<T> : Construction where T : CraftingStatio
 
 	public void OnTriggerExit(Collider col)
 	{
-		if (bHasPlayerInside && col.gameObject.layer == 11)
+		if (bHasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			bHasPlayerInside = false;
 			checkState();

@@ -159,7 +159,7 @@ public class MapIconObject : CachedMonoBehaviour
     private void OnTriggerEnter(Collider col)
     {
         // Marks the icon visited by object name, so two icons sharing a name count as one visit.
-        if (IconType != MapIconTypes.QUEST_GIVER && col.gameObject.layer == 11 && !GameClient.player.PlayerData.VisitedMapObjectNames.Contains(CachedGameObject.name) && !RequiresSpecialContract)
+        if (IconType != MapIconTypes.QUEST_GIVER && col.gameObject.layer == Layers.PlayerLayerIndex && !GameClient.player.PlayerData.VisitedMapObjectNames.Contains(CachedGameObject.name) && !RequiresSpecialContract)
         {
             // An icon with no linked quest (-1) is marked straight away; a linked one only while
             // its quest is active.

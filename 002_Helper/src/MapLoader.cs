@@ -10,7 +10,7 @@ public class MapLoader : MonoBehaviour
 
     private void OnTriggerEnter(Collider col)
     {
-        if (col.gameObject.layer == 11)
+        if (col.gameObject.layer == Layers.PlayerLayerIndex)
         {
             GameClient.S.LoadScene(MapName, true);
         }

@@ -43,7 +43,7 @@ public class MessageTrigger : CachedMonoBehaviour
 
     private void OnTriggerEnter(Collider col)
     {
-        if (isLoaded && col.gameObject.layer == 11)
+        if (isLoaded && col.gameObject.layer == Layers.PlayerLayerIndex)
         {
             bEntered = true;
             if (areConditionsMet())
@@ -65,7 +65,7 @@ public class MessageTrigger : CachedMonoBehaviour
 
     private void OnTriggerExit(Collider col)
     {
-        if (bEntered && col.gameObject.layer == 11)
+        if (bEntered && col.gameObject.layer == Layers.PlayerLayerIndex)
         {
             bEntered = false;
             bShowMessage = false;

@@ -108,7 +108,7 @@ public class MetalWorkbench : Construction
 
     public void OnTriggerEnter(Collider col)
     {
-        if (!bHasPlayerInside && col.gameObject.layer == 11)
+        if (!bHasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
         {
             bHasPlayerInside = true;
             checkState();
@@ -117,7 +117,7 @@ public class MetalWorkbench : Construction
 
     public void OnTriggerExit(Collider col)
     {
-        if (bHasPlayerInside && col.gameObject.layer == 11)
+        if (bHasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
         {
             bHasPlayerInside = false;
             checkState();

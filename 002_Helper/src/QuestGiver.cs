@@ -201,7 +201,7 @@ public class QuestGiver : CachedMonoBehaviour
 		if (!bHasPlayerInside)
 		{
 			// Layer 11 is the only layer treated as the player by every trigger here.
-			if (col.gameObject.layer == 11)
+			if (col.gameObject.layer == Layers.PlayerLayerIndex)
 			{
 				bHasPlayerInside = true;
 
@@ -272,7 +272,7 @@ public class QuestGiver : CachedMonoBehaviour
 	{
 		if (bHasPlayerInside)
 		{
-			if (col.gameObject.layer == 11)
+			if (col.gameObject.layer == Layers.PlayerLayerIndex)
 			{
 				bHasPlayerInside = false;
 				if (HUD.Instance != null)

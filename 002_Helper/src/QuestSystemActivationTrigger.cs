@@ -40,7 +40,7 @@ public class QuestSystemActivationTrigger : CachedMonoBehaviour
 
 	private void OnTriggerEnter(Collider col)
 	{
-		if (col.gameObject.layer == 11)
+		if (col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			GameClient.player.PlayerData.AreQuestTasksAllowed = true;
 			// The refresh request is flagged and then ticked immediately, so tasks exist before

@@ -117,7 +117,7 @@ public class QuestZoneTrigger : CachedMonoBehaviour
     {
 		if (HasStarted && ID >= 0)
 		{
-			if (col.gameObject.layer == 11)
+			if (col.gameObject.layer == Layers.PlayerLayerIndex)
 			{				
 				HasEntered = true;
 				// The first stay report comes 0.1 s after entering, then repeats every 0.1 s. A
@@ -132,7 +132,7 @@ public class QuestZoneTrigger : CachedMonoBehaviour
     {
 		if (HasStarted && ID >= 0)
 		{
-			if (col.gameObject.layer == 11)
+			if (col.gameObject.layer == Layers.PlayerLayerIndex)
 			{
 				HasEntered = false;
 				nextUpdateTime = 0f;

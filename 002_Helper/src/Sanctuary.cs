@@ -143,7 +143,7 @@ public class Sanctuary : Construction
 	{
 		if (!bHasPlayerInside)
 		{
-			if (col.gameObject.layer == 11)
+			if (col.gameObject.layer == Layers.PlayerLayerIndex)
 			{
 				bHasPlayerInside = true;
 				checkState();
@@ -159,7 +159,7 @@ public class Sanctuary : Construction
 	{
 		if (bHasPlayerInside)
 		{
-			if (col.gameObject.layer == 11)
+			if (col.gameObject.layer == Layers.PlayerLayerIndex)
 			{
 				bHasPlayerInside = false;
 				checkState();

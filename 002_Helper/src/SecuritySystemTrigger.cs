@@ -11,7 +11,7 @@ public class SecuritySystemChildTrigger : CachedMonoBehaviour
 
 	private void OnTriggerEnter(Collider col)
 	{
-		if (col.gameObject.layer != 11)
+		if (col.gameObject.layer != Layers.PlayerLayerIndex)
 		{
 			return;
 		}
@@ -20,7 +20,7 @@ public class SecuritySystemChildTrigger : CachedMonoBehaviour
 	
 	private void OnTriggerExit(Collider col)
 	{
-		if (col.gameObject.layer != 11)
+		if (col.gameObject.layer != Layers.PlayerLayerIndex)
 		{
 			return;
 		}
@@ -123,7 +123,7 @@ public class SecuritySystemTrigger : CachedMonoBehaviour
 		{
 			return;
 		}
-		if (col.gameObject.layer != 11)
+		if (col.gameObject.layer != Layers.PlayerLayerIndex)
 		{
 			return;
 		}
@@ -149,7 +149,7 @@ public class SecuritySystemTrigger : CachedMonoBehaviour
 		{
 			return;
 		}
-		if (col.gameObject.layer != 11)
+		if (col.gameObject.layer != Layers.PlayerLayerIndex)
 		{
 			return;
 		}
@@ -170,7 +170,7 @@ public class SecuritySystemTrigger : CachedMonoBehaviour
 		{
 			return;
 		}
-		if (col.gameObject.layer != 11)
+		if (col.gameObject.layer != Layers.PlayerLayerIndex)
 		{
 			return;
 		}

@@ -155,7 +155,7 @@ public class SimpleConstruction : Construction
 	{
 		// Layer 11 is treated as the player; the HasPlayerInside flag keeps a second collider or a
 		// repeated callback from restarting the timer.
-		if(!HasPlayerInside && col.gameObject.layer == 11)
+		if(!HasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			HasPlayerInside = true;
 			if(IsInteractionPossible())
@@ -171,7 +171,7 @@ public class SimpleConstruction : Construction
 	/// </summary>
 	void OnTriggerStay(Collider col)
 	{
-		if(!HasPlayerInside && col.gameObject.layer == 11)
+		if(!HasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			HasPlayerInside = true;
 			if(IsInteractionPossible())
@@ -183,7 +183,7 @@ public class SimpleConstruction : Construction
 
 	void OnTriggerExit(Collider col)
 	{
-		if(HasPlayerInside && col.gameObject.layer == 11)
+		if(HasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			HasPlayerInside = false;
 			if(IsInteractionPossible())

@@ -69,7 +69,7 @@ public class WaterFreeZoneTrigger : CachedMonoBehaviour
 	{
 		// Layer 11 is the player's layer, also checked by Workbench. bEntered keeps a zone from
 		// being counted twice.
-		if (col.gameObject.layer == 11 && !bEntered)
+		if (col.gameObject.layer == Layers.PlayerLayerIndex && !bEntered)
 		{
 			bEntered = true;
 			registerZone();
@@ -78,7 +78,7 @@ public class WaterFreeZoneTrigger : CachedMonoBehaviour
 
 	private void OnTriggerExit(Collider col)
 	{
-		if (col.gameObject.layer == 11 && bEntered)
+		if (col.gameObject.layer == Layers.PlayerLayerIndex && bEntered)
 		{
 			bEntered = false;
 			removeRegisteredZone();

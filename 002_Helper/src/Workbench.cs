@@ -113,7 +113,7 @@ public class Workbench : Construction
 
 	public void OnTriggerEnter(Collider col)
 	{
-		if (!bHasPlayerInside && col.gameObject.layer == 11)
+		if (!bHasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			bHasPlayerInside = true;
 			checkState();
@@ -122,7 +122,7 @@ public class Workbench : Construction
 
 	public void OnTriggerExit(Collider col)
 	{
-		if (bHasPlayerInside && col.gameObject.layer == 11)
+		if (bHasPlayerInside && col.gameObject.layer == Layers.PlayerLayerIndex)
 		{
 			bHasPlayerInside = false;
 			checkState();
