@@ -493,7 +493,7 @@ public partial class HUD: CachedMonoBehaviour, ISupportGamePad
 
 			// The depth combines the panel's and the label's depth so keyword colliders sort just
 			// above the description label; e.g. panel 3 and label 10 give 3011.
-			int widgetDepth = MainPanel.depth * 1000 + TaskDetailsDescriptionLabel.depth + 1;
+			int widgetDepth = MainPanel.depth * HUD_PANEL_STARTING_DEPTH + TaskDetailsDescriptionLabel.depth + 1;
 			TaskDetailsDescriptionLabel.text = activeTask.GetEnhancedDescription(TaskDetailsDescriptionLabel, player.LoadedLocationID, ref offsetsList);
 			UI.SynchronizeKeywordCollisions(TaskDetailsDescriptionLabel.cachedTransform.parent.gameObject, MobKeywordPrefab, widgetDepth, ref offsetsList, ref keywordControlsList);
 

@@ -223,7 +223,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		if ( button.IsChecked && activeTask != null ) {
 			// Example: panel depth 3 and label depth 5 give 3006, one above the label in the
 			// panel's range.
-			int targetListDepth = MainPanel.depth * 1000 + TaskDetailsDescriptionLabel.depth + 1;
+			int targetListDepth = MainPanel.depth * HUD_PANEL_STARTING_DEPTH + TaskDetailsDescriptionLabel.depth + 1;
 			TaskDetailsDescriptionLabel.text = activeTask.GetEnhancedDescription( TaskDetailsDescriptionLabel, player.LoadedLocationID, ref offsetsList );
 			UI.SynchronizeKeywordCollisions( TaskDetailsDescriptionLabel.cachedTransform.parent.gameObject, MobKeywordPrefab, targetListDepth, ref offsetsList, ref keywordControlsList );
 		}

@@ -1295,8 +1295,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
         fireButtonCooldownTime = cooldownTime;
         fireButtonCooldownEndTime = Time.time + cooldownTime;
 
-        UISprite sprite = FireButton.GetSprite(1);
-        sprite.fillAmount = 1;
+        FireButton.GetSprite( (int)FiringButton.Layer.COOLDOWN ).fillAmount = 1;
     }
 
 	public void OnClickerSound(Transform mob, float period)
