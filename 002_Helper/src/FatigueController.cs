@@ -97,9 +97,9 @@ public class FatigueController: CachedMonoBehaviour
     player = GameClient.player;
     hud = HUD.Instance;
 
-    bool bIsPhone;
-    bool bIsResolutionRight = Useful.IsPhoneResolution(out bIsPhone);
-    if (bIsResolutionRight)
+    bool bIsPhoneAspectRatio;
+    bool bIsPhoneResolution = Useful.IsPhoneResolution(out bIsPhoneAspectRatio);
+    if (bIsPhoneResolution)
     {
       HeaderLabel.fontSize = 40;
 

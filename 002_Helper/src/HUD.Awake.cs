@@ -59,8 +59,8 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		audioManager = GetComponent<AudioManager>();
 		bluePrintsManager = BlueprintsManager.S;
 
-		bool bIsPhoneAspecRation;
-		bPhonesResolution = Useful.IsPhoneResolution(out bIsPhoneAspecRation);
+		bool bIsPhoneAspectRatio;
+		bPhonesResolution = Useful.IsPhoneResolution(out bIsPhoneAspectRatio);
 
 		// Six artifact indicators are created hidden and are shown as artifacts apply.
 		for (int i = 0; i < 6; i++)
@@ -126,9 +126,9 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		if (bPhonesResolution)
 		{
 			if (bIsPrimaryMap)
-				debuffButtonsCount = bIsPhoneAspecRation ? 4 : 5;
+				debuffButtonsCount = bIsPhoneAspectRatio ? 4 : 5;
 			else
-				debuffButtonsCount = bIsPhoneAspecRation ? 2 : 3;
+				debuffButtonsCount = bIsPhoneAspectRatio ? 2 : 3;
 		}
 		for (int i = 0; i < debuffButtonsCount; i++)
 		{
@@ -856,7 +856,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 			Useful.RepositionY(nightMessageGroup, nightMessageGroup.localPosition.y + (NightMessageBackground.height - baseNightMessageBackgroundHeight));
 
 			// Phone aspect ratios get 1.9x task details instead of 2x.
-			float taskButtonsSpriteSizeMultiplier = bIsPhoneAspecRation ? 1.9f : 2f;
+			float taskButtonsSpriteSizeMultiplier = bIsPhoneAspectRatio ? 1.9f : 2f;
 			UISprite TaskDetailsQuestLogButtonSprite = TaskDetailsQuestLogButton.GetSprite(0);
 			UISprite TaskDetailsFocusButtonSprite = TaskDetailsFocusButton.GetSprite(0);
 			float descrlableWidthDelta = (TaskDetailsDescriptionLabel.width * taskButtonsSpriteSizeMultiplier) - TaskDetailsDescriptionLabel.width;
@@ -1038,7 +1038,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		HealthInteractiveArea.OnPressAction = onHealthInteractiveAreaPress;
 		SatiationInteractiveArea.OnPressAction = onSatiationInteractiveAreaPress;
 		MoraleInteractiveArea.OnPressAction = onMoraleInteractiveAreaPress;
-		StaminaInteractiveArea.OnPressAction = omStaminaInteractiveAreaPress;
+		StaminaInteractiveArea.OnPressAction = onStaminaInteractiveAreaPress;
 		// Virus click and press handlers are wired only on the secondary map. On the primary map
 		// the virus area gets no handlers.
 		if (Useful.GetCurrentMapType() == MapTypes.SECONDARY)

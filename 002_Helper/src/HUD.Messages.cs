@@ -320,8 +320,8 @@ public partial class HUD {
     color.a = 0.5f;
     popupLabel.Label.text = message;
     popupLabel.Label.color = color;
-    bool bIsPhoneResolution;
-    if (bQueueIsEmpty && Useful.IsPhoneResolution(out bIsPhoneResolution)) {
+    bool bIsPhoneAspectRatio;
+    if (bQueueIsEmpty && Useful.IsPhoneResolution(out bIsPhoneAspectRatio)) {
       popupLabel.Label.fontSize = 44;
     }
     popupLabel.Visible = true;

@@ -360,7 +360,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 			moraleCharacteristicInfoShowTime = 0.0f;
 		}
 	}
-	private void omStaminaInteractiveAreaPress( bool bPressed )
+	private void onStaminaInteractiveAreaPress( bool bPressed )
 	{
 		if ( bPressed ) {
 			staminaCharacteristicInfoShowTime = Time.time + settings.HUDBeltInfoShowDelay;

@@ -520,9 +520,9 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
                 );
             }
 
-            bool landscapeOrientation;
+            bool bIsPhoneAspectRatio;
 
-            if (Useful.IsPhoneResolution(out landscapeOrientation))
+            if (Useful.IsPhoneResolution(out bIsPhoneAspectRatio))
             {
                 // The phone font size is applied only when a label is created. Reused labels keep
                 // it.

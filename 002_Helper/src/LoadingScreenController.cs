@@ -107,8 +107,8 @@ public class LoadingScreenController : CachedMonoBehaviour
         StatusIndicator.width = 64;
         StatusIndicator.height = 64;
 
-        bool isPhoneResolution = false;
-        if (Useful.IsPhoneResolution(out isPhoneResolution) == true)
+        bool bIsPhoneAspectRatio = false;
+        if (Useful.IsPhoneResolution(out bIsPhoneAspectRatio) == true)
         {
             TipHeaderLabel.fontSize = 34;
             TipLabel.fontSize = 34;

@@ -202,8 +202,8 @@ public class ResurrectionWindow : UIWindow
 			rightButton.DynamicIcon = settings.RightTextureButtonIconName;
 		}
 
-		bool isPhoneResolution;
-		if (Useful.IsPhoneResolution(out isPhoneResolution))
+		bool bIsPhoneAspectRatio;
+		if (Useful.IsPhoneResolution(out bIsPhoneAspectRatio))
 		{
 			// On phone resolution every widget doubles in size, then is moved outward so the
 			// doubled panel keeps its layout.

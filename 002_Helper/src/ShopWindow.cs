@@ -661,8 +661,8 @@ public class ShopWindow : UIWindow, IShopOwner
 		SkillPointsLabel.Visible = SpecialShopMode;
 		BoxCollision = GetComponent<BoxCollider2D>();
 		UI.ResizeBoxCollider(BoxCollision, UIRoot.Root.activeWidth, UIRoot.Root.activeHeight);
-		bool bIsNative;
-		if (Useful.IsPhoneResolution(out bIsNative))
+		bool bIsPhoneAspectRatio;
+		if (Useful.IsPhoneResolution(out bIsPhoneAspectRatio))
 		{
 			UI.ChangeBoxColliderCenterY(CloseButton.BoxCollision, -6f);
 		}
@@ -750,8 +750,8 @@ public class ShopWindow : UIWindow, IShopOwner
 		{
 			Filter = RequestedFilter;
 		}
-		bool bIsNative;
-		bool bPhonesResolution = Useful.IsPhoneResolution(out bIsNative);
+		bool bIsPhoneAspectRatio;
+		bool bPhonesResolution = Useful.IsPhoneResolution(out bIsPhoneAspectRatio);
 		registerRecipeFilter(RecipeData.PropertyTypes.WEAPON, bPhonesResolution);
 		registerRecipeFilter(RecipeData.PropertyTypes.ARMOR, bPhonesResolution);
 		registerRecipeFilter(RecipeData.PropertyTypes.MEDICINE, bPhonesResolution);

@@ -159,8 +159,8 @@ public class SurvivalWindow : UIWindow
 		BoxCollision = GetComponent<BoxCollider2D>();
 		UI.ResizeBoxCollider(BoxCollision, Hilight.width, Hilight.height);
 
-		bool tmp;
-		bPhonesResolution = Useful.IsPhoneResolution(out tmp);
+		bool bIsPhoneAspectRatio;
+		bPhonesResolution = Useful.IsPhoneResolution(out bIsPhoneAspectRatio);
 
 		ActionButton.onClickAction = onActionButtonClick;
 		if (CloseButton != null)

@@ -98,8 +98,8 @@ public class UIInfoBox : UIWindow
 	}
 	void Start()
 	{
-		bool isPhone = false;
-		if (Useful.IsPhoneResolution(out isPhone))
+		bool bIsPhoneAspectRatio = false;
+		if (Useful.IsPhoneResolution(out bIsPhoneAspectRatio))
 		{
 			float factor = iPhoneResolutionScaleFactor;
 
@@ -246,8 +246,8 @@ public class UIInfoBox : UIWindow
 			UI.RepositionX(ActionButton, xDefaultActionButtonPos, true);
 			UI.RepositionX(RightActionButton, xDefaultRightActionButtonPos, true);
 
-			bool isPhone = false;
-			if (Useful.IsPhoneResolution(out isPhone))
+			bool bIsPhoneAspectRatio = false;
+			if (Useful.IsPhoneResolution(out bIsPhoneAspectRatio))
 			{
 				scaleRightActionButton();
 			}

@@ -960,9 +960,9 @@ public class UIShopItem : UIControl
     {
         base.Awake();
 
-        bool bIsTabletero;
+        bool bIsPhoneAspectRatio;
         // Phone layout is decided once here; later setters read bPhonesResolution for font sizes.
-        bPhonesResolution = Useful.IsPhoneResolution(out bIsTabletero);
+        bPhonesResolution = Useful.IsPhoneResolution(out bIsPhoneAspectRatio);
 
         if (bPhonesResolution)
         {

@@ -175,8 +175,8 @@ public static class UIWindowsManager
 		string str = "UI/Windows/" + windowType.ToString();
 		if (windowType == typeof(SurvivalWindow))
 		{
-			bool flag;
-			if (Useful.IsPhoneResolution(out flag))
+			bool bIsPhoneAspectRatio;
+			if (Useful.IsPhoneResolution(out bIsPhoneAspectRatio))
 			{
 				str += "_Phones";
 			}
