@@ -4117,23 +4117,23 @@ public class FPSPlayer : CachedMonoBehaviour
 
 	public void ShowPopupDamage(float amount, Debuffs.DamageType type)
 	{
-		string pobukvam;
+		string popupText;
 		Color color;
 		if(amount > 0)
 		{
 			// Type 255 is read as no type when choosing the text key.
 			string typeKey = type == (Debuffs.DamageType)255 ? "NOTYPE" : type.ToString();
-			pobukvam = Locale.Instance.Get("UI/Characteristics/Debuffs/" + typeKey + "Damage") + " " + Mathf.RoundToInt(amount);
+			popupText = Locale.Instance.Get("UI/Characteristics/Debuffs/" + typeKey + "Damage") + " " + Mathf.RoundToInt(amount);
 			color = UIColors.Instance.DamageMessageColor;
 		}
 		else
 		{
-			pobukvam = Locale.Instance.Get("UI/Characteristics/Debuffs/Healing") + " " + Mathf.RoundToInt(-amount);
+			popupText = Locale.Instance.Get("UI/Characteristics/Debuffs/Healing") + " " + Mathf.RoundToInt(-amount);
 			color = UIColors.Instance.HealingMessageColor;
 		}
 
 		if(HUD.Instance != null)
-			HUD.Instance.ShowPopupMessage(pobukvam, 1f, color);
+			HUD.Instance.ShowPopupMessage(popupText, 1f, color);
 	}
 
 	public KeyCode GetSlotInteractionHotKey(int slotIndex)

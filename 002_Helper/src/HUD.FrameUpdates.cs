@@ -785,14 +785,14 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		
 		var anythingNearby = closestPickupObject != null || closestThrowableObject != null;
 		// Обновляем иконку, если она изменилась (другой pickup-item):
-		var isClosestPickupObectChanged = this.lastNearestPickupObject != closestPickupObject || this.lastNearestThrowableObject != closestThrowableObject;
+		var isClosestPickupObjectChanged = this.lastNearestPickupObject != closestPickupObject || this.lastNearestThrowableObject != closestThrowableObject;
 
 		pickupButton.Visible = anythingNearby;
 		LootPickupButton.Visible = anythingNearby;
 
 		// The icon is looked up only when the nearest object changes; if no shop item matches a
 		// throwable, the icon is empty.
-		if (anythingNearby && isClosestPickupObectChanged)
+		if (anythingNearby && isClosestPickupObjectChanged)
 		{
 			string closestPickupObjectDynamicIconName = string.Empty;
 			if (closestPickupObject != null)

@@ -129,7 +129,7 @@ public class SocketSession
 
     void Processing()
     {
-        bool wasSutDown = false;
+        bool wasShutDown = false;
         int sendBuffer = _socket.SendBufferSize;
         int receiveBuffer = _socket.ReceiveBufferSize;
 
@@ -170,9 +170,9 @@ public class SocketSession
                 }
 
                 // stop
-                if(!wasSutDown && _isStopRequested)
+                if(!wasShutDown && _isStopRequested)
                 {
-                    wasSutDown = true;
+                    wasShutDown = true;
                     _socket.Shutdown(SocketShutdown.Both);
                 }
 

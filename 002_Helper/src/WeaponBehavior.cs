@@ -2845,7 +2845,7 @@ public class WeaponBehavior : CachedMonoBehaviour
     {
         // Example: ActualAccuracyFactor 0.8 gives a spray of 1.0. Crouching lowers it to 0.75.
         float bulletSprayAmount = (1f - WeaponItem.ActualAccuracyFactor) * 5f;
-        float f = 1.2f;
+        float burstSpreadFactor = 1.2f;
         
         if (FPSWalkerComponent.crouched)
         {
@@ -2877,32 +2877,32 @@ public class WeaponBehavior : CachedMonoBehaviour
 			}
 		}
 		
-		float arrowDamageMultiplier = 1f;
+		float burstSpreadMultiplier = 1f;
         if (useRecoilIncrease)
         {
             if (bulletsJustFired > shotsBeforeRecoil)
             {
                 // Past shotsBeforeRecoil shots in a burst, the spread grows. Example: limit 4, 6
                 // shots and increase 2 give 3^0.6 ≈ 1.93, against 1.2 before that.
-                f = Mathf.Pow(bulletsJustFired - (shotsBeforeRecoil - 1), f/aimDirRecoilIncrease);
+                burstSpreadFactor = Mathf.Pow(bulletsJustFired - (shotsBeforeRecoil - 1), burstSpreadFactor/aimDirRecoilIncrease);
             }
 			else
 			{
-                f = 1.2f;
+                burstSpreadFactor = 1.2f;
 			}
 
-			arrowDamageMultiplier = f;
+			burstSpreadMultiplier = burstSpreadFactor;
         }
 		else 
 		{
-            f = 1f;
+            burstSpreadFactor = 1f;
         }
 
         float accuracyMult = 1f / GameClient.player.PlayerData.AccuracyMultiplier;
 
         // The angle is picked in degrees up to half the spread, turned into a tangent offset, and
         // spun to a random direction around forward. A higher AccuracyMultiplier narrows it.
-        float spread = Mathf.Tan(UnityEngine.Random.Range(0f, shotSpreadAmt * arrowDamageMultiplier * accuracyMult * Mathf.Deg2Rad / 2f));
+        float spread = Mathf.Tan(UnityEngine.Random.Range(0f, shotSpreadAmt * burstSpreadMultiplier * accuracyMult * Mathf.Deg2Rad / 2f));
 		float angle = UnityEngine.Random.Range(-Mathf.PI, Mathf.PI);
 		Vector3 spreadVec = new Vector3(spread * Mathf.Sin(angle), spread * Mathf.Cos(angle), 0f);
 
@@ -2928,7 +2928,7 @@ public class WeaponBehavior : CachedMonoBehaviour
 		SmoothMouseLook smoothToApply = mainCamTransform.parent.transform.GetComponent<SmoothMouseLook>();
 		float xRandom, yRandom;
 
-        float SaproWeaponFactor = 1.2f;
+        float burstViewClimbFactor = 1.2f;
         // Zoomed ranged fire uses the base kick. Standing, or crouched and still, uses 1.75×.
         // Crouched and moving uses 2.75×.
         if (FPSPlayerComponent.zoomed && meleeSwingDelay == 0f)
@@ -2965,23 +2965,23 @@ public class WeaponBehavior : CachedMonoBehaviour
             {
                 // With recoil increase on, the view climb grows with burst length, in the same
                 // form as the spread growth.
-                SaproWeaponFactor = Mathf.Pow(bulletsJustFired - (shotsBeforeRecoil - 1), SaproWeaponFactor / viewKickIncrease);
+                burstViewClimbFactor = Mathf.Pow(bulletsJustFired - (shotsBeforeRecoil - 1), burstViewClimbFactor / viewKickIncrease);
             }
 			else
 			{
-                SaproWeaponFactor = 1.2f;
+                burstViewClimbFactor = 1.2f;
 			}
 
             if (useViewClimb)
             {
                 if (viewClimbUp > 0f)
                 {
-                    smoothToApply.recoilY += (yRandom / 8f) * viewClimbUp * (SaproWeaponFactor / 6f);
+                    smoothToApply.recoilY += (yRandom / 8f) * viewClimbUp * (burstViewClimbFactor / 6f);
                 }
 
                 if (viewClimbSide > 0f || viewClimbRight > 0f)
                 {
-                    smoothToApply.recoilX += ((xRandom / 4f) * viewClimbSide + viewClimbRight) * (SaproWeaponFactor / 2f);
+                    smoothToApply.recoilX += ((xRandom / 4f) * viewClimbSide + viewClimbRight) * (burstViewClimbFactor / 2f);
                 }
             }
         }
