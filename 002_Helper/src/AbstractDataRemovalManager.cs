@@ -25,7 +25,7 @@ public abstract class AbstractDataRemovalManager
         string str = documentsDirectory + "__BACKUP__";
         Useful.RemoveFolder(str);
         Directory.CreateDirectory(str);
-        for (int i = 0; i < (int)AbstractDataRemovalManager.SupportedGameModes.Length; i++)
+        for (int i = 0; i < AbstractDataRemovalManager.SupportedGameModes.Length; i++)
         {
             CommonNetwork.GameModes gameMode = AbstractDataRemovalManager.SupportedGameModes[i];
             Useful.MoveFolder(string.Concat(documentsDirectory, "/", gameMode), string.Concat(str, "/", gameMode));
@@ -51,7 +51,7 @@ public abstract class AbstractDataRemovalManager
 
     protected static void resetSOOMLABalance()
     {
-        for (int i = 0; i < (int)GameLauncher.SoomlaGoods.Length; i++)
+        for (int i = 0; i < GameLauncher.SoomlaGoods.Length; i++)
         {
             Soomla.Store.VirtualGoodsStorage.SetBalance(GameLauncher.SoomlaGoods[i], 0);
         }
@@ -69,7 +69,7 @@ public abstract class AbstractDataRemovalManager
             string str = documentsDirectory + "__BACKUP__";
             if (Directory.Exists(str))
             {
-                for (int i = 0; i < (int)AbstractDataRemovalManager.SupportedGameModes.Length; i++)
+                for (int i = 0; i < AbstractDataRemovalManager.SupportedGameModes.Length; i++)
                 {
                     CommonNetwork.GameModes gameMode = AbstractDataRemovalManager.SupportedGameModes[i];
                     Useful.MoveFolder(string.Concat(str, "/", gameMode), string.Concat(documentsDirectory, "/", gameMode));

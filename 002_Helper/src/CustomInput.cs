@@ -153,7 +153,7 @@ public class CustomInput
 
     public static void ResetMouseButtonStates()
     {
-        for (int i = 0; i < (int)CustomInput.blockedMouseButtonStates.Length; i++)
+        for (int i = 0; i < CustomInput.blockedMouseButtonStates.Length; i++)
         {
             CustomInput.blockedMouseButtonStates[i] = false;
         }
@@ -162,7 +162,7 @@ public class CustomInput
     public static void SetMouseButtonState(int index, bool bBlock)
     {
         // Out-of-range indices are ignored silently; a negative index still throws.
-        if (index < (int)CustomInput.blockedMouseButtonStates.Length)
+        if (index < CustomInput.blockedMouseButtonStates.Length)
         {
             CustomInput.blockedMouseButtonStates[index] = bBlock;
         }
@@ -181,7 +181,7 @@ public class CustomInput
     /// </summary>
     public static void AddTouch(int index, UnityEngine.Touch touch)
     {
-        if (index < (int)CustomInput.blockedTouches.Length && CustomInput.blockedTouches[index])
+        if (index < CustomInput.blockedTouches.Length && CustomInput.blockedTouches[index])
         {
             return;
         }
@@ -190,7 +190,7 @@ public class CustomInput
 
     public static void SetTouchState(int index, bool bBlock)
     {
-        if (index >= (int)CustomInput.blockedTouches.Length)
+        if (index >= CustomInput.blockedTouches.Length)
         {
             return;
         }

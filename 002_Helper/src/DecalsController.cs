@@ -89,7 +89,7 @@ public class DecalsController : MonoBehaviour
             {
                 // -1 has every bit set, so the layer test is skipped. Otherwise layer 8 gives bit
                 // 256.
-                if (affectedLayers != (int)-1)
+                if (affectedLayers != -1)
                 {
                     layerBit = 1 << obj.layer;
                     if ((layerBit & affectedLayers) == 0) continue;

@@ -173,7 +173,7 @@ public class GlobalTaskDescriptor : ISerializable
         TargetObjectsCount = reader.ReadInt32();
         DefaultValue = reader.ReadInt32();
         TimeLimit = reader.ReadInt32();
-        IsSingleShot = (bool)reader.ReadBoolean();
+        IsSingleShot = reader.ReadBoolean();
         RewardItemID = reader.ReadInt32();
         RewardItemAmountOverride = reader.ReadInt32();
         RewardDropListID = reader.ReadInt32();

@@ -129,7 +129,7 @@ public class IAPData : ISerializable
 							// ushort.
 							binaryReader.ReadInt64();
 							
-							for (ushort counter = binaryReader.ReadUInt16(); counter > (ushort) 0; counter--)
+							for (ushort counter = binaryReader.ReadUInt16(); counter > 0; counter--)
 							{
 								var iapContainer = new IAPContainer();
 								iapContainer.Load(binaryReader);

@@ -87,7 +87,7 @@ public class ItemsStorage : ISerializable
 	{
 		// Field order here must match Load exactly; bStoveWarehouse is read only when the stored
 		// version byte is 1 or more.
-		writer.Write((byte)version);
+		writer.Write(version);
 		writer.Write(WeightLimit);
 		writer.Write(currentWeight);
 		writer.Write(bFoodOnly);

@@ -25,7 +25,7 @@ public class LevelData : ISerializable
 	//
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write((byte)version);
+		writer.Write(version);
 		writer.Write(NeededExperience);
 		writer.Write(SkillPoints);
 		//
@@ -100,7 +100,7 @@ public class LevelupData : ISerializable
 	//
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write((byte)version);
+		writer.Write(version);
 		writer.Write(LevelsData.Length);
 		for(int i = 0; i < LevelsData.Length; i++)
 		{

@@ -34,7 +34,7 @@ public class LocationData : ISerializable
 	//
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write((byte)version);
+		writer.Write(version);
 		//
 		writer.Write(ID);
 		writer.Write(SceneName);
@@ -144,7 +144,7 @@ public class LocationsManager : ISerializable
 	//
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write((byte)version);
+		writer.Write(version);
 		writer.Write(LocationsMap.Count);
 		//
 		foreach (KeyValuePair<int, LocationData> kvp in LocationsMap)

@@ -42,7 +42,7 @@ public class LogEntry : ISerializable
 	//
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write((byte)version);
+		writer.Write(version);
 		writer.Write((byte)MessageType);
 		writer.Write((byte)EntryType);
 		//

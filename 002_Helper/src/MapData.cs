@@ -51,7 +51,7 @@ public class MapData : ISerializable
 	//
 	public void Save(BinaryWriter writer)
 	{
-		writer.Write((byte)version);
+		writer.Write(version);
 		//
 		UsefulServer.SerializeVector3(writer, Min);
 		UsefulServer.SerializeVector3(writer, Max);

@@ -656,7 +656,7 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
             .ToList();
 
         var connectionAction = new Action<BinaryWriter>(writer => {
-            writer.Write((byte)saveDataVersion);
+            writer.Write(saveDataVersion);
 
             var goods = GameLauncher.SoomlaGoods;
             var identifiers = IAPIdentifiers.S;

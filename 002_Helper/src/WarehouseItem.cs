@@ -173,7 +173,7 @@ public class WarehouseItem : Item
                 byte dig = reader.ReadByte();
                 // Appends without clearing, so loading into an item that already has digits keeps
                 // the old ones.
-                DigitsWithScuffMark.Add((int)dig);
+                DigitsWithScuffMark.Add(dig);
             }
         }
 	}
