@@ -18,8 +18,7 @@ public class DrinkItem : Item
 
 	protected override Item cloneItem()
 	{
-		DrinkItem item = new DrinkItem();
-		return item;
+		return new DrinkItem();
 	}
 
 	public override void GetCharacteristics(ref BetterList<ItemCharacteristic> characteristicsList, Item anotherItem = null)

@@ -18,8 +18,7 @@ public class FoodItem : Item
 
 	protected override Item cloneItem()
 	{
-		FoodItem item = new FoodItem();
-		return item;
+		return new FoodItem();
 	}
 
 	public override void GetCharacteristics(ref BetterList<ItemCharacteristic> characteristicsList, Item anotherItem = null)

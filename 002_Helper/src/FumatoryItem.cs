@@ -18,8 +18,7 @@ public class FumatoryItem : Item
 
 	protected override Item cloneItem()
 	{
-		FumatoryItem item = new FumatoryItem();
-		return item;
+		return new FumatoryItem();
 	}
 
 	public override void GetCharacteristics(ref BetterList<ItemCharacteristic> characteristicsList, Item anotherItem = null)

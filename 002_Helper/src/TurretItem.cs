@@ -15,8 +15,7 @@ public class TurretItem : Item
 
 	protected override Item cloneItem()
 	{
-		TurretItem item = new TurretItem();
-		return item;
+		return new TurretItem();
 	}
 
 	public override void GetCharacteristics(ref BetterList<ItemCharacteristic> characteristicsList, Item anotherItem = null)
