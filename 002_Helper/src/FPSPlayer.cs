@@ -2896,16 +2896,16 @@ public class FPSPlayer : CachedMonoBehaviour
 				// damage, whatever its resistances.
 				for(int i = 0; i < 7; i++)
 				{
-					Item item = GameClient.player.InventorySlots.GetItemForSlot(40 + i);
+					Item item = GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.FirstArtifactSlot + i);
 					if(item != null && item.Type == Item.Types.ARMOR)
 						lowerArmorDurability((ArmorItem)item, damage);
 				}
 			}
 
 			// Slots 1, 4 and 10 wear down only when the piece resists this damage type.
-			ArmorItem armorJacket = GameClient.player.InventorySlots.GetItemForSlot(1) as ArmorItem;
-			ArmorItem armorTop = GameClient.player.InventorySlots.GetItemForSlot(4) as ArmorItem;
-			ArmorItem armorBody = GameClient.player.InventorySlots.GetItemForSlot(10) as ArmorItem;
+			ArmorItem armorJacket = GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.Helmet) as ArmorItem;
+			ArmorItem armorTop = GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.Vest) as ArmorItem;
+			ArmorItem armorBody = GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.Body) as ArmorItem;
 
 			// Lowering armors durability
 			if(armorJacket != null && armorJacket.HasResist(damageType))

@@ -159,7 +159,7 @@ public class FishingRod : CachedMonoBehaviour
 
 		// Slot 11 holds the rod item; RodData stays null without one, and Update reads it on every
 		// bite roll.
-		WeaponItem rodItem = (WeaponItem)GameClient.player.InventorySlots.GetItemForSlot(11);
+		WeaponItem rodItem = (WeaponItem)GameClient.player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.FishingRod);
 		if (rodItem != null)
 			RodData = rodItem.RodData;
     }

@@ -280,7 +280,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 					}
 				}
 				// Slot index plus 20 is the belt slot ID passed to auto-equip.
-				player.AutoEquipItem(itemsList2[0], 20 + slotIndex);
+				player.AutoEquipItem(itemsList2[0], (int)InventorySlots.MainSlotGroupIDs.BeltItem1 + slotIndex);
 			}
 		});
 	}

@@ -709,7 +709,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		{
 			for (var i = 0; i < 7; i++)
 			{
-				var ballisticArmorItem = player.InventorySlots.GetItemForSlot(40 + i);
+				var ballisticArmorItem = player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.FirstArtifactSlot + i);
 
 				if (ballisticArmorItem != null && ballisticArmorItem.Type == Item.Types.ARMOR && ballisticArmorItem.IsBroken)
 				{

@@ -260,7 +260,7 @@ public void OnBeforeItemExpiration( Item item )
 {
 	for ( int index = 0; index < slotButtons.size; index++ )
 	{
-		int playerSlot = 20 + index;
+		int playerSlot = (int)InventorySlots.MainSlotGroupIDs.BeltItem1 + index;
 		Item slotItem = player.InventorySlots.GetItemForSlot( playerSlot );
 		if ( slotItem != item )
 			continue;
@@ -301,7 +301,7 @@ public void UpdateBelt( bool bForceVisibility = false )
 		UIBeltButton button = slotButtons.buffer[ index ];
 		// For expiring items the button shows whichever stack expires first, so the durability bar
 		// reflects the soonest expiry. An ExpirationTime of -1 means no expiry and is skipped.
-		Item itemInSlot = player.InventorySlots.GetItemForSlot( 20 + index );
+		Item itemInSlot = player.InventorySlots.GetItemForSlot( (int)InventorySlots.MainSlotGroupIDs.BeltItem1 + index );
 		if ( itemInSlot != null && itemInSlot.Expires )
 		{
 			var items = player.Inventory.GetItemsByID( itemInSlot.ID );

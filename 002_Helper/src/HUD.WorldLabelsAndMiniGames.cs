@@ -1362,8 +1362,8 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 
 		if (nextWeapon == null)
         {
-			// If no other primary slot qualifies, the item in slot 5 is used, whatever it holds.
-			nextWeapon = (WeaponItem)player.InventorySlots.GetItemForSlot(5);
+			// If no other primary slot qualifies, the melee weapon slot's item is used, whatever it holds.
+			nextWeapon = (WeaponItem)player.InventorySlots.GetItemForSlot((int)InventorySlots.MainSlotGroupIDs.MeleeWeapon);
 		}
 
 		player.InventorySlots.SetWeapon(nextWeapon);

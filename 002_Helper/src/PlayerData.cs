@@ -970,7 +970,7 @@ public class PlayerData : ISupportDebuffs, ISerializable
 		{
 			this._DisableRadar = Mathf.Max( this._DisableRadar + ( value ? 1 : -1 ), 0 );
 
-			AnomalyDetectorItem anomalyItem = ( AnomalyDetectorItem ) this.Owner.InventorySlots.GetItemForSlot( 2 );
+			AnomalyDetectorItem anomalyItem = ( AnomalyDetectorItem ) this.Owner.InventorySlots.GetItemForSlot( (int)InventorySlots.MainSlotGroupIDs.AnomalyDetector );
 			if ( anomalyItem != null )
 			{
 				this.bAnomalyDetectorResistsInterference = anomalyItem.DoesResistInterference;
