@@ -490,7 +490,6 @@ public class ItemsStorage : ISerializable
 		for (int i = 0; i < itemsList.Count; i++)
 		{
 			Item copy = itemsList[i].Clone();
-			copy.OnAmountChange = null;
 			clonedInventory.AddItem(copy, false);
 		}
 		//
