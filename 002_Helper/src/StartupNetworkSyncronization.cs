@@ -102,6 +102,7 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
         };
         // The inner while acts as a breakable block: any failed step breaks to the failure path
         // below, and a full pass clears _instructions, reports true and waits for the next request.
+        // A step that succeeds clears its flag, so the retry runs the failed step and those after it.
         while (enabled) {
             if (_debug) Debug.Log(_logHeader + "start sync pass");
             while (_instructions != null) {
@@ -127,8 +128,8 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
                         yield return syncOpResult;
                     }
                     if (_debug) Debug.Log(_logHeader + "update config files result: " + syncOpResult);
-                    _instructions.updateClientConfigs = syncOpResult == NetOpResult.Success;
-                    if (!_instructions.updateClientConfigs) break;
+                    _instructions.updateClientConfigs = syncOpResult != NetOpResult.Success;
+                    if (_instructions.updateClientConfigs) break;
                 }
 
                 if (_instructions.downloadSave) {
@@ -139,8 +140,8 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
                         yield return syncOpResult;
                     }
                     if (_debug) Debug.Log(_logHeader + "download save result: " + syncOpResult);
-                    _instructions.downloadSave = syncOpResult == NetOpResult.Success;
-                    if (!_instructions.downloadSave) break;
+                    _instructions.downloadSave = syncOpResult != NetOpResult.Success;
+                    if (_instructions.downloadSave) break;
                 }
 
                 if (_instructions.uploadSave) {
@@ -150,9 +151,9 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
                         syncOpResult = syncTask.Current;
                         yield return syncOpResult;
                     }
-                    _instructions.uploadSave = syncOpResult == NetOpResult.Success;
+                    _instructions.uploadSave = syncOpResult != NetOpResult.Success;
                     if (_debug) Debug.Log(_logHeader + "upload save result: " + syncOpResult);
-                    if (!_instructions.uploadSave) break;
+                    if (_instructions.uploadSave) break;
                 }
                 _instructions = null;
                 SyncResult = true;
@@ -362,10 +363,10 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
         }
         var docDirectory = new DirectoryInfo(docDir);
         var dirs = docDirectory.GetDirectories("*", SearchOption.AllDirectories);
-        // Longest paths first, so a child folder is emptied and deleted before its parent is
-        // checked.
+        // A folder goes only when nothing under it holds a file; longest paths first, so its
+        // empty child folders are deleted before it.
         foreach (var dirToRemove in dirs.OrderByDescending(d => d.FullName.Length)) {
-            var files = dirToRemove.GetFiles("*", SearchOption.TopDirectoryOnly);
+            var files = dirToRemove.GetFiles("*", SearchOption.AllDirectories);
             if (files.Length == 0) {
                 dirToRemove.Delete();
             }
@@ -668,7 +669,8 @@ public class StartupNetworkSyncronization : SingletoneNetworkController {
                 // restored.
                 if (itemCount <= 0) continue;
                 var index = identifiers.FindIDByValue(item.ItemId);
-                cache.Add(index, itemCount);
+                // As on download, when several goods share one id the first keeps it.
+                if (!cache.ContainsKey(index)) cache.Add(index, itemCount);
             }
             writer.Write(cache.Count);
             foreach (var item in cache) {

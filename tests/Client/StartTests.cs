@@ -20,6 +20,9 @@ namespace Tests.Client
         public void StartupSyncFetchesAServedConfigFileAndRemovesOneNoLongerListed()
         {
             File.WriteAllText(Path.Combine(Host.ServerConfigFolder, "Served.bytes"), "served by the stand-in");
+            // A served folder holding only a folder with a file: both stay.
+            Directory.CreateDirectory(Path.Combine(Host.ServerConfigFolder, "Maps", "Story"));
+            File.WriteAllText(Path.Combine(Host.ServerConfigFolder, "Maps", "Story", "Nested.bytes"), "nested");
             string stale = Path.Combine(Host.DocumentsFolder, "Data", "Stale.bytes");
             Directory.CreateDirectory(Path.GetDirectoryName(stale));
             File.WriteAllText(stale, "no longer listed");
@@ -30,6 +33,21 @@ namespace Tests.Client
 
             Assert.Equal("served by the stand-in", File.ReadAllText(served));
             Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            Assert.Equal("nested", File.ReadAllText(Path.Combine(Host.DocumentsFolder, "Data", "Maps", "Story", "Nested.bytes")));
+        }
+
+        [Fact]
+        public void AConfigUpdateThatMissedTheStartsDeadlineIsRetriedByTheNextPass()
+        {
+            File.WriteAllText(Path.Combine(Host.ServerConfigFolder, "Served.bytes"), "served by the stand-in");
+            Host.Start();
+            // The config list asked for, the client stalls past the start's 10 s before it asks for the files.
+            Assert.True(RunUntil(() => Logged("CfgFilesList")));
+            Thread.Sleep(TimeSpan.FromSeconds(11));
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == false));
+
+            Assert.True(RunUntil(() => StartupNetworkSyncronization.SyncResult == true));
+            Assert.Equal("served by the stand-in", File.ReadAllText(Path.Combine(Host.DocumentsFolder, "Data", "Served.bytes")));
         }
 
         [Fact]
