@@ -78,6 +78,7 @@ namespace Tests.Client
             group.Operation = Operations.OR;
             group.ConditionsList.Add(new PlayerLevelCondition(group, ConditionTypes.PLAYER_LEVEL) { NOT = true, Mode = ValueComparisonCondition.Modes.PERCENTS, ComparisonType = ComparisonTypes.MORE, Value = 5 });
             group.ConditionsList.Add(new IsTutorialOverCondition(group, ConditionTypes.IS_TUTORIAL_OVER));
+            group.ConditionsList.Add(new DebuffsCountCondition(group, ConditionTypes.DEBUFFS_COUNT) { DebuffType = Debuffs.DebuffType.ACCURACYDOWN, IsBuff = true });
             var stream = new MemoryStream();
             group.Save(new BinaryWriter(stream));
 
@@ -86,10 +87,12 @@ namespace Tests.Client
             loaded.Load(new BinaryReader(stream));
 
             Assert.Equal(Operations.OR, loaded.Operation);
-            Assert.Equal(2, loaded.ConditionsList.Count);
+            Assert.Equal(3, loaded.ConditionsList.Count);
             var level = Assert.IsType<PlayerLevelCondition>(loaded.ConditionsList[0]);
             Assert.Equal((true, ValueComparisonCondition.Modes.PERCENTS, ComparisonTypes.MORE, 5f, loaded), (level.NOT, level.Mode, level.ComparisonType, level.Value, level.Owner));
             Assert.IsType<IsTutorialOverCondition>(loaded.ConditionsList[1]);
+            var buffs = Assert.IsType<DebuffsCountCondition>(loaded.ConditionsList[2]);
+            Assert.Equal((Debuffs.DebuffType.ACCURACYDOWN, true), (buffs.DebuffType, buffs.IsBuff));
             Assert.Equal(stream.Length, stream.Position);
         }
 

@@ -27,17 +27,16 @@ namespace Helper {
 
 		#region Serialization
 
-		/// <summary>
-		/// Only DebuffType is persisted; IsBuff is not written, so it reverts to false after Load.
-		/// </summary>
 		public override void Save(BinaryWriter writer) {
 			base.Save(writer);
 			writer.Write((byte)DebuffType);
+			writer.Write(IsBuff);
 		}
 
 		public override void Load(BinaryReader reader) {
 			base.Load(reader);
 			DebuffType = (Debuffs.DebuffType)reader.ReadByte();
+			IsBuff = reader.ReadBoolean();
 		}
 		#endregion
 	}
