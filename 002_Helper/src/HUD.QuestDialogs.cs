@@ -73,15 +73,15 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
                         // fetched above.
                         dialogIndex = 0;
                         settings.OnButtonClick = delegate {
-                            // The outro handler shows the part already held in outro and then
-                            // prefetches the next one. An empty result means the current click
-                            // showed the last part, so the button switches to OK.
+                            // The outro handler shows the part already held in outro, with its
+                            // voice-over, and then prefetches the next one. An empty result means
+                            // the current click showed the last part, so the button switches to OK.
                             UIInfoBox.Instance.MessageLabel.text = outro;
+                            playDialogSound(outroVoiceOver);
                             if (outroIconPostfix.Length > 0)
                                 UI.LoadDynamicTexture(UIInfoBox.Instance.DynamicTexture, outroIconPostfix);
                             dialogIndex++;
                             outro = getDialogPart(quest.ID, outroDialogType, dialogIndex, descriptor.DialogNPCID, ref outroIconPostfix, out outroVoiceOver);
-                            playDialogSound(outroVoiceOver);
                             if (outro.Length == 0) {
                                 UIInfoBox.Instance.ActionButton.Text = locale.Get("UI/Global/Ok");
                                 settings.CloseWindowOnActionButtonClick = true;
@@ -94,14 +94,13 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
         } else if (outro.Length > 0) {
             settings.ButtonText = locale.Get("UI/Dialogs/Next");
             settings.CloseWindowOnActionButtonClick = false;
-            playDialogSound(outroVoiceOver);
             settings.OnButtonClick = delegate {
                 UIInfoBox.Instance.MessageLabel.text = outro;
+                playDialogSound(outroVoiceOver);
                 if (outroIconPostfix.Length > 0)
                     UI.LoadDynamicTexture(UIInfoBox.Instance.DynamicTexture, outroIconPostfix);
                 dialogIndex++;
                 outro = getDialogPart(quest.ID, outroDialogType, dialogIndex, descriptor.DialogNPCID, ref outroIconPostfix, out outroVoiceOver);
-                playDialogSound(outroVoiceOver);
                 if (outro.Length == 0) {
                     UIInfoBox.Instance.ActionButton.Text = locale.Get("UI/Global/Ok");
                     settings.CloseWindowOnActionButtonClick = true;
