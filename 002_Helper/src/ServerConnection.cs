@@ -275,6 +275,8 @@ public class ServerConnection : MonoBehaviour
         State = ServerConnectionState.Disconnected;
         if (_debug)
           Debug.Log(_logHeader + "Disconnected");
+
+        _socketSession = null;
       }
       else
       {
